@@ -1,0 +1,113 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace QuaraTro.Controls
+{
+   /// <summary>
+   /// Grid that commits drop-down choices as soon as they are picked, lets DropdownCellValidating
+   /// handlers veto them, and starts editing when a cell is entered.
+   /// </summary>
+   public sealed class DataGridView : System.Windows.Forms.DataGridView
+   {
+      public class DropdownCellValidatingEventArgs : CancelEventArgs
+      {
+         public DropdownCellValidatingEventArgs(DataGridViewCell cell)
+         {
+            Cell = cell;
+         }
+
+         public DataGridViewCell Cell { get; private set; }
+      }
+
+      public delegate void DropdownCellValidatingEventHandler(object sender, DropdownCellValidatingEventArgs e);
+      public event DropdownCellValidatingEventHandler DropdownCellValidating;
+
+      private bool _inDirtyChanged;
+
+      public DataGridView()
+      {
+         DoubleBuffered = true;
+         ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.EnableResizing;
+
+         CellEnter += DataGridViewCellEnter;
+         CurrentCellDirtyStateChanged += DataGridView_CurrentCellDirtyStateChanged;
+         CellMouseUp += DataGridView_CellMouseUp;
+      }
+
+      private void DataGridView_CurrentCellDirtyStateChanged(object sender, EventArgs e)
+      {
+          // CommitEdit and CancelEdit change the dirty state themselves, which would call back
+          // into this handler. The flag blocks that re-entry and is cleared in finally even if a
+          // handler throws.
+          if (_inDirtyChanged)
+             return;
+
+         try
+         {
+            _inDirtyChanged = true;
+
+            var column = Columns[CurrentCell.ColumnIndex];
+
+            if (column is DataGridViewComboBoxColumn)
+            {
+               bool cancel = false;
+
+               if (DropdownCellValidating != null)
+               {
+                  var args = new DropdownCellValidatingEventArgs(CurrentCell);
+
+                  DropdownCellValidating(this, args);
+
+                  cancel = args.Cancel;
+               }
+
+               // A cancelled choice reverts the cell to its value from before the edit.
+               if(!cancel)
+                  CommitEdit(DataGridViewDataErrorContexts.Commit);
+               else
+                  CancelEdit();
+            }
+         }
+         finally
+         {
+            _inDirtyChanged = false;
+         }
+      }
+
+      private void DataGridViewCellEnter(object sender, DataGridViewCellEventArgs e)
+      {
+         // Editing is skipped during multi-cell selection so that entering a cell does not break
+         // the selection.
+         if (SelectedCells.Count > 1)
+            return;
+
+         if (Columns[e.ColumnIndex].ReadOnly)
+            return;
+
+         // Opens the editor at once, so a drop-down shows its list on entry and a text cell has
+         // its contents selected for overtyping.
+         BeginEdit(false);
+
+         if(EditingControl is DataGridViewComboBoxEditingControl)
+         {
+            var editingControl = (DataGridViewComboBoxEditingControl)EditingControl;
+            editingControl.DroppedDown = true;
+         }
+
+         if(EditingControl is DataGridViewTextBoxEditingControl)
+         {
+            var editingControl = (DataGridViewTextBoxEditingControl)EditingControl;
+            editingControl.SelectAll();
+         }
+      }
+
+      private void DataGridView_CellMouseUp(object sender, DataGridViewCellMouseEventArgs e)
+      {
+         // Index -1 is a header row or column. Ending the edit makes a checkbox click commit at
+         // once instead of when the cell loses focus.
+         if (e.ColumnIndex != -1 && e.RowIndex != -1 && Rows[e.RowIndex].Cells[e.ColumnIndex] is DataGridViewCheckBoxCell)
+            EndEdit();
+      }
+   }
+}

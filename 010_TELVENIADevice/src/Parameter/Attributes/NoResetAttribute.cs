@@ -1,0 +1,11 @@
+namespace TELVENIA.Device.Parameter.Attributes
+{
+    using System;
+    /// <summary>
+    /// Marker attribute whose meaning depends only on the code that reads it.
+    /// </summary>
+    public class NoResetAttribute : Attribute
+    {
+
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using TELVENIA.Device.Types;
+
+namespace TELVENIA.Device.Parameter.Converter
+{
+
+    /// <summary>
+    /// Shows FSC feature flags by name, with the localized "none" text when no bits are set.
+    /// </summary>
+    public class FeatureBitsFSCConverter : StringConverter
+    {
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            if (value is ComponentData.FeatureBitsFSC && destinationType == typeof(string))
+            {
+                var v = (ComponentData.FeatureBitsFSC)value;
+                // Only the lowest byte is tested for zero.
+                if ((byte)v == 0)
+                    return Strings.None;
+
+                return TELVENIA.Device.Types.ComponentData.GetFeatureBitFSCNames(v);
+            }
+
+            return base.ConvertTo(context, culture, value, destinationType);
+        }
+
+    }
+
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using WcsShare.DTO.Model;
+
+namespace WcsShare.DTO
+{
+    [Serializable]
+    public class SendResetCentralDeviceDto : ILoadStoreDictionary
+    {
+        /// <summary>
+        /// Excluded from serialization and assigned only in the constructor. The helper reads and
+        /// writes this object's public properties, so each property becomes a dictionary key.
+        /// </summary>
+        [NonSerialized] private readonly LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
+
+        public SendResetCentralDeviceDto()
+        {
+            mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
+        }
+
+        public uint CentralDeviceSerialNumber { get; set; }
+
+        public Dictionary<string, object> SaveValuesToDictionary()
+        {
+            return mLoadStoreDictionaryHelper.SaveValuesToDictionaryViaReflection();
+        }
+
+        public Dictionary<string, AnnotatedType> SaveTypesToDictionary()
+        {
+            return mLoadStoreDictionaryHelper.SaveTypesToDictionaryViaReflection();
+        }
+
+        public void LoadValuesFromDictionary(Dictionary<string, object> dict)
+        {
+            mLoadStoreDictionaryHelper.LoadFromDictionaryViaReflection(dict);
+        }
+    }
+}
