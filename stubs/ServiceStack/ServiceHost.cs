@@ -34,7 +34,7 @@ namespace ServiceStack.ServiceHost
     }
 
     /// <summary>Describes one request property for the API documentation.</summary>
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Property)]
     public class ApiMemberAttribute : Attribute
     {
         public string Name { get; set; }
