@@ -105,7 +105,7 @@ namespace WcsService.Model.DTO
 
         public override string ToString()
         {
-            return String.Format("{0} Data=[{1}]", base.ToString(), Converter.Bytes2HexStr(Data, true));
+            return String.Format("{0} Data=[{1}]", base.ToString(), QuaraTro.Utilities.Converter.Bytes2HexStr(Data, true));
         }
     }
 

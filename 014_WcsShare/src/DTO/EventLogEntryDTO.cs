@@ -72,7 +72,7 @@ namespace WcsShare.DTO
         {
             return string.Format("{0} {1}: [{2}] {3}", UnitConverter.ToIso8601LogString(Time), Direction,
                 CentralDeviceSerialNumber,
-                Converter.Bytes2HexStr(Data, true));
+                QuaraTro.Utilities.Converter.Bytes2HexStr(Data, true));
         }
 
         public static IComparer<EventLogEntryDto> GetEventLogEntryTimeComparer()
