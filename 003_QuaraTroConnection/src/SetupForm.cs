@@ -578,9 +578,9 @@ namespace QuaraTro.Connection
         }
 
         /// <summary>
-        /// Swaps only in the displayed list. Each indexer write raises ItemChanged, which in fancy
-        /// mode sets the icon again for the item now in that slot. BeginUpdate and EndUpdate hold
-        /// back repainting until both writes are done.
+        /// Swaps in the displayed list and in the saved one. Each indexer write raises ItemChanged,
+        /// which in fancy mode sets the icon again for the item now in that slot. BeginUpdate and
+        /// EndUpdate hold back repainting until both writes are done.
         /// </summary>
         private void connectionMoveUpButton_Click(object sender, EventArgs e)
         {
@@ -594,6 +594,7 @@ namespace QuaraTro.Connection
                     connectionList.BeginUpdate();
                     _filteredConnections[i] = _filteredConnections[to];
                     _filteredConnections[to] = tmp;
+                    SwapConnections(tmp, _filteredConnections[i]);
                     connectionList.SelectedIndex = to;
                     connectionList.EndUpdate();
                 }
@@ -613,10 +614,23 @@ namespace QuaraTro.Connection
                     connectionList.BeginUpdate();
                     _filteredConnections[i] = _filteredConnections[to];
                     _filteredConnections[to] = tmp;
+                    SwapConnections(tmp, _filteredConnections[i]);
                     connectionList.SelectedIndex = to;
                     connectionList.EndUpdate();
                 }
             }
+        }
+
+        /// <summary>
+        /// Swaps two entries in the saved list too, by reference, so the new order survives a
+        /// restart.
+        /// </summary>
+        private void SwapConnections(ConnectionData a, ConnectionData b)
+        {
+            int ia = _connections.TakeWhile(c => !ReferenceEquals(c, a)).Count();
+            int ib = _connections.TakeWhile(c => !ReferenceEquals(c, b)).Count();
+            _connections[ia] = b;
+            _connections[ib] = a;
         }
 
         private IContainer components;
@@ -750,6 +764,7 @@ namespace QuaraTro.Connection
             connectionProperties.LineColor = SystemColors.Control;
             connectionProperties.Name = "connectionProperties";
             connectionProperties.PropertySort = PropertySort.Categorized;
+            connectionProperties.PropertyValueChanged += ConnectionPropertiesPropertyValueChanged;
             // 
             // refreshButton
             // 

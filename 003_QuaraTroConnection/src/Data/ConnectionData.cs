@@ -3,7 +3,6 @@ using System.ComponentModel;
 using QuaraTro.Properties;
 using QuaraTro.Connection.Stream;
 using System.Net.Sockets;
-using QuaraTro.Connection.Utilities;
 
 namespace QuaraTro.Connection.Data {
     /// <summary>

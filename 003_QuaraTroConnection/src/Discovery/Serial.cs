@@ -90,7 +90,16 @@ namespace QuaraTro.Connection.Discovery
             // These are the two PnP class GUIDs used to select serial port devices. The Name of
             // each one usually carries the port number in brackets.
             var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE ClassGuid='{4D36E978-E325-11CE-BFC1-08002BE10318}' OR ClassGuid='{df799e12-3c56-421b-b298-b6d3642bc878}'");
-            var results = searcher.Get();
+            // Mono has no WMI (NotImplementedException); the port names below are then all there is.
+            System.Collections.IEnumerable results;
+            try
+            {
+                results = searcher.Get();
+            }
+            catch (NotImplementedException)
+            {
+                results = new ManagementObject[0];
+            }
             foreach (ManagementObject queryObj in results)
             {
                 try

@@ -32,8 +32,7 @@ namespace QuaraTro.Connection.Stream
             byte[] bytes = new byte[1];
             if (Read(bytes, 0, 1) < 1)
             {
-                if (!ReadEvent.WaitOne(1000)) return -1;
-                Read(bytes, 0, 1);
+                if (!ReadEvent.WaitOne(1000) || Read(bytes, 0, 1) < 1) return -1;
             }
 
             return bytes[0];

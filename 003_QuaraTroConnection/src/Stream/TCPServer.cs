@@ -95,7 +95,7 @@ namespace QuaraTro.Connection.Stream
                 // remote is closed			
                 if(len == 0)
                 {
-                    ClosePort();
+                    CloseClientStream();
                     return;
                 }
 

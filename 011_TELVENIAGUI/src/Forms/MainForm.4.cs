@@ -644,7 +644,7 @@ namespace TELVENIA.GUI.Forms
 
                 MethodInvoker selAct = delegate
                 {
-                    _connData = _connSetup.GetConnection(this);
+                    _connData = _connSetup.GetConnection(this, false);
                 };
                 Invoke(selAct);
                 if (_connData == null)
@@ -701,7 +701,7 @@ namespace TELVENIA.GUI.Forms
 
                 MethodInvoker sMi2 = delegate
                 {
-                    _connData = _connSetup.GetConnection(this);
+                    _connData = _connSetup.GetConnection(this, false);
                 };
                 Invoke(sMi2);
                 if (_connData == null)

@@ -371,8 +371,8 @@ namespace TELVENIA.GUI.Forms {
       // Connection
       _product = QuaraTro.Product.Global.Get();
       // The default baud rates are set before the SetupForm below is created.
-      Serial.DefaultBaudRate = 57600;
-      FTDI.DefaultBaudRate = 57600;
+      QuaraTro.Connection.Data.Serial.DefaultBaudRate = 57600;
+      QuaraTro.Connection.Data.FTDI.DefaultBaudRate = 57600;
       bool fancy = Program.GetFeatures().Contains("connection.fancy");
       bool remote = true;
       bool nonTechnical = !Program.IsAdmin;
