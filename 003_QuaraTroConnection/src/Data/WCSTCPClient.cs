@@ -159,7 +159,7 @@ namespace QuaraTro.Connection.Data
             SendRequestDeviceConnectionDescriptorDto device;
             try
             {
-                var connection = new WcsClientApi.Connection(String.Format("https://{0}:{1}/", Server, Port), username, password, true);
+                var connection = new WcsClientApi.Connection(String.Format("http://{0}:{1}/", Server, Port), username, password, true);
                 device = new CommandService(connection).SendRequestDeviceConnectionString(
                     new SendRequestDeviceConnectionDescriptor { DeviceSerial = DeviceSerial });
             }
