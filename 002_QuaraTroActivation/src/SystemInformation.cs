@@ -25,7 +25,23 @@ namespace QuaraTro.Activation
         ///     - Added MAC address recognition (needs to be a REAL NIC type)
         ///     - Added disk ID recognition
         /// </summary>
-        AssistantOne = 1
+        AssistantOne = 1,
+
+        /// <summary>
+        /// The Original version under the name its users give it: the keys of W5.3 and older.
+        /// </summary>
+        W5_3_or_older = Original,
+
+        /// <summary>
+        /// The AssistantOne version under the name its users give it.
+        /// </summary>
+        V1 = AssistantOne,
+
+        /// <summary>
+        /// The version of W5.4 and later (the current one): CPU, volume, MAC address and disk ID,
+        /// with MAC address and disk ID stored beside the activation.
+        /// </summary>
+        Win7 = 2
     }
 
     /// <summary>

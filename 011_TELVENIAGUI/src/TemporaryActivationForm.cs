@@ -3,8 +3,6 @@ using System.Windows.Forms;
 
 using OtpSharp;
 using TELVENIA.GUI;
-using TELVENIA.GUI.Controls;
-using TELVENIA.GUI.Properties;
 
 namespace TELVENIA.GUI
 {
