@@ -756,7 +756,17 @@ namespace QuaraTro.Controls
          {
             BeginUpdate();
 
-            SetScrollPos(Handle, SB_VERT, pos, true);
+            try
+            {
+               SetScrollPos(Handle, SB_VERT, pos, true);
+            }
+            catch (DllNotFoundException)
+            {
+               // No user32 (Mono): the position stays.
+            }
+            catch (EntryPointNotFoundException)
+            {
+            }
 
             EndUpdate();
          }
@@ -767,7 +777,19 @@ namespace QuaraTro.Controls
       /// </summary>
       public int GetScrollPosition()
       {
-         return GetScrollPos((int)Handle, SB_VERT);
+         try
+         {
+            return GetScrollPos((int)Handle, SB_VERT);
+         }
+         catch (DllNotFoundException)
+         {
+            // No user32 (Mono): reported as the top.
+            return 0;
+         }
+         catch (EntryPointNotFoundException)
+         {
+            return 0;
+         }
       }
 
       /// <summary>
