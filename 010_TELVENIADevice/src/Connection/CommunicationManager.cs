@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using TELVENIA.Device.Connection.Commands;
-using TELVENIA.Device.Scanner;
 
 namespace TELVENIA.Device.Connection
 {
@@ -420,7 +419,7 @@ namespace TELVENIA.Device.Connection
 
 			// Sending blocks, polling once a second with no upper bound, until the link reports
 			// good communication; retry handlers are not consulted here.
-			while (Thread.Mode != CommunicationThread.ModeType.GoodCommunication)
+			while (Thread.Mode != CommunicationThread.TransferMode.Normal)
 			{
 				System.Threading.Thread.Sleep(1000);
 			}

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using TELVENIA.Device.Components;
 using TELVENIA.Device.Connection.Commands;
-using TELVENIA.Device.Resources;
 using TELVENIA.Device.Types;
 
 using QuaraTro.Utilities;
@@ -72,7 +71,7 @@ namespace TELVENIA.Device.Connection
 
 					// A status that differs from the target and lacks the running flag ends the
 					// wait at once as a disconnect.
-					if ((opStatusFrame.FieldStatus & OperationalStatusValue.ModeRunning) == 0)
+					if ((opStatusFrame.FieldStatus & OperationalStatusValue.Running) == 0)
 						throw new CommunicationException(Strings.ErrorDisconnected);
 				}
 			}
@@ -99,7 +98,7 @@ namespace TELVENIA.Device.Connection
 					foreach (var frame in frames)
 					{
 						var opStatusFrame = (OperationalStatus)frame;
-						if ((opStatusFrame.FieldStatus & OperationalStatusValue.ModeOperational) == 0 || (opStatusFrame.FieldStatus & OperationalStatusValue.ModeRunning) == 0)
+						if ((opStatusFrame.FieldStatus & OperationalStatusValue.Ready) == 0 || (opStatusFrame.FieldStatus & OperationalStatusValue.Running) == 0)
 							throw new CommunicationException(Strings.ErrorFailedToSwitchToRunningMode);
 						if (opStatusFrame.FieldCounter == 0)
 							return;
@@ -109,7 +108,7 @@ namespace TELVENIA.Device.Connection
 				// frames can arrive.
 				if (rest < 0 || cm.Thread.Stream == null)
 				{
-					string timeoutMessage = string.Format(Strings.ErrorStateChangeTimeout, OperationalStatusValue.ModeOperational.GetStatusText());
+					string timeoutMessage = string.Format(Strings.ErrorStateChangeTimeout, OperationalStatusValue.Ready.GetStatusText());
 					throw new TimeoutException(timeoutMessage);
 				}
 				// Polls every 30 seconds, so the timeout can be overshot by up to that much plus

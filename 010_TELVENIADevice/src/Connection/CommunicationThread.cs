@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using QuaraTro.Utilities;
 
 using MiscUtil.Conversion;
-using MiscUtil.IO;
 
 namespace TELVENIA.Device.Connection
 {
@@ -293,8 +292,8 @@ namespace TELVENIA.Device.Connection
                     // error creating new frame
                     ExceptionCaught(ex);
 
-                    // create unknown frame
-                    frame = new UnknownFrame(rest);
+                    // create unknown frame from CMD, DST, SRC and payload (without LEN and CSUM)
+                    frame = new UnknownFrame(new ArrayView<byte>(rest, 1, rest.Length - 2).ToNewArray());
                 }
 
                 frame.DestinationId = rest[2];

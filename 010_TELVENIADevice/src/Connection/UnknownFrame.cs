@@ -20,7 +20,7 @@ namespace TELVENIA.Device.Connection {
             get { return Strings.Unknown; }
         }
 
-        public override string Decode(Domain.Base device) {
+        public override string Decode(Base device) {
             return Strings.FrameUnknown;
         }
     }

@@ -59,6 +59,11 @@ namespace TELVENIA.Device.Types
         /// </summary>
         public static readonly byte ParentUnassigned = 0xF;
         /// <summary>
+        /// First byte of a simulated SB0 frame (SimulateSB0Frame): an output status, a network event.
+        /// </summary>
+        public static readonly byte Output = 0xF0;
+        public static readonly byte NetworkEvent = 0xF8;
+        /// <summary>
         /// Bits 12 to 15 hold the operation mode, and bits 4 to 7 hold the parent id or level. The
         /// flag bits sit in 0 to 3 and 8 to 11.
         /// </summary>

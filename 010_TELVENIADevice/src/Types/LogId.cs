@@ -11,6 +11,13 @@ namespace TELVENIA.Device.Types
         /// repeaters and 255 for broadcast.
         /// </summary>
         public static readonly byte Broadcast = 255;
+        /// <summary>
+        /// Frame addresses: the central unit, the PC as the source of a frame, and the project
+        /// EEPROM as the destination of a ResetStartup read.
+        /// </summary>
+        public static readonly byte Center = 0;
+        public static readonly byte PC = 0;
+        public static readonly byte ProjectEEPROM = 9;
         [ProtoMember(1)] 
         private readonly byte _id;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MiscUtil.Conversion;
-using TELVENIA.Device.Resources;
 
 namespace TELVENIA.Device.Connection.Commands
 {

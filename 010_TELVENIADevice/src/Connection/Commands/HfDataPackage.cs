@@ -131,10 +131,10 @@ namespace TELVENIA.Device.Connection.Commands
             {
                 switch (FieldCommandType)
                 {
-                    case CommandType.HfCompError: return Properties.Strings.CommandMultiTransferFail;
+                    case CommandType.HfCompError: return Strings.CommandMultiTransferFail;
                     case CommandType.HfCompEnd: return "HF Component End";
-                    case CommandType.HfCompLoopEnd: return Properties.Strings.CommandMultiTransferEnd;
-                    case CommandType.HfCompBooked: return Properties.Strings.CommandMultiTransferOK;
+                    case CommandType.HfCompLoopEnd: return Strings.CommandMultiTransferEnd;
+                    case CommandType.HfCompBooked: return Strings.CommandMultiTransferOK;
                     case CommandType.HfInvalid: return "HF Invalid";
                     case CommandType.HfUnknown1E: return "HF Signal Measure";
                     case CommandType.HfCompMove: return "HF Component Move";
@@ -164,16 +164,16 @@ namespace TELVENIA.Device.Connection.Commands
             switch (FieldCommandType)
             {
                 case CommandType.HfCompLoopEnd:
-                    l_result = string.Format(Properties.Strings.FrameMultiTransferEnd, Name);
+                    l_result = string.Format(Strings.FrameMultiTransferEnd, Name);
                     break;
                 case CommandType.HfCompError:
                     // Index 3 is the same byte FieldSource reads.
-                    l_result = string.Format(Properties.Strings.FrameMultiTransferError, Name, FormatId((Types.LogId)Payload[3]));
+                    l_result = string.Format(Strings.FrameMultiTransferError, Name, FormatId((Types.LogId)Payload[3]));
                     break;
                 case CommandType.HfCompBooked:
                     // Uses the resource name directly rather than Name, although both resolve to
                     // the same string for this type.
-                    l_result = string.Format(Properties.Strings.FrameMultiTransferOK, Properties.Strings.CommandMultiTransferOK,
+                    l_result = string.Format(Strings.FrameMultiTransferOK, Strings.CommandMultiTransferOK,
                         FieldSource);
                     break;
                 default: l_result = Name;

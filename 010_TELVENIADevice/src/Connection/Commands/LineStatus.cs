@@ -50,7 +50,7 @@ namespace TELVENIA.Device.Connection.Commands
 
         public override string Name
         {
-            get { return Properties.Strings.CommandNameLineStatus; }
+            get { return Strings.CommandNameLineStatus; }
         }
 
         /// <summary>

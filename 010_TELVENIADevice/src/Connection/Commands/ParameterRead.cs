@@ -63,16 +63,16 @@ namespace TELVENIA.Device.Connection.Commands
 
         public override string Name
         {
-            get { return Properties.Strings.CommandNameParameterRead; }
+            get { return Strings.CommandNameParameterRead; }
         }
 
         public override string Decode(Device.Base device)
         {
             // More than two bytes means data follows the id, so the frame is shown as a response.
             if (Payload.Length > 2)
-                return string.Format(Properties.Strings.FrameParameterReadResponseFormat, Name, FieldId, QuaraTro.Utilities.Converter.Bytes2HexStr(FieldData, true));
+                return string.Format(Strings.FrameParameterReadResponseFormat, Name, FieldId, QuaraTro.Utilities.Converter.Bytes2HexStr(FieldData, true));
             else
-                return string.Format(Properties.Strings.FrameParameterReadRequestFormat, Name, FieldId);
+                return string.Format(Strings.FrameParameterReadRequestFormat, Name, FieldId);
         }
     }
 }

@@ -95,7 +95,7 @@ namespace TELVENIA.Device.Connection.Commands
 
         public override string Name
         {
-            get { return Properties.Strings.CommandNameParameterWrite; }
+            get { return Strings.CommandNameParameterWrite; }
         }
 
         /// <summary>
@@ -106,17 +106,17 @@ namespace TELVENIA.Device.Connection.Commands
         {
             List<string> l_list = new List<string>();
             if ((flags & ParameterWriteFlags.CurrentSettings) > 0)
-                l_list.Add(Properties.Strings.FrameParameterWriteFlagsCurrentSetting);
+                l_list.Add(Strings.FrameParameterWriteFlagsCurrentSetting);
             if ((flags & ParameterWriteFlags.FactorySettings) > 0)
-                l_list.Add(Properties.Strings.FrameParameterWriteFlagsFactorySetting);
+                l_list.Add(Strings.FrameParameterWriteFlagsFactorySetting);
             if ((flags & ParameterWriteFlags.EndWrite) > 0)
-                l_list.Add(Properties.Strings.FrameParameterWriteFlagsEndWrite);
+                l_list.Add(Strings.FrameParameterWriteFlagsEndWrite);
             return string.Join(", ", l_list.ToArray());
         }
 
         public override string Decode(Device.Base device)
         {
-            return string.Format(Properties.Strings.FrameParameterWriteFormat, Name,
+            return string.Format(Strings.FrameParameterWriteFormat, Name,
                 FieldId, QuaraTro.Utilities.Converter.Bytes2HexStr(FieldData, true), GetFlagNames(FieldFlags));
         }
     }

@@ -17,6 +17,7 @@ namespace TELVENIA.Device.Connection.Commands
             SystemStats = 0x10,
             FSCForwarding = 0x20,
             RecomputeTLNs = 0x40,
+            ResetToStartingOperation = 0x80,
 
             All = 0xFF
         }

@@ -8,7 +8,7 @@ namespace TELVENIA.Device.Connection.Commands
     {
         public override string Name
         {
-            get { return Properties.Strings.CommandNameResetCentral; }
+            get { return Strings.CommandNameResetCentral; }
         }
 
         public override string Decode(Device.Base device)

@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiscUtil.Conversion;
-using MiscUtil.IO;
 using TELVENIA.Device.Types;
 
 namespace TELVENIA.Device.Connection.Commands
 {
+    using Zone = TELVENIA.Device.Types.Zone;
+
     [CommandCode(0x1F)]
     public sealed class SensorCall : Frame
     {
@@ -16,6 +17,7 @@ namespace TELVENIA.Device.Connection.Commands
             BackupAlarm = 0x01,
             SetState = 0x18,
             Decommissioning = 0x19,
+            Wakeup = 0x1A,
             OrdinaryDecommissioning = 0x20,
             SetHeartbearSensitivity = 0x23,
             RepeaterTransmissionPowerCustom = 0x27,

@@ -5,9 +5,19 @@ using TELVENIA.Device.Types;
 
 namespace TELVENIA.Device.Connection.Commands
 {
+    using Zone = TELVENIA.Device.Types.Zone;
+
     [CommandCode(0xf9)]
     public sealed class SimulateSB0Frame : Frame
     {
+        /// <summary>
+        /// The kind of actuator in a simulated output status.
+        /// </summary>
+        public enum ActuatorType : byte
+        {
+            CI = 0x01
+        }
+
         public SimulateSB0Frame() { }
 
 		public SimulateSB0Frame(IEnumerable<byte> a_sb0_frame)
@@ -44,7 +54,7 @@ namespace TELVENIA.Device.Connection.Commands
 
         public override string Name
         {
-            get { return Resources.Strings.CommandNameSimulateSB0Frame; }
+            get { return Strings.CommandNameSimulateSB0Frame; }
         }
 
         public override string Decode(Base device)
@@ -54,16 +64,16 @@ namespace TELVENIA.Device.Connection.Commands
 				// Exactly 9 bytes is decoded as a teach-in record, before any check of the first
 				// byte.
 				if (Payload.Length == 9)
-					return string.Format(Resources.Strings.FrameComponentTeachInfoFormat,
-										 Resources.Strings.CommandNameComponentTeachInfo,
+					return string.Format(Strings.FrameComponentTeachInfoFormat,
+										 Strings.CommandNameComponentTeachInfo,
 										 FieldComponentPhysicalID,
 										 FieldComponentType,
 										 FieldComponentConfig,
 										 FieldRSSI);
 				if (Payload[0] == 0xf8)
-					return string.Format("{0} ({1})", Name, Resources.Strings.CommandNameNetworkAlarm);
+					return string.Format("{0} ({1})", Name, Strings.CommandNameNetworkAlarm);
 				if (Payload[0] == (byte)ComponentConfig.Output)
-					return string.Format("{0} ({1})", Name, Resources.Strings.CommandNameSetComponentStatus);
+					return string.Format("{0} ({1})", Name, Strings.CommandNameSetComponentStatus);
 			}
 			return Name;
         }

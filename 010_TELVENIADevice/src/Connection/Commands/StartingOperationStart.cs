@@ -3,6 +3,13 @@ namespace TELVENIA.Device.Connection.Commands
     [CommandCode(0x23)]
     public sealed class StartingOperationStart : Frame
     {
+        /// <summary>
+        /// The OperationalStatusValue bits the central reports once starting operation has begun:
+        /// hardware connected, participants in starting operation, radio stack running.
+        /// </summary>
+        public const ushort BitStartHW = (ushort)OperationalStatusValue.Connected;
+        public const ushort BitStartParticipants = (ushort)OperationalStatusValue.StartingOp;
+        public const ushort BitStartReservedPart2 = (ushort)OperationalStatusValue.Running;
 
         public StartingOperationStart()
             : this(0xFFFF)
