@@ -15,6 +15,8 @@ using QuaraTro.SystemDefs.TELVENIA;
 using QuaraTro.Utilities;
 using QuaraTro.Utilities.Shared;
 
+using Commands = TELVENIA.Device.Connection.Commands;
+
 namespace TELVENIA.Data
 {
 	public class Manager : IDisposable, System.ComponentModel.INotifyPropertyChanged
@@ -142,6 +144,16 @@ namespace TELVENIA.Data
 			}
 
 			return true;
+		}
+
+		public bool Save(IWin32Window owner)
+		{
+			return Save(owner, Base.SyncDataFlags.None);
+		}
+
+		public bool SaveAs()
+		{
+			return SaveAs(Base.SyncDataFlags.None);
 		}
 
 		public bool Save(Base.SyncDataFlags syncflags)

@@ -86,11 +86,11 @@ namespace TELVENIA.Device
             if (testConfiguration)
             {
                 // A configuration check ignores acoustic and testAlarm.
-                result = SensorCall.TestConfigurationCheck((LogId)byte.MaxValue, (Zone)85, (AGroups)this.Bit, true, delay);
+                result = SensorCall.TestConfigurationCheck((LogId)byte.MaxValue, (Types.Zone)(byte)85, (AGroups)this.Bit, true, delay);
             }
             else
             {
-                result = SensorCall.CommunicationCheck((LogId)byte.MaxValue, (Zone)85, (AGroups)this.Bit, acoustic, testAlarm, delay);
+                result = SensorCall.CommunicationCheck((LogId)byte.MaxValue, (Types.Zone)(byte)85, (AGroups)this.Bit, acoustic, testAlarm, delay);
             }
             return result;
         }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TELVENIA.Device.Connection.Commands;
 using TELVENIA.Device.Types;
-using TELVENIA.Device.W5x;
 
 namespace TELVENIA.Device
 {
@@ -14,11 +13,11 @@ namespace TELVENIA.Device
             // place.
             if (testConfiguration)
             {
-				return SensorCall.TestConfigurationCheck( LogId.BroadCast, Zone.BroadCast, AGroups.BroadCast, true, delay );
+				return SensorCall.TestConfigurationCheck( LogId.Broadcast, (Types.Zone)LogId.Broadcast, AGroups.All, true, delay );
             }
             else
             {
-                return SensorCall.CommunicationCheck(LogId.BroadCast, Zone.BroadCast, AGroups.BroadCast, acoustic, testAlarm, delay);
+                return SensorCall.CommunicationCheck(LogId.Broadcast, (Types.Zone)LogId.Broadcast, AGroups.All, acoustic, testAlarm, delay);
             }
         }
 

@@ -1077,7 +1077,7 @@ namespace TELVENIA.Device
             }
             // A closed stream or a target reporting startup ends the session as a plain
             // cancellation. Start then shows the message, unlike a user cancel.
-            if((this._device.State & Base.BaseState.StreamOpen) == 0) {
+            if((this._device.State & Connection.Commands.OperationalStatusValue.Connected) == 0) {
                 throw new OperationCanceledException(Strings.ErrorStreamClosed);
             }
             if(this._target.ComponentStatus.Has(Types.ComponentStatus.ComponentStatusFlags.Startup)) {

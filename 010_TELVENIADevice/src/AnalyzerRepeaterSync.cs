@@ -92,7 +92,7 @@ namespace TELVENIA.Device
       if (a_data.PR.AbortOperation)
         throw new Analyzer.UserCanceledException(Strings.ErrorUserCanceled);
 
-      if ((a_data.Device.State & Base.SystemState.StreamOpen) == 0)
+      if ((a_data.Device.State & Connection.Commands.OperationalStatusValue.Connected) == 0)
         throw new OperationCanceledException(Strings.ErrorStreamClosed);
     }
     

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using TELVENIA.Device.Interfaces;
 
 
 namespace TELVENIA.Device {

@@ -315,7 +315,7 @@ public abstract partial class Base
           BeginInvoke(new MethodInvoker(() =>
             {
             State = osframe.FieldStatus;
-            CentralComponent.RTCBatteryFailed = (State & Commands.OperationalStatusValue.RTCBatteryFailed) != 0;
+            CentralComponent.RTCBatteryFailed = (State & Commands.OperationalStatusValue.PanelRTCBatteryFail) != 0;
             }));
           }
         }
@@ -938,17 +938,17 @@ public abstract partial class Base
 
           SyncPolicyAttribute.SyncPolicyEnum writeFlags = SyncPolicyAttribute.SyncPolicyEnum.WriteToDevice;
           if(adminOnly)
-            writeFlags |= SyncPolicyAttribute.SyncPolicyEnum.AdminOnly;
+            writeFlags |= SyncPolicyAttribute.SyncPolicyEnum.AdminOnlyWriteToDeviceForceDefaults;
           IEnumerable<DeviceParameter> writeQuery = allPars.Where(dp => (dp.SyncPolicy & writeFlags) != 0);
           if((flags & SyncDataFlags.ParametersClean) == 0)
             writeQuery = writeQuery.Where(dp => dp.IsDirty());
           if((flags & SyncDataFlags.ParametersStartingOp) == 0)
-            writeQuery = writeQuery.Where(dp => (dp.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.StartingOperation) == 0);
+            writeQuery = writeQuery.Where(dp => (dp.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.NeedsStartingOperation) == 0);
           List<DeviceParameter> writePars = writeQuery.ToList();
 
           SyncPolicyAttribute.SyncPolicyEnum forcedFlags = SyncPolicyAttribute.SyncPolicyEnum.ForceWriteDefaults | SyncPolicyAttribute.SyncPolicyEnum.PCParameter;
           if(adminOnly)
-            forcedFlags |= SyncPolicyAttribute.SyncPolicyEnum.AdminOnly;
+            forcedFlags |= SyncPolicyAttribute.SyncPolicyEnum.AdminOnlyWriteToDeviceForceDefaults;
           IEnumerable<DeviceParameter> forcedQuery = allPars.Where(dp => (dp.SyncPolicy & forcedFlags) != 0);
           if((flags & SyncDataFlags.ParametersClean) == 0)
             forcedQuery = forcedQuery.Where(dp => dp.IsDirty());

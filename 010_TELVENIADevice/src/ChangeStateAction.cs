@@ -92,7 +92,7 @@ namespace TELVENIA.Device
 
             // The broadcasts below are only sent while the device itself reports Running, so it is
             // switched to Running first.
-            if ((ushort) (device.State & TELVENIA.Device.ComponentState.Running) == 0)
+            if ((ushort) (device.State & OperationalStatusValue.Running) == 0)
             {
                 cm.Send(new OperationalStatus(OperationalStatusValue.Running), 30000);
             }
@@ -384,7 +384,7 @@ namespace TELVENIA.Device
 
             pr.ProgressInit(0, numSteps);
 
-            if ((ushort)(device.State & TELVENIA.Device.ComponentState.Running) == 0)
+            if ((ushort)(device.State & OperationalStatusValue.Running) == 0)
             {
                 cm.Send(new OperationalStatus(OperationalStatusValue.Running), 30000);
             }

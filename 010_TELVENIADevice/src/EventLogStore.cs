@@ -6,7 +6,6 @@ using ProtoBuf;
 using System.IO;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Connection.Commands;
-using TELVENIA.Device.PrioGen;
 
 namespace TELVENIA.Device
 {

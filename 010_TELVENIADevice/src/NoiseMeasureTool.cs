@@ -10,11 +10,9 @@ using System.Security.Cryptography;
 using TELVENIA.Device.Types;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Connection.Commands;
-using TELVENIA.Device.Connection.Behaviour;
 
 using QuaraTro.Utilities;
 using QuaraTro.Utilities.Shared;
-using MiscUtil.IO;
 using MiscUtil.Conversion;
 using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.EventLogV3;
@@ -257,7 +255,7 @@ namespace TELVENIA.Device
                 // Start catches this as an OperationCanceledException but shows no error for it.
                 throw new Analyzer.UserCanceledException(Strings.ErrorUserCanceled);
             }
-            if ((mDevice.State & QuaraTro.Connection.PSTDeviceState.IsConnected) == 0)
+            if ((mDevice.State & OperationalStatusValue.Connected) == 0)
             {
                 throw new OperationCanceledException(Strings.ErrorStreamClosed);
             }

@@ -6,7 +6,6 @@ using TELVENIA.Device.Components;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Connection.Commands;
 using TELVENIA.Device.Types;
-using Analyzer;
 using QuaraTro.Utilities.Shared;
 using QuaraTro.Utilities;
 
@@ -193,9 +192,9 @@ namespace TELVENIA.Device
             }
             
             if (mProgressReceiver.AbortOperation)
-                throw new UserCanceledException(Strings.ErrorUserCanceled);
+                throw new Analyzer.UserCanceledException(Strings.ErrorUserCanceled);
 
-            if ((mDevice.State & DeviceState.CONNECTED) == 0)
+            if ((mDevice.State & OperationalStatusValue.Connected) == 0)
                 throw new OperationCanceledException(Strings.ErrorStreamClosed);
 
         }
@@ -373,7 +372,7 @@ namespace TELVENIA.Device
                 ex.PreserveStackTrace();
                 if (ex is CommunicationException || ex is OperationCanceledException || ex is TimeoutException)
                 {
-                    if (!(ex is UserCanceledException))
+                    if (!(ex is Analyzer.UserCanceledException))
                         mProgressReceiver.ShowError(ex.Message);
                 }
                 else

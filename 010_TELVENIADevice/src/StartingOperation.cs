@@ -396,7 +396,7 @@ namespace TELVENIA.Device
 
             foreach (var item in this.GetWorkItems(type))
             {
-                item.State = WorkItem.WorkItemState.Waiting;
+                item.State = WorkItem.WorkItemState.Idle;
             }
 
             this.mModeChanged = false;
@@ -1290,13 +1290,13 @@ namespace TELVENIA.Device
             while (true)
             {
                 if (!this.mModeChanged)
-                    this.mComponentModeChange.State = WorkItem.WorkItemState.Waiting;
+                    this.mComponentModeChange.State = WorkItem.WorkItemState.Idle;
                 if (!sentComps)
-                    this.mSendDataToComponents.State = WorkItem.WorkItemState.Waiting;
+                    this.mSendDataToComponents.State = WorkItem.WorkItemState.Idle;
                 if (!sentNoise)
-                    this.mGetComponentValues.State = WorkItem.WorkItemState.Waiting;
+                    this.mGetComponentValues.State = WorkItem.WorkItemState.Idle;
                 if (!hbActiv)
-                    this.mHeartbeatActivation.State = WorkItem.WorkItemState.Waiting;
+                    this.mHeartbeatActivation.State = WorkItem.WorkItemState.Idle;
 
                 try
                 {
@@ -1378,7 +1378,7 @@ namespace TELVENIA.Device
                 Thread.Sleep(500);
             if (this.mPr.AbortOperation)
                 throw new OperationCanceledException(Strings.ErrorUserCanceled);
-            if (checkMode && ((this.mDevice.State & OperationalStatusValue.StartingOperation) == 0))
+            if (checkMode && ((this.mDevice.State & OperationalStatusValue.StartingOp) == 0))
                 throw new OperationCanceledException(Strings.ErrorDeviceLeftStartingOperation);
         }
 

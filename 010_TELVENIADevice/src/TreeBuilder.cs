@@ -146,8 +146,8 @@ namespace TELVENIA.Device
             mManualPerZone.Clear();
 
             Parameter.StartingOperation.TreeBuilderAlgorithm.Algorithm algorithm = Device.Parameters.GetParameter<Parameter.StartingOperation.TreeBuilderAlgorithm>().CastedValue;
-            // None falls back to the signal-sorted, central-preferring rule.
-            if (algorithm == Parameter.StartingOperation.TreeBuilderAlgorithm.Algorithm.None) { algorithm = Parameter.StartingOperation.TreeBuilderAlgorithm.Algorithm.SortByNumParentsAbsoluteSignalPreferCentral; }
+            // Default falls back to the signal-sorted, central-preferring rule.
+            if (algorithm == Parameter.StartingOperation.TreeBuilderAlgorithm.Algorithm.Default) { algorithm = Parameter.StartingOperation.TreeBuilderAlgorithm.Algorithm.SortByNumParentsAbsoluteSignalPreferCentral; }
             bool assignToBestSignal = (algorithm == Parameter.StartingOperation.TreeBuilderAlgorithm.Algorithm.SortByNumParentsAbsoluteSignal) || (algorithm == Parameter.StartingOperation.TreeBuilderAlgorithm.Algorithm.SortByNumParentsAbsoluteSignalPreferCentral);
             bool preferCentral = (algorithm == Parameter.StartingOperation.TreeBuilderAlgorithm.Algorithm.SortByNumParentsAbsoluteSignalPreferCentral);
 

@@ -98,13 +98,13 @@ namespace TELVENIA.Device
                             throw new StructureException(string.Format(Strings.StructureExceptionCrossZoneRepeaters, comp.FullName, par.FullName));
 
                     // A link must have recorded signal data, and its worst channel must be at
-                    // least Weak when classed with the low and mid thresholds.
+                    // least Low when classed with the low and mid thresholds.
                     Dictionary<Channel, SignalNoisePair> signalData = SignalStoreItem.GetComponentData(comp, par);
 
                     if (signalData == null)
                         throw new StructureException(string.Format(Strings.StructureExceptionSignalStrength, comp.FullName, par.FullName));
 
-                    if (SignalStoreItem.GetWorstChannel(signalData).Value.GetSignalClass(_dbcLow, _dbcMid) < SignalNoisePair.Severity.Weak)
+                    if (SignalStoreItem.GetWorstChannel(signalData).Value.GetSignalClass(_dbcLow, _dbcMid) < SignalNoisePair.SignalClass.Low)
                         throw new StructureException(string.Format(Strings.StructureExceptionSignalStrength, comp.FullName, par.FullName));
                 }
             }

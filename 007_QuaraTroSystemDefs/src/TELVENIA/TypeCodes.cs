@@ -62,8 +62,28 @@ namespace QuaraTro.SystemDefs.TELVENIA {
       /// </summary>
       RepeaterLight = 6,
 
+      /// <summary>
+      /// Repeater with mains supply
+      /// </summary>
+      RepeaterMains = 7,
+
+      /// <summary>
+      /// Gateway
+      /// </summary>
+      Gateway       = 8,
+
+      /// <summary>
+      /// CO detector
+      /// </summary>
+      CO            = 9,
+
+      /// <summary>
+      /// CO detector with extension
+      /// </summary>
+      COX           = 10,
+
       //=======================================
-      // 7 to 14 reserved
+      // 11 to 14 reserved
 
       /// <summary>
       /// Melde/Sammelmodul

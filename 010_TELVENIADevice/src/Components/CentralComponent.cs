@@ -75,7 +75,7 @@ namespace TELVENIA.Device.Components
 				return (TypeCodes.Central)((TypeCodeAttribute)o[0]).Codes[0];
 			}
 
-			throw new InvalidOperationException(string.Format(Translations.ExceptionDeviceHasNoTypeCode_central, this.LId, this.PhysicalId));
+			throw new InvalidOperationException(string.Format(Strings.ErrorDeviceHasNoTypeCode, this.LId, this.PhysicalId));
 		}
 		#endregion
 

@@ -5,7 +5,7 @@ namespace TELVENIA.Device.Components
 {
     [Serializable]
     [TypeCode(64u)]
-    public class Sounder : Point, IAlarmIndicator
+    public class Sounder : PointComponent, IAlarmIndicator
     {
         private float _sounderEnergyVoltage;
 

@@ -8,7 +8,6 @@ using TELVENIA.Device.Connection.Commands;
 using System.Runtime.Serialization;
 using ProtoBuf;
 using MiscUtil.Conversion;
-using MiscUtil.IO;
 using TELVENIA.Device.Types;
 using WcsClientApi;
 using WcsShare.DTO.Model;

@@ -9,8 +9,8 @@ namespace TELVENIA.Device.Parameter
     /// </summary>
     [Serializable]
     [Obsolete("Not used anymore, remove", true)]
-    [Visibility(Attributes.VisibilityAttribute.VisibilityEnum.Never)]
-    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+    [Visibility(VisibilityAttribute.VisibilityEnum.Never)]
+    [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
     public class AutoResetMaintenanceTime : DeviceParameter
     {
         public AutoResetMaintenanceTime()

@@ -98,7 +98,7 @@ namespace TELVENIA.Device.Parameter
             {
                 // Only an explicit attribute can ask for a starting operation; the default policy
                 // never does.
-                return (SyncPolicyAttribute != null && (SyncPolicyAttribute.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.NeedStartingOperation) > 0);
+                return (SyncPolicyAttribute != null && (SyncPolicyAttribute.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.NeedsStartingOperation) > 0);
             }
         }
 

@@ -7,8 +7,8 @@ using TELVENIA.Device.Parameter.Attributes;
 namespace TELVENIA.Device.Parameter
 {
     [Serializable]
-    [SyncPolicy(Attributes.SyncPolicyAttribute.SyncPolicyEnum.None)]
-    [Visibility(Attributes.VisibilityAttribute.VisibilityEnum.Never)]
+    [SyncPolicy(SyncPolicyAttribute.SyncPolicyEnum.None)]
+    [Visibility(VisibilityAttribute.VisibilityEnum.Never)]
     [ParameterId(2)]
     public class FactorySettingsVersion : DeviceParameter
     {

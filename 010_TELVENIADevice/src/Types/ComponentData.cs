@@ -2,17 +2,21 @@ using MiscUtil.Conversion;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TELVENIA.Device.PrioGen;
 
 namespace TELVENIA.Device.Types
 {
     [Serializable]
     public class ComponentData
     {
+        /// <summary>
+        /// The component feature byte. Unknown (no bit) and RadioAvailableOutputActive (above the
+        /// byte, kept in the project only) are the names the feature-bit parameters use.
+        /// </summary>
         [Flags]
-        public enum FeatureBits : byte
+        public enum FeatureBits : ushort
         {
             None = 0x00,
+            Unknown = 0x00,
             AlarmBackupBuzzer = 0x01,
             AlarmBackupLed = 0x02,
             AlarmBlink = 0x04,
@@ -21,13 +25,20 @@ namespace TELVENIA.Device.Types
             HfPowerSave = 0x20,
             HfPower10dBm = 0x40,
             HfFilter = 0x80,
-            MaskBackupAlarmLEDBlink = 0x06
+            MaskBackupAlarmLEDBlink = 0x06,
+            RadioAvailableOutputActive = 0x100
         }
 
+        /// <summary>
+        /// The central's feature byte. Unknown (no bit), PsuIsNormallyClosed and
+        /// RadioAvailableOutputActive (above the byte, kept in the project only) are the names the
+        /// feature-bit parameters use.
+        /// </summary>
         [Flags]
-        public enum FeatureBitsFSC : byte
+        public enum FeatureBitsFSC : ushort
         {
             None = 0x00,
+            Unknown = 0x00,
             HbCheckReadyMode = 0x01,
             MaintenanceOverFSC1 = 0x02,
             BS_Standard = 0x04,
@@ -35,7 +46,9 @@ namespace TELVENIA.Device.Types
             Shutdown = 0x10,
             HfPowerSave = 0x20,
             HfPower10dBm = 0x40,
-            HfFilter = 0x80
+            HfFilter = 0x80,
+            PsuIsNormallyClosed = 0x100,
+            RadioAvailableOutputActive = 0x200
         }
 
         public static string GetFeatureBitNames(FeatureBits bits)

@@ -1,6 +1,6 @@
 namespace TELVENIA.Device.Parameter.Attributes
 {
-    using System;
+    using global::System;
 
     /// <summary>
     /// Marks a parameter with the lowest version it applies to, given as major, minor and release.

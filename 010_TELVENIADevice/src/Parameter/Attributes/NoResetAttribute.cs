@@ -1,6 +1,6 @@
 namespace TELVENIA.Device.Parameter.Attributes
 {
-    using System;
+    using global::System;
     /// <summary>
     /// Marker attribute whose meaning depends only on the code that reads it.
     /// </summary>

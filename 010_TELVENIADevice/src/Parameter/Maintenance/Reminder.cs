@@ -6,7 +6,7 @@ namespace TELVENIA.Device.Parameter.Maintenance
 {
     [Serializable]
     [ParameterId(0x000C)]
-    [Visibility(Attributes.VisibilityAttribute.VisibilityEnum.Full)]
+    [Visibility(VisibilityAttribute.VisibilityEnum.Full)]
     public class Reminder : DeviceParameter
     {
         public Reminder()

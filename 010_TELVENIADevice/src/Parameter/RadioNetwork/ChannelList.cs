@@ -7,8 +7,8 @@ namespace TELVENIA.Device.Parameter.RadioNetwork
     /// Obsolete with error set; any use fails to compile. ChannelGroup replaces it.
     /// </summary>
     [Serializable]
-    [Visibility(Attributes.VisibilityAttribute.VisibilityEnum.Never)]
-[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+    [Visibility(VisibilityAttribute.VisibilityEnum.Never)]
+[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
     [Obsolete("Not used anymore, remove and use ChannelGroup",true)]
     public class ChannelList : DeviceParameter
     {

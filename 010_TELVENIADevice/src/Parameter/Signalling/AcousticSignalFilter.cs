@@ -113,7 +113,7 @@ namespace TELVENIA.Device.Parameter.Signalling
             // longer required and become forbidden instead.
             if ((ServerMode != null) && (HomeEdition.CastedValue == false) && (ServerMode.CastedValue))
             {
-                normOnOffAcoustic &= ~ComponentStatus.ServerModeDisabledFlags;
+                normOnOffAcoustic &= ~ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
                 normOffAcoustic |= ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
             }
 
@@ -187,8 +187,8 @@ namespace TELVENIA.Device.Parameter.Signalling
                 // flags and forbids them.
                 if (ServerMode.CastedValue)
                 {
-                    defaultValue.Filter &= ~ComponentStatus.ServerModeDisabledFlags;
-                    defaultValue.ForcedFlags &= ~ComponentStatus.ServerModeDisabledFlags;
+                    defaultValue.Filter &= ~ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
+                    defaultValue.ForcedFlags &= ~ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
                     defaultValue.ForbiddenFlags |= ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
                 }
 
@@ -240,8 +240,8 @@ namespace TELVENIA.Device.Parameter.Signalling
 
                     if (ServerMode.CastedValue)
                     {
-                        minMaxFilter.Filter &= ~ComponentStatus.ServerModeDisabledFlags;
-                        minMaxFilter.ForcedFlags &= ~ComponentStatus.ServerModeDisabledFlags;
+                        minMaxFilter.Filter &= ~ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
+                        minMaxFilter.ForcedFlags &= ~ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
                         minMaxFilter.ForbiddenFlags |= ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
                     }
 
@@ -266,7 +266,7 @@ namespace TELVENIA.Device.Parameter.Signalling
                 // dropped before storing.
                 if (ServerMode.CastedValue && (HomeEdition.CastedValue == false))
                 {
-                    filter.Filter &= ~ComponentStatus.ServerModeDisabledFlags;
+                    filter.Filter &= ~ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
                 }
                 // Only the filter is stored; the forced and forbidden parts are recomputed by the
                 // getter.
@@ -342,7 +342,7 @@ namespace TELVENIA.Device.Parameter.Signalling
             // set restores the full default.
             if (ServerMode.CastedValue)
             {
-                CastedValue &= ~ComponentStatus.ServerModeDisabledFlags;
+                CastedValue &= ~ComponentStatus.ComponentStatusFlags.ServerModeDisabledFlags;
             }
             else if (mNormCode != Norm.NormCode.None)
             {
