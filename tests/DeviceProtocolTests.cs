@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
 using MiscUtil.Conversion;
 using QuaraTro.Utilities;
@@ -150,74 +150,77 @@ namespace Tests
         }
 
         [Fact]
-        public void AFileIsReadAndWrittenInBlockMode()
+        public void AFileIsReadAndWrittenInBlockModeByTheTransferDialog()
         {
             byte[] file = Enumerable.Range(0, 700).Select(i => (byte)(i * 7)).ToArray();
             using (var peer = new Peer())
             {
+                // A missing file is refused with its file system error.
+                var central = Task.Run(() =>
+                {
+                    Assert.IsType<BlockTransfer>(peer.ReadFrame());
+                    peer.Write((byte)AckCode.Ok);
+                    peer.Write(new BlockTransfer { Payload = new byte[] { (byte)BlockTransfer.BlockTransferType.ReadResponse, (byte)FileSystemError.ErrorEnum.FileNotFound, 0, 0, 0, 0, 0 } }.OriginalData);
+                    Assert.Equal((byte)AckCode.Ok, peer.ReadByte());
+                });
+                var transfer = new FileTransferForm(peer.Manager, null);
+                Assert.False(transfer.Receive("MISSING.DAT", new MemoryStream()));
+                Assert.Equal(FileSystemError.GetErrorName(FileSystemError.ErrorEnum.FileNotFound), transfer.GetErrorMessage());
+                central.Wait();
+
                 // Read: the central announces 700 bytes and sends them in two blocks; the first
                 // arrives damaged and is sent again after the PC's CRCError.
-                var got = new List<byte>();
-                peer.Manager.BlockReceived += (block, sum) => { lock (got) got.AddRange(block); };
-                uint size = 0;
-                var read = Task.Run(() => peer.Manager.BlockTransferStartRead("PROJECT.DAT", ref size, new RetryHandlerNever()));
+                central = Task.Run(() =>
+                {
+                    var request = Assert.IsType<BlockTransfer>(peer.ReadFrame());
+                    Assert.Equal(BlockTransfer.BlockTransferType.ReadRequest, request.Type);
+                    Assert.Equal("\"PROJECT.DAT\"", request.FieldFileName.ToString());
+                    peer.Write((byte)AckCode.Ok);
+                    var response = new List<byte> { (byte)BlockTransfer.BlockTransferType.ReadResponse, 0, 1 };
+                    response.AddRange(EndianBitConverter.Little.GetBytes((uint)file.Length));
+                    peer.Write(new BlockTransfer { Payload = response.ToArray() }.OriginalData);
+                    Assert.Equal((byte)AckCode.Ok, peer.ReadByte());
 
-                var request = Assert.IsType<BlockTransfer>(peer.ReadFrame());
-                Assert.Equal(BlockTransfer.BlockTransferType.ReadRequest, request.Type);
-                Assert.Equal("\"PROJECT.DAT\"", request.FieldFileName.ToString());
-                peer.Write((byte)AckCode.Ok);
-                var response = new List<byte> { (byte)BlockTransfer.BlockTransferType.ReadResponse, 0, 1 };
-                response.AddRange(EndianBitConverter.Little.GetBytes((uint)file.Length));
-                peer.Write(new BlockTransfer { Payload = response.ToArray() }.OriginalData);
-                Assert.Equal((byte)AckCode.Ok, peer.ReadByte());
-
-                byte[] damaged = Block(file.Take(512).ToArray());
-                damaged[damaged.Length - 1] ^= 0xFF;
-                peer.Write(damaged);
-                Assert.Equal((byte)BlockTransfer.AckCode.CRCError, peer.ReadByte());
-                peer.Write(Block(file.Take(512).ToArray()));
-                Assert.Equal((byte)BlockTransfer.AckCode.OK, peer.ReadByte());
-                peer.Write(Block(file.Skip(512).ToArray()));
-                Assert.Equal((byte)BlockTransfer.AckCode.OK, peer.ReadByte());
-
-                Assert.Equal(FileSystemError.ErrorEnum.NoError, read.Result);
-                Assert.Equal((uint)file.Length, size);
-                Assert.True(SpinWait.SpinUntil(() => { lock (got) return got.Count == file.Length; }, 5000));
-                Assert.Equal(file, got);
-                Assert.True(SpinWait.SpinUntil(() => peer.Thread.Mode == CommunicationThread.TransferMode.Normal, 5000));
+                    byte[] damaged = Block(file.Take(512).ToArray());
+                    damaged[damaged.Length - 1] ^= 0xFF;
+                    peer.Write(damaged);
+                    Assert.Equal((byte)BlockTransfer.AckCode.CRCError, peer.ReadByte());
+                    peer.Write(Block(file.Take(512).ToArray()));
+                    Assert.Equal((byte)BlockTransfer.AckCode.OK, peer.ReadByte());
+                    peer.Write(Block(file.Skip(512).ToArray()));
+                    Assert.Equal((byte)BlockTransfer.AckCode.OK, peer.ReadByte());
+                });
+                var read = new MemoryStream();
+                Assert.True(new FileTransferForm(peer.Manager, null).Receive("PROJECT.DAT", read));
+                central.Wait();
+                Assert.Equal(file, read.ToArray());
 
                 // Write: the central takes blocks of at most 512 bytes.
-                int offset = 0;
-                CommunicationThread.BlockSource source = max =>
-                {
-                    byte[] part = file.Skip(offset).Take((int)max).ToArray();
-                    offset += part.Length;
-                    return part;
-                };
-                var write = Task.Run(() => peer.Manager.BlockTransferStartWrite(source, "PROJECT.DAT", (uint)file.Length, true, new RetryHandlerNever()));
-
-                request = Assert.IsType<BlockTransfer>(peer.ReadFrame());
-                Assert.Equal(BlockTransfer.BlockTransferType.WriteRequest, request.Type);
-                peer.Write((byte)AckCode.Ok);
-                response = new List<byte> { (byte)BlockTransfer.BlockTransferType.WriteResponse, 0, 1 };
-                response.AddRange(EndianBitConverter.Little.GetBytes((ushort)512));
-                peer.Write(new BlockTransfer { Payload = response.ToArray() }.OriginalData);
-                Assert.Equal((byte)AckCode.Ok, peer.ReadByte());
-
                 var stored = new List<byte>();
-                while (stored.Count < file.Length)
+                central = Task.Run(() =>
                 {
-                    Assert.Equal((byte)BlockTransfer.AckCode.OK, peer.ReadByte());
-                    int length = peer.ReadByte() | (peer.ReadByte() << 8);
-                    Assert.True(length <= 512);
-                    var data = Enumerable.Range(0, length).Select(i => peer.ReadByte()).ToArray();
-                    Assert.Equal(IxdalinCRC.Get(new ArraySegment<byte>(data)), peer.ReadByte());
-                    stored.AddRange(data);
-                    peer.Write((byte)BlockTransfer.AckCode.OK);
-                }
-                Assert.Equal(FileSystemError.ErrorEnum.NoError, write.Result);
+                    var request = Assert.IsType<BlockTransfer>(peer.ReadFrame());
+                    Assert.Equal(BlockTransfer.BlockTransferType.WriteRequest, request.Type);
+                    peer.Write((byte)AckCode.Ok);
+                    var response = new List<byte> { (byte)BlockTransfer.BlockTransferType.WriteResponse, 0, 1 };
+                    response.AddRange(EndianBitConverter.Little.GetBytes((ushort)512));
+                    peer.Write(new BlockTransfer { Payload = response.ToArray() }.OriginalData);
+                    Assert.Equal((byte)AckCode.Ok, peer.ReadByte());
+
+                    while (stored.Count < file.Length)
+                    {
+                        Assert.Equal((byte)BlockTransfer.AckCode.OK, peer.ReadByte());
+                        int length = peer.ReadByte() | (peer.ReadByte() << 8);
+                        Assert.True(length <= 512);
+                        var data = Enumerable.Range(0, length).Select(i => peer.ReadByte()).ToArray();
+                        Assert.Equal(IxdalinCRC.Get(new ArraySegment<byte>(data)), peer.ReadByte());
+                        stored.AddRange(data);
+                        peer.Write((byte)BlockTransfer.AckCode.OK);
+                    }
+                });
+                Assert.True(new FileTransferForm(peer.Manager, null).Send("PROJECT.DAT", new MemoryStream(file)));
+                central.Wait();
                 Assert.Equal(file, stored);
-                Assert.True(SpinWait.SpinUntil(() => peer.Thread.Mode == CommunicationThread.TransferMode.Normal, 5000));
             }
         }
     }
