@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.Serialization;
 
 namespace QuaraTro.Utilities
 {
@@ -9,5 +11,20 @@ namespace QuaraTro.Utilities
     [Serializable]
     public class SerializableBindingList<T> : BindingList<T>
     {
+        /// <summary>
+        /// Mono's BindingList does not listen to the items' PropertyChanged again after
+        /// deserialization; putting the items back in makes it (and .NET) listen once.
+        /// </summary>
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            var items = new List<T>(this);
+            bool raise = RaiseListChangedEvents;
+            RaiseListChangedEvents = false;
+            base.ClearItems();
+            foreach (T item in items)
+                base.InsertItem(Count, item);
+            RaiseListChangedEvents = raise;
+        }
     }
 }

@@ -115,7 +115,7 @@ namespace TELVENIA.Device
       a_data.PR.ProgressMessageLogged(string.Format(Strings.AnalyzerAssignment_WakeupFormat, a_data.Component.FullName));
 
       // try sensor wake-up; if that fails loop over all channels and try the analyzer wake-up
-      var shortCmd = new Connection.Commands.SensorCall((TELVENIA.Device.Types.LogId)a_data.Component.Id, SensorCall.Action.AnalyserWakeup, 0x11);
+      var shortCmd = new Connection.Commands.SensorCall((TELVENIA.Device.Types.LogId)a_data.Component.Id, SensorCall.Action.Wakeup, 0x11);
       // Three tries, 1500 ms apart, of the direct sensor wake-up; only when all fail does the
       // channel-by-channel wake-up below start.
       if (QuaraTro.Utilities.Small.Retry(3, 1500, () =>

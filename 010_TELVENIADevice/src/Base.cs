@@ -1019,7 +1019,7 @@ public abstract partial class Base
           if((flags & SyncDataFlags.Components) != 0)
             {
             pr.ProgressMessageLogged(Strings.SyncDataStatusSyncResetComponents);
-            CommunicationManager.Send(new Commands.Reset(Commands.Reset.ResetFlags.Components),30000);
+            CommunicationManager.Send(new Commands.Reset(Commands.Reset.ResetFlags.ClearComponents),30000);
             CommunicationManager.Send(Commands.IOMConfigData.ResetAll(),10000);
             pr.ProgressChanged(pr.CurrentProgress + 1);
 
@@ -1195,7 +1195,7 @@ public abstract partial class Base
       var retryHandler = new RetryHandlerLimited(2,500);
       try
         {
-        _commManager.Send(new Commands.Reset(Commands.Reset.ResetFlags.FactoryDefaults),5000,retryHandler);
+        _commManager.Send(new Commands.Reset(Commands.Reset.ResetFlags.FactorySettings),5000,retryHandler);
         }
       catch(Exception ex)
         {

@@ -675,23 +675,23 @@ namespace TELVENIA.Device
             info.AddValue("ExtraInfo", _extraInfo);
             info.AddValue("Parent", _parent, typeof(IParent));
             info.AddValue("Zone", _zone, typeof(Zone));
-            info.AddValue("AlarmGroups", _alarmGroups);
-            info.AddValue("AlarmGroupsCentral", _alarmGroupsCentral);
+            info.AddValue("AlarmGroups", _alarmGroups, typeof(AGroups));
+            info.AddValue("AlarmGroupsCentral", _alarmGroupsCentral, typeof(AGroups));
             info.AddValue("TypeCode", (byte)_typeCode);
             info.AddValue("TypeFlags", (byte)_typeFlags);
             info.AddValue("Features", _features);
             info.AddValue("ProtocolVersion", _protocolVersion);
             info.AddValue("TransceiverCount", _transceiverCount);
             info.AddValue("SoftwareVersion", _softwareVersion);
-            info.AddValue("Config", _config);
-            info.AddValue("ComponentStatus", _componentStatus);
+            info.AddValue("Config", _config, typeof(ComponentConfig));
+            info.AddValue("ComponentStatus", _componentStatus, typeof(ComponentStatus));
             info.AddValue("Enabled", _enabled);
-            info.AddValue("PrioInfo", _prioInfo);
-            info.AddValue("CurrentSignalNoisePair", _currentSignalNoisePair);
-            info.AddValue("ReferenceSignalNoisePair", _referenceSignalNoisePair);
+            info.AddValue("PrioInfo", _prioInfo, typeof(PrioInfo));
+            info.AddValue("CurrentSignalNoisePair", _currentSignalNoisePair, typeof(SignalNoisePair));
+            info.AddValue("ReferenceSignalNoisePair", _referenceSignalNoisePair, typeof(SignalNoisePair));
             info.AddValue("MainEnergyPercent", _mainEnergyPercent);
             info.AddValue("BackupEnergyPercent", _backupEnergyPercent);
-            info.AddValue("Device", _device);
+            info.AddValue("Device", _device, typeof(Base));
         }
 
         #endregion

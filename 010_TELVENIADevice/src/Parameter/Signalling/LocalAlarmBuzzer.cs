@@ -41,7 +41,7 @@ namespace TELVENIA.Device.Parameter.Signalling {
 		{
 			// Under any norm the value must stay at its default; other values are rejected with no
 			// range message.
-			if(Norm.CodeValue != Norm.NormCode.None && Value != DefaultValue) {
+			if(Norm.CodeValue != Norm.NormCode.None && !value.Equals(DefaultValue)) {
 				throw new ArgumentOutOfRangeException(Name);
 			}
 		}

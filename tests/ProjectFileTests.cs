@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using QuaraTro.SystemDefs.TELVENIA;
+using TELVENIA.Data;
+using TELVENIA.Device;
+using TELVENIA.Device.Centrals;
+using TELVENIA.Device.Components;
+using TELVENIA.Device.EventLogV3;
+using TELVENIA.Device.Parameter.System;
+using TELVENIA.Device.Project.Customer;
+using TELVENIA.Device.Types;
+using Xunit;
+
+namespace Tests
+{
+    public class ProjectFileTests : IDisposable
+    {
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "projtest-" + Guid.NewGuid().ToString("N"));
+
+        public ProjectFileTests()
+        {
+            Directory.CreateDirectory(_dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_dir, true);
+        }
+
+        static Manager NewManager()
+        {
+            return new Manager(TypeCodes.Central.QuaraTro, "TELVENIA", "tel");
+        }
+
+        [Fact]
+        public void NewProjectSavedAndOpenedKeepsComponentsZonesParametersAndProjectData()
+        {
+            var manager = NewManager();
+            Assert.True(manager.New(true));
+            Base device = manager.Device;
+            Assert.IsType<BCS>(device);
+            Assert.Equal(4, device.PhysicalZones.Count);
+            Assert.Equal(16, device.VirtualZones.Count);
+            Assert.Equal(16, device.AlarmGroups.Count);
+            Assert.Equal("VZ1", device.VirtualZones[0].Name);
+            Assert.Same(device.CentralComponent, Assert.Single(device.Components));
+
+            var repeater = new Repeater { Id = 129, Name = "R1", PhysicalId = 5001, Zone = device.PhysicalZones[0] };
+            device.Components.Add(repeater);
+            repeater.Parent = device.CentralParent;
+            var srd = new SRD4000 { Id = 7, Name = "Hall", PhysicalId = 5002, Zone = device.VirtualZones[2] };
+            device.Components.Add(srd);
+            srd.Parent = repeater;
+            srd.AlarmGroups = (ushort)0x0005;
+            device.VirtualZones[2].Active = true;
+            device.Parameters.GetParameter<MaxChildren>().Value = 20u;
+            device.Project.GetParameter<CustomerName>().Value = "ACME";
+            device.EventLogStoreV3.Add(new EventLogEntryText("started"), false);
+            ushort crc = device.GetCRC();
+            Assert.True(manager.IsDirty);
+
+            string path = Path.Combine(_dir, "site.tel");
+            Assert.True(manager.SaveAs(path, Base.SyncDataFlags.None));
+            Assert.False(manager.IsDirty);
+            Assert.Equal(path, manager.FileName);
+
+            var reopened = NewManager();
+            Assert.True(reopened.Open(path));
+            Base loaded = reopened.Device;
+            Assert.Equal(3, loaded.Components.Count);
+            var loadedRepeater = Assert.IsType<Repeater>(loaded.Components[(LogId)(byte)129]);
+            var loadedSrd = Assert.IsType<SRD4000>(loaded.Components[(LogId)(byte)7]);
+            Assert.Equal("Hall", loadedSrd.Name);
+            Assert.Equal(5002u, loadedSrd.PhysicalId);
+            Assert.Same(loadedRepeater, loadedSrd.Parent);
+            Assert.Same(loaded.CentralComponent, loadedRepeater.Parent);
+            Assert.Same(loaded.VirtualZones[2], loadedSrd.Zone);
+            Assert.Equal((ushort)0x0005, (ushort)loadedSrd.AlarmGroups);
+            Assert.Equal(SRD4000.DefaultLocalAlarmIndicationEnabled, loadedSrd.LocalAlarmIndicationEnabled);
+            Assert.True(loadedSrd.Reachable);
+            Assert.Equal(2, loadedSrd.Level);
+            Assert.Contains(loaded.VirtualZones[2], loaded.ActiveZones);
+            Assert.Equal(20u, loaded.Parameters.GetParameter<MaxChildren>().CastedValue);
+            Assert.Equal("ACME", loaded.Project.GetParameter<CustomerName>().Value);
+            Assert.Equal(device.Parameters.Parameters.Count(), loaded.Parameters.Parameters.Count());
+            Assert.Equal("started", Assert.Single(loaded.EventLogStoreV3.List).Text);
+            Assert.Equal(crc, loaded.GetCRC());
+
+            // The loaded device reports changes again, so the project gets dirty.
+            loadedSrd.Name = "Kitchen";
+            Assert.True(reopened.IsDirty);
+        }
+
+        [Fact]
+        public void FileThatIsNoProjectIsRefused()
+        {
+            var manager = NewManager();
+            manager.New(true);
+            Base device = manager.Device;
+
+            string text = Path.Combine(_dir, "notes.tel");
+            File.WriteAllText(text, "This is not a project.");
+            Assert.ThrowsAny<Exception>(() => manager.Open(text));
+
+            string future = Path.Combine(_dir, "future.tel");
+            File.WriteAllBytes(future, new byte[] { 108, 201, 179, 118, 2, 0, 0, 0, 0 });
+            var ex = Assert.Throws<ArgumentException>(() => manager.Open(future));
+            Assert.Equal("Unknown file format version found", ex.Message);
+
+            Assert.Same(device, manager.Device);
+            Assert.False(manager.Open(Path.Combine(_dir, "missing.tel")));
+        }
+    }
+}
