@@ -11,6 +11,7 @@ using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.Project.Customer;
 using TELVENIA.Device.Types;
 using Xunit;
+using Component = TELVENIA.Device.Component;
 
 namespace Tests
 {
@@ -49,10 +50,18 @@ namespace Tests
             var repeater = new Repeater { Id = 129, Name = "R1", PhysicalId = 5001, Zone = device.PhysicalZones[0] };
             device.Components.Add(repeater);
             repeater.Parent = device.CentralParent;
-            var srd = new SRD4000 { Id = 7, Name = "Hall", PhysicalId = 5002, Zone = device.VirtualZones[2] };
+            var data = new ComponentData
+            {
+                Config = (ushort)0,
+                AlarmGroups = (ushort)0x0005,
+                AlarmGroupsCentral = AGroups.All,
+                TypeCode = new TELVENIA.Device.Types.TypeCode(TypeCodes.Components.SRD_T, 0),
+                PhysicalId = 5002u,
+                Zone = (byte)device.VirtualZones[2].Id,
+                Priority = (ushort)0,
+            };
+            var srd = Assert.IsType<SRD4000>(Component.Create(device, data, 7, "Hall", "", "", repeater));
             device.Components.Add(srd);
-            srd.Parent = repeater;
-            srd.AlarmGroups = (ushort)0x0005;
             device.VirtualZones[2].Active = true;
             device.Parameters.GetParameter<MaxChildren>().Value = 20u;
             device.Project.GetParameter<CustomerName>().Value = "ACME";
@@ -77,7 +86,7 @@ namespace Tests
             Assert.Same(loaded.CentralComponent, loadedRepeater.Parent);
             Assert.Same(loaded.VirtualZones[2], loadedSrd.Zone);
             Assert.Equal((ushort)0x0005, (ushort)loadedSrd.AlarmGroups);
-            Assert.Equal(SRD4000.DefaultLocalAlarmIndicationEnabled, loadedSrd.LocalAlarmIndicationEnabled);
+            Assert.Equal(TypeCodes.Components.SRD_T, loadedSrd.TypeCode);
             Assert.True(loadedSrd.Reachable);
             Assert.Equal(2, loadedSrd.Level);
             Assert.Contains(loaded.VirtualZones[2], loaded.ActiveZones);
