@@ -3,13 +3,13 @@ using TELVENIA.Device.Parameter.Attributes;
 
 namespace TELVENIA.Device.Parameter.System {
     /// <summary>
-    /// Maximum number of repeaters per physical zone; -1 is unlimited.
+    /// Maximum number of repeaters per physical zone; -1 is unlimited. Values as MaxPointsPerZone.
     /// </summary>
     [Serializable]
     [ParameterId(14)]
     [Visibility(VisibilityAttribute.VisibilityEnum.Debug)]
     [SyncPolicy(SyncPolicyAttribute.SyncPolicyEnum.WriteDefaults | SyncPolicyAttribute.SyncPolicyEnum.CRCInclude | SyncPolicyAttribute.SyncPolicyEnum.PCParameter)]
-    public class MaxRepeatersPerZone : DeviceParameter {
+    public class MaxRepeatersPerZone : MaxPointsPerZone {
 
         public MaxRepeatersPerZone() {
         }
@@ -20,40 +20,6 @@ namespace TELVENIA.Device.Parameter.System {
 
         public override string Description {
             get { return Strings.ParameterMaxRepeatersPerZoneDescription; }
-        }
-
-        public override string Category {
-            get { return Strings.ParameterCategorySystem; }
-        }
-
-        public override Type Converter {
-            get { return typeof(MaxPointsPerZoneConverter); }
-        }
-
-        /// <summary>
-        /// The value must be a boxed int: -1 (unlimited) or 1 to 254.
-        /// </summary>
-        protected override void CheckValue(object value) {
-            int val = (int)value;
-            if (val != -1 && (val < 1 || val > 254)) {
-                throw new ArgumentOutOfRangeException(Name, val, String.Format(Strings.ParameterMustBeSmallerThan, 254));
-            }
-        }
-
-        public override object DefaultValue {
-            get { return -1; }
-        }
-
-        /// <summary>
-        /// One byte; unlimited is sent as 255.
-        /// </summary>
-        public override byte[] DeviceValue {
-            get { return new byte[] { (byte)CastedValue }; }
-            set { Value = value[0] == 255 ? -1 : (int)value[0]; }
-        }
-
-        public int CastedValue {
-            get { return (int)Value; }
         }
     }
 }
