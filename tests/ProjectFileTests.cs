@@ -66,6 +66,8 @@ namespace Tests
             device.Parameters.GetParameter<MaxChildren>().Value = 20u;
             device.Project.GetParameter<CustomerName>().Value = "ACME";
             device.EventLogStoreV3.Add(new EventLogEntryText("started"), false);
+            device.SignalStore.Current.SetNoise(repeater, 50, -90);
+            device.SignalStore.Current.SetSignal(repeater, srd, 50, -60);
             ushort crc = device.GetCRC();
             Assert.True(manager.IsDirty);
 
@@ -94,6 +96,7 @@ namespace Tests
             Assert.Equal("ACME", loaded.Project.GetParameter<CustomerName>().Value);
             Assert.Equal(device.Parameters.Parameters.Count(), loaded.Parameters.Parameters.Count());
             Assert.Equal("started", Assert.Single(loaded.EventLogStoreV3.List).Text);
+            Assert.Equal(30, (int)Assert.Single(loaded.SignalStore.Current.GetComponentData(loadedSrd, loadedRepeater)).Value.SNR);
             Assert.Equal(crc, loaded.GetCRC());
 
             // The loaded device reports changes again, so the project gets dirty.
