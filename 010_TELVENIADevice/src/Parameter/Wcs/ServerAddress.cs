@@ -35,9 +35,12 @@ namespace TELVENIA.Device.Parameter.Wcs
             if (!(value is String))
                 throw new ArgumentException("value");
         }
+        /// <summary>
+        /// The vendor's WCS server is unknown: the WCS stand-in on this machine (see README).
+        /// </summary>
         public override Object DefaultValue
         {
-            get { return "https://wcs.example:10778/"; }
+            get { return "http://127.0.0.1:10778/"; }
         }
         public override byte[] DeviceValue
         {
