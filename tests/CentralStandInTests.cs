@@ -93,7 +93,10 @@ namespace Tests
 
                 // A new central has PIN 0.
                 Assert.False(pc.Manager.SendAndReceive<Connect>(new Connect(1234, false)).FieldPinok);
+                var status = new ReceiveQueueHandler(pc.Manager, new List<Type> { typeof(OperationalStatus) });
                 Assert.True(pc.Manager.SendAndReceive<Connect>(new Connect(0, false)).FieldPinok);
+                // An accepted connect is followed by the central's status.
+                Assert.True(status.ReceivedEvent.WaitOne(2000));
 
                 // Running mode: the change is echoed, then reported with the counter at 0.
                 var running = OperationalStatusValue.Connected | OperationalStatusValue.Ready | OperationalStatusValue.Running;
