@@ -41,48 +41,6 @@ namespace TELVENIA.GUI.Forms
             stf.Show(this);
         }
 
-        private void pingPongToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            try
-            {
-                // One modal dialog opens per selected component, one after another.
-                foreach (var c in _selectedComponents)
-                {
-                    var ppf = new PingPongForm(c, _stateManager, Program.DataManager);
-                    ppf.ShowDialog(this);
-                }
-            }
-            finally
-            {
-                // The selection is cleared even if a dialog throws, so that stale components are
-                // not reused by the next context command.
-                _selectedComponents.Clear();
-            }
-        }
-
-        private void testBtn_Click(object sender, EventArgs e)
-        {
-        }
-
-        private IEnumerable<TELVENIA.Device.TreeNode> flattenTree(IEnumerable<TELVENIA.Device.TreeNode> roots)
-        {
-            var ret = new List<TELVENIA.Device.TreeNode>();
-            flattenTree(roots, ret);
-            return ret;
-        }
-
-        /// <summary>
-        /// Adds each level before recursing, so parents come before their subtrees. ToList takes a
-        /// copy of the children before the recursion.
-        /// </summary>
-        private void flattenTree(IEnumerable<TELVENIA.Device.TreeNode> roots, List<TELVENIA.Device.TreeNode> ret)
-        {
-            ret.AddRange(roots);
-
-            foreach (var node in roots)
-                flattenTree(node.Children.ToList(), ret);
-        }
-
         private void contextCapacityEnergySourceToolStripMenuItem_Click(object sender, EventArgs e)
         {
             try
@@ -200,15 +158,7 @@ namespace TELVENIA.GUI.Forms
                 SwitchToReadyModeAndWaitFiveMinutes();
             }
 
-            Form sof;
-            if (interactive)
-            {
-                sof = new InteractiveStartingOperationForm(Program.DataManager);
-            }
-            else
-            {
-                sof = new StartingOperationForm(_commManager, Program.DataManager, type, _stateManager);
-            }
+            Form sof = new StartingOperationForm(_commManager, Program.DataManager, type, _stateManager);
             CenterChildForm(sof);
             sof.ShowDialog(this);
         }
@@ -410,11 +360,6 @@ namespace TELVENIA.GUI.Forms
         private void fullStartingOperationToolStripMenuItem_Click(object sender, EventArgs e)
         {
             StartStartingOperation(StartingOperation.TypeEnum.Full);
-        }
-
-        private void interactiveStartingOperationToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            StartStartingOperation(StartingOperation.TypeEnum.Full, true);
         }
 
         private void repeaterStartingOperationToolStripMenuItem_Click(object sender, EventArgs e)
@@ -740,30 +685,6 @@ namespace TELVENIA.GUI.Forms
             }
         }
         
-        private void contextCallToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            try
-            {
-                foreach (Component c in _selectedComponents)
-                {
-                    var frame = TELVENIA.Device.Connection.Commands.SensorCall.CommunicationCheck(c.Id, (TELVENIA.Device.Types.Zone)(byte)0x55, (TELVENIA.Device.Types.AGroups)(ushort)0x5555, true, false, 0);
-                    var cwf = new CommandWaitForm(
-                            _commManager,
-                            frame,
-                            (cm, fr) => CommandWaitForm.SensorCallAckFrameEvaluator(fr, c.Id),
-                            25000)
-                        {
-                            What = String.Format(Strings.MainFormWaitForCallFormat, c.FullName)
-                        };
-                    cwf.Start(this);
-                }
-            }
-            finally
-            {
-                _selectedComponents.Clear();
-            }
-        }
-
         private void stopRadioTrafficToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Stopping radio traffic is refused if the transmitter is already off. Outside

@@ -26,12 +26,6 @@ namespace TELVENIA.GUI.Forms
 {
     public partial class MainForm : Form, IInvokeHandler
     {
-        #region Data
-
-        StateManagerCentral _stateManager = new StateManagerCentral();
-
-        #endregion
-
         #region File Menu items
 
         bool saveToDisk(bool saveAs)
