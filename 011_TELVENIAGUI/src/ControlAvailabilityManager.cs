@@ -125,7 +125,7 @@ namespace TELVENIA.GUI
 		private void MakeControlUnavailable(Control a_control)
 		{
 			// Event Handler von 'EventClick' ermitteln
-			FieldInfo ef = typeof(Control).GetField("EventClick", BindingFlags.NonPublic | BindingFlags.Static);
+			FieldInfo ef = GetClickEventField(typeof(Control));
 			Object evClick = ef.GetValue(a_control);
 
 			// Click-Event Handler (EventHandlerList) von Steuerelement ermitteln
@@ -161,7 +161,7 @@ namespace TELVENIA.GUI
 			a_control.Click -= new EventHandler(HandleUnavailableControlClick);
 
 			// Event Handler von 'EventClick' ermitteln
-			FieldInfo ef = typeof(Control).GetField("EventClick", BindingFlags.NonPublic | BindingFlags.Static);
+			FieldInfo ef = GetClickEventField(typeof(Control));
 			Object evClick = ef.GetValue(a_control);
 
 			// Click-Event Handler (EventHandlerList) von Steuerelement ermitteln
@@ -178,7 +178,7 @@ namespace TELVENIA.GUI
 		private void MakeToolStripItemUnavailable(ToolStripItem a_control)
 		{
 			// Event Handler von 'EventClick' ermitteln
-			FieldInfo ef = typeof(ToolStripItem).GetField("EventClick", BindingFlags.NonPublic | BindingFlags.Static);
+			FieldInfo ef = GetClickEventField(typeof(ToolStripItem));
 			Object evClick = ef.GetValue(a_control);
 
 			// Click-Event Handler (EventHandlerList) von Steuerelement ermitteln
@@ -225,7 +225,7 @@ namespace TELVENIA.GUI
 			a_control.Click -= HandleUnavailableControlClick;
 
 			// Event Handler von 'EventClick' ermitteln
-			FieldInfo ef = typeof(ToolStripItem).GetField("EventClick", BindingFlags.NonPublic | BindingFlags.Static);
+			FieldInfo ef = GetClickEventField(typeof(ToolStripItem));
 			Object evClick = ef.GetValue(a_control);
 
 			// Click-Event Handler (EventHandlerList) von Steuerelement ermitteln
@@ -247,6 +247,15 @@ namespace TELVENIA.GUI
 
 			// Click-Event Handler aus der Exclusion-Liste entfernen
 			mUnavailableControls.Remove(a_control);
+		}
+
+		/// <summary>
+		/// The static key field of the Click event: .NET names it "EventClick", Mono "ClickEvent".
+		/// </summary>
+		private static FieldInfo GetClickEventField(Type a_type)
+		{
+			return a_type.GetField("EventClick", BindingFlags.NonPublic | BindingFlags.Static)
+				?? a_type.GetField("ClickEvent", BindingFlags.NonPublic | BindingFlags.Static);
 		}
 
 		private void HandleUnavailableControlClick(object a_sender, EventArgs a_evArgs)

@@ -11,7 +11,6 @@ using System.Windows.Forms;
 
 using TELVENIA.Device;
 using TELVENIA.Device.Parameter.System;
-using TELVENIA.Device.Serialization;
 using TELVENIA.Device.Types;
 using TELVENIA.Data;
 
@@ -20,13 +19,10 @@ using QuaraTro.Activation;
 using QuaraTro.Product;
 using QuaraTro.Properties;
 using QuaraTro.Connection;
-using QuaraTro.Controls.Integration;
 using QuaraTro.SystemDefs.TELVENIA;
-using QuaraTro.SystemDefs.Utilities;
 
 using TELVENIA.GUI.Forms;
 using System.Collections.Generic;
-using QuaraTro.Controls.Forms;
 using System.Collections;
 
 #endregion

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Windows.Forms;
-using Equin.ApplicationFramework;
 using QuaraTro.Activation;
 using QuaraTro.Connection.Data;
 using QuaraTro.Controls;
@@ -23,16 +22,11 @@ using TELVENIA.Device.Parameter.RadioNetwork;
 using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.Types;
 using TELVENIA.GUI.States.Manager;
-using TELVENIA.GUI.States.Manager.StateChanger;
-using Strings = TELVENIA.GUI.Properties.Strings;
 using TELVENIA.Device;
 using QuaraTro.Utilities;
 using QuaraTro.Connection;
-using QuaraTro.SystemDefs.Components;
 using QuaraTro.Product;
 using QuaraTro.Utilities.Shared;
-using QuaraTro.Controls.DetailsInfo;
-using QuaraTro.OEM.OS;
 
 namespace TELVENIA.GUI.Forms
 {
@@ -75,7 +69,7 @@ namespace TELVENIA.GUI.Forms
 			// initialize reset to default menu item
 			_contextResetToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			_contextResetToolStripMenuItem.Name = "contextResetToolStripMenuItem";
-			_contextResetToolStripMenuItem.Text = TELVENIA.GUI.Properties.Strings.ContextResetToolStripMenuItemName;
+			_contextResetToolStripMenuItem.Text = Strings.ContextResetToolStripMenuItemName;
 			_contextResetToolStripMenuItem.Click += new System.EventHandler(ContextResetToolStripMenuItemClick);
 			this.componentContextMenuStrip.Items.Insert(0, _contextResetToolStripMenuItem);
 
@@ -215,7 +209,7 @@ namespace TELVENIA.GUI.Forms
 
 			Disconnect(true);
 
-			MessageBox.Show(TELVENIA.GUI.Properties.Strings.ErrorDeviceNotConnected,
+			MessageBox.Show(Strings.ErrorDeviceNotConnected,
 				QuaraTro.Product.Global.Get().FullName,
 				MessageBoxButtons.OK, MessageBoxIcon.Error);
 
@@ -485,7 +479,7 @@ namespace TELVENIA.GUI.Forms
 			if (norm.CodeValue != Norm.NormCode.EN54)
 			{
 				// currently unsupported in other norm
-				var msg = string.Format(Properties.Strings.ErrorNoAlarmGroupsNorm, norm.CodeName);
+				var msg = string.Format(Strings.ErrorNoAlarmGroupsNorm, norm.CodeName);
 				MessageBox.Show(this, msg, QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.OK, MessageBoxIcon.Stop);
 				return;
 			}
@@ -553,7 +547,7 @@ namespace TELVENIA.GUI.Forms
 			if (norm.CodeValue != Norm.NormCode.EN54)
 			{
 				// currently unsupported in other norm
-				var msg = string.Format(Properties.Strings.ErrorNoDetectorBuzzersNorm, norm.CodeName);
+				var msg = string.Format(Strings.ErrorNoDetectorBuzzersNorm, norm.CodeName);
 				MessageBox.Show(this, msg, QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.OK, MessageBoxIcon.Stop);
 				return;
 			}

@@ -11,11 +11,9 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
-using Equin.ApplicationFramework;
 
 using QuaraTro.Connection.Data;
 using QuaraTro.Controls;
-using QuaraTro.Navigation;
 using QuaraTro.Product;
 using QuaraTro.Properties;
 using QuaraTro.Utilities.Shared;
@@ -27,10 +25,7 @@ using TELVENIA.Device.Connection;
 using TELVENIA.Device.Connection.Commands;
 using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.Types;
-using TELVENIA.GUI.ActivationForms;
-using TELVENIA.GUI.DataBindings;
 
-using Stream = TELVENIA.Device.Connection.Stream;
 using Component = TELVENIA.Device.Component;
 
 namespace TELVENIA.GUI.Forms

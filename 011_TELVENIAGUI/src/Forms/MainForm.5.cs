@@ -10,49 +10,30 @@ using System.Windows.Forms;
 
 using Microsoft.Win32;
 
-using MiscUtil.Collections;
 
 using TELVENIA.Data;
-using TELVENIA.Data.Import;
-using TELVENIA.Data.Import.Compatibility;
-using TELVENIA.Data.Locations;
 using TELVENIA.Device;
 using TELVENIA.Device.Components;
-using TELVENIA.Device.Detection;
 using TELVENIA.Device.Parameter;
 using TELVENIA.Device.Parameter.RadioNetwork;
-using TELVENIA.Device.Parameter.RadioNetwork.Addressing;
 using TELVENIA.Device.Parameter.Signalling;
 using TELVENIA.Device.Types;
-using TELVENIA.GUI.ActivationControl;
 using TELVENIA.GUI.Controls;
-using TELVENIA.GUI.Controls.Maintenance;
-using TELVENIA.GUI.Controls.ZoneCauseCondition;
-using TELVENIA.GUI.Dialogs;
 
 using QuaraTro.Activation;
 using QuaraTro.Controls;
-using QuaraTro.IO.Exporting;
 using QuaraTro.OEM;
-using QuaraTro.OEM.Controls;
-using QuaraTro.OEM.Infos;
 using QuaraTro.Product;
 using QuaraTro.ProductUpdate;
 using QuaraTro.SystemDefs.TELVENIA;
 using QuaraTro.Utilities;
-using QuaraTro.Utilities.Niceties;
 using QuaraTro.Utilities.Shared;
 
-using TELVENIA.Data.Locations.Sorters;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Connection.Commands;
-using TELVENIA.Device.Detection.DetectionComponentReader;
-using TELVENIA.GUI.Controls.ExpressAlarmManagement;
-using TELVENIA.GUI.Controls.MapManagement;
 
 namespace TELVENIA.GUI.Forms
 {
-	using TELVENIA.Data.Config;
 
 	public partial class MainForm : Form, IInvokeHandler
 	{

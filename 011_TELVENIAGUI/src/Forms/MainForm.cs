@@ -7,36 +7,20 @@ using System.Collections.Generic;
 using System.IO;
 using TELVENIA.GUI.Properties;
 using QuaraTro.Connection.Data;
-using QuaraTro.Connection.Helpers;
 using QuaraTro.Connection.Stream;
 using QuaraTro.Connection;
 using QuaraTro.Controls;
 using QuaraTro.Properties;
 using QuaraTro.Utilities;
 using QuaraTro.Utilities.Shared;
-using TELVENIA.Data.Services;
-using TELVENIA.GUI.Forms.Devices;
 using TELVENIA.Device;
 using TELVENIA.Device.Components;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Connection.Commands;
-using TELVENIA.Device.Messages;
-using TELVENIA.Device.Requests;
-using TELVENIA.Device.Responses;
 using TELVENIA.GUI.Forms;
-using TELVENIA.GUI.States.Base;
-using TELVENIA.GUI.States.Errors;
 using TELVENIA.GUI.States.Manager;
-using TELVENIA.Device.Components.Helpers;
-using TELVENIA.Device.AddOn.SignalMeasurement;
-using TELVENIA.Device.TaskConnector;
-using TELVENIA.Device.Connection.Stream;
-using TELVENIA.GUI.Forms.DataTree;
-using TELVENIA.GUI.Helpers;
 using QuaraTro.Product;
 
-using TELVENIA.GUI.Forms.Devices.CentralStates;
-using TELVENIA.GUI.Service;
 
 
 namespace TELVENIA.GUI.Forms {
