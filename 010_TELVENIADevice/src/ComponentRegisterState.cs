@@ -46,6 +46,10 @@ namespace TELVENIA.Device {
 		/// <summary>
 		/// Dialog from panel received, waiting for input from user
 		/// </summary>
-		ModeDialog
+		ModeDialog,
+		/// <summary>
+		/// Registering ended and the central is back in its former mode
+		/// </summary>
+		Successful
 	}
 }

@@ -49,6 +49,9 @@ namespace TELVENIA.Device
                 case ComponentRegisterState.ModeDialog:
                     return Strings.RegisterModeDialog;
 
+                case ComponentRegisterState.Successful:
+                    return Strings.RegisterSuccessful;
+
                 // Any value without a case, including ones added to the enum later, is shown as
                 // unknown text rather than causing an error.
                 default:
