@@ -96,7 +96,11 @@ namespace TELVENIA.GUI {
                 else {
                     AdminAuthenticationForm pwWindow = new AdminAuthenticationForm((byte[]) product.CustomAttributes["admin_totp_secret"], (byte[]) product.CustomAttributes["admin_password_sha1"]);
                     pwWindow.Icon = product.Icon;  // set Window icon since this one has no owner
-                    if (pwWindow.ShowDialog() == DialogResult.OK) {
+                    DialogResult pwResult = pwWindow.ShowDialog();
+                    // Dialogs are disposed once closed: under Mono an undisposed form's finalizer
+                    // can crash in GDI+.
+                    pwWindow.Dispose();
+                    if (pwResult == DialogResult.OK) {
                         IsAdmin = true;
                         if (ActivationInfo == null) {
                             ActivationInfo = new Information(Global.Get(), Global.Get().AdminEdition, ActivationVersionCurrent, true);
@@ -166,6 +170,7 @@ namespace TELVENIA.GUI {
                 if (totp_secret != null) {
                     TemporaryActivationForm form = new TemporaryActivationForm(activeEdition, totp_secret);
                     DialogResult result = form.ShowDialog();
+                    form.Dispose();
                     if (result == DialogResult.OK) {
                         ActivationInfo = new Information(Global.Get(), activeEdition, ActivationVersionCurrent, false);
                         return true;
@@ -200,6 +205,7 @@ namespace TELVENIA.GUI {
                     new ActivationForm(ActivationInfo, ActivationVersionCurrent) : new ActivationForm(ActivationVersionCurrent);
 
                 form.ShowDialog();
+                form.Dispose();
                 // Closing the form keeps the previous ActivationInfo. Going back clears it, so
                 // Main shows the activation error and exits.
                 if (form.WasClosed) {
@@ -362,7 +368,7 @@ namespace TELVENIA.GUI {
             TELVENIA.Device.Parameter.System.AssistantFeatures features = DataManager.Device.Parameters.GetParameter<TELVENIA.Device.Parameter.System.AssistantFeatures>();
             // The assignment goes through the property so listeners are notified. A home product
             // together with a serial number of 0 also counts as a home device.
-            DeviceIsHome = features.CastedValue.Contains(AssistantFeatureFlag.HomeEdition) || (ProductIsHome && srno.CastedValue == 0);
+            DeviceIsHome = features.CastedValue.Contains(AssistantFeatureFlag.Hausalarm) || (ProductIsHome && srno.CastedValue == 0);
             TELVENIA.Device.Parameter.System.HomeEditionFeatures heFeatures = DataManager.Device.Parameters.GetParameter<TELVENIA.Device.Parameter.System.HomeEditionFeatures>();
 
             bool willBeHome = heFeatures.CastedValue;

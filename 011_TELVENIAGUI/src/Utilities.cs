@@ -38,14 +38,13 @@ namespace TELVENIA.GUI
             if (dr != DialogResult.Yes)
                 return false;
 
-            // Starts from the clean state so only the monitoring, running and installation bits
-            // differ from it.
+            // Starts from the clean state so only the running (monitoring) and ready (installation)
+            // bits differ from it.
             OperationalStatusValue to = stateManager.CleanState;
-            // clear monitoring and running...
-            to &= ~(OperationalStatusValue.Monitoring);
+            // clear running (monitoring)...
             to &= ~(OperationalStatusValue.Running);
-            // ... but not installation!
-            to |= OperationalStatusValue.Installation;
+            // ... and set ready (installation)!
+            to |= OperationalStatusValue.Ready;
 
             StateChangeWaitForm swf = new StateChangeWaitForm(stateManager, to)
             {
@@ -58,7 +57,7 @@ namespace TELVENIA.GUI
 
             // Counted up front only to decide whether the wait form is needed and to size its
             // timeout.
-            var participants = device.Components.Participants.Where(c => c.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.LearnStep5)).ToList();
+            var participants = device.Components.Participants.Where(c => c.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.FaultRadioConnection)).ToList();
             if (participants.Count > 0)
             {
                 // Allows 20 seconds per detector, e.g. 3 detectors give 60000 ms. Each one can
@@ -78,11 +77,11 @@ namespace TELVENIA.GUI
                     // after the count are judged on their current status.
                     foreach (var c in device.Components.Participants)
                     {
-                        if (c.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.LearnStep5))
+                        if (c.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.FaultRadioConnection))
                         {
-                            // Adds no flags and removes LearnStep5, which clears the radio fault
+                            // Adds no flags and removes FaultRadioConnection, which clears the radio fault
                             // on this one detector.
-                            var command = SimulateSB0Frame.CreateSetComponentStatus((LogId)c.Id, new ComponentStatus(new ComponentStatus.ComponentStatusFlags()), new ComponentStatus(ComponentStatus.ComponentStatusFlags.LearnStep5));
+                            var command = SimulateSB0Frame.CreateSetComponentStatus((LogId)c.Id, new ComponentStatus(new ComponentStatus.ComponentStatusFlags()), new ComponentStatus(ComponentStatus.ComponentStatusFlags.FaultRadioConnection));
                             // Drops replies left over from the previous detector so they cannot be
                             // taken as this one's confirmation.
                             rqh.Clear();
@@ -106,7 +105,7 @@ namespace TELVENIA.GUI
                                         var frames = rqh.DequeueAll().OfType<SetComponentStatus>();
 
                                         foreach (var frame in frames)
-                                            if ((frame.FieldLogId == (LogId)c.Id) && frame.FieldStatusRemove.Has(ComponentStatus.ComponentStatusFlags.LearnStep5))
+                                            if ((frame.FieldLogId == (LogId)c.Id) && frame.FieldStatusRemove.Has(ComponentStatus.ComponentStatusFlags.FaultRadioConnection))
                                                 return;
                                     }
                                 }
@@ -145,10 +144,10 @@ namespace TELVENIA.GUI
             if (dr != DialogResult.Yes)
                 return false;
 
-            // Read new clean state from current one, remove Maintenance and add Monitoring
+            // Read new clean state from current one, remove Maintenance and add Running (monitoring)
             OperationalStatusValue to = stateManager.CleanState;
             to &= ~(OperationalStatusValue.Maintenance);
-            to |= OperationalStatusValue.Monitoring;
+            to |= OperationalStatusValue.Running;
 
             // Ceiling rounds the fractional constant up to a whole number of seconds for the wait
             // form.

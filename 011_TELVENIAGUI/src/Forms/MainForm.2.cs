@@ -197,9 +197,9 @@ namespace TELVENIA.GUI.Forms
 
 			if ((_stateManager.State & OperationalStatusValue.Connected) != OperationalStatusValue.Connected) return;
 
-			// Only UnknownUart and UnknownCommand are treated as a lost device; every other ack
+			// Only Disconnected is treated as a lost device; every other ack
 			// code is ignored here.
-			if (!(code == AckCode.UnknownUart || code == AckCode.UnknownCommand)) return; // not an ack code that indicates a lost device
+			if (!(code == AckCode.Disconnected)) return; // not an ack code that indicates a lost device
 
 			// A burst of such codes leads to one disconnect and one message box; the flag is
 			// cleared only after the modal box closes.
@@ -231,7 +231,7 @@ namespace TELVENIA.GUI.Forms
 				if(frame is DebugString)
 				{
 					var debugString = frame as DebugString;
-					if((debugString.FieldFlags & DebugString.StringFlags.NoDisplay) > 0)
+					if((debugString.FieldFlags & DebugString.FlagsEnum.PopUpPC) > 0)
 					{
 						MessageBox.Show(null, debugString.FieldDebugString, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 					}

@@ -189,13 +189,13 @@ namespace TELVENIA.GUI.Forms
         private void UpdateUi(OperationalStatusValue os)
         {
             bool connected = (os & OperationalStatusValue.Connected) != 0;
-            bool maintenanceModeEnabled = (os & OperationalStatusValue.MaintenanceModeEnabled) != 0;
-            bool stackRunning = (os & OperationalStatusValue.RunningStack) != 0;
+            bool maintenanceModeEnabled = (os & OperationalStatusValue.Maintenance) != 0;
+            bool stackRunning = (os & OperationalStatusValue.Running) != 0;
             // The Communicating and SavingDailyJournal flags are read from the live
             // _stateManager.State, not from os. They therefore reflect the present activity even
             // when os is a target state still being moved to.
             bool commActive = (_stateManager.State & OperationalStatusValue.Communicating) != 0;
-            bool systemShutingDown = (os & OperationalStatusValue.SystemShuttingDown) != 0;
+            bool systemShutingDown = (os & OperationalStatusValue.Shutdown) != 0;
             bool savingDailyJournal = (_stateManager.State & OperationalStatusValue.SavingDailyJournal) != 0;
 
             // File menu
@@ -324,8 +324,8 @@ namespace TELVENIA.GUI.Forms
             // repeater-only variant skips them.
             if (fullexisting)
             {
-                Dictionary<Zone, int> hfmCountDict = new Dictionary<Zone, int>();
-                Dictionary<Zone, int> hcpCountDict = new Dictionary<Zone, int>();
+                Dictionary<TELVENIA.Device.Zone, int> hfmCountDict = new Dictionary<TELVENIA.Device.Zone, int>();
+                Dictionary<TELVENIA.Device.Zone, int> hcpCountDict = new Dictionary<TELVENIA.Device.Zone, int>();
 
                 List<Component> ordinaryComponents = _device.Components.Ordinary.Where(o => o.Reachable).ToList();
                 foreach (Component ordinaryComponent in ordinaryComponents)
@@ -334,7 +334,7 @@ namespace TELVENIA.GUI.Forms
                     if (!(parent is CentralComponent) && parent.Zone != ordinaryComponent.Zone)
                         return false;
 
-                    Zone zone = ordinaryComponent.Zone;
+                    TELVENIA.Device.Zone zone = ordinaryComponent.Zone;
                     if (!hfmCountDict.TryGetValue(zone, out var hfmCount)) hfmCount = 0;
                     if (!hcpCountDict.TryGetValue(zone, out var hcpCount)) hcpCount = 0;
 
@@ -454,11 +454,11 @@ namespace TELVENIA.GUI.Forms
                 return;
             }
 
-            toolStripStatus.Text = state.GetStatusText(_stateManager.Counter);
+            toolStripStatus.Text = state.GetStatusText();
 
             if ((state & OperationalStatusValue.Connected) != 0)
             {
-                if ((state & OperationalStatusValue.RunningStack) != 0)
+                if ((state & OperationalStatusValue.Running) != 0)
                 {
                     // The counter counts down to 0 while the stack starts. Values 3, 2 and 1 show
                     // progress, 0 shows green, and any other value is shown like 3.
@@ -485,7 +485,7 @@ namespace TELVENIA.GUI.Forms
 
             // The maintenance log starts on the rising edge of maintenance mode only, and only if
             // it is not already logging. It keeps running once the mode ends.
-            if ((state & OperationalStatusValue.MaintenanceModeEnabled) != 0 && (_lastState & OperationalStatusValue.MaintenanceModeEnabled) == 0 && !_maintenanceDiskLogger.LogEnabled)
+            if ((state & OperationalStatusValue.Maintenance) != 0 && (_lastState & OperationalStatusValue.Maintenance) == 0 && !_maintenanceDiskLogger.LogEnabled)
             {
                 // With no file set, the log goes next to the project file, for example project.telvenia
                 // becomes project.maintenance.log.
@@ -503,7 +503,7 @@ namespace TELVENIA.GUI.Forms
             if ((_lastState & OperationalStatusValue.Connected) != 0 && (state & OperationalStatusValue.Connected) == 0)
             {
                 CloseStream();
-                _device.CentralComponent.CentralStatus = new CentralStatus(0);
+                _device.CentralComponent.CentralStatus = new TELVENIA.Device.Types.CentralStatus(0);
                 _device.CentralComponent.RTCBatteryFailed = false;
             }
 
@@ -518,7 +518,7 @@ namespace TELVENIA.GUI.Forms
         private void _stateManager_CounterChanged(byte counter)
         {
             // Counter steps matter only during a stack start, where they drive the progress LED.
-            if ((_stateManager.State & OperationalStatusValue.RunningStack) != 0)
+            if ((_stateManager.State & OperationalStatusValue.Running) != 0)
                 StateManagerStateChanged(_stateManager.State);
         }
 

@@ -47,7 +47,7 @@ namespace TELVENIA.GUI.Forms
                         var resetTlnFrame = new ResetStartup(c.Id, c.Id);
                         // Sending is tried up to three times, one second apart; if every attempt
                         // throws, the status query is skipped and the status stays cleared.
-                        bool success = Utilities.Small.Retry(3, 1000, () =>
+                        bool success = QuaraTro.Utilities.Small.Retry(3, 1000, () =>
                         {
                             try
                             {
@@ -63,7 +63,7 @@ namespace TELVENIA.GUI.Forms
                             return;
 
                         var csreq = new GetComponentStatus(c.Id);
-                        Utilities.Small.Retry(3, 1000, () =>
+                        QuaraTro.Utilities.Small.Retry(3, 1000, () =>
                         {
                             try
                             {
@@ -74,10 +74,10 @@ namespace TELVENIA.GUI.Forms
                                 Invoke(new MethodInvoker(() =>
                                 {
                                     var status = csans.FieldStatus;
-                                    // The device's optical filter, plus UnwantedSmoke, is applied
+                                    // The device's optical filter, plus Startup, is applied
                                     // before the flags are copied, so the row shows the status the
                                     // same way other status updates do.
-                                    status.Filter(Program.DataManager.Device.Parameters.GetParameter<OpticalSignalFilter>().CastedValue  | ComponentStatus.ComponentStatusFlags.UnwantedSmoke);
+                                    status.Filter(Program.DataManager.Device.Parameters.GetParameter<OpticalSignalFilter>().CastedValue  | ComponentStatus.ComponentStatusFlags.Startup);
                                     c.ComponentStatus.Flags = status.Flags;
                                 }));
                                 return true;
@@ -102,23 +102,13 @@ namespace TELVENIA.GUI.Forms
 
         private void UpdateBatteryColumnsVisibility()
         {
-            var signFilter = Device.Parameters.GetParameter<OpticalSignalFilter>().CastedValue;
-            // With InvertOptics set, devices report main and backup energy separately, so both
-            // columns are shown; otherwise one combined energy column is used.
-            if ((signFilter & ComponentStatus.ComponentStatusFlags.InvertOptics) == ComponentStatus.ComponentStatusFlags.InvertOptics)
-            {
-                BackupEnergyCol.Visible = true;
-                MainEnergyCol.DataPropertyName = "MainEnergyPercent";
-                MainEnergyCol.HeaderText = Strings.MainFormMainEnergyColHead;
-                MainEnergyCol.ToolTipText = Strings.MainFormMainEnergyColToolTip;
-            }
-            else
-            {
-                BackupEnergyCol.Visible = false;
-                MainEnergyCol.DataPropertyName = "EnergyPercent";
-                MainEnergyCol.HeaderText = Strings.MainFormEnergyColHead;
-                MainEnergyCol.ToolTipText = Strings.MainFormEnergyColToolTip;
-            }
+            // Another version showed main and backup energy in separate columns when the optical
+            // signal filter held an InvertOptics bit; this version's filter has no such bit, so
+            // one combined energy column is used.
+            BackupEnergyCol.Visible = false;
+            MainEnergyCol.DataPropertyName = "EnergyPercent";
+            MainEnergyCol.HeaderText = Strings.MainFormEnergyColHead;
+            MainEnergyCol.ToolTipText = Strings.MainFormEnergyColToolTip;
         }
 
         private void ParametersPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -135,15 +125,15 @@ namespace TELVENIA.GUI.Forms
             // to ready mode offers the switch back to running mode once the last analyzer window
             // closes.
             mAnalyzerSwitchedToReady = false;
-            // In security mode the user must agree to the mode switch first; answering anything
+            // In running mode the user must agree to the mode switch first; answering anything
             // but Yes aborts before any analyzer opens or the selection is cleared.
-            if((_stateManager.State & Global.SECURITY) > 0)
+            if((_stateManager.State & OperationalStatusValue.Running) > 0)
             {
                 // Math.Ceiling(19.6875) is 20, so countDelay is 20 * 60 = 1200; the same value is
                 // shown again when switching back to running mode.
                 uint countDelay = (uint)Math.Ceiling(19.6875) * 60;
                 var result = ShowMessageBox(
-                    string.Format(Strings.AnalyzerStartSwitchModeFormat, Utilities.Small.FormatTime(300), Utilities.Small.FormatTime(countDelay), Strings.AnalyzerStartSwitchModeForAnalyzer),
+                    string.Format(Strings.AnalyzerStartSwitchModeFormat, QuaraTro.Utilities.Small.FormatTime(300), QuaraTro.Utilities.Small.FormatTime(countDelay), Strings.AnalyzerStartSwitchModeForAnalyzer),
                     Product.Global.Get().FullName, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (result != DialogResult.Yes)
                     return;
@@ -195,7 +185,7 @@ namespace TELVENIA.GUI.Forms
                 if (mAnalyzerSwitchedToReady)
                 {
                     var result = ShowMessageBox(
-                        string.Format(Strings.AnalyzerStartSwitchModeToRunningFormat, Utilities.Small.FormatTime(countDelay)),
+                        string.Format(Strings.AnalyzerStartSwitchModeToRunningFormat, QuaraTro.Utilities.Small.FormatTime(countDelay)),
                         Product.Global.Get().FullName, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (result == DialogResult.Yes)
                     {
@@ -427,21 +417,21 @@ namespace TELVENIA.GUI.Forms
             // battery-related flags are collected for the tooltip.
             if (central != null && central.CentralStatus != null)
             {
-                var flag = CentralStatus.Flags.None;
+                var flag = TELVENIA.Device.Types.CentralStatus.Flags.None;
 
-                if(central.CentralStatus.Has(CentralStatus.Flags.Discharged))
-                    flag |= CentralStatus.Flags.Discharged;
-                if (central.CentralStatus.Has(CentralStatus.Flags.CriticalDischargeGSM))
-                    flag |= CentralStatus.Flags.CriticalDischargeGSM;
-                if (central.CentralStatus.Has(CentralStatus.Flags.LowDischargeGSM))
-                    flag |= CentralStatus.Flags.LowDischargeGSM;
-                if (central.CentralStatus.Has(CentralStatus.Flags.NoBattery))
-                    flag |= CentralStatus.Flags.NoBattery;
-                if (central.CentralStatus.Has(CentralStatus.Flags.IncorrectBattery))
-                    flag |= CentralStatus.Flags.IncorrectBattery;
+                if(central.CentralStatus.Has(TELVENIA.Device.Types.CentralStatus.Flags.Discharged))
+                    flag |= TELVENIA.Device.Types.CentralStatus.Flags.Discharged;
+                if (central.CentralStatus.Has(TELVENIA.Device.Types.CentralStatus.Flags.CriticalDischargeGSM))
+                    flag |= TELVENIA.Device.Types.CentralStatus.Flags.CriticalDischargeGSM;
+                if (central.CentralStatus.Has(TELVENIA.Device.Types.CentralStatus.Flags.LowDischargeGSM))
+                    flag |= TELVENIA.Device.Types.CentralStatus.Flags.LowDischargeGSM;
+                if (central.CentralStatus.Has(TELVENIA.Device.Types.CentralStatus.Flags.NoBattery))
+                    flag |= TELVENIA.Device.Types.CentralStatus.Flags.NoBattery;
+                if (central.CentralStatus.Has(TELVENIA.Device.Types.CentralStatus.Flags.IncorrectBattery))
+                    flag |= TELVENIA.Device.Types.CentralStatus.Flags.IncorrectBattery;
 
                 args.ToolTipText = string.Format("{0}\n{1}", string.Format(Strings.BatteryToolTipDefault, sOn, sOn),
-                                                 CentralStatus.GetFlagNames(flag));
+                                                 TELVENIA.Device.Types.CentralStatus.GetFlagNames(flag));
             }
             else if (component is TELVENIA.Device.Components.Repeater || component is CentralComponent)
             {
@@ -449,11 +439,11 @@ namespace TELVENIA.GUI.Forms
                     return;
 
                 args.ToolTipText = string.Format(Strings.BatteryToolTipDefault,
-                    component.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.BatteryOverDischarged)
-                        ? ComponentStatus.GetStatusFlagsNames(ComponentStatus.ComponentStatusFlags.BatteryOverDischarged)
+                    component.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.FaultBatteryLowEN)
+                        ? ComponentStatus.GetStatusFlagsNames(ComponentStatus.ComponentStatusFlags.FaultBatteryLowEN)
                         : sOn,
-                    component.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.NoBattery)
-                        ? ComponentStatus.GetStatusFlagsNames(ComponentStatus.ComponentStatusFlags.NoBattery)
+                    component.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.FaultMissingBattery1)
+                        ? ComponentStatus.GetStatusFlagsNames(ComponentStatus.ComponentStatusFlags.FaultMissingBattery1)
                         : sOn);
             }
             else

@@ -84,7 +84,7 @@ namespace TELVENIA.GUI.Forms
 				{
 					// Called from the background thread; StateManagerStateChanged must cope with
 					// being off the UI thread.
-					StateManagerStateChanged(OperationalStatusValue.NotConnected);
+					StateManagerStateChanged(OperationalStatusValue.Disconnected);
 					Invoke(new System.Windows.Forms.MethodInvoker(() =>
 					{
 						// The stream is closed on the UI thread, the same thread the other close
@@ -132,9 +132,9 @@ namespace TELVENIA.GUI.Forms
 		private bool CheckAcousticAlarmFilter()
 		{
 			ComponentStatus.ComponentStatusFlags filteredStatus = Program.DataManager.Device.Parameters.GetParameter<AcousticSignalFilter>().CastedValue;
-			// If the filter already passes all five alarm kinds, nothing can be hidden and no
+			// If the filter already passes all four alarm kinds, nothing can be hidden and no
 			// component scan is needed.
-			if ((filteredStatus & (ComponentStatus.ComponentStatusFlags.DetSmokeAlarmSignalling | ComponentStatus.ComponentStatusFlags.ManSmokeAlarmSignalling | ComponentStatus.ComponentStatusFlags.SimSmokeAlarmSignalling | ComponentStatus.ComponentStatusFlags.HeatAlarmSignalling | ComponentStatus.ComponentStatusFlags.ManualCallPointAlarmSignalling)) == (ComponentStatus.ComponentStatusFlags.DetSmokeAlarmSignalling | ComponentStatus.ComponentStatusFlags.ManSmokeAlarmSignalling | ComponentStatus.ComponentStatusFlags.SimSmokeAlarmSignalling | ComponentStatus.ComponentStatusFlags.HeatAlarmSignalling | ComponentStatus.ComponentStatusFlags.ManualCallPointAlarmSignalling))
+			if ((filteredStatus & (ComponentStatus.ComponentStatusFlags.AutomaticAlarmSmoke | ComponentStatus.ComponentStatusFlags.AutomaticAlarmTest | ComponentStatus.ComponentStatusFlags.ManualAlarmHFM | ComponentStatus.ComponentStatusFlags.ManualAlarmMCP)) == (ComponentStatus.ComponentStatusFlags.AutomaticAlarmSmoke | ComponentStatus.ComponentStatusFlags.AutomaticAlarmTest | ComponentStatus.ComponentStatusFlags.ManualAlarmHFM | ComponentStatus.ComponentStatusFlags.ManualAlarmMCP))
 			{
 				return true;
 			}
@@ -142,31 +142,23 @@ namespace TELVENIA.GUI.Forms
 			// Builds the set of alarm kinds the installed components can raise; only those must
 			// pass the filter for the warning to stay silent.
 			ComponentStatus.ComponentStatusFlags neededAlarms = 0;
-			// A CentralSRD4000 central covers both detector and manual smoke alarms, so the
-			// per-component checks for SRD4000 and SIMON are skipped.
-			if (_device.Components.Any(c => (int)c.TypeCode == (int)TypeCodes.Centrals.CentralSRD4000)) {
-				neededAlarms |= ComponentStatus.ComponentStatusFlags.DetSmokeAlarmSignalling;
-				neededAlarms |= ComponentStatus.ComponentStatusFlags.ManSmokeAlarmSignalling;
-			} else {
-				if(_device.Components.Any(c => c.TypeCode == TypeCodes.Components.SRD4000)) {
-					neededAlarms |= ComponentStatus.ComponentStatusFlags.DetSmokeAlarmSignalling;
-				}
-				if(_device.Components.Any(c => (int)c.TypeCode == (int)TypeCodes.Components.SIMON)) {
-					neededAlarms |= ComponentStatus.ComponentStatusFlags.ManSmokeAlarmSignalling;
-				}
+			// (Another version also knew an SRD4000 central and SIMON detectors, for the manual
+			// smoke alarm, and outdoor sounders; this version has none of them.)
+			if(_device.Components.Any(c => c is SRD4000)) {
+				neededAlarms |= ComponentStatus.ComponentStatusFlags.AutomaticAlarmSmoke;
 			}
 			if (_device.Components.Any(c => c.TypeCode == TypeCodes.Components.HFM)) {
-				neededAlarms |= ComponentStatus.ComponentStatusFlags.HeatAlarmSignalling;
+				neededAlarms |= ComponentStatus.ComponentStatusFlags.ManualAlarmHFM;
 			}
 			if (_device.Components.Any(c => c.TypeCode == TypeCodes.Components.MCP)) {
-				neededAlarms |= ComponentStatus.ComponentStatusFlags.ManualCallPointAlarmSignalling;
+				neededAlarms |= ComponentStatus.ComponentStatusFlags.ManualAlarmMCP;
 			}
-			// Sounders of either kind need the simulated smoke alarm to pass the filter.
-			if (_device.Components.Any(c => c.TypeCode == TypeCodes.Components.Sounder || c.TypeCode == TypeCodes.Components.SounderOutdoor)) {
-				neededAlarms |= ComponentStatus.ComponentStatusFlags.SimSmokeAlarmSignalling;
+			// Sounders need the simulated (test) alarm to pass the filter.
+			if (_device.Components.Any(c => c.TypeCode == TypeCodes.Components.Sounder)) {
+				neededAlarms |= ComponentStatus.ComponentStatusFlags.AutomaticAlarmTest;
 			}
 
-			// Example: needed = Det|Heat, filter = Det gives Heat as missing; the user is asked
+			// Example: needed = Smoke|HFM, filter = Smoke gives HFM as missing; the user is asked
 			// and only Yes lets the disconnect go on.
 			if ((filteredStatus & neededAlarms) != neededAlarms)
 			{
@@ -239,7 +231,7 @@ namespace TELVENIA.GUI.Forms
 
 			if(_stateManager != null)
 			{
-				_stateManager.State = OperationalStatusValue.NotConnected;
+				_stateManager.State = OperationalStatusValue.Disconnected;
 			}
 
 			this.CloseStream();
@@ -254,12 +246,8 @@ namespace TELVENIA.GUI.Forms
 			string newTtitle = string.Format("{0} - {1} {2}", man.FileName, _product.OEM.Name, _product.FullName);
 			IEdition edition = Program.ActivationInfo.Edition;
 
-			// Both admin editions show the full edition name in the title rather than their own.
+			// The admin edition shows the full edition name in the title rather than its own.
 			if (edition is QuaraTro.Product.AssTELVENIA.EditionAdmin)
-			{
-				newTtitle = newTtitle + " " + QuaraTro.Product.AssTELVENIA.EditionFull.EditionName;
-			}
-			else if (edition is QuaraTro.Product.AssSRC4000.EditionAdmin)
 			{
 				newTtitle = newTtitle + " " + QuaraTro.Product.AssTELVENIA.EditionFull.EditionName;
 			}
@@ -357,13 +345,13 @@ namespace TELVENIA.GUI.Forms
 				{
 					// Shutdown takes precedence over alarm, and alarm over fault; a cell with none
 					// keeps the background colour.
-					if ((zones[i].LineStatus & LineStatus.Flags.Shutdown) == 0)
+					if ((zones[i].LineStatus & TELVENIA.Device.Types.LineStatus.LineStatusFlags.Shutdown) == 0)
 					{
-						if ((zones[i].LineStatus & LineStatus.Flags.Alarm) > 0)
+						if ((zones[i].LineStatus & TELVENIA.Device.Types.LineStatus.LineStatusFlags.Alarm) > 0)
 						{
 							grp.FillRectangle(_zoneIconPenAlarm.Brush, _zoneIconAreas[i]);
 						}
-						else if ((zones[i].LineStatus & LineStatus.Flags.Fault) > 0)
+						else if ((zones[i].LineStatus & TELVENIA.Device.Types.LineStatus.LineStatusFlags.Fault) > 0)
 						{
 							grp.FillRectangle(_zoneIconPenFault.Brush, _zoneIconAreas[i]);
 						}
@@ -377,13 +365,13 @@ namespace TELVENIA.GUI.Forms
 
 				for (int i = 0; i < sounders.Count; i++)
 				{
-					if ((sounders[i].Status & LineStatus.Flags.Shutdown) == 0)
+					if ((sounders[i].Status & TELVENIA.Device.Types.LineStatus.LineStatusFlags.Shutdown) == 0)
 					{
-						if ((sounders[i].Status & LineStatus.Flags.Alarm) > 0)
+						if ((sounders[i].Status & TELVENIA.Device.Types.LineStatus.LineStatusFlags.Alarm) > 0)
 						{
 							grp.FillRectangle(_zoneIconPenAlarm.Brush, _zoneIconAreas[i + zones.Count]);
 						}
-						else if ((sounders[i].Status & LineStatus.Flags.Fault) > 0)
+						else if ((sounders[i].Status & TELVENIA.Device.Types.LineStatus.LineStatusFlags.Fault) > 0)
 						{
 							grp.FillRectangle(_zoneIconPenFault.Brush, _zoneIconAreas[i + zones.Count]);
 						}
@@ -448,9 +436,9 @@ namespace TELVENIA.GUI.Forms
 			// state each time the menu opens.
 			bool connected = _stateManager.IsConnected;
 			bool running = _stateManager.IsRunning;
-			bool accessDenied = ((_stateManager.State & OperationalStatusValue.InterfaceAccessDenied) > 0);
+			bool accessDenied = ((_stateManager.State & OperationalStatusValue.Blocking) > 0);
 			bool inConfirmCom = ((_stateManager.State & OperationalStatusValue.ConfirmCommunication) > 0);
-			bool directCommAllowed = ((_stateManager.State & OperationalStatusValue.DirectCommunicationAllowed) > 0);
+			bool directCommAllowed = ((_stateManager.State & OperationalStatusValue.Maintenance) > 0);
 			bool allEnabled = _selectedComponents.All(c => c.Enabled);
 			bool allReachable = _selectedComponents.All(c => c.Reachable);
 			bool anyShutdown = _selectedComponents.Any(c => c.Shutdown);
@@ -562,13 +550,13 @@ namespace TELVENIA.GUI.Forms
 			// Non-admin users may reset batteries only on components that already report a healthy
 			// battery.
 			bool batteryResetAllowed = _selectedComponents.All(c => c.CanResetBattery)
-									&& (Program.IsAdmin || _selectedComponents.All(c => c.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.DetectorBatteryHealthy)));
+									&& (Program.IsAdmin || _selectedComponents.All(c => (c.ComponentStatus.Flags & ComponentStatus.ComponentStatusFlags.FaultBatteryLowAny) == 0));
 			contextResetBatteryToolStripMenuItem.Visible = batteryResetAllowed;
 			contextResetBatteryToolStripMenuItem.Enabled = connected && batteryResetAllowed && !inConfirmCom && !accessDenied && allEnabled;
 
 			// Restart is offered to admins when any selected component lacks the healthy battery
 			// flag.
-			var restartAvailable = Program.IsAdmin && _selectedComponents.Any(c => !c.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.DetectorBatteryHealthy));
+			var restartAvailable = Program.IsAdmin && _selectedComponents.Any(c => (c.ComponentStatus.Flags & ComponentStatus.ComponentStatusFlags.FaultBatteryLowAny) != 0);
 
 			this.restartToolStripMenuItem.Visible = restartAvailable;
 			this.restartToolStripMenuItem.Enabled = restartAvailable && connected && !inConfirmCom && !accessDenied && allEnabled && allReachable && !anyShutdown;

@@ -86,7 +86,7 @@ namespace TELVENIA.GUI.Forms {
 
     bool _tryExitDone = false;
 
-    OperationalStatusValue _lastState = OperationalStatusValue.None;
+    OperationalStatusValue _lastState = OperationalStatusValue.Disconnected;
 
     ControlAvailabilityManager _availability = new ControlAvailabilityManager();
 

@@ -19,6 +19,18 @@ namespace TELVENIA.Device.Connection.Commands {
 		Maintenance = 0x0100,
 		Decommissoned = 0x0200,
 		ParticipantDisabled = 0x0400,
-		PanelRTCBatteryFail = 0x0800
+		PanelRTCBatteryFail = 0x0800,
+		/// <summary>
+		/// The mode bits: Ready, Registering, StartingOp and Running.
+		/// </summary>
+		ModeMask = Ready | Registering | StartingOp | Running,
+		/// <summary>
+		/// States the GUI tests for that this central does not report: they have no bit, so a test
+		/// with &amp; never finds them.
+		/// </summary>
+		Communicating = 0,
+		SavingDailyJournal = 0,
+		DaySwitchActive = 0,
+		ConfirmCommunication = 0
 	}
 }
