@@ -29,7 +29,7 @@ namespace QuaraTro.Utilities
         /// <summary>
         /// Writes bytes as space separated hex, each with "0x" in front when zeroXPrefix is set.
         /// </summary>
-        public static string Bytes2HexStr(byte[] data, bool zeroXPrefix)
+        public static string Bytes2HexStr(this byte[] data, bool zeroXPrefix)
         {
             return string.Join(" ", data.Select(b => (zeroXPrefix ? "0x" : "") + b.ToString("X2")));
         }

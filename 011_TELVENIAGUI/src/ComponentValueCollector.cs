@@ -56,7 +56,7 @@ namespace TELVENIA.GUI
 				Component = component;
 				// Unknown marks "no type code received"; GetValuesString prints the type line only
 				// once this has been replaced.
-				TypeCode = QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.Unknown;
+				TypeCode = QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.None;
 				SRDVersion = 0;
 			}
 
@@ -103,13 +103,12 @@ namespace TELVENIA.GUI
 					// code.
 					switch (Component.TypeCode)
 					{
-						case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.HFMv2:
-						case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.HFMv3:
+						case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.HFM:
 							version = 133;
 							break;
 						case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.IOModule:
-						case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.CentralComponent:
-						case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.MCON4:
+						case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.Central:
+						case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_OT:
 							version = 161;
 							break;
 						default:
@@ -188,7 +187,7 @@ namespace TELVENIA.GUI
 			
 			switch (frame.FieldComponentValueType)
 			{
-				case SetComponentValueV2.ComponentValueType.BatteryState:
+				case SetComponentValueV2.ComponentValueType.BatteryValues:
 					set.PrimaryBatteryPercent = frame.FieldPrimaryBatteryPercent;
 					set.PrimaryBatteryVoltage = frame.FieldPrimaryBatteryVoltage;
 					set.PrimaryBatteryResistance = frame.FieldPrimaryBatteryInternalResistance;
@@ -199,14 +198,14 @@ namespace TELVENIA.GUI
 					set.HasBattery = true;
 					break;
 				
-				case SetComponentValueV2.ComponentValueType.SRDFactor:
+				case SetComponentValueV2.ComponentValueType.SensorData:
 					set.SmokePercent = frame.FieldSensorDataSRDSmokePercent;
 					set.Temperature = frame.FieldSensorDataSRDTemperatureCelsius;
 					set.Pollution = frame.FieldSensorDataSRDPollutionPercent;
 					set.HasSRDValues = true;
 					break;
 				
-				case SetComponentValueV2.ComponentValueType.SoftwareVersion:
+				case SetComponentValueV2.ComponentValueType.VersionAndFeatures:
 					set.SoftwareVersion = frame.FieldVersion;
 					set.Features = frame.FieldFeatures;
 					set.AlarmGroups = frame.FieldAGroups;
@@ -233,7 +232,7 @@ namespace TELVENIA.GUI
 					set.HasVersion = true;
 					break;
 				
-				case SetComponentValueV2.ComponentValueType.SignalStrength:
+				case SetComponentValueV2.ComponentValueType.SignalStrengthAndAmplifier:
 					set.SignalStrength = frame.FieldSignalStrength;
 					set.Amplifier = frame.FieldAmplifier;
 					set.HasSignal = true;
@@ -297,7 +296,7 @@ namespace TELVENIA.GUI
 							{
 								lines.Add(String.Format(Strings.StatusBSDVersion, set.BSDVersion));
 							}
-							if (set.TypeCode != QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.Unknown)
+							if (set.TypeCode != QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.None)
 							{
 								lines.Add(String.Format(
 									"Typ: {0}", 
@@ -371,7 +370,7 @@ namespace TELVENIA.GUI
 					{
 						var typecode = set.Component.TypeCode;
 						// SRD4000 und SRD4 Smoke
-						if (typecode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD | typecode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.MCON4)
+						if (typecode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_O | typecode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_OT)
 						{
 							// Smoke (unter 10% wird 0% angezeigt, maximal 100%)
 							uint anzeigeSmoke = set.SmokePercent;
@@ -388,7 +387,7 @@ namespace TELVENIA.GUI
 							lines.Add(String.Format(Strings.StatusPollution, anzeigePollution));
 						}
 						// SRD4000 und SRD4 Temperatur anzeigen
-						if (typecode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.MCON4 | typecode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD4000)
+						if (typecode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_OT | typecode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_T)
 						{
 							lines.Add(String.Format(Strings.StatusTemperature, set.Temperature));
 						}

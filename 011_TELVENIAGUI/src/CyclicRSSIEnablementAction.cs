@@ -82,7 +82,7 @@ namespace TELVENIA.GUI
                         var frames = receiveHandler.DequeueAll();
                         foreach (HfDataPackage frame in frames)
                         {
-                            if (frame.FieldCommandType != HfCommand.SensorCall || frame.FieldAction != SensorCall.Action.SetRepeaterCyclicMeasurement || !frame.FieldStatus)
+                            if (frame.FieldCommandType != HfDataPackage.CommandType.HfTransceiverAck || frame.FieldAction != SensorCall.Action.PeriodicRSSI || !frame.FieldStatus)
                                 continue;
 
                             // The source is narrowed to its low byte before lookup, so only
@@ -156,7 +156,7 @@ namespace TELVENIA.GUI
                                 var frames = receiveHandler.DequeueAll();
                                 foreach (HfDataPackage frame in frames)
                                 {
-                                    if (frame.FieldCommandType != HfCommand.SensorCall || frame.FieldAction != SensorCall.Action.SetRepeaterCyclicMeasurement
+                                    if (frame.FieldCommandType != HfDataPackage.CommandType.HfTransceiverAck || frame.FieldAction != SensorCall.Action.PeriodicRSSI
                                         || frame.FieldSource != (LogId)parent.Id || !frame.FieldStatus)
                                         continue;
 
@@ -371,7 +371,7 @@ namespace TELVENIA.GUI
                         {
                             // Only acknowledgements coming from a central source are accepted for
                             // disabling; no per-parent tracking is done here.
-                            if (frame.FieldCommandType != HfCommand.SensorCall || frame.FieldAction != SensorCall.Action.SetRepeaterCyclicMeasurement
+                            if (frame.FieldCommandType != HfDataPackage.CommandType.HfTransceiverAck || frame.FieldAction != SensorCall.Action.PeriodicRSSI
                                 || !frame.FieldSource.IsCentral || !frame.FieldStatus)
                                 continue;
                             

@@ -95,8 +95,8 @@ namespace TELVENIA.GUI
     public uint BackupEnergyPercent { get { return mOriginalComponent.BackupEnergyPercent; } }
     public uint EnergyPercent       { get { return mOriginalComponent.EnergyPercent;       } }
 
-    public Types.SignalNoisePair CurrentSignalNoisePair   { get { return mOriginalComponent.CurrentSignalNoisePair; } }
-    public Types.SignalNoisePair ReferenceSignalNoisePair { get { return mOriginalComponent.ReferenceSignalNoisePair; } }
+    public Device.Types.SignalNoisePair CurrentSignalNoisePair   { get { return mOriginalComponent.CurrentSignalNoisePair; } }
+    public Device.Types.SignalNoisePair ReferenceSignalNoisePair { get { return mOriginalComponent.ReferenceSignalNoisePair; } }
 
     public IParent Parent
     {
@@ -105,7 +105,7 @@ namespace TELVENIA.GUI
       set { mOriginalComponent.Parent = value; }
     }
 
-    public Types.PrioInfo PrioInfo { get { return mOriginalComponent.PrioInfo; } }
+    public Device.Types.PrioInfo PrioInfo { get { return mOriginalComponent.PrioInfo; } }
 
     public string StatusString { get { return mOriginalComponent.StatusString; } }
 
@@ -146,18 +146,18 @@ namespace TELVENIA.GUI
     {
       switch( a_component.TypeCode )
       {
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.CENTRAL_UNIT_BASE:              return TELVENIA.GUI.Properties.Resources.CentralIcon;
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.POINT_HFM_BASE:                 return Program.IsHome ? TELVENIA.GUI.Properties.Resources.PointIconHFM_Hausalarm : TELVENIA.GUI.Properties.Resources.PointIconHFM;
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.POINT_IO_BASE:
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.POINT_IO_BASE_INPUT:
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.POINT_IO_BASE_OUTPUT:           return TELVENIA.GUI.Properties.Resources.PointIconIOModule;
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.POINT_MCP_BASE:                 return TELVENIA.GUI.Properties.Resources.PointIconMCP;
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.POINT_RAD_BASE:                 return TELVENIA.GUI.Properties.Resources.PointIconRepeater;
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.POINT_RAD_BASE_LIGHT:           return TELVENIA.GUI.Properties.Resources.PointIconRepeaterLight;
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.POINT_SIRENE_BASE:              return TELVENIA.GUI.Properties.Resources.PointIconSounder;
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.OPERATION_DISPLAY_BASE:
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.OPERATION_DISPLAY_ALARM_SYSTEM:
-        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.BRANCHED_SRD_BASE:              return TELVENIA.GUI.Properties.Resources.PointIconSRD4000;
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.Central:               return TELVENIA.GUI.Properties.Resources.CentralIcon;
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.HFM:                   return Program.IsHome ? TELVENIA.GUI.Properties.Resources.PointIconHFM_Hausalarm : TELVENIA.GUI.Properties.Resources.PointIconHFM;
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.IOModule:
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.IModule:
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.OModule:               return TELVENIA.GUI.Properties.Resources.PointIconIOModule;
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.MCP:                   return TELVENIA.GUI.Properties.Resources.PointIconMCP;
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.Repeater:              return TELVENIA.GUI.Properties.Resources.PointIconRepeater;
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.RepeaterLight:         return TELVENIA.GUI.Properties.Resources.PointIconRepeaterLight;
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.Sounder:               return TELVENIA.GUI.Properties.Resources.PointIconSounder;
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_O:
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_T:
+        case QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_OT:                return TELVENIA.GUI.Properties.Resources.PointIconSRD4000;
         // Type codes not listed here get the question-mark icon.
         default:                                                                      return TELVENIA.GUI.Properties.Resources.QMark;
       }
@@ -167,7 +167,7 @@ namespace TELVENIA.GUI
     {
       // Only a central-unit type code takes this branch, and the cast expects such a component to
       // be a CentralComponent. Otherwise the cast throws.
-      if( a_component.TypeCode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.CENTRAL_UNIT_BASE )
+      if( a_component.TypeCode == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.Central )
       {
         if( Program.DeviceIsHome == true )
           return Strings.ComponentShortNameCentralHausalarm;

@@ -510,14 +510,14 @@ namespace TELVENIA.GUI
 				{
 					switch (a1.Visibility)
 					{
-						case VisibilityAttribute.VisibilityEnum.All:
-						case VisibilityAttribute.VisibilityEnum.Contributor:
-						case VisibilityAttribute.VisibilityEnum.Commisioning:
+						case VisibilityAttribute.VisibilityEnum.Full:
+						case VisibilityAttribute.VisibilityEnum.LightReadOnly:
+						case VisibilityAttribute.VisibilityEnum.NormalReadOnly:
 							isPrintable = true;
 							break;
 
-						case VisibilityAttribute.VisibilityEnum.Desk:
-						case VisibilityAttribute.VisibilityEnum.Manager:
+						case VisibilityAttribute.VisibilityEnum.HomeHidden:
+						case VisibilityAttribute.VisibilityEnum.HomeHiddenLightReadOnly:
 							if (!Program.IsHome)
 							{
 								isPrintable = true;
@@ -531,10 +531,10 @@ namespace TELVENIA.GUI
 							}
 							break;
 
-						case VisibilityAttribute.VisibilityEnum.Custom1:
+						case VisibilityAttribute.VisibilityEnum.Debug:
 							break;
 
-						case VisibilityAttribute.VisibilityEnum.Custom2:
+						case VisibilityAttribute.VisibilityEnum.Never:
 							break;
 					}
 				}

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using TELVENIA.Device.Types.SignalQuality;
 
 using TELVENIA.Device.Parameter.RadioNetwork;
 using TELVENIA.GUI.Properties;

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using TELVENIA.Device.Parameter.RadioNetwork;
-using TELVENIA.Device.Types.SignalQuality;
 
 namespace TELVENIA.GUI
 {

@@ -6,7 +6,7 @@ namespace TELVENIA.GUI {
     using System.Drawing;
     using System.Windows.Forms;
 
-    using TELVENIA.Device.Component;
+    using static TELVENIA.Device.Component;
     using TELVENIA.GUI.Properties;
 
     #endregion

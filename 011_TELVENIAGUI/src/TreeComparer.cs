@@ -4,17 +4,11 @@ using System.Windows.Forms;
 namespace TELVENIA.GUI
 {
     /// <summary>
-    /// This class is an implementation of the 'IComparer' interface.
+    /// This class is an implementation of the 'IComparer' interface: the node sorter of the
+    /// component trees (QuaraTro.Controls.DataTreeView).
     /// </summary>
-    class TreeComparer : IComparer
+    class TreeViewComponentSorter : IComparer
     {
-        private readonly QuaraTro.Controls.DataTreeView _btv;
-
-        public TreeComparer(QuaraTro.Controls.DataTreeView btv)
-        {
-            _btv = btv;
-            
-        }
         /// <summary>
         /// Compares two nodes by the Id of the components they show.
         /// </summary>
@@ -33,12 +27,15 @@ namespace TELVENIA.GUI
             }
 
             // NodeToObject lookups run before the type checks, so every node compared must already
-            // be mapped.
-            var xx = _btv.NodeToObject[tx];
-            var yy = _btv.NodeToObject[ty];
+            // be mapped. The tree is the one the nodes belong to.
+            var btv = (QuaraTro.Controls.DataTreeView)tx.TreeView;
+            var xx = btv.NodeToObject[tx];
+            var yy = btv.NodeToObject[ty];
 
-            var dx = xx as TELVENIA.Device.Component;
-            var dy = yy as TELVENIA.Device.Component;
+            // The main window's tree shows DisplayComponents: they are compared by the component
+            // they show.
+            var dx = xx is DisplayComponent ? ((DisplayComponent)xx).OriginalComponent : xx as TELVENIA.Device.Component;
+            var dy = yy is DisplayComponent ? ((DisplayComponent)yy).OriginalComponent : yy as TELVENIA.Device.Component;
 
             if (dx == null)
             {

@@ -15,6 +15,11 @@ namespace TELVENIA.Device.Types
         public static readonly AGroups HomeReact = new AGroups(0x4003);
         public static readonly AGroups HomeReportManual = new AGroups(0x8003);
         public static readonly AGroups HomeReportAutomatic = new AGroups(0x8001);
+        /// <summary>
+        /// The react bit without any group: only what the central itself controls (value chosen
+        /// here).
+        /// </summary>
+        public static readonly AGroups CentralControlledOnly = new AGroups(0x4000);
 
         // serialized data
         private readonly byte[] _ag;

@@ -5,6 +5,11 @@ namespace TELVENIA.Device.Types
     [Serializable]
     public class Zone
     {
+        /// <summary>
+        /// Every zone: the zone broadcast (ZB).
+        /// </summary>
+        public static readonly Zone AllAll = new Zone(0xFF);
+
         private readonly Byte _id;
 
         public Zone(TELVENIA.Device.Zone zone)

@@ -52,8 +52,6 @@ namespace TELVENIA.GUI.Forms
 
                     var frame = TELVENIA.Device.Connection.Commands.SensorCall.QueryParticipantValues(
                         c.Id,
-                        TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.Version |
-                        TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.Master |
                         TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.Energy);
 
                     var cwf = new CommandWaitForm(
@@ -126,10 +124,10 @@ namespace TELVENIA.GUI.Forms
                 return;
             }
 
-            // The energy check is skipped for BuildComponents. For every other type it counts as a
+            // The energy check is skipped for FullRepeaters. For every other type it counts as a
             // warning, not a blocker.
-            var deviceLowEnergy = type != StartingOperation.TypeEnum.BuildComponents && DeviceEnergyLow();
-            var wrongMode = !((stateValue & OperationalStatusValue.ProductionMode) == OperationalStatusValue.ProductionMode);
+            var deviceLowEnergy = type != StartingOperation.TypeEnum.FullRepeaters && DeviceEnergyLow();
+            var wrongMode = !((stateValue & OperationalStatusValue.Ready) == OperationalStatusValue.Ready);
 
             var messages = new List<string>();
             if (deviceLowEnergy)
@@ -177,10 +175,10 @@ namespace TELVENIA.GUI.Forms
 
             // Only the DIN norm has zone checks here, and only for the smoke test and full
             // starting operations. Every other case returns an empty string.
-            if (normCode == TELVENIA.Device.Parameter.System.Norm.NormCode.DIN)
+            if (normCode == TELVENIA.Device.Parameter.System.Norm.NormCode.DIN14675)
             {
-                if (type == StartingOperation.TypeEnum.SmokeTest ||
-                    type == StartingOperation.TypeEnum.Full)
+                if (type == StartingOperation.TypeEnum.ExistingSearchComponents ||
+                    type == StartingOperation.TypeEnum.FullAll)
                 {
 
                     var zones = new List<Zone>();
@@ -250,7 +248,7 @@ namespace TELVENIA.GUI.Forms
 
         private void SwitchToReadyMode()
         {
-            var mask = OperationalStatusValue.ModeMask | OperationalStatusValue.ProductionMode;
+            var mask = OperationalStatusValue.ModeMask | OperationalStatusValue.Ready;
             var what = OperationalStatusValue.Ready;
 
             // Clears the mode and production bits and sets Ready. All other state bits are kept.
@@ -273,14 +271,14 @@ namespace TELVENIA.GUI.Forms
 
         private void SwitchToRunningModeAndWaitFor100Percent()
         {
-            var mask = OperationalStatusValue.ModeMask | OperationalStatusValue.ProductionMode;
-            var bschk = OperationalStatusValue.BiStableCheckRunning | OperationalStatusValue.Running;
+            var mask = OperationalStatusValue.ModeMask | OperationalStatusValue.Ready;
+            var bschk = OperationalStatusValue.StartingOp | OperationalStatusValue.Running;
 
             var target = (_stateManager.CleanState & ~mask) | bschk;
 
             const int extraTime = 3 * 60 * 1000;
             const int durationPerPercent = 5000;
-            var sof = new StartingOperationForm(_commManager, Program.DataManager, StartingOperation.TypeEnum.BiStableCheck,
+            var sof = new StartingOperationForm(_commManager, Program.DataManager, StartingOperation.TypeEnum.Existing,
                 _stateManager);
             double duration;
             sof.GetTimings(null, out duration);
@@ -359,22 +357,22 @@ namespace TELVENIA.GUI.Forms
 
         private void fullStartingOperationToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            StartStartingOperation(StartingOperation.TypeEnum.Full);
+            StartStartingOperation(StartingOperation.TypeEnum.FullAll);
         }
 
         private void repeaterStartingOperationToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            StartStartingOperation(StartingOperation.TypeEnum.BuildComponents);
+            StartStartingOperation(StartingOperation.TypeEnum.FullRepeaters);
         }
 
         private void startExistingToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            StartStartingOperation(StartingOperation.TypeEnum.BiStableCheck);
+            StartStartingOperation(StartingOperation.TypeEnum.Existing);
         }
 
         private void startRepeatersBuildComponentsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            StartStartingOperation(StartingOperation.TypeEnum.SmokeTest);
+            StartStartingOperation(StartingOperation.TypeEnum.ExistingSearchComponents);
         }
 
         private void stopMonitoringToolStripMenuItem_Click(object sender, EventArgs e)
@@ -435,7 +433,7 @@ namespace TELVENIA.GUI.Forms
                     // The battery reset is sent only for components that report
                     // EnergyControlStepI, or for any component if the user is an admin. All others
                     // are skipped without any notice.
-                    if (c.ComponentStatus.Has(TELVENIA.Device.Types.ComponentStatus.ComponentStatusFlags.EnergyControlStepI) ||
+                    if (c.ComponentStatus.Has(TELVENIA.Device.Types.ComponentStatus.ComponentStatusFlags.WarningBatteryBS) ||
                         (Program.IsAdmin))
                     {
                         var frame = TELVENIA.Device.Connection.Commands.SensorCall.ResetBattery(c.Id);
@@ -515,10 +513,7 @@ namespace TELVENIA.GUI.Forms
 
                     var frame = TELVENIA.Device.Connection.Commands.SensorCall.QueryParticipantValues(
                         c.Id,
-                        TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.Version |
-                        TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.OperationalBits |
-                        TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.Temperature |
-                        TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.QualityLoss,
+                        TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.All,
                         queryRepeaterFSC0,
                         !queryRepeaterFSC0);
 
@@ -689,12 +684,12 @@ namespace TELVENIA.GUI.Forms
         {
             // Stopping radio traffic is refused if the transmitter is already off. Outside
             // production mode the user must agree to a switch into ready mode first.
-            if ((Device.State & OperationalStatusValue.TransmitterOff) > 0)
+            if ((Device.State & OperationalStatusValue.Shutdown) > 0)
             {
                 ShowMessageBox(Strings.RadioTrafficStopAlreadyStopped, QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
-            if ((Device.State & OperationalStatusValue.ProductionMode) == 0)
+            if ((Device.State & OperationalStatusValue.Ready) == 0)
             {
                 if (ShowMessageBox(Strings.RadioTrafficStopOnlyInReadyMode, QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) != DialogResult.Yes)
                     return;

@@ -33,34 +33,33 @@ namespace TELVENIA.GUI.Forms
             try
             {
                 Base.SyncDataFlags syncFlags;
-                // While a sensor call transmission is running, only waiter call sensors and
+                // While the central is blocking (a sensor call transmission is running), only the
                 // components are synced, and the save returns here without reaching the checks
                 // below that could reset the flags to None.
-                if ((_stateManager.State & A.OperationalStatusValue.SensorCallTransmissionStarted) == A.OperationalStatusValue.SensorCallTransmissionStarted)
+                if ((_stateManager.State & A.OperationalStatusValue.Blocking) == A.OperationalStatusValue.Blocking)
                 {
-                    syncFlags = Base.SyncDataFlags.WaiterCallSensors | Base.SyncDataFlags.Components;
+                    syncFlags = Base.SyncDataFlags.Components;
                     return saveAs ? Program.DataManager.SaveAs(this, syncFlags) : Program.DataManager.Save(this, syncFlags);
                 }
                 
-                // Holding Control while saving widens the sync to zone definitions, and to
-                // security data for admins.
+                // Holding Control while saving widens the sync to the parameters, and to the
+                // admin-only parameters for admins.
                 bool doAdd = (ModifierKeys & Keys.Control) > 0;
-                syncFlags = Base.SyncDataFlags.Participants | Base.SyncDataFlags.Components | Base.SyncDataFlags.TopologyPositions;
+                syncFlags = Base.SyncDataFlags.ComponentExtraData | Base.SyncDataFlags.Components;
                 if (doAdd)
                 {
-                    // Components and TopologyPositions are already set above, so in effect this
-                    // adds only ZoneDefs.
-                    syncFlags |= Base.SyncDataFlags.Components | Base.SyncDataFlags.ZoneDefs | Base.SyncDataFlags.TopologyPositions;
+                    // Components is already set above, so in effect this adds the parameters.
+                    syncFlags |= Base.SyncDataFlags.Components | Base.SyncDataFlags.Parameters;
                     if (Program.IsAdmin)
                     {
-                        syncFlags |= Base.SyncDataFlags.Security;
+                        syncFlags |= Base.SyncDataFlags.ParametersAdminOnly;
                     }
                 }
-                // If the device is not operational, or service or maintenance mode is on or
-                // requested, nothing is synced from the device and only the file is written. This
-                // overrides the Control-key choice above.
-                if ((_stateManager.State & A.OperationalStatusValue.Operational) == 0
-                    || ((_stateManager.State & A.OperationalStatusValue.ServiceModeEnabled) != 0) || ((_stateManager.State & A.OperationalStatusValue.MaintenanceModeRequested) != 0)) // just to be on the safe side
+                // If the device is not connected, or maintenance mode is on, nothing is synced from
+                // the device and only the file is written. This overrides the Control-key choice
+                // above.
+                if ((_stateManager.State & A.OperationalStatusValue.Connected) == 0
+                    || ((_stateManager.State & A.OperationalStatusValue.Maintenance) != 0))
                 {
                     syncFlags = Base.SyncDataFlags.None;
                 }
@@ -70,7 +69,7 @@ namespace TELVENIA.GUI.Forms
             {
                 // This runs in finally, so the file is sent whenever the device is operational.
                 // That holds even when the save returned false or threw.
-                if ((_stateManager.State & A.OperationalStatusValue.Operational) > 0) { Program.DataManager.SendFileToDevice(this, this.Text, false); }
+                if ((_stateManager.State & A.OperationalStatusValue.Connected) > 0) { Program.DataManager.SendFileToDevice(this, this.Text, false); }
             }
         }
 
@@ -136,7 +135,7 @@ namespace TELVENIA.GUI.Forms
 
             // Recent files cannot be opened while the device is operational, and the entry is also
             // disabled when the list is empty.
-            if (_mruList.Count() == 0 || (_stateManager.State & A.OperationalStatusValue.Operational) > 0)
+            if (_mruList.Count() == 0 || (_stateManager.State & A.OperationalStatusValue.Connected) > 0)
             {
                 lastOpenedToolStripMenuItem.Enabled = false;
             }
@@ -317,7 +316,7 @@ namespace TELVENIA.GUI.Forms
         {
             // This applies only to data cells of the sounder column, and nothing is highlighted
             // while maintenance mode is enabled.
-            if (e.RowIndex >= 0 && e.ColumnIndex == SounderCol.Index && !_device.State.HasFlag(A.OperationalStatusValue.MaintenanceModeEnabled))
+            if (e.RowIndex >= 0 && e.ColumnIndex == SounderCol.Index && !_device.State.HasFlag(A.OperationalStatusValue.Maintenance))
             {
                 DataGridViewCell cell = componentDataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex];
                 if (cell.Value is Component.AlarmIndicationStatusEnum)
@@ -382,7 +381,7 @@ namespace TELVENIA.GUI.Forms
             string downloadDir = System.IO.Path.GetTempPath() + "assw54update\\";
             UpdateManager um = new UpdateManager(product.UpdateInfoProductName);
 
-            UpdateManager.UpdateCheckResult ur = UpdateManager.UpdateCheckResult.UnknownFail;
+            UpdateManager.UpdateCheckResult ur = UpdateManager.UpdateCheckResult.Undefined;
             Version newVersion = currentVersion;
             // The lambda assigns ur and newVersion. They are read only after the modal dialog
             // returns.
@@ -403,15 +402,15 @@ namespace TELVENIA.GUI.Forms
             MessageBoxIcon icon = MessageBoxIcon.None;
             switch (ur)
             {
-                case UpdateManager.UpdateCheckResult.CorruptData:
+                case UpdateManager.UpdateCheckResult.InvalidUpdateInfo:
                     msg = Strings.ProductUpdateCorruptData;
                     icon = MessageBoxIcon.Error;
                     break;
-                case UpdateManager.UpdateCheckResult.NoNewVersionAvailable:
+                case UpdateManager.UpdateCheckResult.NoNewVersion:
                     msg = Strings.ProductUpdateNoNewVersion;
                     icon = MessageBoxIcon.Information;
                     break;
-                case UpdateManager.UpdateCheckResult.ConnectionFail:
+                case UpdateManager.UpdateCheckResult.ServerUnreachable:
                     msg = Strings.ProductUpdateConnectionFail;
                     icon = MessageBoxIcon.Error;
                     break;
@@ -423,7 +422,7 @@ namespace TELVENIA.GUI.Forms
                     {
                         return;
                     }
-                    UpdateManager.UpdateDownloadResult udr = UpdateManager.UpdateDownloadResult.UnknownFail;
+                    UpdateManager.UpdateDownloadResult udr = UpdateManager.UpdateDownloadResult.Undefined;
                     string updateFilename = String.Empty;
                     ProgressForm pf2 = new ProgressForm((pr) =>
                     {
@@ -438,20 +437,20 @@ namespace TELVENIA.GUI.Forms
 
                     switch (udr)
                     {
-                        case UpdateManager.UpdateDownloadResult.CorruptData:
+                        case UpdateManager.UpdateDownloadResult.CorruptUpdateFile:
                             msg = Strings.ProductUpdateCorruptData;
                             icon = MessageBoxIcon.Error;
                             break;
-                        case UpdateManager.UpdateDownloadResult.ConnectionFail:
-                        case UpdateManager.UpdateDownloadResult.Interrupt:
+                        case UpdateManager.UpdateDownloadResult.ServerUnreachable:
+                        case UpdateManager.UpdateDownloadResult.UpdateDownloadFailed:
                             msg = Strings.ProductUpdateConnectionFail;
                             icon = MessageBoxIcon.Error;
                             break;
-                        case UpdateManager.UpdateDownloadResult.StorageFail:
+                        case UpdateManager.UpdateDownloadResult.StoringDataFailed:
                             msg = Strings.ProductUpdateStorageFail;
                             icon = MessageBoxIcon.Error;
                             break;
-                        case UpdateManager.UpdateDownloadResult.ValidationPassed:
+                        case UpdateManager.UpdateDownloadResult.UpdateSuccessfullyDownloaded:
                             DialogResult dr2 = ShowMessageBox(String.Format(Strings.ProductUpdateNewVersionFormat, newVersion.ToString(4), product.FullName), Strings.ProductUpdateCaption, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
                             if (dr2 == DialogResult.Yes)
                             {
@@ -469,18 +468,18 @@ namespace TELVENIA.GUI.Forms
                             // The /select switch opens Explorer with the update file highlighted.
                             Process.Start("explorer.exe", String.Format("/select,\"{0}\"", updateFilename));
                             return;
-                        case UpdateManager.UpdateDownloadResult.ValidationFailed:
+                        case UpdateManager.UpdateDownloadResult.CheckRequired:
                             msg = Strings.ProductUpdateCheckRequiredFail;
                             icon = MessageBoxIcon.Error;
                             break;
-                        case UpdateManager.UpdateDownloadResult.UnknownFail:
+                        case UpdateManager.UpdateDownloadResult.Undefined:
                         default:
                             msg = Strings.ProductUpdateDownloadUnknownFail;
                             icon = MessageBoxIcon.Error;
                             break;
                     }
                     break;
-                case UpdateManager.UpdateCheckResult.UnknownFail:
+                case UpdateManager.UpdateCheckResult.Undefined:
                 default:
                     msg = Strings.ProductUpdateUnknownFail;
                     icon = MessageBoxIcon.Error;
@@ -687,7 +686,7 @@ namespace TELVENIA.GUI.Forms
                 {
                     ProgressForm form = new ProgressForm(delegate(IProgressReceiver pr)
                     {
-                        _device.SyncData(pr, Base.SyncDataFlags.IOInterfaces);
+                        _device.SyncData(pr, Base.SyncDataFlags.ComponentIOMConfigs);
                     })
                     { Icon = QuaraTro.Product.Global.Get().Icon };
                     form.ShowDialog(this);
@@ -711,7 +710,7 @@ namespace TELVENIA.GUI.Forms
             {
                 // Before entering maintenance mode, no events may be pending and a log file must
                 // be active. The user is asked to choose one if it is not.
-                if ((_stateManager.State & A.OperationalStatusValue.MaintenanceModeEnabled) == 0)
+                if ((_stateManager.State & A.OperationalStatusValue.Maintenance) == 0)
                 {
                     if (!CheckForNoEvents()) { return; }
 
@@ -721,12 +720,12 @@ namespace TELVENIA.GUI.Forms
                         if (!result) { return; }
                     }
 
-                    StateChangeWaitForm dlg = new StateChangeWaitForm(_stateManager, _stateManager.CleanState | A.OperationalStatusValue.MaintenanceModeEnabled) { Icon = QuaraTro.Product.Global.Get().Icon };
+                    StateChangeWaitForm dlg = new StateChangeWaitForm(_stateManager, _stateManager.CleanState | A.OperationalStatusValue.Maintenance) { Icon = QuaraTro.Product.Global.Get().Icon };
                     dlg.Start(this);
                 }
                 else
                 {
-                    StateChangeWaitForm dlg = new StateChangeWaitForm(_stateManager, _stateManager.CleanState & ~A.OperationalStatusValue.MaintenanceModeEnabled) { Icon = QuaraTro.Product.Global.Get().Icon };
+                    StateChangeWaitForm dlg = new StateChangeWaitForm(_stateManager, _stateManager.CleanState & ~A.OperationalStatusValue.Maintenance) { Icon = QuaraTro.Product.Global.Get().Icon };
                     dlg.Start(this);
                 }
             }
@@ -734,7 +733,7 @@ namespace TELVENIA.GUI.Forms
             {
                 // The menu check always reflects the state after the attempt, whether the change
                 // succeeded, was declined or threw.
-                bool maintenanceModeEnabled = (_stateManager.State & A.OperationalStatusValue.MaintenanceModeEnabled) == A.OperationalStatusValue.MaintenanceModeEnabled;
+                bool maintenanceModeEnabled = (_stateManager.State & A.OperationalStatusValue.Maintenance) == A.OperationalStatusValue.Maintenance;
                 serviceMaintenanceModeEnabledToolStripMenuItem.Checked = maintenanceModeEnabled;
             }
         }
@@ -750,10 +749,7 @@ namespace TELVENIA.GUI.Forms
             }
 
             var sccFrame = TELVENIA.Device.Connection.Commands.SensorCall.QueryParticipantValues(LogId.Broadcast,
-                TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.SetFlags_Value |
-                TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.SetFlags_Warning |
-                TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.SetFlags_Message |
-                TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.EnergySourceCapacity);
+                TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.Energy);
 
             CommandWaitForm dlg = new CommandWaitForm(_commManager, sccFrame, delegate(CommunicationManager cm, Frame frame)
             {
@@ -765,12 +761,12 @@ namespace TELVENIA.GUI.Forms
                     comps.RemoveAll(c => (LogId) c.Id == scvframe.FieldSourceId);
                     if (comps.Count == 0)
                     {
-                        return FrameEvaluatorResult.Finish;
+                        return FrameEvaluatorResult.OK;
                     }
                 }
                 // Other frames, and replies that leave components still pending, keep the wait
                 // going. The overall limit is 300000 ms, which is 5 minutes.
-                return FrameEvaluatorResult.Wait;
+                return FrameEvaluatorResult.Ignore;
             }, 300000)
             {
                 // The broadcast query is resent every 12 seconds until all components answer or

@@ -11,14 +11,13 @@ using TELVENIA.Device.Connection.Commands;
 using TELVENIA.Device.Types;
 using QuaraTro.Controls;
 using QuaraTro.Product;
-using TELVENIA.GUI.Designer;
 using QuaraTro.Utilities;
 using QuaraTro.Utilities.Shared;
 using FrameEvaluatorResult = TELVENIA.Device.Connection.FrameEvaluatorResult;
 using Component = TELVENIA.Device.Component;
 using Commands = TELVENIA.Device.Connection.Commands;
+using LineStatus = TELVENIA.Device.Types.LineStatus;
 using QuaraTro.Activation;
-using TELVENIA.GUI.States.Types;
 using TELVENIA.GUI.States.Manager;
 using QuaraTro.ProductUpdate;
 
@@ -49,7 +48,7 @@ namespace TELVENIA.GUI.Forms
 			CommandWaitForm wf = new CommandWaitForm(_commManager,
 				Commands.SensorCall.QueryParticipantValues(
 					LogId.Broadcast,
-					Commands.SensorCall.ParticipantValueQueryWhich.SignalAndNoise
+					Commands.SensorCall.ParticipantValueQueryWhich.SignalStrength
 				),
 				delegate(CommunicationManager cm, Frame frame)
 				{
@@ -58,9 +57,9 @@ namespace TELVENIA.GUI.Forms
 						SetComponentValueV2 scvframe = frame as SetComponentValueV2;
 						expected.RemoveAll(c => (LogId)c.Id == scvframe.FieldSourceId);
 						if (expected.Count == 0)
-							return FrameEvaluatorResult.RequestFinished;
+							return FrameEvaluatorResult.OK;
 					}
-					return FrameEvaluatorResult.NoStatement;
+					return FrameEvaluatorResult.Ignore;
 				},
 				300000
 			)
@@ -299,7 +298,8 @@ namespace TELVENIA.GUI.Forms
 				// Runs the body exactly maxMeasurementsPerChannel times, with i going from 1 to 5
 				// inside it. oldProgress is taken once per channel, so every step on this channel
 				// counts from the same base.
-				for(int i=0, oldProgress = pr.CurrentProgress; i++ < maxMeasurementsPerChannel;)
+				int oldProgress = pr.CurrentProgress;
+				for(int i=0; i++ < maxMeasurementsPerChannel;)
 				{
 					Commands.NoiseLevel ownNoise;
 					try
@@ -360,16 +360,16 @@ namespace TELVENIA.GUI.Forms
 				startExistingToolStripMenuItem.Visible = _availability.IsControlAvailable(startExistingToolStripMenuItem);
 				startRepeatersBuildComponentsToolStripMenuItem.Visible = _availability.IsControlAvailable(startRepeatersBuildComponentsToolStripMenuItem);
 			}
-			// Stop monitoring is allowed when logging is on or no start is in progress, and only
-			// while nothing else is active.
-			stopMonitoringToolStripMenuItem.Enabled = ((_stateManager.State&StateManager.ManagerState.LoggingOn) > 0
-				|| (_stateManager.State&StateManager.ManagerState.Starting) == 0)
-				&& (_stateManager.State&StateManager.ManagerState.SomethingActive) == 0;
-			// Start monitoring is allowed only when logging is off and nothing is active.
-			startMonitoringToolStripMenuItem.Enabled = (_stateManager.State&StateManager.ManagerState.LoggingOn) == 0
-				&& (_stateManager.State&StateManager.ManagerState.SomethingActive) == 0;
+			// Stop monitoring is allowed when monitoring (running) is on or no starting operation is
+			// in progress, and only while no registration or starting operation is active.
+			stopMonitoringToolStripMenuItem.Enabled = ((_stateManager.State&OperationalStatusValue.Running) > 0
+				|| (_stateManager.State&OperationalStatusValue.StartingOp) == 0)
+				&& (_stateManager.State&(OperationalStatusValue.Registering|OperationalStatusValue.StartingOp)) == 0;
+			// Start monitoring is allowed only when monitoring is off and nothing is active.
+			startMonitoringToolStripMenuItem.Enabled = (_stateManager.State&OperationalStatusValue.Running) == 0
+				&& (_stateManager.State&(OperationalStatusValue.Registering|OperationalStatusValue.StartingOp)) == 0;
 			stopRadioTrafficToolStripMenuItem.Enabled =
-				(_stateManager.State&StateManager.ManagerState.SomethingActive) == 0;
+				(_stateManager.State&(OperationalStatusValue.Registering|OperationalStatusValue.StartingOp)) == 0;
 		}
 
 		#endregion
@@ -425,7 +425,7 @@ namespace TELVENIA.GUI.Forms
 			CommandWaitForm wf = new CommandWaitForm(_commManager,
 				Commands.SensorCall.QueryParticipantValues(
 					LogId.Broadcast,
-					Commands.SensorCall.ParticipantValueQueryWhich.VersionSignalAndNoise
+					Commands.SensorCall.ParticipantValueQueryWhich.All
 				),
 				delegate(CommunicationManager cm, Frame frame)
 				{
@@ -441,10 +441,10 @@ namespace TELVENIA.GUI.Forms
 							// they do not end the wait.
 							expected.RemoveAll(c => (LogId)c.Id == scvframe.FieldSourceId);
 							if (expected.Count == 0)
-								return FrameEvaluatorResult.RequestFinished;
+								return FrameEvaluatorResult.OK;
 						}
 					}
-					return FrameEvaluatorResult.NoStatement;
+					return FrameEvaluatorResult.Ignore;
 				},
 				300000
 			)
@@ -511,10 +511,10 @@ namespace TELVENIA.GUI.Forms
 				string name = Strings.SounderLineUnknown;
 				switch (soundLine[i].Line)
 				{
-					case LineStatus.LineEnum.S1:
+					case LineStatus.LineEnum.SounderLine1:
 						name = Strings.SounderLine1;
 						break;
-					case LineStatus.LineEnum.S2:
+					case LineStatus.LineEnum.SounderLine2:
 						name = Strings.SounderLine2;
 						break;
 				}
@@ -546,7 +546,7 @@ namespace TELVENIA.GUI.Forms
 			// The flag is set only after the user agrees to switch to ready mode. rmf_FormClosed
 			// reads it to offer switching back.
 			this.mAnalyzerSwitchedToReady = false;
-			if ((_stateManager.State&StateManager.ManagerState.LoggingOn) > 0)
+			if ((_stateManager.State&OperationalStatusValue.Running) > 0)
 			{
 				// Math.Ceiling(19.6875) gives 20 minutes, which is passed on as 1200 seconds.
 				UInt32 waitTimeMinutes = (UInt32)Math.Ceiling(19.6875);
@@ -566,6 +566,8 @@ namespace TELVENIA.GUI.Forms
 				foreach (var c in components)
 				{
 					RepeaterMeasureForm rmf = new RepeaterMeasureForm((TELVENIA.Device.Components.Repeater)c, _device);
+					this.mAnalyzerOpenedCount++;
+					rmf.FormClosed += rmf_FormClosed;
 					rmf.ShowDialog(this);
 				}
 			}
@@ -620,7 +622,7 @@ namespace TELVENIA.GUI.Forms
 
 			CommandWaitForm wf = new CommandWaitForm(_commManager,
 				Commands.SensorCall.QueryParticipantValues(
-					LogId.Broadcast, Commands.SensorCall.ParticipantValueQueryWhich.SmokeTemperatureAndPollution
+					LogId.Broadcast, Commands.SensorCall.ParticipantValueQueryWhich.SRDSensorData
 				),
 				delegate(CommunicationManager cm, Frame frame)
 				{
@@ -637,10 +639,10 @@ namespace TELVENIA.GUI.Forms
 							results[(LogId)cvs.Component.Id] = cvs;
 							expected.RemoveAll(c => (LogId)c.Id == scvframe.FieldSourceId);
 							if (expected.Count == 0)
-								return FrameEvaluatorResult.RequestFinished;
+								return FrameEvaluatorResult.OK;
 						}
 					}
-					return FrameEvaluatorResult.NoStatement;
+					return FrameEvaluatorResult.Ignore;
 				},
 				180000
 			)
@@ -676,8 +678,8 @@ namespace TELVENIA.GUI.Forms
 				var cvs = results[k];
 				list.Add(string.Format(Strings.ComponentStatusTitleFormat, cvs.Component.FullName));
 				QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components t = cvs.Component.TypeCode;
-				// TLN components get both the smoke/pollution lines and the temperature line.
-				if (t == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SE || t == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.TLN)
+				// SRD_OT components get both the smoke/pollution lines and the temperature line.
+				if (t == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_O || t == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_OT)
 				{
 					// Values below 10 are shown as 0 and values above 100 as 100. For example, 7
 					// gives 0, 130 gives 100 and 55 stays 55.
@@ -690,7 +692,7 @@ namespace TELVENIA.GUI.Forms
 					if (v > 100) v = 100;
 					list.Add(string.Format(Strings.StatusPollution, v));
 				}
-				if (t == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.T || t == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.TLN)
+				if (t == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_T || t == QuaraTro.SystemDefs.TELVENIA.TypeCodes.Components.SRD_OT)
 				{
 					list.Add(string.Format(Strings.StatusTemperature, cvs.Temperature));
 				}

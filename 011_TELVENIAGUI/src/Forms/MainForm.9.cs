@@ -7,11 +7,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 
-using Equin.ApplicationFramework;
 using QuaraTro.Controls;
 
 using TELVENIA.GUI;
-using TELVENIA.GUI.Forms.VisualComponentViews;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Connection.Commands;
 using TELVENIA.Device.Types;
@@ -19,21 +17,10 @@ using QuaraTro.Product;
 using QuaraTro.Connection;
 using TELVENIA.Data;
 using System.Collections.Generic;
-using TELVENIA.GUI.Forms.ComponentConfigViews;
 using System.Threading;
-using QuaraTro.Connection.Winsock;
 using QuaraTro.Activation;
-using TELVENIA.Data.ProductionData;
 using System.Xml.Linq;
-using QuaraTro.Product.Updates;
-using TELVENIA.Device.Connection.Commands.DevicePinRetrieval;
-using WCS;
-using WCS.API;
-using QuaraTro.Controls.Device.DiagnosticUpload;
-using QuaraTro.Product.Updates.Categories;
-using TELVENIA.GUI.Forms.GeoTracking;
 using QuaraTro.Utilities.Shared;
-using QuaraTro.Connection.Firewall;
 using WcsShare;
 using QuaraTro.Login;
 
@@ -53,37 +40,37 @@ namespace TELVENIA.GUI.Forms
 				device.ClearValues(TELVENIA.Device.Component.ClearValueFlags.ClearSoftwareVersion);
 
 			var results = new Dictionary<TELVENIA.Device.Types.LogId, ComponentValueCollector.ComponentValueSet>();
+			var collector = new ComponentValueCollector(_device);
 
 			var evaluator = new TELVENIA.Device.Connection.FrameEvaluatorDelegate((cm, frame) =>
 				{
-					var participantValue = frame as TELVENIA.Device.Connection.Commands.ParticipantValue;
-					if (participantValue == null
-						|| participantValue.ValueType != TELVENIA.Device.Connection.Commands.ParticipantValue.ValueTypes.PV
-						|| participantValue.ValueId != TELVENIA.Device.Types.ComponentValue.ValueIds.SoftwareVersion)
-						return TELVENIA.Device.Connection.FrameEvaluatorResult.Skip;
+					var valueFrame = frame as SetComponentValueV2;
+					if (valueFrame == null
+						|| valueFrame.FieldComponentValueType != SetComponentValueV2.ComponentValueType.VersionAndFeatures)
+						return TELVENIA.Device.Connection.FrameEvaluatorResult.Ignore;
 
 					// Remove both checks and marks the sender. A frame from a component that is
 					// excluded, unknown or already answered is skipped.
-					if (!expected.Remove(Device.Components.Ordinary.GetById((int) participantValue.FieldLogId)))
-						return TELVENIA.Device.Connection.FrameEvaluatorResult.Skip;
+					if (!expected.Remove(Device.Components[valueFrame.FieldSourceId]))
+						return TELVENIA.Device.Connection.FrameEvaluatorResult.Ignore;
 
-					if (results.ContainsKey(participantValue.FieldLogId))
-						return TELVENIA.Device.Connection.FrameEvaluatorResult.Skip; /* already received */
+					if (results.ContainsKey(valueFrame.FieldSourceId))
+						return TELVENIA.Device.Connection.FrameEvaluatorResult.Ignore; /* already received */
 
-					var result = ComponentValueCollector.Collect(cm, participantValue);
+					var result = collector.ProcessFrame(valueFrame);
 					results[result.Component.Id] = result;
 
 					// Only the frame that empties the pending list ends the wait and goes into the
 					// result. Every earlier version frame is stored in results but reported as
-					// Skip.
-					return (expected.Count > 0 ? TELVENIA.Device.Connection.FrameEvaluatorResult.Skip : TELVENIA.Device.Connection.FrameEvaluatorResult.ExpectedFrameFinished_IncludedInResult); //wenn alle Versionsnummern erhalten wurden kann abgebrochen werden
+					// Ignore.
+					return (expected.Count > 0 ? TELVENIA.Device.Connection.FrameEvaluatorResult.Ignore : TELVENIA.Device.Connection.FrameEvaluatorResult.OK); //wenn alle Versionsnummern erhalten wurden kann abgebrochen werden
 				});
 
 			// The broadcast query is resent after 12 s without completion, within an overall 180 s
 			// limit. Failure is not shown as an error here, because the missing components are
 			// listed below instead.
 			var waitForm = new CommandWaitForm(_commManager,
-				TELVENIA.Device.Connection.Commands.SensorCall.QueryParticipantValues(TELVENIA.Device.Types.LogId.Broadcast, TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.PV_All, true, true),
+				TELVENIA.Device.Connection.Commands.SensorCall.QueryParticipantValues(TELVENIA.Device.Types.LogId.Broadcast, TELVENIA.Device.Connection.Commands.SensorCall.ParticipantValueQueryWhich.FirmwareVersion, true, true),
 				evaluator, 180000)
 			{
 				ShowErrorOnFailure = false,
@@ -103,9 +90,9 @@ namespace TELVENIA.GUI.Forms
 			}
 
 			var ids = new List<TELVENIA.Device.Types.LogId>(results.Keys);
-			// Sorts by FieldOrder, so the listing follows component order rather than arrival
-			// order.
-			ids.Sort((a, b) => Device.Components.Ordinary.GetById((int)a).FieldOrder - Device.Components.Ordinary.GetById((int)b).FieldOrder);
+			// Sorts by the position in the component list, so the listing follows component order
+			// rather than arrival order.
+			ids.Sort((a, b) => Device.Components.IndexOf(Device.Components[a]) - Device.Components.IndexOf(Device.Components[b]));
 
 			foreach (var id in ids)
 			{
@@ -171,7 +158,7 @@ namespace TELVENIA.GUI.Forms
 				{
 					// Components are tested one at a time, each with its own blocking 25 s wait. A
 					// success message appears only when the ack arrives.
-					var wf = new CommandWaitForm(_commManager, TELVENIA.Device.Connection.Commands.SensorCall.CommunicationCheck(dev.Id, TELVENIA.Device.Types.Zone.AllAll, TELVENIA.Device.Types.AGroups.AllAll, false, true), (cm, frame) => CommandWaitForm.SensorCallAckFrameEvaluator(frame, dev.Id), 25000)
+					var wf = new CommandWaitForm(_commManager, TELVENIA.Device.Connection.Commands.SensorCall.CommunicationCheck(dev.Id, TELVENIA.Device.Types.Zone.AllAll, TELVENIA.Device.Types.AGroups.All, false, true, 0), (cm, frame) => CommandWaitForm.SensorCallAckFrameEvaluator(frame, dev.Id), 25000)
 					{
 						What = String.Format(TELVENIA.GUI.Strings.MainFormWaitForCallFormat, dev.FullName)
 					};
@@ -241,8 +228,8 @@ namespace TELVENIA.GUI.Forms
 					if (frame is SetComponentValueV2)
 					{
 						var valueFrame = (SetComponentValueV2)frame;
-						if (valueFrame.FieldComponentValueType == SetComponentValueV2.ComponentValueType.ZeroMeasur)
-							return TELVENIA.Device.Connection.FrameEvaluatorResult.ExpectedFrameFinished_IncludedInResult;
+						if (valueFrame.FieldComponentValueType == SetComponentValueV2.ComponentValueType.BatteryValues)
+							return TELVENIA.Device.Connection.FrameEvaluatorResult.OK;
 					}
 					else if (!hasStatusRemoveStartup && frame is SetComponentStatus)
 					{
@@ -251,7 +238,7 @@ namespace TELVENIA.GUI.Forms
 							hasStatusRemoveStartup = true;
 					}
 
-					return FrameEvaluatorResult.Skip;
+					return FrameEvaluatorResult.Ignore;
 				}, 120000)
 			{
 				ShowErrorOnFailure = false,
@@ -263,7 +250,7 @@ namespace TELVENIA.GUI.Forms
 			waitform.Start(this);
 
 			// A status frame removing Startup is enough to suppress the timeout error, though it
-			// does not end the wait. Only a ZeroMeasur value frame counts as success.
+			// does not end the wait. Only a battery value frame counts as success.
 			if (!waitform.Success && !hasStatusRemoveStartup)
 				ShowMessageBox(String.Format(TELVENIA.GUI.Strings.CommandWaitFormTimeoutFormat, waitform.What), TELVENIA.GUI.Strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
@@ -275,8 +262,8 @@ namespace TELVENIA.GUI.Forms
 			new FunctionWaitForm(16500, "Sounder BC Acoustic", delegate
 			{
 				var frame = TELVENIA.Device.Connection.Commands.SensorCall.CommunicationCheck(TELVENIA.Device.Types.LogId.Broadcast,
-					TELVENIA.Device.Types.Zone.AllGrp1,
-					TELVENIA.Device.Types.AGroups.CentralControlledOnly, true, false);
+					TELVENIA.Device.Types.Zone.AllAll,
+					TELVENIA.Device.Types.AGroups.CentralControlledOnly, true, false, 0);
 				_commManager.Send(frame);
 				Thread.Sleep(15000);
 				_commManager.Send(frame);
@@ -310,8 +297,8 @@ namespace TELVENIA.GUI.Forms
 							if (statusFrame != null
 								&& statusFrame.FieldLogId == dev.Id
 								&& statusFrame.FieldStatusAdd.Has(ComponentStatus.ComponentStatusFlags.Startup))
-								return TELVENIA.Device.Connection.FrameEvaluatorResult.ExpectedFrameFinished_IncludedInResult;
-							return FrameEvaluatorResult.Skip;
+								return TELVENIA.Device.Connection.FrameEvaluatorResult.OK;
+							return FrameEvaluatorResult.Ignore;
 						}, 90000)
 					{
 						What = String.Format(TELVENIA.GUI.Strings.MainFormWaitForComponentRestartFormat, dev.FullName)
@@ -368,7 +355,7 @@ namespace TELVENIA.GUI.Forms
 						IOMCallAck scanAck = null;
 						try
 						{
-							scanAck = _commManager.SendAndReceive<IOMCallAck>(scanRequest, timeout: 7000, retryHandler: haltOnReceiveError_rh);
+							scanAck = _commManager.SendAndReceive<IOMCallAck>(scanRequest, 7000, haltOnReceiveError_rh);
 						}
 						catch (Exception ex)
 						{
@@ -394,7 +381,7 @@ namespace TELVENIA.GUI.Forms
 						{
 							// The request is resent on a receive error only when the ack reports a
 							// true status. Otherwise the response is awaited once, with no resend.
-							scanResponse = _commManager.Receive<IOMScanResponse>(timeout: 15000, retryHandler: ((scanAck.FieldStatus) ? haltOnReceiveError_rh : resendRequestOnReceiveError_rh));
+							scanResponse = _commManager.Receive<IOMScanResponse>(15000, ((scanAck.FieldStatus) ? haltOnReceiveError_rh : resendRequestOnReceiveError_rh));
 						}
 						catch (Exception ex)
 						{
@@ -416,19 +403,19 @@ namespace TELVENIA.GUI.Forms
 						scanResultMessageList.Add(Strings.IOMScanResultIntro);						
 						foreach (var moduleInfo in scanResponse.FieldModuleInfo)
 						{
-							var logicalAddressSwitch1 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.none;
-							var logicalAddressSwitch2 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.none;
-							// Address 1 maps the switches to AlarmInput1/PreAlarmInput2, address 2
-							// to Input1/Input2. Any other address reports none for both.
+							var logicalAddressSwitch1 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.None;
+							var logicalAddressSwitch2 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.None;
+							// Address 1 maps the switches to the zone 1/2 alarms, address 2
+							// to the zone 3/4 alarms. Any other address reports none for both.
 							switch (moduleInfo.FieldModuleAddress)
 							{
 								case 1:
-									logicalAddressSwitch1 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.AlarmInput1;
-									logicalAddressSwitch2 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.PreAlarmInput2;
+									logicalAddressSwitch1 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.Zone1Alarm;
+									logicalAddressSwitch2 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.Zone2Alarm;
 									break;
 								case 2:
-									logicalAddressSwitch1 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.Input1;
-									logicalAddressSwitch2 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.Input2;
+									logicalAddressSwitch1 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.Zone3Alarm;
+									logicalAddressSwitch2 = TELVENIA.Device.Types.IOMData.ConfigDataEvent.Zone4Alarm;
 									break;
 							}
 							scanResultMessageList.Add(String.Format(Strings.IOMScanResultFormat, moduleInfo.FieldModuleAddress, 
@@ -489,7 +476,7 @@ namespace TELVENIA.GUI.Forms
 
 			// Replacement requires ready mode. Answering anything but Yes aborts before any
 			// component is touched.
-			if ((Device.State & DeviceState.Bereit) == 0)
+			if ((Device.State & TELVENIA.Device.Connection.Commands.OperationalStatusValue.Ready) == 0)
 			{
 				var mb = ShowMessageBox(Strings.ComponentReplacement_SwitchModeReady, QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 				if (mb != DialogResult.Yes)
@@ -577,8 +564,8 @@ namespace TELVENIA.GUI.Forms
 				return;
 			}
 
-			// In alarm state, the user must first agree to a switch to ready mode.
-			if ((_stateManager.State & TELVENIA.Device.Connection.Commands.OperationalStatusValue.Alarm) != 0)
+			// In running mode, the user must first agree to a switch to ready mode.
+			if ((_stateManager.State & TELVENIA.Device.Connection.Commands.OperationalStatusValue.Running) != 0)
 			{
 				// Worked number: ceil(84 × 240 / 1024) = ceil(19.6875) = 20, and 20 × 60 = 1200.
 				// The message shows this 1200 next to a fixed 300.
@@ -612,7 +599,7 @@ namespace TELVENIA.GUI.Forms
 			}
 
 			// Prevent any State changes from Central Station
-			_stateManager.State = TELVENIA.Device.Connection.Commands.OperationalStatusValue.Unlock;
+			_stateManager.State = TELVENIA.Device.Connection.Commands.OperationalStatusValue.Blocking;
 
 			// Disconnect - otherwise there will be an error with the State.
 			_stateManager.Disconnect();
