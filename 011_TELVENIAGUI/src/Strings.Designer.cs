@@ -94,6 +94,12 @@ namespace TELVENIA.GUI {
             }
         }
         
+        internal static string AlarmGroups {
+            get {
+                return ResourceManager.GetString("AlarmGroups", resourceCulture);
+            }
+        }
+        
         internal static string AlarmGroupsCentral {
             get {
                 return ResourceManager.GetString("AlarmGroupsCentral", resourceCulture);
@@ -400,6 +406,12 @@ namespace TELVENIA.GUI {
             }
         }
         
+        internal static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
+            }
+        }
+        
         internal static string CanceledWaitForOperationFinished {
             get {
                 return ResourceManager.GetString("CanceledWaitForOperationFinished", resourceCulture);
@@ -421,6 +433,12 @@ namespace TELVENIA.GUI {
         internal static string ChannelItemFormat {
             get {
                 return ResourceManager.GetString("ChannelItemFormat", resourceCulture);
+            }
+        }
+        
+        internal static string Close {
+            get {
+                return ResourceManager.GetString("Close", resourceCulture);
             }
         }
         
@@ -1222,6 +1240,12 @@ namespace TELVENIA.GUI {
             }
         }
         
+        internal static string EventLog {
+            get {
+                return ResourceManager.GetString("EventLog", resourceCulture);
+            }
+        }
+        
         internal static string EventLogConfirmReset {
             get {
                 return ResourceManager.GetString("EventLogConfirmReset", resourceCulture);
@@ -1612,6 +1636,12 @@ namespace TELVENIA.GUI {
             }
         }
         
+        internal static string MaintenanceIntervalReset {
+            get {
+                return ResourceManager.GetString("MaintenanceIntervalReset", resourceCulture);
+            }
+        }
+        
         internal static string MaintenanceIntervalResetFailed {
             get {
                 return ResourceManager.GetString("MaintenanceIntervalResetFailed", resourceCulture);
@@ -1699,6 +1729,12 @@ namespace TELVENIA.GUI {
         internal static string Off {
             get {
                 return ResourceManager.GetString("Off", resourceCulture);
+            }
+        }
+        
+        internal static string OK {
+            get {
+                return ResourceManager.GetString("OK", resourceCulture);
             }
         }
         
@@ -2116,6 +2152,12 @@ namespace TELVENIA.GUI {
             }
         }
         
+        internal static string RegisterParticipant {
+            get {
+                return ResourceManager.GetString("RegisterParticipant", resourceCulture);
+            }
+        }
+        
         internal static string RelayConfigurationCaptionFormat {
             get {
                 return ResourceManager.GetString("RelayConfigurationCaptionFormat", resourceCulture);
@@ -2413,6 +2455,12 @@ namespace TELVENIA.GUI {
         internal static string SRDTypeConfigFormSkipped {
             get {
                 return ResourceManager.GetString("SRDTypeConfigFormSkipped", resourceCulture);
+            }
+        }
+        
+        internal static string Start {
+            get {
+                return ResourceManager.GetString("Start", resourceCulture);
             }
         }
         
