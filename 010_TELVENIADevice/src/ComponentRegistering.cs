@@ -194,21 +194,24 @@ namespace TELVENIA.Device
                 Priority = (ushort)0,
             };
 
-            LogId id;
-            if (overwrite)
-                id = (LogId)existing.Id;
-            else if (ForceLogicalID)
-                id = NewLogicalID;
-            else
+            // A new component, with the parent the request came through (the central otherwise).
+            Component component = existing;
+            if (!overwrite)
             {
-                id = FreeId(Component.Create(mDevice, data, 0, null, null, null, mDevice.NullParent) is Repeater);
-                if (id == null)
-                {
-                    RaiseError(Strings.ErrorMaximumParticipantsReached);
-                    return false;
-                }
+                IParent parent = mDevice.CentralParent;
+                if (request.HasParent && mDevice.Components[request.FieldParentId] is IParent)
+                    parent = (IParent)mDevice.Components[request.FieldParentId];
+                component = Component.Create(mDevice, data, 0, null, null, null, parent);
             }
 
+            LogId id = overwrite ? (LogId)existing.Id : ForceLogicalID ? NewLogicalID : FreeId(component is Repeater);
+            if (id == null)
+            {
+                RaiseError(Strings.ErrorMaximumParticipantsReached);
+                return false;
+            }
+
+            SetState(overwrite ? ComponentRegisterState.SentAcceptedOverwrite : ComponentRegisterState.SentAcceptedNew);
             Register answer;
             try
             {
@@ -222,7 +225,6 @@ namespace TELVENIA.Device
                 RaiseError(Strings.ErrorTimeoutRegisterAccepted);
                 return false;
             }
-            SetState(overwrite ? ComponentRegisterState.SentAcceptedOverwrite : ComponentRegisterState.SentAcceptedNew);
             if (answer.FieldPhysicalId != physicalId || answer.FieldId != id)
             {
                 SetState(ComponentRegisterState.ReceivedAckFailed);
@@ -231,17 +233,22 @@ namespace TELVENIA.Device
             }
             SetState(ComponentRegisterState.ReceivedAckOk);
 
-            Component component = existing;
             if (!overwrite)
             {
-                IParent parent = mDevice.CentralParent;
-                if (request.HasParent && mDevice.Components[request.FieldParentId] is IParent)
-                    parent = (IParent)mDevice.Components[request.FieldParentId];
-                component = Component.Create(mDevice, data, (uint)(byte)id, null, null, null, parent);
+                component.Id = (byte)id;
                 // A forced id that is taken is the caller's to settle (e.g. a replacement keeps the
                 // old component and takes over the new serial number).
-                if (!mDevice.Components.Contains(id))
-                    mInvokeHandler.Invoke(new Action(() => mDevice.Components.Add(component)));
+                try
+                {
+                    if (!mDevice.Components.Contains(id))
+                        mInvokeHandler.Invoke(new Action(() => mDevice.Components.Add(component)));
+                }
+                catch (InvalidOperationException ex)
+                {
+                    // The project is full (ComponentList refuses more components or repeaters).
+                    RaiseError(ex.Message);
+                    return false;
+                }
             }
             else
             {
