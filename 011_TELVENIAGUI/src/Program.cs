@@ -259,7 +259,7 @@ namespace TELVENIA.GUI {
             string text = string.Format("{0}\n\nType: {1}\nMessage: {2}", e.StackTrace, e.GetType(), e.Message);
             try {
                 // FileMode.Create overwrites the file, so only the latest crash is kept.
-                string serializeFile = Application.UserAppDataPath + "\\assw54.exb";
+                string serializeFile = Path.Combine(Application.UserAppDataPath, "assw54.exb");
                 using (FileStream fs = new FileStream(serializeFile, FileMode.Create, FileAccess.Write)) {
                     BinaryFormatter bf = new BinaryFormatter();
                     bf.Serialize(fs, e);

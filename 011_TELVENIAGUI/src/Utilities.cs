@@ -216,7 +216,7 @@ namespace TELVENIA.GUI
             UInt64 serial = device.Parameters.GetParameter<SerialNumber>().CastedValue;
 
             // Folder path + file name
-            string rarsFilePath = Application.UserAppDataPath + "\\" + string.Format("SN{0}.{1}", serial, Global.Get().FileExtension);
+            string rarsFilePath = Path.Combine(Application.UserAppDataPath, string.Format("SN{0}.{1}", serial, Global.Get().FileExtension));
 
             return rarsFilePath;
         }

@@ -397,6 +397,7 @@ namespace TELVENIA.GUI.Forms
 			var af = new ActivationForm(currentInfo, Program.ActivationVersionCurrent);
 			af.ActivationDone += new ActivationForm.ActivationDoneHandler(af_ActivationDone);
 			af.ShowDialog(this);
+			af.Dispose();
 		}
 
 		void af_ActivationDone(ActivationForm sender, Information info, ActivationForm.ActivationDoneEventArgs args)
