@@ -49,8 +49,8 @@ namespace TELVENIA.GUI
 			// OpenFileDialog erstellen
 			OpenFileDialog openFileDialog = new OpenFileDialog()
 			{
-				Filter = String.Format(Strings.OpenFilter, Global.Get().FullName, Global.Get().FileExtension),
-				Title = Strings.OpenTitle
+				Filter = String.Format(TELVENIA.Data.Strings.OpenFilter, Global.Get().FullName, Global.Get().FileExtension),
+				Title = TELVENIA.Data.Strings.OpenTitle
 			};
 			// OpenFileDialog öffnen
 			DialogResult openFileDialogResult = openFileDialog.ShowDialog(Owner);

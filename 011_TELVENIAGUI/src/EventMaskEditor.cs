@@ -25,9 +25,9 @@ namespace TELVENIA.GUI
             if (!isSignalFilter && !isFlags)
                 throw new InvalidCastException();
 
-            Device.Types.ComponentStatus.ComponentStatusFlags data = Device.Types.ComponentStatus.ComponentStatusFlags.Zero;
-            Device.Types.ComponentStatus.ComponentStatusFlags forcedFlags = Device.Types.ComponentStatus.ComponentStatusFlags.Zero;
-            Device.Types.ComponentStatus.ComponentStatusFlags forbiddenFlags = Device.Types.ComponentStatus.ComponentStatusFlags.Zero;
+            Device.Types.ComponentStatus.ComponentStatusFlags data = Device.Types.ComponentStatus.ComponentStatusFlags.None;
+            Device.Types.ComponentStatus.ComponentStatusFlags forcedFlags = Device.Types.ComponentStatus.ComponentStatusFlags.None;
+            Device.Types.ComponentStatus.ComponentStatusFlags forbiddenFlags = Device.Types.ComponentStatus.ComponentStatusFlags.None;
 
             // Only a signal filter carries forced and forbidden flags. Raw flags leave both at
             // zero, so no item is locked.
@@ -56,13 +56,12 @@ namespace TELVENIA.GUI
                 Dictionary<string, Device.Types.ComponentStatus.ComponentStatusFlags[]> flagGroups = new Dictionary<string, Device.Types.ComponentStatus.ComponentStatusFlags[]>();
                 // A combined mask forms one check item, so checking it sets all its flags
                 // together.
-                flagGroups[Strings.ComponentStatusGroupAlarms] = new Device.Types.ComponentStatus.ComponentStatusFlags[] { Device.Types.ComponentStatus.ComponentStatusFlags.Alarm | Device.Types.ComponentStatus.ComponentStatusFlags.Silence | Device.Types.ComponentStatus.ComponentStatusFlags.ResidualAlarm | Device.Types.ComponentStatus.ComponentStatusFlags.FireSignal };
-                flagGroups[Strings.ComponentStatusGroupBatteryFaults] = new Device.Types.ComponentStatus.ComponentStatusFlags[] {Device.Types.ComponentStatus.ComponentStatusFlags.BatteryLow
-                    , Device.Types.ComponentStatus.ComponentStatusFlags.BatteryEmpty, Device.Types.ComponentStatus.ComponentStatusFlags.Reserved14|Device.Types.ComponentStatus.ComponentStatusFlags.Reserved13|Device.Types.ComponentStatus.ComponentStatusFlags.Reserved12, Device.Types.ComponentStatus.ComponentStatusFlags.Reserved32 | Device.Types.ComponentStatus.ComponentStatusFlags.Reserved23 | Device.Types.ComponentStatus.ComponentStatusFlags.Reserved19 };
-                flagGroups[Strings.ComponentStatusGroupSmokeDetectorFaults] = new Device.Types.ComponentStatus.ComponentStatusFlags[] { Device.Types.ComponentStatus.ComponentStatusFlags.Fault | Device.Types.ComponentStatus.ComponentStatusFlags.ContaminationFault | Device.Types.ComponentStatus.ComponentStatusFlags.CleanAirAlarm
-                    |Device.Types.ComponentStatus.ComponentStatusFlags.OutOfRange};
-                flagGroups[Strings.ComponentStatusGroupOthers] = new Device.Types.ComponentStatus.ComponentStatusFlags[] { Device.Types.ComponentStatus.ComponentStatusFlags.ComponentLost | Device.Types.ComponentStatus.ComponentStatusFlags.LearnStep5
-                    , Device.Types.ComponentStatus.ComponentStatusFlags.Tampered, Device.Types.ComponentStatus.ComponentStatusFlags.ConfigModified, Device.Types.ComponentStatus.ComponentStatusFlags.ComponentMissing};
+                flagGroups[Strings.ComponentStatusGroupAlarms] = new Device.Types.ComponentStatus.ComponentStatusFlags[] { Device.Types.ComponentStatus.ComponentStatusFlags.AllAlarms };
+                flagGroups[Strings.ComponentStatusGroupBatteryFaults] = new Device.Types.ComponentStatus.ComponentStatusFlags[] {Device.Types.ComponentStatus.ComponentStatusFlags.FaultBatteryLowAny
+                    , Device.Types.ComponentStatus.ComponentStatusFlags.WarningBatteryBS, Device.Types.ComponentStatus.ComponentStatusFlags.FaultMissingBatteryAny, Device.Types.ComponentStatus.ComponentStatusFlags.FaultEnergySourceAny };
+                flagGroups[Strings.ComponentStatusGroupSmokeDetectorFaults] = new Device.Types.ComponentStatus.ComponentStatusFlags[] { Device.Types.ComponentStatus.ComponentStatusFlags.AllSmokeDetectorFaults};
+                flagGroups[Strings.ComponentStatusGroupOthers] = new Device.Types.ComponentStatus.ComponentStatusFlags[] { Device.Types.ComponentStatus.ComponentStatusFlags.FaultRadioConnectionAny
+                    , Device.Types.ComponentStatus.ComponentStatusFlags.FaultSabotage, Device.Types.ComponentStatus.ComponentStatusFlags.FaultIOM, Device.Types.ComponentStatus.ComponentStatusFlags.Shutdown};
 
                 List<QuaraTro.Controls.AdvancedCheckListEditorItem> items = new List<QuaraTro.Controls.AdvancedCheckListEditorItem>();
                 foreach (var flagGroup in flagGroups)
@@ -113,7 +112,7 @@ namespace TELVENIA.GUI
                 {
                     // The result is rebuilt only from checked items, so flags outside the listed
                     // groups are dropped.
-                    data = Device.Types.ComponentStatus.ComponentStatusFlags.Zero;
+                    data = Device.Types.ComponentStatus.ComponentStatusFlags.None;
                     var checkedItems = cl.GetCheckedItems();
                     foreach (var i in checkedItems)
                     {

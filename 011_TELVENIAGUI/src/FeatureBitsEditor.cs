@@ -46,7 +46,7 @@ namespace TELVENIA.GUI
                 Dictionary<string, ComponentData.FeatureBits[]> groups;
                 groups = new Dictionary<string, ComponentData.FeatureBits[]>() 
 				{
-					{Strings.FeatureBitsGroupAll, new ComponentData.FeatureBits[] { ComponentData.FeatureBits.SoftwareUpgradeable }},
+					{Strings.FeatureBitsGroupAll, new ComponentData.FeatureBits[] { ComponentData.FeatureBits.AlarmBackupBuzzer, ComponentData.FeatureBits.AlarmBackupLed, ComponentData.FeatureBits.AlarmBlink, ComponentData.FeatureBits.HbToFSC1, ComponentData.FeatureBits.LocalAlarmBuzzer, ComponentData.FeatureBits.HfPowerSave, ComponentData.FeatureBits.HfPower10dBm, ComponentData.FeatureBits.HfFilter }},
 				};
 
                 foreach (var kvp in groups)

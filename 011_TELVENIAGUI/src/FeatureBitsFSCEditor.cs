@@ -11,7 +11,7 @@ namespace TELVENIA.GUI {
     using System.Windows.Forms.Design;
 
     using TELVENIA.Device.Types;
-    using TELVENIA.Device.Types.ComponentData;
+    using static TELVENIA.Device.Types.ComponentData;
 
     #endregion
 
@@ -46,8 +46,8 @@ namespace TELVENIA.GUI {
                     new {
                         Name = Strings.FeatureBitsFSCGroupAll,
                         Flags = new[] {
-                            FeatureBitsFSC.CallRelay, FeatureBitsFSC.Sounder, FeatureBitsFSC.RemoteAlarm, FeatureBitsFSC.RemoteFault,
-                            FeatureBitsFSC.Mirror, FeatureBitsFSC.Repeater,
+                            FeatureBitsFSC.HbCheckReadyMode, FeatureBitsFSC.MaintenanceOverFSC1, FeatureBitsFSC.BS_Standard, FeatureBitsFSC.HbToFSC1,
+                            FeatureBitsFSC.Shutdown, FeatureBitsFSC.HfPowerSave, FeatureBitsFSC.HfPower10dBm, FeatureBitsFSC.HfFilter,
                         }
                     }
                 };
@@ -79,8 +79,8 @@ namespace TELVENIA.GUI {
                 }
 
                 // Since parts of the value can only be changed via other means,
-                // preserve IsRepeater from value and merge with edited part
-                value = (((FeatureBitsFSC) value) & (FeatureBitsFSC.IsRepeater)) | bits;
+                // preserve the bits above the byte from value and merge with edited part
+                value = (((FeatureBitsFSC) value) & (FeatureBitsFSC.PsuIsNormallyClosed | FeatureBitsFSC.RadioAvailableOutputActive)) | bits;
             }
 
             // When no editor service is available the value is returned unchanged.
@@ -104,7 +104,7 @@ namespace TELVENIA.GUI {
             public int Index { get; set; }
 
             public override string ToString() {
-                return FeatureBitsFSCEditorUtils.GetFeatureBitFSCNames(Flag);
+                return GetFeatureBitFSCNames(Flag);
             }
         }
     }

@@ -8,7 +8,6 @@ using TELVENIA.Device;
 using TELVENIA.Device.Parameter;
 using TELVENIA.Device.Parameter.Signalling;
 using TELVENIA.Device.Parameter.System;
-using TELVENIA.Device.Setting;
 using QuaraTro.Controls;
 using QuaraTro.Properties;
 
@@ -50,12 +49,12 @@ namespace TELVENIA.GUI
                 // they had in the incoming value.
                 OtherFlags.ValueFlags[] flags1 =
                 {
-                    OtherFlags.ValueFlags.Use_User_Defined_Frequency,
-                    OtherFlags.ValueFlags.Use_Max_Tx,
-                    OtherFlags.ValueFlags.Use_Max_Rx,
-                    OtherFlags.ValueFlags.Auto_Init_Timeout,
-                    OtherFlags.ValueFlags.Use_Customised_RssiPP_Battery_Indicator,
-                    OtherFlags.ValueFlags.Use_CTX_Start_On_Beep_Off_Phone
+                    OtherFlags.ValueFlags.ParticipantDisabled,
+                    OtherFlags.ValueFlags.ServiceLEDBlink,
+                    OtherFlags.ValueFlags.FBFEnable,
+                    OtherFlags.ValueFlags.DisplayShortTexts,
+                    OtherFlags.ValueFlags.DisplayOnDuringAlarm,
+                    OtherFlags.ValueFlags.OptimizedTimingPeriod
                 };
 
                 foreach (var flgs in flags1)
@@ -129,15 +128,17 @@ namespace TELVENIA.GUI
                  // untouched.
                  ParticipantAlarmIndication.ValueFlags[] flags1 =
                  {
-                     ParticipantAlarmIndication.ValueFlags.ALARM_LOW_BATT,
-                     ParticipantAlarmIndication.ValueFlags.ALARM_OUT_OF_RANGE,
-                     ParticipantAlarmIndication.ValueFlags.ALARM_QUEUED,
-                     ParticipantAlarmIndication.ValueFlags.ALARM_ANSWER,
-                     ParticipantAlarmIndication.ValueFlags.ALARM_EMERGENCY,
-                     ParticipantAlarmIndication.ValueFlags.ALARM_MAN_DOWN,
-                     ParticipantAlarmIndication.ValueFlags.ALARM_RFID,
-                     ParticipantAlarmIndication.ValueFlags.ALARM_NEW_CALL,
-                     ParticipantAlarmIndication.ValueFlags.ALARM_ACCESS
+                     ParticipantAlarmIndication.ValueFlags.LED_SRD_O_BUZZER_ON,
+                     ParticipantAlarmIndication.ValueFlags.LED_SRD_O_BUZZER_OFF,
+                     ParticipantAlarmIndication.ValueFlags.LED_SRD_T_BUZZER_ON,
+                     ParticipantAlarmIndication.ValueFlags.LED_SRD_T_BUZZER_OFF,
+                     ParticipantAlarmIndication.ValueFlags.LED_SRD_OT_BUZZER_ON,
+                     ParticipantAlarmIndication.ValueFlags.LED_SRD_OT_BUZZER_OFF,
+                     ParticipantAlarmIndication.ValueFlags.LED_HFM,
+                     ParticipantAlarmIndication.ValueFlags.LED_MCP,
+                     ParticipantAlarmIndication.ValueFlags.Pulse_Sounder,
+                     ParticipantAlarmIndication.ValueFlags.Pulse_Flasher,
+                     ParticipantAlarmIndication.ValueFlags.Pulse_FlasherSounder
                        
                  };
 

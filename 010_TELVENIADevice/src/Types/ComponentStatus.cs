@@ -13,13 +13,14 @@ namespace TELVENIA.Device.Types
         public enum ComponentStatusFlags : uint
         {
             None = 0,
-            /// <summary>
-            /// All also sets bit 0x4, which no named flag uses.
-            /// </summary>
             All = uint.MaxValue,
 
             ManualAlarmHFM = 0x1,
             ManualAlarmMCP = 0x2,
+            /// <summary>
+            /// The central could not read or write the component (the status refresh keeps it).
+            /// </summary>
+            ReadOrWriteError = 0x4,
             NetworkAlarm = 0x8,
             AutomaticAlarmSmoke = 0x10,
             AutomaticAlarmTemperature = 0x20,

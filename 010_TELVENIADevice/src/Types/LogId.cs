@@ -18,6 +18,10 @@ namespace TELVENIA.Device.Types
         public static readonly byte Center = 0;
         public static readonly byte PC = 0;
         public static readonly byte ProjectEEPROM = 9;
+        /// <summary>
+        /// No id: the end of a parent path and an unused I/O module entry (slot 0 is the central's).
+        /// </summary>
+        public static readonly byte Invalid = 0;
         [ProtoMember(1)] 
         private readonly byte _id;
 

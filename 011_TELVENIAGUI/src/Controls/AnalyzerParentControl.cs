@@ -65,7 +65,7 @@ namespace TELVENIA.GUI.Controls
 
             // Setting this through the property loads the no-data image and runs
             // UpdateChooseButton before the other state is set.
-            SignalClass = Device.Types.SignalNoisePair.SignalClass.NoData;
+            SignalClass = Device.Types.SignalNoisePair.SignalClass.None;
 
             // The parent must also be a Component, or this cast throws.
             var component = (Component)parent;
@@ -145,7 +145,7 @@ namespace TELVENIA.GUI.Controls
                         signalPictureBox.Image = Properties.Resources.SignalSmallRectHigh;
                         break;
 
-                    case Device.Types.SignalNoisePair.SignalClass.Medium:
+                    case Device.Types.SignalNoisePair.SignalClass.Mid:
                         signalPictureBox.Image = Properties.Resources.SignalSmallRectMid;
                         break;
 
@@ -153,7 +153,7 @@ namespace TELVENIA.GUI.Controls
                         signalPictureBox.Image = Properties.Resources.SignalSmallRectLow;
                         break;
 
-                    case Device.Types.SignalNoisePair.SignalClass.NoData:
+                    case Device.Types.SignalNoisePair.SignalClass.None:
                         signalPictureBox.Image = Properties.Resources.SignalSmallRectNone;
                         break;
                 }
@@ -287,7 +287,7 @@ namespace TELVENIA.GUI.Controls
         /// </summary>
         public void ClearSignalData()
         {
-            this.SignalClass = Device.Types.SignalNoisePair.SignalClass.NoData;
+            this.SignalClass = Device.Types.SignalNoisePair.SignalClass.None;
             this._signalTooltip = string.Empty;
             this._signalTooltipShow = false;
             debugSignalToolTip.RemoveAll();
@@ -299,7 +299,7 @@ namespace TELVENIA.GUI.Controls
             // order, so Medium and High pass.
             bool enabled = ControlsEnabled
                            && MeasurementEnabled
-                           && (SignalClass >= Device.Types.SignalNoisePair.SignalClass.Medium);
+                           && (SignalClass >= Device.Types.SignalNoisePair.SignalClass.Mid);
 
             chooseButton.Enabled = enabled;
         }

@@ -7,7 +7,6 @@ using QuaraTro.Controls;
 using TELVENIA.Device.Components;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Connection.Commands;
-using TELVENIA.Device.Serializers;
 using TELVENIA.Device;
 using TELVENIA.Device.Types;
 using System.Windows.Forms.VisualStyles;
@@ -58,7 +57,7 @@ namespace TELVENIA.GUI.Controls
 				Device.Connection.CommunicationManager commMan = dataMan.Device.CommunicationManager;
 				if (commMan != null)
 				{
-					Device.Connection.DiscoveryInformation di = commMan.DiscoveryInformation;
+					Device.Connection.Commands.Discovery di = commMan.DiscoveryInformation;
 					if (di != null && di.CentralSoftwareVersion != null)
 					{
 						mPanelVersion = commMan.DiscoveryInformation.CentralSoftwareVersion;
@@ -288,12 +287,12 @@ namespace TELVENIA.GUI.Controls
 		}
 
 		/// <summary>
-		/// On the alarm output, AlarmSignaling is shown with its own label instead of the generic
+		/// On the alarm output, SignalgeberEin is shown with its own label instead of the generic
 		/// event name.
 		/// </summary>
 		private static string GetIOMOutputEventFlagName(IOMData.ConfigDataEvent a_flag, bool a_adjustSignalingOn)
 		{
-			if (a_adjustSignalingOn && (a_flag == IOMData.ConfigDataEvent.AlarmSignaling))
+			if (a_adjustSignalingOn && (a_flag == IOMData.ConfigDataEvent.SignalgeberEin))
 				return Strings.IOMRelayControl_AlarmSignalingOption;
 
 			return IOMData.GetConfigDataEventName(a_flag);
@@ -325,7 +324,8 @@ namespace TELVENIA.GUI.Controls
 
 		/// <summary>
 		/// Summarises a relay's event flags as the first set flag in sEventAll order plus a count
-		/// of the rest. For example, ZoneOpen, ZoneFault and TamperEvt give "ZoneOpen +2".
+		/// of the rest. For example, SammelStoerung, Zone1Alarm and Zone2Alarm give the name of
+		/// SammelStoerung followed by " +2".
 		/// </summary>
 		public static string GetRelayDescription(IOModule module, int relayAddress)
 		{
@@ -335,7 +335,7 @@ namespace TELVENIA.GUI.Controls
 
 			// This must be an exact match. Any extra flag falls through to the generic "first +n"
 			// text.
-			if (relayData.Event == (IOMData.ConfigDataEvent.BtnInput | IOMData.ConfigDataEvent.AlarmSignaling))
+			if (relayData.Event == (IOMData.ConfigDataEvent.SammelAlarm | IOMData.ConfigDataEvent.SignalgeberEin))
 				return Strings.IOMRelayControl_AlarmSignalingOption;
 
 			IOMData.ConfigDataEvent event1 = (IOMData.ConfigDataEvent)0;
@@ -475,36 +475,38 @@ namespace TELVENIA.GUI.Controls
 		/// </summary>
 		private static readonly List<IOMData.ConfigDataEvent> sEventAll = new List<IOMData.ConfigDataEvent>()
 		{
-			IOMData.ConfigDataEvent.BtnInput,
-			IOMData.ConfigDataEvent.SDI,
-			IOMData.ConfigDataEvent.AlarmsEvt,
-			IOMData.ConfigDataEvent.NetworkFault,
-			IOMData.ConfigDataEvent.AlphaNetFault,
-			IOMData.ConfigDataEvent.ZoneOmit,
-			IOMData.ConfigDataEvent.ActiveSummaryAlarm,
-			IOMData.ConfigDataEvent.AlarmSignaling,
-			IOMData.ConfigDataEvent.ZoneOpen,
-			IOMData.ConfigDataEvent.ZoneShorted,
-			IOMData.ConfigDataEvent.ZoneFault,
-			IOMData.ConfigDataEvent.ZoneTrouble,
-			IOMData.ConfigDataEvent.TamperEvt,
-			IOMData.ConfigDataEvent.Special1,
-			IOMData.ConfigDataEvent.SupervisoryAlarm,
-			IOMData.ConfigDataEvent.Special2,
+			IOMData.ConfigDataEvent.SammelAlarm,
+			IOMData.ConfigDataEvent.SammelStoerung,
+			IOMData.ConfigDataEvent.SammelAbschaltung,
+			IOMData.ConfigDataEvent.SammelPruefzustand,
+			IOMData.ConfigDataEvent.Reset,
+			IOMData.ConfigDataEvent.SignalgeberAbschaltung,
+			IOMData.ConfigDataEvent.SignalgeberAus,
+			IOMData.ConfigDataEvent.SignalgeberEin,
+			IOMData.ConfigDataEvent.Zone1Alarm,
+			IOMData.ConfigDataEvent.Zone2Alarm,
+			IOMData.ConfigDataEvent.Zone3Alarm,
+			IOMData.ConfigDataEvent.Zone4Alarm,
+			IOMData.ConfigDataEvent.Zone1Abschaltung,
+			IOMData.ConfigDataEvent.Zone2Abschaltung,
+			IOMData.ConfigDataEvent.Zone3Abschaltung,
+			IOMData.ConfigDataEvent.Zone4Abschaltung,
 		};
 
 		private static readonly List<IOMData.ConfigDataEvent> sEventOptions = new List<IOMData.ConfigDataEvent>()
 		{
-			IOMData.ConfigDataEvent.ZoneOpen,
-			IOMData.ConfigDataEvent.ZoneShorted,
-			IOMData.ConfigDataEvent.ZoneFault,
-			IOMData.ConfigDataEvent.ZoneTrouble,
-			IOMData.ConfigDataEvent.AlarmsEvt,
-			IOMData.ConfigDataEvent.TamperEvt,
-			IOMData.ConfigDataEvent.Special1,
-			IOMData.ConfigDataEvent.SupervisoryAlarm,
-			IOMData.ConfigDataEvent.Special2,
-			IOMData.ConfigDataEvent.ZoneOmit,
+			IOMData.ConfigDataEvent.SammelStoerung,
+			IOMData.ConfigDataEvent.SammelAbschaltung,
+			IOMData.ConfigDataEvent.SammelPruefzustand,
+			IOMData.ConfigDataEvent.SignalgeberAbschaltung,
+			IOMData.ConfigDataEvent.Zone1Alarm,
+			IOMData.ConfigDataEvent.Zone2Alarm,
+			IOMData.ConfigDataEvent.Zone3Alarm,
+			IOMData.ConfigDataEvent.Zone4Alarm,
+			IOMData.ConfigDataEvent.Zone1Abschaltung,
+			IOMData.ConfigDataEvent.Zone2Abschaltung,
+			IOMData.ConfigDataEvent.Zone3Abschaltung,
+			IOMData.ConfigDataEvent.Zone4Abschaltung,
 		};
 
 		/// <summary>
@@ -514,16 +516,16 @@ namespace TELVENIA.GUI.Controls
 
 		private static readonly List<IOMData.ConfigDataEvent> sEventAlarmOptions = new List<IOMData.ConfigDataEvent>()
 		{
-			IOMData.ConfigDataEvent.BtnInput,
-			IOMData.ConfigDataEvent.AlarmSignaling,
+			IOMData.ConfigDataEvent.SammelAlarm,
+			IOMData.ConfigDataEvent.SignalgeberEin,
 		};
 
 		/// <summary>
-		/// BtnInput is always set on the alarm output and is never offered for unchecking.
+		/// SammelAlarm is always set on the alarm output and is never offered for unchecking.
 		/// </summary>
 		private static readonly List<IOMData.ConfigDataEvent> sEventAlarmOptionsForced = new List<IOMData.ConfigDataEvent>()
 		{
-			IOMData.ConfigDataEvent.BtnInput,
+			IOMData.ConfigDataEvent.SammelAlarm,
 		};
 
 		#endregion

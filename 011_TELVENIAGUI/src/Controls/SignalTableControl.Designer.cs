@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using TELVENIA.Device;
 using TELVENIA.Device.Parameter.RadioNetwork;
 using TELVENIA.Device.Types;
+using Component = TELVENIA.Device.Component;
 
 namespace TELVENIA.GUI.Controls
 {

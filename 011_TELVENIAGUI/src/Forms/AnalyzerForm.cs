@@ -352,7 +352,7 @@ namespace TELVENIA.GUI.Forms
         private void SetTransmissionPower(bool max, byte power = 0xff)
         {
             // An explicit level is sent only when max is false and power is not the default 0xff.
-            // For example, (false, 40) sends SetMinCC1101PowerLevelTo with 40, (false) sends
+            // For example, (false, 40) sends MinimumPower with 40, (false) sends
             // MinimumPower with 1, and (true) sends MaximumPower with 0.
             bool hasPower = !max && (power != 0xff);
 
@@ -365,10 +365,10 @@ namespace TELVENIA.GUI.Forms
                     _channels.Last(),
                     hasPower ? power : max ? (byte)0 : (byte)1,
                     hasPower
-                        ? AnalyzerCall.CallType.SetMinCC1101PowerLevelTo
+                        ? AnalyzerCall.CallType.MinimumPower
                         : max
                             ? AnalyzerCall.CallType.MaximumPower
-                            : AnalyzerCall.CallType.MinimumPower, 0
+                            : AnalyzerCall.CallType.MinimumPower
                 );
             CommandWaitForm dlg =
                 new CommandWaitForm(_dataManager.Device.CommunicationManager, call,

@@ -178,7 +178,7 @@ namespace TELVENIA.GUI.Forms
                                 ex.Message ) );
                             return;
                         }
-                        if ( err != FileSystemError.ErrorEnum.OK )
+                        if ( err != FileSystemError.ErrorEnum.NoError )
                         {
                             MessageBox.Show ( String.Format ( "Failed writing at length {0}:\n{1}", _stressCurrent,
                                 FileSystemError.GetErrorName ( err ) ) );
@@ -213,7 +213,7 @@ namespace TELVENIA.GUI.Forms
                                 ex.Message ) );
                             return;
                         }
-                        if ( err != FileSystemError.ErrorEnum.OK )
+                        if ( err != FileSystemError.ErrorEnum.NoError )
                         {
                             MessageBox.Show ( String.Format ( "Failed reading at length {0}:\n{1}", _stressCurrent,
                                 FileSystemError.GetErrorName ( err ) ) );
@@ -306,7 +306,7 @@ namespace TELVENIA.GUI.Forms
                 MessageBox.Show ( String.Format ( "Failed to start block transfer: {0}", ex.Message ) );
                 return;
             }
-            if ( err != FileSystemError.ErrorEnum.OK )
+            if ( err != FileSystemError.ErrorEnum.NoError )
             {
                 MessageBox.Show ( String.Format ( "Failed to start block transfer: {0}",
                     FileSystemError.GetErrorName ( err ) ) );
@@ -388,7 +388,7 @@ namespace TELVENIA.GUI.Forms
                 MessageBox.Show ( String.Format ( "Failed to start block transfer: {0}", ex.Message ) );
                 return;
             }
-            if ( err != FileSystemError.ErrorEnum.OK )
+            if ( err != FileSystemError.ErrorEnum.NoError )
             {
                 MessageBox.Show ( String.Format ( "Failed to start block transfer: {0}",
                     FileSystemError.GetErrorName ( err ) ) );

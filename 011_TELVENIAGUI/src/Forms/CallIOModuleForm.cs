@@ -127,18 +127,18 @@ namespace TELVENIA.GUI.Forms
 	  private FrameEvaluatorResult IOMCallAckEvaluator(CommunicationManager manager, Frame frame)
 	  {
 		 if (frame == null)
-			return FrameEvaluatorResult.Purge;
+			return FrameEvaluatorResult.Error;
 
 		 IOMCallAck ack = frame as IOMCallAck;
 		 if (ack == null)
-			return FrameEvaluatorResult.NotForMe;
+			return FrameEvaluatorResult.Ignore;
 
 		 // An ack whose FieldStatus is false is purged rather than accepted. A frame of any other
 		 // type is left unconsumed as NotForMe.
 		 if (!ack.FieldStatus)
-			return FrameEvaluatorResult.Purge;
+			return FrameEvaluatorResult.Error;
 
-		 return FrameEvaluatorResult.ForMe;
+		 return FrameEvaluatorResult.OK;
 	  }
 
 	  /// <summary>

@@ -114,7 +114,7 @@ namespace TELVENIA.GUI.Forms
             // measurement, and a second ack error in a row ends the scan.
             for (int k = 0; (k < mMeasurementsPerChannel); )
             {
-              NoiseLevel request = new NoiseLevel(LogId.LogId0, chgrp.Channels[i], mScanDurationInSeconds);
+              NoiseLevel request = new NoiseLevel((LogId)LogId.Center, chgrp.Channels[i], mScanDurationInSeconds);
               NoiseLevel response;
 
               try

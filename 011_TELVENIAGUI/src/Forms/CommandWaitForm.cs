@@ -13,6 +13,7 @@ namespace TELVENIA.GUI.Forms {
     using TELVENIA.Device.Connection;
     using TELVENIA.Device.Connection.Commands;
     using TELVENIA.Device.Types;
+    using Strings = TELVENIA.GUI.Strings;
 
     #endregion
 
@@ -126,11 +127,11 @@ namespace TELVENIA.GUI.Forms {
                 }
 
                 FrameEvaluatorResult result = _eval(_commManager, frame);
-                if (result == FrameEvaluatorResult.MoreToCome) {
+                if (result == FrameEvaluatorResult.Ignore) {
                     return;
                 }
 
-                _success = (result == FrameEvaluatorResult.Success);
+                _success = (result == FrameEvaluatorResult.OK);
 
                 // Invoke blocks until Finished runs; the failure prompt uses BeginInvoke so the
                 // communication thread is not held while the message box is open.
@@ -228,32 +229,32 @@ namespace TELVENIA.GUI.Forms {
                 var callAck = frame as SensorCallAck;
                 if (callAck.FieldSource == target) {
                     if (callAck.FieldStatus) {
-                        return FrameEvaluatorResult.Success;
+                        return FrameEvaluatorResult.OK;
                     } else {
-                        return FrameEvaluatorResult.Failed;
+                        return FrameEvaluatorResult.Error;
                     }
                 }
             } else if (frame is HfDataPackage) {
                 var hfDataPackage = frame as HfDataPackage;
-                if (hfDataPackage.FieldCommandType == CommandType.CallAck && hfDataPackage.FieldSource == target) {
+                if (hfDataPackage.FieldCommandType == HfDataPackage.CommandType.HfCompCallPushAck && hfDataPackage.FieldSource == target) {
                     if (hfDataPackage.FieldStatus) {
-                        return FrameEvaluatorResult.Success;
+                        return FrameEvaluatorResult.OK;
                     } else {
-                        return FrameEvaluatorResult.Failed;
+                        return FrameEvaluatorResult.Error;
                     }
                 }
             }  else if (frame is IOMCallAck) {
                 var callAck = frame as IOMCallAck;
                 if (callAck.FieldSource == target) {
                     if (callAck.FieldStatus) {
-                        return FrameEvaluatorResult.Success;
+                        return FrameEvaluatorResult.OK;
                     } else {
-                        return FrameEvaluatorResult.Failed;
+                        return FrameEvaluatorResult.Error;
                     }
                 }
             }
 
-            return FrameEvaluatorResult.MoreToCome;
+            return FrameEvaluatorResult.Ignore;
         }
 
         #endregion

@@ -148,7 +148,7 @@ namespace TELVENIA.GUI.Forms
             // responses.
             foreach (Component participant in _dataManager.Device.Components.Participants)
             {
-                participant.ComponentStatus.Remove(ComponentStatus.ComponentStatusFlags.SuccessfulTestAlarm);
+                participant.ComponentStatus.Remove(ComponentStatus.ComponentStatusFlags.AutomaticAlarmTest);
             }
 
             _frame = target.TestBroadcast(
@@ -212,7 +212,7 @@ namespace TELVENIA.GUI.Forms
                     BeginInvoke(new MethodInvoker(() => _commManager_FrameReceived(frame)));
                     return;
                 }
-                // A test alarm only counts status frames that carry the SuccessfulTestAlarm flag.
+                // A test alarm only counts status frames that carry the AutomaticAlarmTest flag.
                 // The other two modes count CommunicationCheckResponse frames.
                 if (testAlarmRadioButton.Checked)
                 {
@@ -220,7 +220,7 @@ namespace TELVENIA.GUI.Forms
                     {
                         var setState = frame as SetComponentStatus;
                         if ((setState.FieldStatusAdd.Flags &
-                            ComponentStatus.ComponentStatusFlags.SuccessfulTestAlarm) > 0)
+                            ComponentStatus.ComponentStatusFlags.AutomaticAlarmTest) > 0)
                         {
                             ProcessResponse(setState.FieldLogId);
                         }

@@ -9,12 +9,10 @@ using QuaraTro.Utilities;
 using QuaraTro.Utilities.Shared;
 using QuaraTro.Product;
 using TELVENIA.Device;
-using TELVENIA.Device.Analyzer;
-using TELVENIA.Device.Base;
 using TELVENIA.Device.Components;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Types;
-using Screen = QuaraTro.Utilities.Screen;
+using Component = TELVENIA.Device.Component;
 
 namespace TELVENIA.GUI.Forms
 {
@@ -125,8 +123,8 @@ namespace TELVENIA.GUI.Forms
 			if (mComponent is Repeater)
 			{
 				StartingOperation lSOp = new StartingOperation(null, mComponent.Device, null, null);
-				ThreadedBindingList<WorkItem> lWorkItems = lSOp.GetWorkItems(StartingOperation.TypeEnum.WithVerification);
-				int lEstimatedDuration = lSOp.CalculateEstimatedDuration(lWorkItems, StartingOperation.TypeEnum.WithVerification);
+				ThreadedBindingList<WorkItem> lWorkItems = lSOp.GetWorkItems(StartingOperation.TypeEnum.Existing);
+				int lEstimatedDuration = lSOp.CalculateEstimatedDuration(lWorkItems, StartingOperation.TypeEnum.Existing);
 				// The estimate is rounded up to whole minutes. Example: 125 s gives ceil(2.08) =
 				// 3, which shows as 180 s.
 				mEstimatedSOpDuration = Small.FormatTime((uint)Math.Ceiling(lEstimatedDuration / 60d) * 60);

@@ -170,7 +170,7 @@ namespace TELVENIA.GUI.Forms
 						while (rq.ReceivedEvent.WaitOne(10000)) {
 							List<Frame> receivedPackages = rq.DequeueAll();
 							foreach (HfDataPackage item in receivedPackages) {
-								if (item.FieldCommandType == CommandType.BsdCrcCheckAns) {
+								if (item.FieldCommandType == HfDataPackage.CommandType.HfBsdComponentsCRC) {
 									// The answer is little-endian in bytes 6 and 7 of the payload,
 									// so 0x34, 0x12 gives 0x1234.
 									crcs[i] = (ushort)(item.Payload[7] << 8);

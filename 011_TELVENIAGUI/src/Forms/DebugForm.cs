@@ -497,14 +497,14 @@ namespace TELVENIA.GUI.Forms
             }
 
             // Each box mirrors one bit of the state mask, and any set bit counts.
-            conCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.ConnectionEstablished) > 0;
-            rdyCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.SystemReady) > 0;
-            regCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.Registration) > 0;
-            sopCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.StartModeOperation) > 0;
+            conCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.Connected) > 0;
+            rdyCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.Ready) > 0;
+            regCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.Registering) > 0;
+            sopCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.StartingOp) > 0;
             runCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.Running) > 0;
-            sdnCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.ShuttingDown) > 0;
-            mntCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.FieldMaintenance) > 0;
-            dcmCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.DoorClosedAndMechanicsCheck) > 0;
+            sdnCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.Shutdown) > 0;
+            mntCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.Maintenance) > 0;
+            dcmCheck.Checked = ((ushort)state & (ushort)OperationalStatusValue.Decommissoned) > 0;
         }
 
         #endregion
@@ -891,14 +891,14 @@ namespace TELVENIA.GUI.Forms
         {
             // Builds the mask from the boxes, the reverse of StateManagerStateChanged.
             ushort state = 0x0000;
-            state |= (conCheck.Checked) ? (ushort)OperationalStatusValue.ConnectionEstablished : (ushort)0x0000;
-            state |= (rdyCheck.Checked) ? (ushort)OperationalStatusValue.SystemReady : (ushort)0x0000;
-            state |= (regCheck.Checked) ? (ushort)OperationalStatusValue.Registration : (ushort)0x0000;
-            state |= (sopCheck.Checked) ? (ushort)OperationalStatusValue.StartModeOperation : (ushort)0x0000;
+            state |= (conCheck.Checked) ? (ushort)OperationalStatusValue.Connected : (ushort)0x0000;
+            state |= (rdyCheck.Checked) ? (ushort)OperationalStatusValue.Ready : (ushort)0x0000;
+            state |= (regCheck.Checked) ? (ushort)OperationalStatusValue.Registering : (ushort)0x0000;
+            state |= (sopCheck.Checked) ? (ushort)OperationalStatusValue.StartingOp : (ushort)0x0000;
             state |= (runCheck.Checked) ? (ushort)OperationalStatusValue.Running : (ushort)0x0000;
-            state |= (sdnCheck.Checked) ? (ushort)OperationalStatusValue.ShuttingDown : (ushort)0x0000;
-            state |= (mntCheck.Checked) ? (ushort)OperationalStatusValue.FieldMaintenance : (ushort)0x0000;
-            state |= (dcmCheck.Checked) ? (ushort)OperationalStatusValue.DoorClosedAndMechanicsCheck : (ushort)0x0000;
+            state |= (sdnCheck.Checked) ? (ushort)OperationalStatusValue.Shutdown : (ushort)0x0000;
+            state |= (mntCheck.Checked) ? (ushort)OperationalStatusValue.Maintenance : (ushort)0x0000;
+            state |= (dcmCheck.Checked) ? (ushort)OperationalStatusValue.Decommissoned : (ushort)0x0000;
 
             OperationalStatusValue opStatus = (OperationalStatusValue)state;
 
@@ -906,7 +906,7 @@ namespace TELVENIA.GUI.Forms
             // connected bit is set; otherwise a transition is requested.
             if (opStateForceCheckBox.Checked)
             {
-                if (((ushort)opStatus & (ushort)OperationalStatusValue.ConnectionEstablished) > 0)
+                if (((ushort)opStatus & (ushort)OperationalStatusValue.Connected) > 0)
                 {
                     _stateManager.ForceSetConnected();
                 }
@@ -914,7 +914,7 @@ namespace TELVENIA.GUI.Forms
             }
             else
             {
-                _stateManager.StartTransition(opStatus);
+                _stateManager.Transition(opStatus);
             }
         }
 

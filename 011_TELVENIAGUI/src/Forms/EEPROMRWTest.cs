@@ -328,7 +328,7 @@ namespace TELVENIA.GUI.Forms
                         if (rdData[i] != wrData[i])
                         {
                             hasError = true;
-                            PrintError("Written and read data don't match for component #{0:000}!\n\tWrote: {1}\n\tRead:  {2}", id, Converter.Bytes2HexStr(wrData, true), Converter.Bytes2HexStr(rdData, true));
+                            PrintError("Written and read data don't match for component #{0:000}!\n\tWrote: {1}\n\tRead:  {2}", id, Converter.Bytes2HexStr(wrData.ToArray(), true), Converter.Bytes2HexStr(rdData.ToArray(), true));
                             break;
                         }
                     }
@@ -463,7 +463,7 @@ namespace TELVENIA.GUI.Forms
                     rnd.NextBytes(wrData);
                     try
                     {
-                        mCommManager.Send(new ParameterWrite(i, wrData, ParameterWrite.ParameterWriteFlags.PersistentStore), 5000, mRetryHandlerNever);
+                        mCommManager.Send(new ParameterWrite(i, wrData, ParameterWrite.ParameterWriteFlags.FactorySettings), 5000, mRetryHandlerNever);
                         Thread.Sleep(100);
                     }
                     catch (Exception e)
@@ -485,10 +485,10 @@ namespace TELVENIA.GUI.Forms
                     }
 
                     // Second test: Write directly to EEPROM, read using ParameterRead
-                    if ((param.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.StoreOnDevice) == 0 && (param.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.ReadOnly) == 0 && param.SyncPolicy != SyncPolicyAttribute.SyncPolicyEnum.None)
+                    if ((param.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.WriteToDevice) == 0 && (param.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.ReadFromDevice) == 0 && param.SyncPolicy != SyncPolicyAttribute.SyncPolicyEnum.None)
                     {
                         // This second test runs only for parameters whose sync policy has neither
-                        // StoreOnDevice nor ReadOnly and is not None. All other parameters get
+                        // WriteToDevice nor ReadFromDevice and is not None. All other parameters get
                         // only the first test.
                         Print("Writing parameter {0:00} directly, reading with ParameterRead...", i);
                         wrData = new byte[dataLen];
@@ -530,7 +530,7 @@ namespace TELVENIA.GUI.Forms
                         byte[] wrData = new byte[] { j };
                         try
                         {
-                            mCommManager.Send(new ParameterWrite(i, wrData, ParameterWrite.ParameterWriteFlags.PersistentStore), 5000, mRetryHandlerNever);
+                            mCommManager.Send(new ParameterWrite(i, wrData, ParameterWrite.ParameterWriteFlags.FactorySettings), 5000, mRetryHandlerNever);
                             Thread.Sleep(100);
                         }
                         catch (Exception e)
@@ -615,7 +615,7 @@ namespace TELVENIA.GUI.Forms
                         if (data[i] != wrData[i])
                         {
                             hasError = true;
-                            PrintError("Written and read data don't match for I/O module stack index #{0:00}!\n\tWrote: {1}\n\tRead:  {2}", iomIdx, Converter.Bytes2HexStr(wrData, true), Converter.Bytes2HexStr(data, true));
+                            PrintError("Written and read data don't match for I/O module stack index #{0:00}!\n\tWrote: {1}\n\tRead:  {2}", iomIdx, Converter.Bytes2HexStr(wrData.ToArray(), true), Converter.Bytes2HexStr(data, true));
                             break;
                         }
                     }

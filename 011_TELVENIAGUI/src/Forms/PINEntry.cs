@@ -36,7 +36,7 @@ namespace TELVENIA.GUI.Forms
 
             // PIN keeps the last valid value when the text becomes invalid. Only the disabled OK
             // button stops that stale value from being confirmed.
-            if (pinBox.Text.Length >= Parameter.System.PIN.MinimumLength &&
+            if (pinBox.Text.Length >= Device.Parameter.System.PIN.MinimumLength &&
                 uint.TryParse(pinBox.Text, out pin))
             {
                 PIN = pin;

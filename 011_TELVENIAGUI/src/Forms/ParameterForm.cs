@@ -9,7 +9,7 @@ using System.Reflection;
 using System.Windows.Forms;
 
 using TELVENIA.Device;
-using TELVENIA.Device.Base;
+using static TELVENIA.Device.Base;
 using TELVENIA.Device.Components;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Parameter;
@@ -97,40 +97,41 @@ namespace TELVENIA.GUI.Forms
 
                 switch (visibilityAttribute.Visibility)
                 {
-                    // BaseStation parameters are never shown.
-                    case VisibilityAttribute.VisibilityEnum.BaseStation:
+                    // Never parameters are never shown.
+                    case VisibilityAttribute.VisibilityEnum.Never:
                         break;
 
-                    case VisibilityAttribute.VisibilityEnum.RepeaterAdvanced:
-                    case VisibilityAttribute.VisibilityEnum.Repeater:
-                        if (visibilityAttribute.Visibility == VisibilityAttribute.VisibilityEnum.RepeaterAdvanced
+                    case VisibilityAttribute.VisibilityEnum.LightReadOnly:
+                    case VisibilityAttribute.VisibilityEnum.Full:
+                        if (visibilityAttribute.Visibility == VisibilityAttribute.VisibilityEnum.LightReadOnly
                             && !features.Contains("params.advanced"))
                             parameter.ReadOnly = true;
                         _paramsVisible.AddProperty(parameter);
                         break;
 
-                    case VisibilityAttribute.VisibilityEnum.BaseAdvanced:
-                    case VisibilityAttribute.VisibilityEnum.Base:
+                    case VisibilityAttribute.VisibilityEnum.HomeHiddenLightReadOnly:
+                    case VisibilityAttribute.VisibilityEnum.HomeHidden:
                         // This continue skips to the next parameter, so home non-admin users never
-                        // see Base or BaseAdvanced parameters.
+                        // see HomeHidden or HomeHiddenLightReadOnly parameters.
                         if (Program.IsHome && !Program.IsAdmin)
                             continue;
 
-                        if (visibilityAttribute.Visibility == VisibilityAttribute.VisibilityEnum.BaseAdvanced
+                        if (visibilityAttribute.Visibility == VisibilityAttribute.VisibilityEnum.HomeHiddenLightReadOnly
                             && !features.Contains("params.advanced"))
                             parameter.ReadOnly = true;
                         _paramsVisible.AddProperty(parameter);
                         break;
 
                     // Shown to everyone, but only admins may edit.
-                    case VisibilityAttribute.VisibilityEnum.Base_AdminOnly:
+                    case VisibilityAttribute.VisibilityEnum.NormalReadOnly:
                         if (!Program.IsAdmin)
                             parameter.ReadOnly = true;
                         _paramsVisible.AddProperty(parameter);
                         break;
 
                     // Shown only to admins, and not made read-only here.
-                    case VisibilityAttribute.VisibilityEnum.Invisible:
+                    case VisibilityAttribute.VisibilityEnum.Admin:
+                    case VisibilityAttribute.VisibilityEnum.Debug:
                         if (Program.IsAdmin)
                             _paramsVisible.AddProperty(parameter);
                         break;
@@ -446,17 +447,17 @@ namespace TELVENIA.GUI.Forms
 
                 // sync parameters when we have uploadable ones and a device is connected
                 SyncDataFlags syncFlags;
-                // Param_RepSen is always synced. Param_Norm is added only outside SimpleMode and
-                // Param_Admin only for admins. Without a connection or uploadable changes,
+                // The changed parameters are always synced. Those that need a starting operation are
+                // added only while the central is not running, the admin-only ones only for admins. Without a connection or uploadable changes,
                 // syncFlags is None and the data is just saved locally.
                 if (isDirty && _stateManager.IsConnected)
                 {
-                    syncFlags = SyncDataFlags.Param_RepSen;
+                    syncFlags = SyncDataFlags.ParametersDirty;
                     // partial upload (no matrix data)
-                    if ((_stateManager.State & State.SimpleMode) == 0)
-                        syncFlags |= SyncDataFlags.Param_Norm;
+                    if ((_stateManager.State & TELVENIA.Device.Connection.Commands.OperationalStatusValue.Running) == 0)
+                        syncFlags |= SyncDataFlags.ParametersStartingOp;
                     if (Program.IsAdmin)
-                        syncFlags |= SyncDataFlags.Param_Admin;
+                        syncFlags |= SyncDataFlags.ParametersAdminOnly;
                 }
                 else
                 {
@@ -506,11 +507,11 @@ namespace TELVENIA.GUI.Forms
 
             if (!Program.ProductIsHome && deviceParameter is AssistantFeatures)
             {
-                // HomeEditionFeatures follows the AllowHomeLightAdaptations flag of
-                // AssistantFeatures in the cloned set.
+                // HomeEditionFeatures follows the Hausalarm (home alarm) flag of AssistantFeatures
+                // in the cloned set.
                 _paramsCloned.GetParameter<HomeEditionFeatures>().CastedValue =
                     _paramsCloned.GetParameter<AssistantFeatures>().CastedValue.Contains(
-                        AssistantFeatureFlag.AllowHomeLightAdaptations);
+                        AssistantFeatureFlag.Hausalarm);
             }
 
             // check connection
@@ -659,12 +660,13 @@ namespace TELVENIA.GUI.Forms
                         "System.Windows.Forms.PropertyGridInternal.PropertyGridView",
                         StringComparison.InvariantCultureIgnoreCase) == 0)
                 {
-                    // This relies on the private field name "serviceProvider" in the framework's
-                    // internal PropertyGridView. If that name is absent, GetField returns null and
-                    // SetValue throws.
+                    // This relies on the private field name "serviceProvider" in the .NET framework's
+                    // internal PropertyGridView; Mono's grid view has no such field and keeps its
+                    // own error dialog.
                     FieldInfo fiServiceProvider = gridView.GetType().GetField("serviceProvider",
                         BindingFlags.Instance | BindingFlags.NonPublic);
-                    fiServiceProvider.SetValue(gridView, new PropertyGridErrorDialogServiceProvider(parameterGrid));
+                    if (fiServiceProvider != null)
+                        fiServiceProvider.SetValue(gridView, new PropertyGridErrorDialogServiceProvider(parameterGrid));
                 }
             }
         }

@@ -4,8 +4,6 @@ using TELVENIA.Device;
 using TELVENIA.Device.Connection.Commands;
 using TELVENIA.Device.Types;
 using TELVENIA.GUI.States.Manager;
-using TELVENIA.GUI.States.OperationalStatus.OperationalStatusChangeDetails;
-using TELVENIA.GUI.States.OperationalStatus.OperationalStatusChangeDetails.Specific;
 using Frame = TELVENIA.Device.Connection.Frame;
 
 namespace TELVENIA.GUI.Forms
@@ -156,7 +154,7 @@ namespace TELVENIA.GUI.Forms
                 case StateEnum.StartingOperationStart:
                     // If the transponder flag is already set, the commissioning start is skipped
                     // and the target is woken directly.
-                    if ((_stateManager.State & OperationalStatusValue.OperationalValueTransponderAwake) > 0)
+                    if ((_stateManager.State & OperationalStatusValue.StartingOp) > 0)
                     {
                         State = StateEnum.TargetWakeUp;
                         break;
@@ -169,7 +167,7 @@ namespace TELVENIA.GUI.Forms
                     // timeout returns to Stopped.
                     new StateChangeWaitForm(_stateManager, 
                         new StartingOperationStart(),
-                        OperationalStatusValue.CommercialStatusValueStartingOperationStarted).Start(this);
+                        OperationalStatusValue.StartingOp).Start(this);
                     break;
                 case StateEnum.TargetWakeUp:
                     SetButtons(true);
@@ -265,7 +263,7 @@ namespace TELVENIA.GUI.Forms
             }
 
             // Any status change without the awake flag ends the run, whatever step is active.
-            if ((state & OperationalStatusValue.OperationalValueTransponderAwake) == 0)
+            if ((state & OperationalStatusValue.StartingOp) == 0)
             {
                 State = StateEnum.Stopped;
             }
@@ -302,7 +300,7 @@ namespace TELVENIA.GUI.Forms
                     else if (frame is HfDataPackage)
                     {
                         var hdp = frame as HfDataPackage;
-                        if (((hdp.FieldCommandType == 0x98) && (hdp.FieldSubType == 0x10)) || (hdp.FieldCommandType == 0x9f))
+                        if (((hdp.FieldCommandType == HfDataPackage.CommandType.HfCompLoopEnd) && (hdp.FieldSubType == 0x10)) || (hdp.FieldCommandType == HfDataPackage.CommandType.HfGeneralHfFrame))
                         {
                             State = targetState;
                         }

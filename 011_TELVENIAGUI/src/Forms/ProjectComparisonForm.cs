@@ -85,8 +85,8 @@ namespace TELVENIA.GUI.Forms
                 // CRC. A difference is shown with the light colour only when both sides have NoCRC
                 // set.
                 var deviceParameter = parameter as DeviceParameter.DeviceParameter;
-                if (deviceParameter != null && ((deviceParameter.SyncPolicy & Types.SynchronizationPolicyTypes.COMPARE) == 0 ||
-                                               ((deviceParameter.SyncPolicy & Types.SynchronizationPolicyTypes.CRC) > 0)))
+                if (deviceParameter != null && ((deviceParameter.SyncPolicy & DeviceParameter.Attributes.SyncPolicyAttribute.SyncPolicyEnum.CRCInclude) == 0 ||
+                                               ((deviceParameter.SyncPolicy & DeviceParameter.Attributes.SyncPolicyAttribute.SyncPolicyEnum.CRCExclude) > 0)))
                 {
                     NoCRC = true;
                 }
@@ -559,8 +559,8 @@ namespace TELVENIA.GUI.Forms
                     // A device parameter is listed only when every feature it needs is enabled, it
                     // is marked for comparison, and it is not CRC-covered.
                     if (!deviceParameter.NeededFeatures.All(f => Program.GetFeatures().Contains(f)) ||
-                        (deviceParameter.SyncPolicy & Types.SynchronizationPolicyTypes.COMPARE) == 0 ||
-                        (deviceParameter.SyncPolicy & Types.SynchronizationPolicyTypes.CRC) > 0)
+                        (deviceParameter.SyncPolicy & DeviceParameter.Attributes.SyncPolicyAttribute.SyncPolicyEnum.CRCInclude) == 0 ||
+                        (deviceParameter.SyncPolicy & DeviceParameter.Attributes.SyncPolicyAttribute.SyncPolicyEnum.CRCExclude) > 0)
                     {
                         continue;
                     }
@@ -576,23 +576,23 @@ namespace TELVENIA.GUI.Forms
                 {
                     switch (attribute.Visibility)
                     {
-                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.ReadOnlyHiddenFromHome:
-                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.WriteOnlyHiddenFromHome:
+                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.HomeHidden:
+                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.HomeHiddenLightReadOnly:
                             if (Program.IsHome && !Program.IsAdmin)
                             {
                                 continue;
                             }
                             break;
                         case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.Admin:
+                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.Debug:
                             if (!Program.IsAdmin)
                             {
                                 continue;
                             }
                             break;
-                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.NoVisibility:
+                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.Full:
                             break;
-                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.Hidden:
-                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.Deprecated:
+                        case DeviceParameter.Attributes.VisibilityAttribute.VisibilityEnum.Never:
                             continue;
                     }
 
@@ -758,8 +758,8 @@ namespace TELVENIA.GUI.Forms
         private TabControl deviceTabs;
         private TabPage tabPage3;
         private TabPage tabPage4;
-        private DataGridView pcParameterGridView;
-        private DataGridView deviceParameterGridView;
+        private System.Windows.Forms.DataGridView pcParameterGridView;
+        private System.Windows.Forms.DataGridView deviceParameterGridView;
         private DataGridViewTextBoxColumn paramCol;
         private DataGridViewTextBoxColumn valueCol;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn1;

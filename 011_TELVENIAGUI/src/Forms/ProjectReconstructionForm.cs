@@ -7,7 +7,6 @@ using TELVENIA.Device.Connection.Commands;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Parameter;
 using TELVENIA.Device.Parameter.Attributes;
-using TELVENIA.Device.Parameter.Attributes.Validation;
 using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.Parameter.StartingOperation;
 using TELVENIA.Device.Parameter.Signalling;
@@ -77,16 +76,16 @@ namespace TELVENIA.GUI.Forms {
 		/// <returns>true if successful</returns>
 		public bool ReconstructProject() {
 			const SyncPolicyAttribute.SyncPolicyEnum wantedPolicies =
-				SyncPolicyAttribute.SyncPolicyEnum.GROUP_ID |
-				SyncPolicyAttribute.SyncPolicyEnum.PROJECT_CONFIGURATION |
-				SyncPolicyAttribute.SyncPolicyEnum.DOWNLOAD;
+				SyncPolicyAttribute.SyncPolicyEnum.CRCInclude |
+				SyncPolicyAttribute.SyncPolicyEnum.WriteToDevice |
+				SyncPolicyAttribute.SyncPolicyEnum.ReadFromDevice;
 
 			mAbort = false;
 
 			mDeviceParams = new List<DeviceParameter>();
 			// Clones are taken so that reading and resetting values never touches the parameters
 			// of the project that is currently open. A parameter qualifies if it carries any one
-			// of the three sync flags.
+			// of these three sync flags.
 			foreach (DeviceParameter p in Program.DataManager.Device.Parameters.Properties.Values.Select(p => p as DeviceParameter)) {
 				if ((p.SyncPolicy & wantedPolicies) > 0) {
 					mDeviceParams.Add((DeviceParameter)p.Clone());
@@ -290,12 +289,6 @@ namespace TELVENIA.GUI.Forms {
 			//read 139 possible components in EEPROM (index 33..139 important for extended components)
 			for (uint i = 0; i < 139; i++) {
 				if (mAbort) return;
-				// The two central slots are never read but are still counted, so the progress
-				// stays aligned with the slot index.
-				if (i == (uint)LogId.CR_PC_A || i == (uint)LogId.CR_PC_B) { // skip central components
-					mElementsRead += 2; //component + extended
-					continue;
-				}
 
 				ComponentData data = null;
 
@@ -389,7 +382,7 @@ namespace TELVENIA.GUI.Forms {
 						try {
 							// If no listed component has that id, the result is null and the
 							// component stays unparented.
-							kv.Key.Parent = comps.FirstOrDefault(p => p.Id == parentID);
+							kv.Key.Parent = comps.FirstOrDefault(p => p.Id == parentID) as IParent;
 						} catch (Exception) {
 							kv.Key.Parent = null;
 							success = false;
@@ -681,7 +674,7 @@ namespace TELVENIA.GUI.Forms {
 				// Skipped parameters still count toward progress, so the bar can reach its total.
 				if (par.CheckMinimumVersion(this.mCommunicationManager.DiscoveryInformation.CentralSoftwareVersion) == false
 					|| par is PIN
-					|| (skipPCParams && (par.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.DATE_TIME) > 0)) {
+					|| (skipPCParams && (par.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.PCParameter) > 0)) {
 					mElementsRead++;
 					continue;
 				}
@@ -736,7 +729,7 @@ namespace TELVENIA.GUI.Forms {
 			}
 
 			// Assume home assistant has homeedition features if it is not distinguishable from an enterprise assistant
-			if (mReconstructedDevice.Parameters.GetParameter<AssistantFeatures>().CastedValue.Contains(AssistantFeatureFlag.None) ||
+			if (mReconstructedDevice.Parameters.GetParameter<AssistantFeatures>().CastedValue.Contains(AssistantFeatureFlag.Hausalarm) ||
 				(mReconstructedDevice.Parameters.GetParameter<MaxComponents>().CastedValue == MaxComponents.DefaultValueForHomeEdition &&
 				ChannelGroup.AllowedValuesForHomeEdition.Contains(mReconstructedDevice.Parameters.GetParameter<ChannelGroup>().CastedValue))) {
 
@@ -818,19 +811,19 @@ namespace TELVENIA.GUI.Forms {
 
 					foreach (VisibilityAttribute visAttr in param.Attributes.OfType<VisibilityAttribute>()) {
 						switch (visAttr.Visibility) {
-							case VisibilityAttribute.VisibilityEnum.OnlyAdministrator:
-							case VisibilityAttribute.VisibilityEnum.MayBeModifiedByAdministrator:
+							case VisibilityAttribute.VisibilityEnum.HomeHidden:
+							case VisibilityAttribute.VisibilityEnum.HomeHiddenLightReadOnly:
 								if (Program.IsHome && !Program.IsAdmin)
 									return;
 								break;
-							case VisibilityAttribute.VisibilityEnum.AlwaysHidden:
+							case VisibilityAttribute.VisibilityEnum.Admin:
+							case VisibilityAttribute.VisibilityEnum.Debug:
 								if (!Program.IsAdmin)
 									return;
 								break;
-							case VisibilityAttribute.VisibilityEnum.AlwaysHiddenExceptOtp:
-							case VisibilityAttribute.VisibilityEnum.AlwaysHiddenAndDoesNotExistOnDevice: //doesn't exist
+							case VisibilityAttribute.VisibilityEnum.Never:
 								return;
-							case VisibilityAttribute.VisibilityEnum.AlwaysVisible:
+							case VisibilityAttribute.VisibilityEnum.Full:
 							default:
 								break;
 						}

@@ -166,7 +166,7 @@ namespace TELVENIA.GUI.Forms
         {
           if (mReceivedBytes.Count > 0)
           {
-            Log("<< " + Converter.Bytes2HexStr(mReceivedBytes, false));
+            Log("<< " + Converter.Bytes2HexStr(mReceivedBytes.ToArray(), false));
             mReceivedBytes.Clear();
           }
         }
@@ -249,7 +249,7 @@ namespace TELVENIA.GUI.Forms
           bytes.Insert(0, (byte)(bytes.Count + 2));
           var byteArr = bytes.ToArray();
           var arr = new ArraySegment<byte>(byteArr, 0, byteArr.Length);
-          var crc = BoschCRC.Get(arr);
+          var crc = IxdalinCRC.Get(arr);
           bytes.Add(crc);
         }
 

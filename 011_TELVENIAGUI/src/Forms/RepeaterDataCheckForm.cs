@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using TELVENIA.Device;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Connection.Commands;
+using TELVENIA.Device.Types;
 
 namespace TELVENIA.GUI.Forms
 {
@@ -152,11 +153,11 @@ namespace TELVENIA.GUI.Forms
             {
                 if (mQueryOrdinary)
                 {
-                    mExpectedChildIds.AddRange(mChildIds.Where(id => ((Types.LogId)id).IsOrdinary));
+                    mExpectedChildIds.AddRange(mChildIds.Where(id => ((LogId)id).IsOrdinary));
                 }
                 if (mQueryRepeaters)
                 {
-                    mExpectedChildIds.AddRange(mChildIds.Where(id => ((Types.LogId)id).IsRepeater));
+                    mExpectedChildIds.AddRange(mChildIds.Where(id => ((LogId)id).IsRepeater));
                 }
             }
             else
@@ -433,19 +434,19 @@ namespace TELVENIA.GUI.Forms
                     if (repeaters)
                     {
                         cmd = all ?
-                            SensorCall.QueryRepeaterAllComponentsRepeater((Types.LogId)parent.Id) :
-                            SensorCall.QueryRepeaterOwnComponentsRepeater((Types.LogId)parent.Id);
+                            SensorCall.QueryRepeaterAllComponentsRepeater((LogId)parent.Id) :
+                            SensorCall.QueryRepeaterOwnComponentsRepeater((LogId)parent.Id);
                     }
                     else
                     {
                         cmd = all ?
-                            SensorCall.QueryRepeaterAllComponentsOrdinary((Types.LogId)parent.Id) :
-                            SensorCall.QueryRepeaterOwnComponentsOrdinary((Types.LogId)parent.Id);
+                            SensorCall.QueryRepeaterAllComponentsOrdinary((LogId)parent.Id) :
+                            SensorCall.QueryRepeaterOwnComponentsOrdinary((LogId)parent.Id);
                     }
                 }
                 else
                 {
-                    cmd = SensorCall.QueryRepeaterSpecificComponent((Types.LogId)parent.Id, (Types.LogId)mSingleQueryParticipant.Id, 2, !all);
+                    cmd = SensorCall.QueryRepeaterSpecificComponent((LogId)parent.Id, (LogId)mSingleQueryParticipant.Id, 2, !all);
                 }
                 return CheckRepeaterDataWithCommand(cmd, parent, source, received, progress);
             });
@@ -471,7 +472,7 @@ namespace TELVENIA.GUI.Forms
                         var progress = string.Format("Wiederholung {3} ({4}) für {5} in {0} ({1} / {2})", parent.FullName, tries, maxtries,
                             all ? "alle IDs" : "IDs direkter zugewiesener Teilnehmer",
                             repeaters ? "Repeater" : "Normal",
-                            (Types.LogId)child);
+                            (LogId)child);
                         SetProgressMessage(progress);
 
                         // An id missing from both sources is queried once with the value 2 and
@@ -485,7 +486,7 @@ namespace TELVENIA.GUI.Forms
                             missing[1].Remove(child);
                         }
 
-                        var cmd = SensorCall.QueryRepeaterSpecificComponent((Types.LogId)parent.Id, (Types.LogId)child, fsc, !all);
+                        var cmd = SensorCall.QueryRepeaterSpecificComponent((LogId)parent.Id, (LogId)child, fsc, !all);
                         return CheckRepeaterDataWithCommand(cmd, parent, source, received, progress);
                     });
                 }
@@ -528,7 +529,7 @@ namespace TELVENIA.GUI.Forms
                     var src = pkg.DestinationId;
 
                     // Frames answering a different repeater are ignored.
-                    if (pkg.FieldTarget != (Types.LogId)parent.Id)
+                    if (pkg.FieldTarget != (LogId)parent.Id)
                     {
                         continue;
                     }
@@ -571,11 +572,11 @@ namespace TELVENIA.GUI.Forms
                         continue;
                     }
 
-                    if (cmdt == HfDataPackage.CommandType.STATUS_RESPONSE)
+                    if (cmdt == HfDataPackage.CommandType.HfCompLoopEnd)
                     {
                         success[i] = true;
                     }
-                    else if (cmdt == HfDataPackage.CommandType.CHILD_RESPONSE)
+                    else if (cmdt == HfDataPackage.CommandType.HfCompBooked)
                     {
                         var id = pkg.FieldSource;
                         // A repeated reply for an id already recorded is not counted again. Each
@@ -747,7 +748,7 @@ namespace TELVENIA.GUI.Forms
                     var receivedChildren = mReceivedChildren[parent][all ? 0 : 1];
 
                     results.Add(all ? "Alle vorhandenen Teilnehmer:" : "Direkt zugewiesene Teilnehmer:");
-                    results.Add(string.Format("\t\tErwartet: \t{0}", string.Join(", ", expectedChildren.Select(id => ((Types.LogId)id).ToString()))));
+                    results.Add(string.Format("\t\tErwartet: \t{0}", string.Join(", ", expectedChildren.Select(id => ((LogId)id).ToString()))));
 
                     for (var fsc = 0; fsc < 2; fsc++)
                     {
@@ -755,14 +756,14 @@ namespace TELVENIA.GUI.Forms
                         var missing = expectedChildren.Except(received).ToList();
                         var unexpected = received.Except(expectedChildren).ToList();
                         results.Add(string.Format("\t{1} FSC{0}", fsc, missing.Count > 0 || unexpected.Count > 0 ? "☒": "☑"));
-                        results.Add(string.Format("\t\tErhalten: \t{0}", string.Join(", ", received.Select(id => ((Types.LogId)id).ToString()))));
+                        results.Add(string.Format("\t\tErhalten: \t{0}", string.Join(", ", received.Select(id => ((LogId)id).ToString()))));
                         if (missing.Count > 0)
                         {
-                            results.Add(string.Format("\t\tFehlend: \t{0}", string.Join(", ", missing.Select(id => ((Types.LogId)id).ToString()))));
+                            results.Add(string.Format("\t\tFehlend: \t{0}", string.Join(", ", missing.Select(id => ((LogId)id).ToString()))));
                         }
                         if (unexpected.Count > 0)
                         {
-                            results.Add(string.Format("\t\tUnerwartet: \t{0}", string.Join(", ", unexpected.Select(id => ((Types.LogId)id).ToString()))));
+                            results.Add(string.Format("\t\tUnerwartet: \t{0}", string.Join(", ", unexpected.Select(id => ((LogId)id).ToString()))));
                         }
                     }
                 }

@@ -123,9 +123,9 @@ namespace TELVENIA.GUI.Forms {
         // A type change means the row's Optical/Thermic pair no longer matches the stored type
         // code, e.g. an Optical detector with Thermic ticked.
         switch (comp.Component.TypeCode) {
-          case TypeCodes.Components.SRD4000_Optical: if (comp.Optical == false || comp.Thermic == true) hasTypeChange = true; break;
-          case TypeCodes.Components.SRD4000_Thermic: if (comp.Optical == true || comp.Thermic == false) hasTypeChange = true; break;
-          case TypeCodes.Components.SRD4000_Optical_Thermic: if (comp.Optical == false || comp.Thermic == false) hasTypeChange = true; break;
+          case TypeCodes.Components.SRD_O: if (comp.Optical == false || comp.Thermic == true) hasTypeChange = true; break;
+          case TypeCodes.Components.SRD_T: if (comp.Optical == true || comp.Thermic == false) hasTypeChange = true; break;
+          case TypeCodes.Components.SRD_OT: if (comp.Optical == false || comp.Thermic == false) hasTypeChange = true; break;
         }
 
         // go out, nothing will change anyway
@@ -156,11 +156,11 @@ namespace TELVENIA.GUI.Forms {
         // is skipped with a warning and its buzzer values are not written either, yet Apply still
         // returns true.
         if (entry.Optical && entry.Thermic)
-          comp.TypeCode = TypeCodes.Components.SRD4000_Optical_Thermic;
+          comp.TypeCode = TypeCodes.Components.SRD_OT;
         else if (entry.Optical)
-          comp.TypeCode = TypeCodes.Components.SRD4000_Optical;
+          comp.TypeCode = TypeCodes.Components.SRD_O;
         else if (entry.Thermic)
-          comp.TypeCode = TypeCodes.Components.SRD4000_Thermic;
+          comp.TypeCode = TypeCodes.Components.SRD_T;
         else {
           MessageBox.Show(this, string.Format(Strings.SRDTypeConfigFormSkipped, comp.FullName), Strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
           continue;
@@ -421,9 +421,9 @@ namespace TELVENIA.GUI.Forms {
         Component = comp;
         // An unmatched type code leaves both Optical and Thermic false.
         switch (comp.TypeCode) {
-          case TypeCodes.Components.SRD4000_Optical: Optical = true; Thermic = false; break;
-          case TypeCodes.Components.SRD4000_Thermic: Optical = false; Thermic = true; break;
-          case TypeCodes.Components.SRD4000_Optical_Thermic: Optical = true; Thermic = true; break;
+          case TypeCodes.Components.SRD_O: Optical = true; Thermic = false; break;
+          case TypeCodes.Components.SRD_T: Optical = false; Thermic = true; break;
+          case TypeCodes.Components.SRD_OT: Optical = true; Thermic = true; break;
         }
         // Buzzer and BuzzerBackup both start from AlarmIndicationStatus; only BuzzerLocal reads
         // LocalAlarmIndicationStatus. The bit test ignores any other flags in the status.

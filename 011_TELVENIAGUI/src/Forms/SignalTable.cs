@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using TELVENIA.Device;
 using TELVENIA.Device.Parameter.RadioNetwork;
 using TELVENIA.Device.Types;
-using TELVENIA.Device.Util;
 using TELVENIA.GUI.Controls;
 using Component = TELVENIA.Device.Component;
 
@@ -64,13 +63,13 @@ namespace TELVENIA.GUI.Forms
 			Rectangle keyIconRect = new Rectangle(1, 1, keyIconGoodSignal.Width - 2, keyIconGoodSignal.Height - 2);
 			// Legend cells are drawn with the same DrawCell as the table, so the key matches the
 			// table's colours. False in the fourth argument gives the "Unassigned" variants.
-			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconGoodSignal), keyIconRect, SignalNoisePair.SignalClass.Good, true, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
-			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconMedSignal), keyIconRect, SignalNoisePair.SignalClass.Medium, true, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
+			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconGoodSignal), keyIconRect, SignalNoisePair.SignalClass.High, true, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
+			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconMedSignal), keyIconRect, SignalNoisePair.SignalClass.Mid, true, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
 			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconLowSignal), keyIconRect, SignalNoisePair.SignalClass.Low, true, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
 			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconNoSignal), keyIconRect, SignalNoisePair.SignalClass.None, true, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
 
-			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconGoodSignalUnassigned), keyIconRect, SignalNoisePair.SignalClass.Good, false, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
-			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconMedSignalUnassigned), keyIconRect, SignalNoisePair.SignalClass.Medium, false, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
+			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconGoodSignalUnassigned), keyIconRect, SignalNoisePair.SignalClass.High, false, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
+			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconMedSignalUnassigned), keyIconRect, SignalNoisePair.SignalClass.Mid, false, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
 			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconLowSignalUnassigned), keyIconRect, SignalNoisePair.SignalClass.Low, false, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
 			signalTableControl.DrawCell(GenerateKeyIconGraphic(keyIconNoSignalUnassigned), keyIconRect, SignalNoisePair.SignalClass.None, false, SignalTableControl.SignalTableValidMarkerType.None, SignalTableControl.SignalTableParentMarkerType.None, true);
 

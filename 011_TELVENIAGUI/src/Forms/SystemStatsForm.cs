@@ -25,7 +25,7 @@ namespace TELVENIA.GUI.Forms
 		{
 			try
 			{
-				Reset reset = new Reset(Reset.ResetFlags.ResetWarning);
+				Reset reset = new Reset(Reset.ResetFlags.SystemStats);
 				_commManager.Send(reset);
 
 				// Units with central software older than 1.6.6 also get the DataTimeStamp
@@ -33,7 +33,7 @@ namespace TELVENIA.GUI.Forms
 				if (_commManager.DiscoveryInformation.CentralSoftwareVersion < new Version(1, 6, 6))
 				{
 					DataTimeStamp dts = Program.DataManager.Device.Parameters.GetParameter<DataTimeStamp>();
-					_commManager.Send(new ParameterWrite(dts, ParameterWrite.ParameterWriteFlags.WriteVolatile | ParameterWrite.ParameterWriteFlags.WriteNonVolatile));
+					_commManager.Send(new ParameterWrite(dts, ParameterWrite.ParameterWriteFlags.CurrentSettings | ParameterWrite.ParameterWriteFlags.FactorySettings));
 				}
 			}
 			catch (Exception) { }

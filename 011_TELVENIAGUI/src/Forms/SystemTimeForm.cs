@@ -24,7 +24,7 @@ namespace TELVENIA.GUI.Forms
 
 		private void CentralStateChanged(OperationalStatusValue state)
 		{
-			if (state == OperationalStatusValue.Off)
+			if (state == OperationalStatusValue.Disconnected)
 				Close();
 		}
 

@@ -212,7 +212,7 @@ namespace TELVENIA.GUI.Forms
 						List<SignalHistoryValue> frames = mRSSIData.Where(rssi => (rssi.Master == (LogId)parent.Id) && (rssi.Target == (LogId)component.Id)).OrderBy(rssi => (int)rssi.Signal - (int)rssi.Noise).ToList();
 						if (frames.Count > 0)
 						{
-							double percentile = (double)((double)nudSignalTablePercentile.Value / (decimal)(100.0));
+							double percentile = (double)nudSignalTablePercentile.Value / 100.0;
 							// Nearest-rank pick from the readings sorted by SNR. Example: 10
 							// readings at 50 % give (10 - 0.5) * 0.5 = 4.75, so index 4. At 100 %
 							// the index is 9.5, truncated to 9, so it stays in range. At 0 % the
@@ -529,8 +529,8 @@ namespace TELVENIA.GUI.Forms
 			else
 			{
 				// normal users should only see three zones which match different data-transmission-success-rates
-				labels.Add(new LineChart.AxisLabel() { P = mSignalThresholdLow / cHistoryChartMaxSNR, Text = SignalNoisePair.GetSignalClassName(SignalNoisePair.SignalClass.SIGNAL_LOW) });
-				labels.Add(new LineChart.AxisLabel() { P = mSignalThresholdMid / cHistoryChartMaxSNR, Text = SignalNoisePair.GetSignalClassName(SignalNoisePair.SignalClass.SIGNAL_MID) });
+				labels.Add(new LineChart.AxisLabel() { P = mSignalThresholdLow / cHistoryChartMaxSNR, Text = SignalNoisePair.GetSignalClassName(SignalNoisePair.SignalClass.Low) });
+				labels.Add(new LineChart.AxisLabel() { P = mSignalThresholdMid / cHistoryChartMaxSNR, Text = SignalNoisePair.GetSignalClassName(SignalNoisePair.SignalClass.Mid) });
 			}
 
 			lcSignalHistory.SetYAxisLabels(labels);
@@ -610,7 +610,7 @@ namespace TELVENIA.GUI.Forms
 				mRSSIData.Clear();
 				// Starts as a failure, so an exception swallowed inside the import leads to the
 				// error dialog.
-				TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerSyncResult importResult = TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerSyncResult.NetworkError;
+				TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerSyncResult importResult = TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerSyncResult.Unknown;
 				new ProgressForm(delegate(IProgressReceiver pr)
 				{																
 					pr.ProgressMessageLogged(Strings.WCSSignalHistoryImportMessage);
@@ -622,7 +622,7 @@ namespace TELVENIA.GUI.Forms
 						// The range runs from fromDate to lastImportedDate. On a retry this end is
 						// the time reported by the previous attempt that imported entries, and
 						// importCount adds up over all attempts.
-						importResult = mDevice.EventLogStoreV3.ImportFromServer(mDevice, serverAddress, username, password, EventLogStoreV3.ServerImportScope.EventLog, fromDate, lastImportedDate, out lastImportedDateTime, out scopeLogEntryCount, out successfulImportScope, pr);
+						importResult = mDevice.EventLogStoreV3.ImportFromServer(mDevice, serverAddress, username, password, EventLogStoreV3.ServerImportScope.CyclicRSSI, fromDate, lastImportedDate, out lastImportedDateTime, out scopeLogEntryCount, out successfulImportScope, pr);
 					}
 					catch
 					{
@@ -644,7 +644,7 @@ namespace TELVENIA.GUI.Forms
 					Text = Strings.WCSSignalHistoryImportCaption
 				}.ShowDialog(Owner);
 
-				if (importResult == TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerSyncResult.Success)
+				if (importResult == TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerSyncResult.OK)
 				{
 					LoginStore.SetPasswordForUser("WCS", username, password);
 					MessageBox.Show(this, string.Format(Strings.WCSSignalHistoryImportSuccess, importCount),
@@ -652,7 +652,7 @@ namespace TELVENIA.GUI.Forms
 					bGenerateFromEventLog_Click(sender, e);
 					break;
 				}
-				if (importResult == TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerSyncResult.SecureChannelError)
+				if (importResult == TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerSyncResult.LoginFailed)
 				{
 					LoginStore.ClearUserLogin("WCS", username);
 					continue;
@@ -968,7 +968,7 @@ namespace TELVENIA.GUI.Forms
 				// calculate a tree from the current RSSI values
 				    TreeBuilder tb = new TreeBuilder(Program.DataManager.Device, mRSSIData);
 				    tb.Scores = new List<TreeBuilder.ScoreInfo>(); // do not build the tree based on current signal table
-				    List<TreeNode> t = tb.BuildTree(ignoreExistingTrees: true, applyTree: false);
+				    List<TreeNode> t = tb.BuildTree(true, true);
 				    
 				    // The tree is applied and the signals are stored on the UI thread. Only the
 				    // calculation runs inside the wait form's delegate.

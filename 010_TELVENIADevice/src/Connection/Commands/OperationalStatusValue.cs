@@ -31,6 +31,9 @@ namespace TELVENIA.Device.Connection.Commands {
 		Communicating = 0,
 		SavingDailyJournal = 0,
 		DaySwitchActive = 0,
-		ConfirmCommunication = 0
+		ConfirmCommunication = 0,
+		UniFailureMaskPower12 = 0,
+		UniFailureMaskPower24 = 0,
+		OperationalValueTransponderWakeUte = 0
 	}
 }

@@ -15,7 +15,7 @@ namespace TELVENIA.Device.Parameter.System
     public class OtherFlags : DeviceParameter
     {
         /// <summary>
-        /// A bit field with one flag per bit; bits 5 to 7 are reserved but are still kept when a
+        /// A bit field with one flag per bit; bits 6 and 7 are reserved but are still kept when a
         /// byte is read.
         /// </summary>
         [Flags]
@@ -29,6 +29,10 @@ namespace TELVENIA.Device.Parameter.System
             DisplayOnDuringAlarm      = 0x10,
 
             Reserved5     = 0x20,
+            /// <summary>
+            /// Bit 5: the shorter timing period, which the program switches on at every connect.
+            /// </summary>
+            OptimizedTimingPeriod = 0x20,
             Reserved6     = 0x40,
             Reserved7     = 0x80,
         }

@@ -196,6 +196,31 @@ namespace TELVENIA.GUI.States.Manager
         }
 
         /// <summary>
+        /// Asks the StateTransitionStarted listeners, then hands newState to the transition thread
+        /// and waits up to timeout milliseconds for the next StateChanged (raised on success, and on
+        /// failure with the unchanged state). True when State is newState afterwards.
+        /// </summary>
+        public bool Transition(T newState, int timeout)
+        {
+            if (!RaiseStateTransitionStarted(newState))
+                return false;
+
+            var changed = new StateChangeEvent<T>();
+            StateChanged += changed.StateChanged;
+            try
+            {
+                _nextState = newState;
+                _transitionEvent.Set();
+                changed.StateChangedEvent.WaitOne(timeout);
+            }
+            finally
+            {
+                StateChanged -= changed.StateChanged;
+            }
+            return State.Equals(newState);
+        }
+
+        /// <summary>
         /// Reset bypasses TryTransition and the veto listeners, and raises StateChanged only if the
         /// state actually differs.
         /// </summary>

@@ -12,27 +12,20 @@ using QuaraTro.Utilities.Shared;
 using TELVENIA.Device.Types;
 using QuaraTro.Utilities;
 using TELVENIA.Device.Parameter;
+using TELVENIA.Device.Parameter.Attributes;
 using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.Parameter.Wcs;
 using TELVENIA.Data;
-using TELVENIA.Device.Assistance;
 using TELVENIA.GUI;
 using TELVENIA.Device.Parameter.Signalling;
+using TELVENIA.Device.Parameter.RadioNetwork;
 using Strings = TELVENIA.GUI.Strings;
 using System.Threading;
 using TELVENIA.Device.EventLogV3;
-using TELVENIA.Device.Update;
 using System.Xml.XPath;
 using QuaraTro.Controls;
 using QuaraTro.Product;
-using QuaraTro.Utilities.Enums;
-using TELVENIA.Device.Update.Data;
-using TELVENIA.Device.Assistance.Event.M24.Admin;
-using TELVENIA.Device.Assistance.Event.M30.Admin;
-using TELVENIA.Device.Assistance.Event.M33.F033;
-using QuaraTro.Utilities.Sugar;
 using ServerSyncResult = TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerSyncResult;
-using CCM = QuaraTro.Controls.CheckCompatibilityMatrixWaitForm<TELVENIA.Device.Parameter.Dictionary.SalesVersionACode>;
 
 namespace TELVENIA.GUI.States.Manager
 {
@@ -84,7 +77,7 @@ namespace TELVENIA.GUI.States.Manager
         #endregion
 
         public StateManagerCentral(CommunicationManager commManager, IInvokeHandler invoker, Form owner)
-            : base(commManager, invoker, owner, OperationalStatusValue.None)
+            : base(commManager, invoker, owner, OperationalStatusValue.Disconnected)
         {
             // install alive timer
             mAliveTimer.Interval = ALIVE_TIME;
@@ -166,7 +159,7 @@ namespace TELVENIA.GUI.States.Manager
         {
             RaiseStatusTextChanged(Strings.StatusFailedToConnect);
             mIsConnecting = false;
-            State = OperationalStatusValue.None;
+            State = OperationalStatusValue.Disconnected;
             return false;
         }
         private void DisconnectDuringConnect()
@@ -187,6 +180,125 @@ namespace TELVENIA.GUI.States.Manager
                 return;
             RaiseStatusTextChanged(Strings.StatusAbortConnecting);
             mAbortConnecting = true;
+        }
+
+        /// <summary>
+        /// The connect sequence; it blocks, so it runs off the GUI thread (dialogs go through
+        /// Owner.Invoke and mShowMessageBox). The central is discovered, the PIN given (the
+        /// project's when the project belongs to this central, else asked through GetPIN until the
+        /// central accepts one), its state read, then the clock, versions, assistant features,
+        /// serial number, settings and configuration checked against the project, and the event
+        /// log may be imported. False when the user aborts or a step refuses the central; a
+        /// communication error is thrown on.
+        /// </summary>
+        public bool Connect()
+        {
+            mIsConnecting = true;
+            mAbortConnecting = false;
+            mSynchronizedServerEventsOnConnect = false;
+            mConnectingTimestamp = DateTime.Now;
+            try
+            {
+                RaiseStatusTextChanged(Strings.StatusDiscovering);
+                Discovery disc = CommunicationManager.SendAndReceive<Discovery>(new Discovery());
+                CommunicationManager.DiscoveryInformation = disc;
+                uint serial = disc.FieldPhysId;
+                RaiseStatusTextChanged(Strings.StatusDiscoveryFound);
+
+                Base dev = Program.DataManager.Device;
+                PIN pinPar = dev.Parameters.GetParameter<PIN>();
+                uint pin = pinPar.CastedValue;
+                if (dev.Parameters.GetParameter<SerialNumber>().CastedValue != serial && !GetPIN(serial, out pin))
+                    return FailConnect();
+                while (true)
+                {
+                    if (mAbortConnecting)
+                        return FailConnect();
+                    RaiseStatusTextChanged(Strings.StatusTryingToConnect);
+                    if (CommunicationManager.SendAndReceive<Connect>(new Connect(pin, true)).FieldPinok)
+                        break;
+                    RaiseStatusTextChanged(Strings.ErrorWrongPIN);
+                    if (!GetPIN(serial, out pin))
+                        return FailConnect();
+                }
+                pinPar.CastedValue = pin;
+                pinPar.Apply();
+
+                OperationalStatus os = CommunicationManager.SendAndReceive<OperationalStatus>(new OperationalStatus());
+                if ((os.FieldStatus & OperationalStatusValue.Connected) == 0)
+                    return FailConnect();
+                State = os.FieldStatus;
+                Counter = os.FieldCounter;
+
+                // The factory PIN is replaced before anything else is done.
+                if (pin == (uint)pinPar.DefaultValue)
+                {
+                    AskUserToChangePIN();
+                    if (pinPar.CastedValue != pin)
+                        CommunicationManager.Send(new ParameterWrite(pinPar, ParameterWrite.ParameterWriteFlags.FactorySettings | ParameterWrite.ParameterWriteFlags.EndWrite));
+                }
+
+                checkSystemTime();
+                if (!updateSoftwareVersion(disc))
+                    return FailConnect();
+                ReadAssistantFeaturesFromDevice();
+                if (mAbortConnecting)
+                    return FailConnect();
+
+                // A new, untouched project takes the one stored on the central.
+                bool fileFromDevice = false;
+                if (!Program.DataManager.FileNameSet && !Program.DataManager.IsDirty)
+                    fileFromDevice = LoadProjectFromDevice();
+                if (!CheckSerialNumber(serial, fileFromDevice))
+                    return FailConnect();
+                UpdateSettings();
+                if (!CheckConfigCrc(fileFromDevice, Program.DataManager.IsDirty))
+                    return FailConnect();
+                if (mAbortConnecting)
+                    return FailConnect();
+
+                LoadEventsFromDeviceAndServerAskUser();
+
+                // post-connect: wake the components and refresh what the project shows
+                mIsConnecting = false;
+                mPostConnect = true;
+                EnableStaticFunction();
+                if (Program.DataManager.Device.Parameters.GetParameter<CyclicRSSIMeasurement>().CastedValue)
+                    DisableCyclicRSSIMeasurements();
+                UpdateComponentStatus();
+                mPostConnect = false;
+
+                mLastCentralSerial = serial;
+                mConnectingSuccessfulTimestamp = DateTime.Now;
+                mDidSuccessfullyConnect = true;
+                Central_StateChanged(State);
+                mDemoCheckTimer.Start();
+                RaiseStatusTextChanged(Strings.StatusConnected);
+                return true;
+            }
+            catch
+            {
+                mPostConnect = false;
+                FailConnect();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Ends a connection (or a connect in progress) on this side: the timers stop and the
+        /// state falls to Disconnected, which after a successful connect starts the event export
+        /// to WCS. The caller closes the stream.
+        /// </summary>
+        public void Disconnect()
+        {
+            RaiseStatusTextChanged(Strings.StatusDisconnecting);
+            mAbortConnecting = mIsConnecting;
+            mIsConnecting = false;
+            mPostConnect = false;
+            mDemoCheckTimer.Stop();
+            AliveTimerStop();
+            State = OperationalStatusValue.Disconnected;
+            RaiseStatusTextChanged(Strings.StatusDisconnected);
         }
 
         /// <summary>
@@ -406,8 +518,7 @@ namespace TELVENIA.GUI.States.Manager
                     return false;
             }
             var dev = Program.DataManager.Device;
-            ProgressForm pf = new ProgressForm(pr => dev.SyncData(pr, TELVENIA.Device.Base.SyncDataFlags.ParametersSettings |
-                                        TELVENIA.Device.Base.SyncDataFlags.DirectionSend | TELVENIA.Device.Base.SyncDataFlags.SyncMimicStructure)) { Icon = Global.Get().Icon };
+            ProgressForm pf = new ProgressForm(pr => dev.SyncData(pr, TELVENIA.Device.Base.SyncDataFlags.Parameters | TELVENIA.Device.Base.SyncDataFlags.Components)) { Icon = Global.Get().Icon };
             Owner.Invoke(new MethodInvoker(() => { pf.ShowDialog(Owner); }));
             if (!pf.Success)
                 return false;
@@ -513,7 +624,7 @@ namespace TELVENIA.GUI.States.Manager
                     // The event log reset is sent only after the imported events were saved to the
                     // project file. If the save fails, the panel keeps its log and no events are
                     // lost.
-                    Reset reset = new Reset(Reset.ResetFlags.EventLog);
+                    Reset reset = new Reset(TELVENIA.Device.Connection.Commands.Reset.ResetFlags.ClearEventLog);
                     try
                     {
                         Owner.Invoke(methodInvoker);
@@ -578,7 +689,7 @@ namespace TELVENIA.GUI.States.Manager
             var cappedMinDate = minDate.Equals(DateTime.MinValue) ? DateTime.Now.Subtract(TimeSpan.FromDays(366)) : minDate;
             var requestTime = DateTime.Now;
             DateTime adjustedMaxDate = requestTime;
-            var importScope = TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerImportScope.DeviceData | TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerImportScope.CustomizingData;
+            var importScope = TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerImportScope.Basic | TELVENIA.Device.EventLogV3.EventLogStoreV3.ServerImportScope.OperationalStatusFull;
             var serverAddress = dev.Parameters.GetParameter<ServerAddress>().CastedValue;
             var password = string.Empty;
 
@@ -616,7 +727,7 @@ namespace TELVENIA.GUI.States.Manager
                     }
                     catch
                     {
-                        success = ServerSyncResult.ConnectionError;
+                        success = ServerSyncResult.ReceivingFailed;
                     }
                     finally
                     {
@@ -629,7 +740,7 @@ namespace TELVENIA.GUI.States.Manager
                 // Sorting happens after every attempt, including failed ones, because a partial
                 // import may already have added events out of order.
                 dev.EventLogStoreV3.SortByDate();
-                if (success == ServerSyncResult.Success)
+                if (success == ServerSyncResult.OK)
                 {
                     QuaraTro.Login.LoginStore.SetPasswordForUser("WCS", username, password);
                     // The sync date is the request time taken before the import, not the finish
@@ -642,7 +753,7 @@ namespace TELVENIA.GUI.States.Manager
                     mSynchronizedServerEventsOnConnect = true;
                     break;
                 }
-                else if (success == ServerSyncResult.AuthenticationFailure)
+                else if (success == ServerSyncResult.LoginFailed)
                 {
                     // The stored credentials are removed and the loop asks for a login again.
                     // There is no limit on the number of attempts.
@@ -651,7 +762,7 @@ namespace TELVENIA.GUI.States.Manager
                 }
                 else 
                 {
-                    if (success == ServerSyncResult.ProcessAbortedByUser)
+                    if (success == ServerSyncResult.Cancelled)
                     {
                         mShowMessageBox(TELVENIA.Device.Strings.ErrorUserCanceled, Strings.ReadEventLogCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         break;
@@ -721,7 +832,7 @@ namespace TELVENIA.GUI.States.Manager
                             }
                             catch
                             {
-                                exportSuccess = ServerSyncResult.ServerError;
+                                exportSuccess = ServerSyncResult.SendingFailed;
                             }
                         }
                         finally
@@ -743,7 +854,7 @@ namespace TELVENIA.GUI.States.Manager
                                 mExportWaitForm.ShowDialog(Owner);
                         }));
 
-                    if (exportSuccess == ServerSyncResult.Success)
+                    if (exportSuccess == ServerSyncResult.OK)
                     {
                         // Later exports start from this request time, so events already sent are
                         // not sent again within this session.
@@ -758,7 +869,7 @@ namespace TELVENIA.GUI.States.Manager
                         dev.ServerSynchronisationDate = maxDate;
                         return;
                     }
-                    else if (exportSuccess == ServerSyncResult.AuthenticationFailure)
+                    else if (exportSuccess == ServerSyncResult.LoginFailed)
                     {
                         QuaraTro.Login.LoginStore.ClearUserLogin("WCS", loginUsername);
                         continue;
@@ -951,7 +1062,7 @@ namespace TELVENIA.GUI.States.Manager
                 mShowMessageBox(Strings.ErrorFailedToReadProjectFromDevice, Global.Get().FullName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
-            ProjectComparisonForm projCompForm = new ProjectComparisonForm(Program.DataManager.Device, (isLoadedFromDeviceSD ? ProjectComparisonForm.ProjectSource.FileSD : ProjectComparisonForm.ProjectSource.PC), dev, ProjectComparisonForm.ProjectSource.EEPROM);
+            ProjectComparisonForm projCompForm = new ProjectComparisonForm(Program.DataManager.Device, (isLoadedFromDeviceSD ? ProjectComparisonForm.ProjectSource.SDCard : ProjectComparisonForm.ProjectSource.PC), dev, ProjectComparisonForm.ProjectSource.EEPROM);
             var pcResult = projCompForm.ShowDialog();
             if (pcResult != DialogResult.OK)
                 return false;
@@ -1031,13 +1142,13 @@ namespace TELVENIA.GUI.States.Manager
                                 }
                                 dr = mShowMessageBox(Strings.ConfirmEventLogReset, Global.Get().FullName, MessageBoxButtons.YesNo, MessageBoxIcon.Error);
                                 if (dr == DialogResult.Yes)
-                                    CommunicationManager.Send(new Reset(Reset.ResetFlags.EventLog), 20000, new RetryHandlerLimited(2));
+                                    CommunicationManager.Send(new Reset(TELVENIA.Device.Connection.Commands.Reset.ResetFlags.ClearEventLog), 20000, new RetryHandlerLimited(2));
                             }
                             break;
                     }
                 }
             }
-            dev.CentralParent.PhysicalId = serialNumber;
+            dev.CentralComponent.PhysicalId = serialNumber;
             return true;
         }
 
@@ -1085,17 +1196,17 @@ namespace TELVENIA.GUI.States.Manager
                     Utilities.FlushEEPROM(CommunicationManager, 0x1f34, 0x0c, 0xFF, noret);    // old Leuchtdauer Teil 1 + 2
 
                     var pars = from dp in dev.DefaultParameters.Properties.Values.Cast<DeviceParameter>()
-                               where (dp.SyncPolicy & SyncPolicy.Factory) > 0
+                               where (dp.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.WriteDefaults) > 0
                                select dp;
                     foreach (var pdef in pars)
                     {
                         if (pdef.CheckMinimumVersion(CommunicationManager.DiscoveryInformation.CentralSoftwareVersion))
-                            CommunicationManager.Send(new ParameterWrite(pdef, ParameterWrite.ParameterWriteFlags.WritePermanentFlushEEPROM));
+                            CommunicationManager.Send(new ParameterWrite(pdef, ParameterWrite.ParameterWriteFlags.FactorySettings));
                     }
                     // The version is written twice, once permanently and once temporarily, so both
                     // the stored value and the active value match the defaults.
-                    CommunicationManager.Send(new ParameterWrite(fsvDefPar, TELVENIA.Device.Connection.Commands.ParameterWrite.ParameterWriteFlags.WritePermanentFlushEEPROM | ParameterWrite.ParameterWriteFlags.WriteInstantly));
-                    CommunicationManager.Send(new ParameterWrite(fsvDefPar, TELVENIA.Device.Connection.Commands.ParameterWrite.ParameterWriteFlags.WriteTemporary | ParameterWrite.ParameterWriteFlags.WriteInstantly));
+                    CommunicationManager.Send(new ParameterWrite(fsvDefPar, TELVENIA.Device.Connection.Commands.ParameterWrite.ParameterWriteFlags.FactorySettings | ParameterWrite.ParameterWriteFlags.EndWrite));
+                    CommunicationManager.Send(new ParameterWrite(fsvDefPar, TELVENIA.Device.Connection.Commands.ParameterWrite.ParameterWriteFlags.CurrentSettings | ParameterWrite.ParameterWriteFlags.EndWrite));
 
                     if (fsvPar.CastedValue == 0xFFFF)
                         fsvPar.CastedValue = 0;
@@ -1117,7 +1228,7 @@ namespace TELVENIA.GUI.States.Manager
             }
             var noretl = new RetryHandlerLimited(2, 1000); // other components are slower
             var pars2 = from dp in dev.Parameters.Properties.Values.Cast<DeviceParameter>()
-                        where (dp.SyncPolicy & SyncPolicy.Sync) > 0
+                        where (dp.SyncPolicy & SyncPolicyAttribute.SyncPolicyEnum.ReadFromDevice) > 0
                         select dp;
             // Reading parameters back can change this flag, so it is saved and restored around the
             // read loop.
@@ -1175,7 +1286,7 @@ namespace TELVENIA.GUI.States.Manager
                 if (!p.CastedValue.HasFlag(OtherFlags.ValueFlags.OptimizedTimingPeriod))
                 {
                     p.CastedValue = (OtherFlags.ValueFlags)((byte)p.CastedValue | (byte)OtherFlags.ValueFlags.OptimizedTimingPeriod);
-                    CommunicationManager.Send(new ParameterWrite(p, ParameterWrite.ParameterWriteFlags.WriteTemporary | ParameterWrite.ParameterWriteFlags.WriteInstantly));
+                    CommunicationManager.Send(new ParameterWrite(p, ParameterWrite.ParameterWriteFlags.CurrentSettings | ParameterWrite.ParameterWriteFlags.EndWrite));
                 }
             }
         }
@@ -1269,7 +1380,7 @@ namespace TELVENIA.GUI.States.Manager
         public void ForceSetConnected()
         {
             mDidSuccessfullyConnect = true;
-            State = OperationalStatusValue.Pending;
+            State = OperationalStatusValue.Connected;
         }
 
         #region properties
@@ -1338,7 +1449,7 @@ namespace TELVENIA.GUI.States.Manager
                 return;
 
             // only send alive teleframe, if thread is in standard mode
-            if (CommunicationManager.Thread.Mode == CommunicationThread.TransferMode.Standard)
+            if (CommunicationManager.Thread.Mode == CommunicationThread.TransferMode.Normal)
             {
                 // The timer is stopped before the ping, which may retry five times with a 5000 ms
                 // timeout. That can exceed the 60000 ms interval, and without the stop a second
@@ -1361,7 +1472,7 @@ namespace TELVENIA.GUI.States.Manager
                     if (!mAliveRetriggerWhileProcessingElapsed)
                         if (!mIsErrorPingPongDialogOpen)
                         {
-                            State = OperationalStatusValue.None;
+                            State = OperationalStatusValue.Disconnected;
                             AsyncShowErrorPingPongDialog();
                             // The timer is deliberately left stopped here. The None state also
                             // stops it through Central_StateChanged.
@@ -1419,7 +1530,7 @@ namespace TELVENIA.GUI.States.Manager
                 return;
             if (CheckDemoStatus())
                 return;
-            if (CommunicationManager.Thread.Mode != CommunicationThread.TransferMode.Standard)
+            if (CommunicationManager.Thread.Mode != CommunicationThread.TransferMode.Normal)
                 return; // skip, it will be done later
             // Mask 0x12 covers bits 0x10 and 0x02. While neither is set, the expiry message is
             // held back until a later tick finds one of them.
@@ -1452,7 +1563,7 @@ namespace TELVENIA.GUI.States.Manager
                     // Forcing None here raises StateChanged again, which lands in the disconnected
                     // branch and stops the timer.
                     if (!mIsConnecting && !mPostConnect)
-                        State = OperationalStatusValue.None;
+                        State = OperationalStatusValue.Disconnected;
                 }
             }
             else
