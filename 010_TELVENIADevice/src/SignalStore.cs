@@ -6,7 +6,8 @@ namespace TELVENIA.Device
 {
     /// <summary>
     /// The signal measurements of a device: the current set, which the central's values refer to,
-    /// and the list of stored measurement runs.
+    /// and the list of stored measurement runs, which the current set heads (the signal table
+    /// offers the list and keeps its first entry).
     /// </summary>
     [Serializable]
     public class SignalStore : INotifyPropertyChanged
@@ -20,6 +21,7 @@ namespace TELVENIA.Device
         public SignalStore()
         {
             _current = new SignalStoreItem(Strings.SSICurrent, false);
+            _itemList.Add(_current);
         }
 
         public SignalStoreItem Current
@@ -67,6 +69,7 @@ namespace TELVENIA.Device
         {
             _itemList.Clear();
             _current = new SignalStoreItem(Strings.SSICurrent, false);
+            _itemList.Add(_current);
             RaisePropertyChanged("ItemList");
             RaisePropertyChanged("Current");
         }

@@ -66,6 +66,7 @@ namespace TELVENIA.GUI.Forms
 
 		private void resetBtn_Click(object sender, System.EventArgs e)
 		{
+			Reset();
 		}
 
 		private void okBtn_Click(object sender, System.EventArgs e)

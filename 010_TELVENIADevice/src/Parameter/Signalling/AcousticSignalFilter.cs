@@ -260,7 +260,7 @@ namespace TELVENIA.Device.Parameter.Signalling
                 }
                 else
                 {
-                    filter.Filter &= ~(ComponentStatus.ComponentStatusFlags.EN54Off | ComponentStatus.ComponentStatusFlags.FaultBatteryLowEN);
+                    filter.Filter &= ~ComponentStatus.ComponentStatusFlags.EN54Off;
                 }
                 // In server mode, outside the home edition, server-mode-disabled flags are also
                 // dropped before storing.
