@@ -60,7 +60,7 @@ namespace TELVENIA.GUI {
 
             public HotKeyWindow(GlobalHotKey owner) {
                 _owner = owner;
-                CreateHandle(new CreateParams());
+                CreateHandle(new CreateParams { Caption = string.Empty });
             }
 
             protected override void WndProc(ref Message m) {

@@ -449,7 +449,9 @@ namespace TELVENIA.GUI.Forms {
     /// </summary>
     void SplashScreenCloser(object sender, EventArgs e) {
       if (_splash != null) {
-        _splash.Close();
+        // Disposed rather than closed: under Mono a Close while the connection chooser's modal
+        // loop runs leaves the splash on the screen.
+        _splash.Dispose();
         _splash = null;
       }
     }
