@@ -251,8 +251,10 @@ namespace TELVENIA.GUI.States.Manager
                     fileFromDevice = LoadProjectFromDevice();
                 if (!CheckSerialNumber(serial, fileFromDevice))
                     return FailConnect();
+                // Edited by the user, not by the settings read back from the central.
+                bool isDirty = Program.DataManager.IsDirty;
                 UpdateSettings();
-                if (!CheckConfigCrc(fileFromDevice, Program.DataManager.IsDirty))
+                if (!CheckConfigCrc(fileFromDevice, isDirty))
                     return FailConnect();
                 if (mAbortConnecting)
                     return FailConnect();
