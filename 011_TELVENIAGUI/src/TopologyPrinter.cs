@@ -69,7 +69,8 @@ namespace TELVENIA.GUI
 				var fullWidth = rows.Max(r => RowTextLeft(r) + (int)measure.MeasureString(RowText(r.Component), mFont).Width) + mIndent;
 				if (width < 1 || height < 1)
 				{
-					width = fullWidth;
+					// At least as wide as the legend, which goes below it on an exported image.
+					width = System.Math.Max(fullWidth, printLegend(screen).Width);
 					height = rows.Count * mRowHeight + mRowHeight / 2;
 				}
 			}
