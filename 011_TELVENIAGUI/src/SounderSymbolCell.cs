@@ -31,9 +31,12 @@ namespace TELVENIA.GUI {
                 }
             }
 
-            // Any value other than On or Off, including null, shows no image.
-            return null;
+            // Any value other than On or Off, including null, shows no image: an empty one, as
+            // Mono draws its error image for null.
+            return NoImage;
         }
+
+        static readonly Bitmap NoImage = new Bitmap(1, 1);
 
         static readonly Dictionary<uint, Bitmap> Cache = new Dictionary<uint, Bitmap>();
     }
