@@ -563,10 +563,11 @@ namespace TELVENIA.GUI.Forms
 			try
 			{
 				IEnumerable<Component> components = _selectedComponents.Where(c => c is TELVENIA.Device.Components.Repeater);
+				// Counted before the windows open, so rmf_FormClosed acts after the last one closes.
+				this.mAnalyzerOpenedCount += components.Count();
 				foreach (var c in components)
 				{
 					RepeaterMeasureForm rmf = new RepeaterMeasureForm((TELVENIA.Device.Components.Repeater)c, _device);
-					this.mAnalyzerOpenedCount++;
 					rmf.FormClosed += rmf_FormClosed;
 					rmf.ShowDialog(this);
 				}
