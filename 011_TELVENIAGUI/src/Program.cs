@@ -11,7 +11,6 @@ using System.Windows.Forms;
 
 using TELVENIA.Device;
 using TELVENIA.Device.Parameter.System;
-using TELVENIA.Device.Serialization;
 using TELVENIA.Device.Types;
 using TELVENIA.Data;
 
@@ -20,13 +19,10 @@ using QuaraTro.Activation;
 using QuaraTro.Product;
 using QuaraTro.Properties;
 using QuaraTro.Connection;
-using QuaraTro.Controls.Integration;
 using QuaraTro.SystemDefs.TELVENIA;
-using QuaraTro.SystemDefs.Utilities;
 
 using TELVENIA.GUI.Forms;
 using System.Collections.Generic;
-using QuaraTro.Controls.Forms;
 using System.Collections;
 
 #endregion
@@ -100,7 +96,11 @@ namespace TELVENIA.GUI {
                 else {
                     AdminAuthenticationForm pwWindow = new AdminAuthenticationForm((byte[]) product.CustomAttributes["admin_totp_secret"], (byte[]) product.CustomAttributes["admin_password_sha1"]);
                     pwWindow.Icon = product.Icon;  // set Window icon since this one has no owner
-                    if (pwWindow.ShowDialog() == DialogResult.OK) {
+                    DialogResult pwResult = pwWindow.ShowDialog();
+                    // Dialogs are disposed once closed: under Mono an undisposed form's finalizer
+                    // can crash in GDI+.
+                    pwWindow.Dispose();
+                    if (pwResult == DialogResult.OK) {
                         IsAdmin = true;
                         if (ActivationInfo == null) {
                             ActivationInfo = new Information(Global.Get(), Global.Get().AdminEdition, ActivationVersionCurrent, true);
@@ -170,6 +170,7 @@ namespace TELVENIA.GUI {
                 if (totp_secret != null) {
                     TemporaryActivationForm form = new TemporaryActivationForm(activeEdition, totp_secret);
                     DialogResult result = form.ShowDialog();
+                    form.Dispose();
                     if (result == DialogResult.OK) {
                         ActivationInfo = new Information(Global.Get(), activeEdition, ActivationVersionCurrent, false);
                         return true;
@@ -204,6 +205,7 @@ namespace TELVENIA.GUI {
                     new ActivationForm(ActivationInfo, ActivationVersionCurrent) : new ActivationForm(ActivationVersionCurrent);
 
                 form.ShowDialog();
+                form.Dispose();
                 // Closing the form keeps the previous ActivationInfo. Going back clears it, so
                 // Main shows the activation error and exits.
                 if (form.WasClosed) {
@@ -257,7 +259,7 @@ namespace TELVENIA.GUI {
             string text = string.Format("{0}\n\nType: {1}\nMessage: {2}", e.StackTrace, e.GetType(), e.Message);
             try {
                 // FileMode.Create overwrites the file, so only the latest crash is kept.
-                string serializeFile = Application.UserAppDataPath + "\\assw54.exb";
+                string serializeFile = Path.Combine(Application.UserAppDataPath, "assw54.exb");
                 using (FileStream fs = new FileStream(serializeFile, FileMode.Create, FileAccess.Write)) {
                     BinaryFormatter bf = new BinaryFormatter();
                     bf.Serialize(fs, e);
@@ -366,7 +368,7 @@ namespace TELVENIA.GUI {
             TELVENIA.Device.Parameter.System.AssistantFeatures features = DataManager.Device.Parameters.GetParameter<TELVENIA.Device.Parameter.System.AssistantFeatures>();
             // The assignment goes through the property so listeners are notified. A home product
             // together with a serial number of 0 also counts as a home device.
-            DeviceIsHome = features.CastedValue.Contains(AssistantFeatureFlag.HomeEdition) || (ProductIsHome && srno.CastedValue == 0);
+            DeviceIsHome = features.CastedValue.Contains(AssistantFeatureFlag.Hausalarm) || (ProductIsHome && srno.CastedValue == 0);
             TELVENIA.Device.Parameter.System.HomeEditionFeatures heFeatures = DataManager.Device.Parameters.GetParameter<TELVENIA.Device.Parameter.System.HomeEditionFeatures>();
 
             bool willBeHome = heFeatures.CastedValue;

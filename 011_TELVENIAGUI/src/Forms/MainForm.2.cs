@@ -8,7 +8,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Windows.Forms;
-using Equin.ApplicationFramework;
 using QuaraTro.Activation;
 using QuaraTro.Connection.Data;
 using QuaraTro.Controls;
@@ -23,16 +22,11 @@ using TELVENIA.Device.Parameter.RadioNetwork;
 using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.Types;
 using TELVENIA.GUI.States.Manager;
-using TELVENIA.GUI.States.Manager.StateChanger;
-using Strings = TELVENIA.GUI.Properties.Strings;
 using TELVENIA.Device;
 using QuaraTro.Utilities;
 using QuaraTro.Connection;
-using QuaraTro.SystemDefs.Components;
 using QuaraTro.Product;
 using QuaraTro.Utilities.Shared;
-using QuaraTro.Controls.DetailsInfo;
-using QuaraTro.OEM.OS;
 
 namespace TELVENIA.GUI.Forms
 {
@@ -75,7 +69,7 @@ namespace TELVENIA.GUI.Forms
 			// initialize reset to default menu item
 			_contextResetToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			_contextResetToolStripMenuItem.Name = "contextResetToolStripMenuItem";
-			_contextResetToolStripMenuItem.Text = TELVENIA.GUI.Properties.Strings.ContextResetToolStripMenuItemName;
+			_contextResetToolStripMenuItem.Text = Strings.ContextResetToolStripMenuItemName;
 			_contextResetToolStripMenuItem.Click += new System.EventHandler(ContextResetToolStripMenuItemClick);
 			this.componentContextMenuStrip.Items.Insert(0, _contextResetToolStripMenuItem);
 
@@ -189,160 +183,6 @@ namespace TELVENIA.GUI.Forms
 
 		#endregion
 
-		private void listeningModeButton_Click(object sender, EventArgs e)
-		{
-			if ((_stateManager.State & OperationalStatusValue.Connected) == 0)
-				return;
-
-			// Both Ready and Listening are accepted here, since the same button enters logging
-			// mode from Ready and leaves it again from Listening.
-			if ((_stateManager.State & (OperationalStatusValue.Ready | OperationalStatusValue.Listening)) == 0)
-			{
-				ShowMessageBox("The device needs to be in ready mode to be able to switch into logging mode.", QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.OK, MessageBoxIcon.Stop);
-				return;
-			}
-
-			// Any Listening bit means the button leaves logging mode; otherwise it enters it.
-			bool exit = ((_stateManager.State & OperationalStatusValue.Listening) > 0);
-
-			var message = string.Format("Do you want to switch to {0} mode?", exit ? "ready" : "logging");
-
-			var res = ShowMessageBox(message, QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
-
-			if (res != DialogResult.Yes)
-				return;
-
-			if(exit)
-			{
-				// Leaving logging mode is a single transceiver state change run behind a wait form
-				// that gives up after 30000 ms.
-				var fwf = new QuaraTro.Controls.FunctionWaitForm(30000, "!" + OperationalStatusValue.Listening.GetStatusText(),
-					() =>
-					{
-                        return _stateManager.StateChangeTransceiverTo(OperationalStatusValue.Ready);
-					});
-				fwf.Start(this);
-				return;
-			}
-			else
-			{
-				// The request starts from the clean state, with Ready cleared and Listening set,
-				// so the other status bits are carried over unchanged.
-				var newState = _stateManager.CleanState;
-				newState &= ~OperationalStatusValue.Ready;
-				newState |= OperationalStatusValue.Listening;
-
-				var enterLoggingRequest = new TELVENIA.Device.Connection.Commands.OperationalStatus(newState);
-
-				LoggingModeArgumentsForm argForm = new LoggingModeArgumentsForm();
-				DialogResult argRes = argForm.ShowDialog(this);
-
-				if (argRes != DialogResult.OK)
-					return;
-
-				// The OperationalStatus payload is extended with eight bytes: four channel-group
-				// bytes followed by the system key bytes.
-				List<byte> payload = new List<byte>(enterLoggingRequest.Payload);
-
-				var group = argForm.GetChannelGroup();
-				// When the dialog returns no channel group, a fixed eight-byte block is appended
-				// instead of the channel group and system key.
-				if (group == null)
-				{
-					payload.Add(23);
-					payload.Add(50);
-					payload.Add(50);
-					payload.Add(50);
-					payload.Add(156);
-					payload.Add(152);
-					payload.Add(204);
-					payload.Add(0);
-				}
-				else
-				{
-					// Only the first four channel-group bytes are sent, which keeps the block the
-					// same length as the fixed one.
-					payload.AddRange(argForm.GetChannelGroup().DeviceValue.Take(4));
-					payload.AddRange(argForm.GetSystemKey().DeviceValue);
-				}
-				enterLoggingRequest.Payload = payload.ToArray();
-
-				StateChangeWaitForm sw = new StateChangeWaitForm(_stateManager, enterLoggingRequest, newState);
-				sw.Start(this);
-
-				// Once logging mode is requested, debug log file names include the date.
-				_debugDiskLogger.IncludeDateInFilename = true;
-			}
-		}
-
-		private void listeningModeButton_MouseDown(object sender, MouseEventArgs e)
-		{
-			if (e.Button != MouseButtons.Right)
-				return;
-
-			// The slot menu is only offered while the device is in logging mode, and only on a
-			// right click.
-			if ((_stateManager.State & OperationalStatusValue.Listening) == 0)
-				return;
-
-			var toolStripSender = sender as ToolStripButton;
-			if (toolStripSender == null)
-				return;
-
-			toolstripInfoPopup.Items.Clear();
-
-			// Slots are numbered 1 to 4, and the popup position of each item is later mapped back
-			// to its slot number.
-			for (int i = 1; i <= 4; i++)
-			{
-				var item = new ToolStripButton(string.Format("Register channel on slot {0}", i));
-				item.Click += listeningModeButton_registerChannel_Click;
-				toolstripInfoPopup.Items.Add(item);
-			}
-
-			toolstripInfoPopup.Show(mainToolStrip.PointToScreen(new Point(toolStripSender.Bounds.Right, toolStripSender.Bounds.Top)));
-		}
-
-		private void listeningModeButton_registerChannel_Click(object sender, EventArgs e)
-		{
-			var s = sender as ToolStripItem;
-			if (s == null)
-				return;
-
-			// The slot comes from the item's index in the popup, so the popup must hold only the
-			// four slot items in that order.
-			var index = toolstripInfoPopup.Items.IndexOf(s);
-			if (index < 0 || index >= 4)
-				return;
-
-			byte slot = (byte)(index + 1);
-			var exitCmd = TELVENIA.Device.Connection.Commands.TransceiverMode.ExitLoggingMode(slot);
-			var enterCmd = TELVENIA.Device.Connection.Commands.TransceiverMode.EnterLoggingModeRegisterChannel(slot);
-
-			// RetryHandlerNever makes a failed send throw at once, so Small.Retry around the exit
-			// and enter sequence is the only retry, up to 3 attempts.
-			var tmpHandler = new TELVENIA.Device.Connection.RetryHandlerNever();
-			var success = QuaraTro.Utilities.Small.Retry(3,
-				() =>
-				{
-					try
-					{
-						_commManager.SendAndReceive(exitCmd, 20000, tmpHandler);
-						// Exit and enter are separated by a 5 s pause; each send waits up to 20000
-						// ms, so one attempt can block the UI thread for about 45 s.
-						System.Threading.Thread.Sleep(5000);
-						_commManager.SendAndReceive(enterCmd, 20000, tmpHandler);
-					}
-					catch (Exception) { return false; }
-					return true;
-				});
-
-			if (success)
-				MessageBox.Show(this, string.Format("Transceiver in slot {0} set to listen on the register channel.", slot), "Logging Mode Register Channel", MessageBoxButtons.OK, MessageBoxIcon.Information);
-			else
-				MessageBox.Show(this, string.Format("Unable to switch transceiver in slot {0} to listen on the register channel.", slot), "Logging Mode Register Channel", MessageBoxButtons.OK, MessageBoxIcon.Error);
-		}
-
 		void _commManager_LogAckCodeReceived(TELVENIA.Device.Connection.AckCode code)
 		{
 			// Ack codes can arrive off the UI thread; BeginInvoke re-runs this handler on the UI
@@ -357,9 +197,9 @@ namespace TELVENIA.GUI.Forms
 
 			if ((_stateManager.State & OperationalStatusValue.Connected) != OperationalStatusValue.Connected) return;
 
-			// Only UnknownUart and UnknownCommand are treated as a lost device; every other ack
+			// Only Disconnected is treated as a lost device; every other ack
 			// code is ignored here.
-			if (!(code == AckCode.UnknownUart || code == AckCode.UnknownCommand)) return; // not an ack code that indicates a lost device
+			if (!(code == AckCode.Disconnected)) return; // not an ack code that indicates a lost device
 
 			// A burst of such codes leads to one disconnect and one message box; the flag is
 			// cleared only after the modal box closes.
@@ -369,7 +209,7 @@ namespace TELVENIA.GUI.Forms
 
 			Disconnect(true);
 
-			MessageBox.Show(TELVENIA.GUI.Properties.Strings.ErrorDeviceNotConnected,
+			MessageBox.Show(Strings.ErrorDeviceNotConnected,
 				QuaraTro.Product.Global.Get().FullName,
 				MessageBoxButtons.OK, MessageBoxIcon.Error);
 
@@ -391,7 +231,7 @@ namespace TELVENIA.GUI.Forms
 				if(frame is DebugString)
 				{
 					var debugString = frame as DebugString;
-					if((debugString.FieldFlags & DebugString.StringFlags.NoDisplay) > 0)
+					if((debugString.FieldFlags & DebugString.FlagsEnum.PopUpPC) > 0)
 					{
 						MessageBox.Show(null, debugString.FieldDebugString, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 					}
@@ -557,6 +397,7 @@ namespace TELVENIA.GUI.Forms
 			var af = new ActivationForm(currentInfo, Program.ActivationVersionCurrent);
 			af.ActivationDone += new ActivationForm.ActivationDoneHandler(af_ActivationDone);
 			af.ShowDialog(this);
+			af.Dispose();
 		}
 
 		void af_ActivationDone(ActivationForm sender, Information info, ActivationForm.ActivationDoneEventArgs args)
@@ -639,7 +480,7 @@ namespace TELVENIA.GUI.Forms
 			if (norm.CodeValue != Norm.NormCode.EN54)
 			{
 				// currently unsupported in other norm
-				var msg = string.Format(Properties.Strings.ErrorNoAlarmGroupsNorm, norm.CodeName);
+				var msg = string.Format(Strings.ErrorNoAlarmGroupsNorm, norm.CodeName);
 				MessageBox.Show(this, msg, QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.OK, MessageBoxIcon.Stop);
 				return;
 			}
@@ -707,7 +548,7 @@ namespace TELVENIA.GUI.Forms
 			if (norm.CodeValue != Norm.NormCode.EN54)
 			{
 				// currently unsupported in other norm
-				var msg = string.Format(Properties.Strings.ErrorNoDetectorBuzzersNorm, norm.CodeName);
+				var msg = string.Format(Strings.ErrorNoDetectorBuzzersNorm, norm.CodeName);
 				MessageBox.Show(this, msg, QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.OK, MessageBoxIcon.Stop);
 				return;
 			}
