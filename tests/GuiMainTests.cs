@@ -68,12 +68,13 @@ namespace Tests
 
         /// <summary>
         /// Runs the action while a timer answers, in turn, the dialogs it opens: each step acts on
-        /// the open dialog and returns true when it did. A dialog no step expects is closed and
-        /// fails the test, as does a step left unused; after 20 s the remaining dialogs are closed,
-        /// so a broken job fails instead of hanging. Gives the texts of the dialogs answered (a
-        /// message box's message, as Mono keeps it, or the dialog's title).
+        /// the open dialog and returns true when it did. Wait and progress dialogs, which close by
+        /// themselves, are left alone. A dialog no step expects is closed and fails the test, as
+        /// does a step left unused; after 20 s the remaining dialogs are closed, so a broken job
+        /// fails instead of hanging. Gives the texts of the dialogs answered (a message box's
+        /// message, as Mono keeps it, or the dialog's title).
         /// </summary>
-        static List<string> WithDialogs(Action action, params Func<Form, bool>[] steps)
+        internal static List<string> WithDialogs(Action action, params Func<Form, bool>[] steps)
         {
             var queue = new Queue<Func<Form, bool>>(steps);
             var handled = new List<Form>();
@@ -83,7 +84,8 @@ namespace Tests
             int ticks = 0;
             timer.Tick += (s, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !handled.Contains(f));
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !handled.Contains(f)
+                    && !(f is QuaraTro.Controls.WaitForm || f is QuaraTro.Controls.ProgressForm || f is TELVENIA.Device.Connection.FileTransferForm));
                 var message = dialog?.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 if (dialog != null)
                     texts[dialog] = (string)message?.GetValue(dialog) ?? dialog.Text;
@@ -97,7 +99,7 @@ namespace Tests
                     handled.Add(dialog);
                     queue.Dequeue();
                 }
-                else if (++ticks == 400)
+                else if (++ticks >= 400)
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                         f.Close();
             };
@@ -105,7 +107,8 @@ namespace Tests
             try
             {
                 action();
-                for (int i = 0; i < 4; i++)
+                // Dialogs that a job opens later, from another thread, are waited for.
+                for (int i = 0; i < 4 || (queue.Count > 0 && ticks < 400); i++)
                 {
                     Application.DoEvents();
                     System.Threading.Thread.Sleep(60);
@@ -120,14 +123,14 @@ namespace Tests
             return handled.Select(f => texts[f]).ToList();
         }
 
-        static bool Close(Form dialog)
+        internal static bool Close(Form dialog)
         {
             dialog.Close();
             return true;
         }
 
         /// <summary>A message box button, e.g. "No".</summary>
-        static Func<Form, bool> Answer(string button)
+        internal static Func<Form, bool> Answer(string button)
         {
             return f =>
             {
@@ -138,7 +141,7 @@ namespace Tests
         }
 
         /// <summary>The file dialog: types the file name and accepts it.</summary>
-        static Func<Form, bool> FileName(string path)
+        internal static Func<Form, bool> FileName(string path)
         {
             return f =>
             {
@@ -151,7 +154,7 @@ namespace Tests
             };
         }
 
-        static ToolStripMenuItem Item(MainForm form, string name)
+        internal static ToolStripMenuItem Item(MainForm form, string name)
         {
             return Items(form.MainMenuStrip.Items).Single(i => i.Name == name);
         }
@@ -167,7 +170,7 @@ namespace Tests
         }
 
         /// <summary>Opens a menu as a user does, so its entries are brought up to date, and closes it.</summary>
-        static ToolStripMenuItem Open(ToolStripMenuItem menu)
+        internal static ToolStripMenuItem Open(ToolStripMenuItem menu)
         {
             menu.ShowDropDown();
             Application.DoEvents();
@@ -189,7 +192,7 @@ namespace Tests
         }
 
         /// <summary>A repeater as registering one makes it, from the data the central reports.</summary>
-        static void AddRepeater(TELVENIA.Device.Base device, string name)
+        internal static Component AddRepeater(TELVENIA.Device.Base device, string name)
         {
             var data = new ComponentData
             {
@@ -201,8 +204,10 @@ namespace Tests
                 Zone = (byte)device.PhysicalZones[0].Id,
                 Priority = (ushort)0,
             };
-            device.Components.Add(Component.Create(device, data, 129, name, "", "", device.CentralParent));
+            var repeater = Component.Create(device, data, 129, name, "", "", device.CentralParent);
+            device.Components.Add(repeater);
             Application.DoEvents();
+            return repeater;
         }
 
         static string RepeaterName(string path)

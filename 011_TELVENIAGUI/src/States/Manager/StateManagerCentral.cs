@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using TELVENIA.Device.Connection;
@@ -249,10 +249,10 @@ namespace TELVENIA.GUI.States.Manager
                 bool fileFromDevice = false;
                 if (!Program.DataManager.FileNameSet && !Program.DataManager.IsDirty)
                     fileFromDevice = LoadProjectFromDevice();
+                // Edited by the user, not by the serial number and settings taken from the central.
+                bool isDirty = Program.DataManager.IsDirty;
                 if (!CheckSerialNumber(serial, fileFromDevice))
                     return FailConnect();
-                // Edited by the user, not by the settings read back from the central.
-                bool isDirty = Program.DataManager.IsDirty;
                 UpdateSettings();
                 if (!CheckConfigCrc(fileFromDevice, isDirty))
                     return FailConnect();
