@@ -172,6 +172,37 @@ namespace Tests
         }
 
         [Fact]
+        public void FeaturesFollowTheLicensedEditionAndTheMode()
+        {
+            Global.Set(product);
+            try
+            {
+                Program.ActivationInfo = null;
+                Assert.Empty(Program.GetFeatures());
+
+                Program.ActivationInfo = new Information(product, product.FullEdition, ActivationVersion.Win7, false);
+                Assert.Equal(product.FullEdition.Features, Program.GetFeatures());
+                Program.DeviceIsHome = true;
+                Assert.Equal(product.HomeEdition.Features, Program.GetFeatures());
+                Program.ActivationInfo = new Information(product, product.LightEdition, ActivationVersion.Win7, false);
+                Assert.Equal(product.LightEdition.Features, Program.GetFeatures());
+                Program.DeviceIsHome = false;
+
+                // An admin licence outside admin mode works as Full; admin mode has every feature.
+                Program.ActivationInfo = new Information(product, product.AdminEdition, ActivationVersion.Win7, false);
+                Assert.Equal(product.FullEdition.Features, Program.GetFeatures());
+                Program.IsAdmin = true;
+                Assert.Contains("admin", Program.GetFeatures());
+            }
+            finally
+            {
+                Program.IsAdmin = false;
+                Program.DeviceIsHome = false;
+                Program.ActivationInfo = null;
+            }
+        }
+
+        [Fact]
         public void ActivationFormShowsTheComputerKeyAndRefusesMalformedOrWrongKeys()
         {
             using (var form = new ActivationForm(ActivationVersion.Win7))

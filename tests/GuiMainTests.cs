@@ -240,6 +240,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ProductActivationInTheHelpMenuOpensTheActivationDialog()
+        {
+            var form = Start();
+
+            var said = WithDialogs(Item(form, "productActivationToolStripMenuItem").PerformClick, f => f is QuaraTro.Activation.ActivationForm && Close(f));
+
+            Assert.Single(said);
+            Assert.Same(Global.Get().FullEdition, Program.ActivationInfo.Edition);
+        }
+
+        [Fact]
         public void NewAsksAboutTheChangesAndStartsAnEmptyProject()
         {
             var form = Start();
