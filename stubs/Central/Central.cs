@@ -25,7 +25,8 @@ namespace Stubs.Central
     /// <summary>
     /// What the central keeps: parameters by id, files by name, the project EEPROM (a 32-byte
     /// record per component id, I/O module configurations from 7168), the component names and
-    /// radio values, the I/O module infos, the operational status and the clock.
+    /// radio values, the I/O module infos and the modules on each I/O module's bus, the
+    /// operational status and the clock.
     /// </summary>
     [Serializable]
     public sealed class CentralState
@@ -35,6 +36,7 @@ namespace Stubs.Central
         public byte[] Eeprom = Enumerable.Repeat((byte)0xFF, 8192).ToArray();
         public Dictionary<int, byte[]> Extended = new Dictionary<int, byte[]>();
         public Dictionary<byte, byte[]> ModuleInfos = new Dictionary<byte, byte[]>();
+        public Dictionary<byte, byte[]> Buses = new Dictionary<byte, byte[]>();
         public ushort Status = (ushort)(OperationalStatusValue.Connected | OperationalStatusValue.Ready);
         public long ClockOffsetTicks;
     }
@@ -55,6 +57,16 @@ namespace Stubs.Central
         private static readonly byte[] Versions = { 1, 7, 0, 1, 0 };
         private const byte ModuleVersion = 10;
         private const sbyte DefaultSignal = -60, DefaultNoise = -105;
+        /// <summary>
+        /// The values a component reports: full batteries (%, 0.1 V, 0.1 Ohm each, no third
+        /// battery: 20 V), no smoke or pollution at 21 °C.
+        /// </summary>
+        private static readonly byte[] Batteries = { 100, 30, 10, 100, 30, 10, 200 }, SensorValues = { 0, 0, 21 };
+        /// <summary>
+        /// A module's bus at first: modules at addresses 1 and 2, inputs and outputs off.
+        /// </summary>
+        private static readonly byte[] Bus = { 0x10, 0x20 };
+        private const byte RestartOption = 0x20, WakeupOff = 32;
         private static readonly string EventLog = FileKey("events.log");
         private static readonly EndianBitConverter LE = EndianBitConverter.Little;
 
@@ -273,6 +285,18 @@ namespace Stubs.Central
                     break;
                 case SensorCall s:
                     CallComponent(link, s);
+                    break;
+                case AnalyzerCall a:
+                    Reply(link, frame, new SensorCallAck { Payload = new[] { p[0], Status(p[0]) } });
+                    if (a.FieldCallType == AnalyzerCall.CallType.SetWakeup && p[4] == WakeupOff)
+                        Startup(link, p[0]);
+                    break;
+                case AnalyzerSignalStrength _:
+                    byte signal = Extended(Item.SignalStrength, p[1])[0];
+                    Reply(link, frame, new AnalyzerSignalStrengthAck { Payload = p.Take(4).Concat(new[] { signal, signal }).ToArray() });
+                    break;
+                case AnalyzerMove _:
+                    Send(link, HfPackage(Hf.HfCompLoopEnd, p[1], p[0], Status(p[1])));
                     break;
                 case DirectCommand _ when p.Length >= 8 && p[0] == (byte)DirectCommand.CommandType.HfCommand:
                     HfCommand(link, p);
@@ -610,17 +634,24 @@ namespace Stubs.Central
         }
 
         /// <summary>
-        /// A call to a component is confirmed by a SensorCallAck (status 1 for a component the
-        /// central holds); a repeater setting by each of the repeater's two transceivers named in
-        /// the call (HfTransceiverAck, destination 0 and 1). Broadcasts, the central's own static
-        /// function and the value, query and I/O module calls get the acknowledge only.
+        /// A call to a component is confirmed by a SensorCallAck, to an I/O module by an
+        /// IOMCallAck (status 1 for a component the central holds); a value query is then
+        /// answered by the values asked for, a restart by the component's startup. A repeater
+        /// setting is confirmed by each of the repeater's two transceivers named in the call
+        /// (HfTransceiverAck, destination 0 and 1). Broadcasts, the central's own static function
+        /// and the repeater queries get the acknowledge only.
         /// </summary>
         private void CallComponent(Link link, SensorCall call)
         {
             byte[] p = call.Payload;
             var action = (SensorCall.Action)p[5];
-            if (p.Length != 7 || p[0] == 0 || p[0] == LogId.Broadcast || action == SensorCall.Action.GetParticipantValues
-                || action == SensorCall.Action.IOMScanRequest)
+            if (action == SensorCall.Action.IOMScanRequest || action == SensorCall.Action.IOMEnableRelay
+                || action == SensorCall.Action.IOMDisableRelay)
+            {
+                CallModuleBus(link, call, action);
+                return;
+            }
+            if (p.Length != 7 || p[0] == 0 || p[0] == LogId.Broadcast)
                 return;
             if (action == SensorCall.Action.SetHeartbearSensitivity
                 || action == SensorCall.Action.PeriodicRSSI
@@ -638,7 +669,90 @@ namespace Stubs.Central
                 }
                 return;
             }
-            Reply(link, call, new SensorCallAck { Payload = new[] { p[0], Status(p[0]) } });
+            var status = new[] { p[0], Status(p[0]) };
+            Reply(link, call, IsIOModule(p[0]) ? (Frame)new IOMCallAck { Payload = status } : new SensorCallAck { Payload = status });
+            if (status[1] == 0)
+                return;
+            if (action == SensorCall.Action.GetParticipantValues)
+                foreach (var value in Values(p[0], (SensorCall.ParticipantValueQueryWhich)p[4]))
+                    Send(link, value);
+            else if (action == SensorCall.Action.PermanentReception && p[4] == RestartOption)
+                Startup(link, p[0]);
+        }
+
+        private bool IsIOModule(byte id)
+        {
+            return IsRegistered(id) && Record(id).TypeCode.Code == TypeCodes.Components.IOModule;
+        }
+
+        private ComponentData Record(byte id)
+        {
+            return _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+        }
+
+        /// <summary>
+        /// The values of a value query (0x0F all), as the component sends them: its batteries,
+        /// its sensor data, its signal at its parent, then its version with the features, alarm
+        /// groups, type code and serial number of its record.
+        /// </summary>
+        private IEnumerable<SetComponentValueV2> Values(byte id, SensorCall.ParticipantValueQueryWhich which)
+        {
+            bool all = which == SensorCall.ParticipantValueQueryWhich.All;
+            if (all || which == SensorCall.ParticipantValueQueryWhich.Energy)
+                yield return Value(id, SetComponentValueV2.ComponentValueType.BatteryValues, Batteries);
+            if (all || which == SensorCall.ParticipantValueQueryWhich.SRDSensorData)
+                yield return Value(id, SetComponentValueV2.ComponentValueType.SensorData, SensorValues);
+            if (all || which == SensorCall.ParticipantValueQueryWhich.SignalStrength)
+                yield return Value(id, SetComponentValueV2.ComponentValueType.SignalStrengthAndAmplifier, new[] { Extended(Item.SignalStrength, id)[0], (byte)0 });
+            if (all || which == SensorCall.ParticipantValueQueryWhich.FirmwareVersion)
+            {
+                ComponentData record = Record(id);
+                yield return Value(id, SetComponentValueV2.ComponentValueType.VersionAndFeatures, new[] { ModuleVersion, record.Features }
+                    .Concat(LE.GetBytes((ushort)record.AlarmGroups)).Concat(new[] { ModuleVersion, (byte)record.TypeCode.Code, ModuleVersion })
+                    .Concat(LE.GetBytes((uint)record.PhysicalId)).ToArray());
+            }
+        }
+
+        private static SetComponentValueV2 Value(byte id, SetComponentValueV2.ComponentValueType type, byte[] values)
+        {
+            return new SetComponentValueV2 { Payload = new[] { id, (byte)type }.Concat(values).ToArray() };
+        }
+
+        /// <summary>
+        /// The component starts again: its status gains Startup.
+        /// </summary>
+        private void Startup(Link link, byte id)
+        {
+            byte[] added = new ComponentStatus(ComponentStatus.ComponentStatusFlags.Startup);
+            Send(link, new SetComponentStatus { Payload = new[] { id }.Concat(added).Concat(new byte[4]).ToArray() });
+        }
+
+        /// <summary>
+        /// The bus of an I/O or input module: an info byte per module (address in bits 4-6,
+        /// outputs 2 and 1 in bits 3 and 2, inputs in bits 1 and 0). A scan is answered by the
+        /// bus after the IOMCallAck; a relay switch sets the output (relays 2n-1 and 2n are
+        /// module n's outputs, 255 all of them).
+        /// </summary>
+        private void CallModuleBus(Link link, SensorCall call, SensorCall.Action action)
+        {
+            byte id = call.Payload[0], relay = call.Payload[4];
+            byte[] bus;
+            if (!_state.Buses.TryGetValue(id, out bus))
+                _state.Buses[id] = bus = (byte[])Bus.Clone();
+            Reply(link, call, new IOMCallAck { Payload = new[] { id, Status(id) } });
+            if (Status(id) == 0)
+                return;
+            if (action == SensorCall.Action.IOMScanRequest)
+            {
+                Reply(link, call, new IOMScanResponse { Payload = new[] { id }.Concat(bus).ToArray() });
+                return;
+            }
+            for (int i = 0; i < bus.Length; i++)
+            {
+                int address = (bus[i] >> 4) & 7;
+                int outputs = relay == 0xFF ? 0x0C : relay == address * 2 - 1 ? 0x04 : relay == address * 2 ? 0x08 : 0;
+                bus[i] = (byte)(action == SensorCall.Action.IOMEnableRelay ? bus[i] | outputs : bus[i] & ~outputs);
+            }
         }
 
         /// <summary>

@@ -1,0 +1,296 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using TextDisplayForm = QuaraTro.Controls.TextDisplayForm;
+using QuaraTro.SystemDefs.TELVENIA;
+using Stubs.Central;
+using TELVENIA.Device;
+using TELVENIA.Device.Components;
+using TELVENIA.Device.Connection;
+using TELVENIA.Device.Connection.Commands;
+using TELVENIA.Device.Types;
+using TELVENIA.GUI;
+using TELVENIA.GUI.Forms;
+using Xunit;
+using static Tests.GuiMainTests;
+using Component = TELVENIA.Device.Component;
+using Program = TELVENIA.GUI.Program;
+
+namespace Tests
+{
+    /// <summary>
+    /// The jobs of the component context menu and the grid against the central stand-in: the
+    /// central holds a project as a starting operation leaves it (a repeater R1 under the
+    /// central, the detector Kitchen under R1, the I/O module Relays and the input module Inputs
+    /// under the central); a row is right-clicked and an item clicked as a user does.
+    /// </summary>
+    public class GuiJobs11Tests : GuiCentralTestBase
+    {
+        readonly List<Frame> _sent = new List<Frame>();
+        MainForm _form;
+        Component _repeater, _detector, _relays, _inputs;
+
+        /// <summary>
+        /// Connects to a central with PIN 4711 (its state changed first where asked), adds the
+        /// components with the signals a starting operation measured and saves the project, which
+        /// writes them to the central. The frames the program sends from then on are kept.
+        /// </summary>
+        void Installed(Action<CentralState> change = null)
+        {
+            StartCentral(s => { Pin4711(s); change?.Invoke(s); });
+            _form = Start();
+            WithDialogs(Item(_form, "connectToolStripMenuItem").PerformClick, Pin("4711"), Answer("Cancel"), Events(false));
+            var device = Program.DataManager.Device;
+            _repeater = Add(device, TypeCodes.Components.Repeater, 129, "R1", device.CentralParent);
+            _detector = Add(device, TypeCodes.Components.SRD_O, 1, "Kitchen", (IParent)_repeater);
+            _relays = Add(device, TypeCodes.Components.IOModule, 2, "Relays", device.CentralParent);
+            _inputs = Add(device, TypeCodes.Components.IModule, 3, "Inputs", device.CentralParent);
+            var channel = device.Parameters.GetParameter<TELVENIA.Device.Parameter.RadioNetwork.ChannelGroup>().AnalyzerChannel;
+            foreach (var parent in new[] { device.CentralParent, (IParent)_repeater })
+                device.SignalStore.Current.SetNoise(parent, channel, new SignalStrength(-100));
+            WithDialogs(Item(_form, "saveToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
+            device.CommunicationManager.LogFrameSent += f => { lock (_sent) _sent.Add(f); };
+        }
+
+        static Component Add(Base device, TypeCodes.Components type, uint id, string name, IParent parent)
+        {
+            var data = new ComponentData
+            {
+                Config = (ushort)0,
+                AlarmGroups = (ushort)0,
+                AlarmGroupsCentral = AGroups.All,
+                TypeCode = new TELVENIA.Device.Types.TypeCode(type, 0),
+                PhysicalId = 7000u + id,
+                Zone = (byte)device.PhysicalZones[0].Id,
+                Priority = (ushort)0,
+            };
+            var component = Component.Create(device, data, id, name, "", "", parent);
+            component.CurrentSignalNoisePair = component.ReferenceSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-60), Noise = new SignalStrength(-100) };
+            device.Components.Add(component);
+            Application.DoEvents();
+            return component;
+        }
+
+        List<T> Sent<T>() where T : Frame
+        {
+            lock (_sent)
+                return _sent.OfType<T>().ToList();
+        }
+
+        DataGridView Grid
+        {
+            get { return (DataGridView)_form.Controls.Find("componentDataGridView", true).Single(); }
+        }
+
+        /// <summary>
+        /// Right-clicks the rows of the components (the first one under the mouse, the others
+        /// selected before) and gives the context menu item, brought up to date; the menu is
+        /// closed again.
+        /// </summary>
+        ToolStripMenuItem RightClick(string item, params Component[] components)
+        {
+            var rows = Grid.Rows.Cast<DataGridViewRow>().Where(r => components.Contains(((DisplayComponent)r.DataBoundItem).OriginalComponent)).ToList();
+            Grid.ClearSelection();
+            rows.ForEach(r => r.Selected = true);
+            var cell = Grid.GetCellDisplayRectangle(0, rows[0].Index, false);
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Grid,
+                new object[] { new MouseEventArgs(MouseButtons.Right, 1, cell.X + 2, cell.Y + 2, 0) });
+            Application.DoEvents();
+            var menu = Field<ContextMenuStrip>(_form, "componentContextMenuStrip");
+            Func<ToolStripItemCollection, IEnumerable<ToolStripMenuItem>> all = null;
+            all = items => items.OfType<ToolStripMenuItem>().SelectMany(i => new[] { i }.Concat(all(i.DropDownItems)));
+            var menuItem = all(menu.Items).Single(i => i.Name == item);
+            menu.Close();
+            return menuItem;
+        }
+
+        /// <summary>Clicks the item of the component's context menu and answers the dialogs.</summary>
+        List<string> Click(string item, Component component, params Func<Form, bool>[] steps)
+        {
+            var menuItem = RightClick(item, component);
+            Assert.True(menuItem.Available && menuItem.Enabled, item);
+            return WithDialogs(menuItem.PerformClick, steps);
+        }
+
+        /// <summary>A button of a text display dialog, e.g. "Yes".</summary>
+        static Func<Form, bool> TextAnswer(string button)
+        {
+            return f =>
+            {
+                var b = f is TextDisplayForm ? f.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<Button>()).FirstOrDefault(x => x.Text == button) : null;
+                b?.PerformClick();
+                return b != null;
+            };
+        }
+
+        /// <summary>Waits until the condition holds (what the central sends is handled later).</summary>
+        static void Until(Func<bool> condition)
+        {
+            var until = DateTime.Now.AddSeconds(10);
+            while (!condition() && DateTime.Now < until)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            Assert.True(condition());
+        }
+
+        /// <summary>The text shown in a text display dialog, which is then closed.</summary>
+        static Func<Form, bool> Text(Action<string> read)
+        {
+            return f =>
+            {
+                if (!(f is TextDisplayForm))
+                    return false;
+                read(f.Controls.OfType<TextBox>().Single().Text);
+                f.Close();
+                return true;
+            };
+        }
+
+        /// <summary>Runs the action as an admin (behind the admin check).</summary>
+        static void AsAdmin(Action action)
+        {
+            Program.IsAdmin = true;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Program.IsAdmin = false;
+            }
+        }
+
+        [Fact]
+        public void ResetStatusResetsTheComponentAndReadsItsStatusAgain()
+        {
+            Installed();
+            _detector.ComponentStatus.Flags = ComponentStatus.ComponentStatusFlags.FaultRadioConnection;
+
+            Click("contextResetToolStripMenuItem", _detector);
+
+            Assert.Equal((ComponentStatus.ComponentStatusFlags)0, _detector.ComponentStatus.Flags);
+            var reset = Sent<ResetStartup>().Single();
+            Assert.Equal(new byte[] { 1, 1 }, reset.Payload);
+            Assert.Equal(_detector.Id, (uint)Sent<GetComponentStatus>().Single().Payload[0]);
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void CapacityOfEnergySourceAndSignalStrengthAreQueriedAndShown()
+        {
+            Installed();
+            _detector.MainEnergyPercent = _detector.BackupEnergyPercent = 40;
+            _detector.CurrentSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-90), Noise = new SignalStrength(-100) };
+
+            Click("contextCapacityEnergySourceToolStripMenuItem", _detector);
+            Click("contextSignalStrengthToolStripMenuItem", _detector);
+
+            // The central's values: full batteries, and the signal it keeps from the last save.
+            Until(() => _detector.MainEnergyPercent == 100 && _detector.BackupEnergyPercent == 100);
+            Until(() => _detector.CurrentSignalNoisePair != null && (sbyte)_detector.CurrentSignalNoisePair.Signal == -60);
+            Assert.Equal(new[] { SensorCall.ParticipantValueQueryWhich.Energy, SensorCall.ParticipantValueQueryWhich.SignalStrength },
+                Sent<SensorCall>().Select(s => (SensorCall.ParticipantValueQueryWhich)s.Payload[4]).ToArray());
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void ValuesShowWhatTheComponentReportsAndValuesFsc0AskTheRepeatersFirstTransceiver()
+        {
+            Installed();
+            string values = null, fsc0 = null;
+
+            Click("contextValuesToolStripMenuItem", _detector, Text(t => values = t));
+            AsAdmin(() => Click("contextValuesFSC0ToolStripMenuItem", _repeater, Text(t => fsc0 = t)));
+
+            // The central's answers: its record's serial number, full batteries, the sensor data.
+            Assert.Contains("7001", values);
+            Assert.Contains("100%", values);
+            Assert.Contains(_repeater.FullName, fsc0);
+            Assert.Contains("7129", fsc0);
+            var queries = Sent<SensorCall>();
+            Assert.Equal(new byte[] { 1, 0x55, 0x55, 0x55, 0x0F, 0x56, 0 }, queries[0].Payload);
+            Assert.Equal(new byte[] { 129, 0x80, 129, 0x55, 0x0F, 0x56, 0 }, queries[1].Payload);
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void CallsAskTheComponentToShowItselfAndTheTestAlarmIsConfirmed()
+        {
+            Installed();
+            // The test alarm needs the central in maintenance mode, with a maintenance journal.
+            WithDialogs(Item(_form, "serviceMaintenanceModeEnabledToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "maintenance.log")));
+
+            Click("optischToolStripMenuItem", _detector);
+            Click("acusticToolStripMenuItem", _detector);
+            var said = Click("testAlarmToolStripMenuItem", _detector, Answer("OK"));
+
+            Assert.Equal(string.Format(TELVENIA.GUI.Strings.TestAlarmSuccessfulFormat, _detector.FullName), said.Single());
+            var calls = Sent<SensorCall>();
+            Assert.All(calls, c => Assert.Equal(new byte[] { 1, (byte)SensorCall.Action.CommunicationCheck }, new[] { c.Payload[0], c.Payload[5] }));
+            Assert.Equal(new[] { SensorCall.CommunicationCheckType.ShowSounder, SensorCall.CommunicationCheckType.Optic | SensorCall.CommunicationCheckType.Acoustic, SensorCall.CommunicationCheckType.TestAlarm },
+                calls.Select(c => (SensorCall.CommunicationCheckType)c.Payload[4]).ToArray());
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void ResetBatteryAndRestartAreConfirmedByTheComponent()
+        {
+            Installed();
+            // A user resets the battery of a component that warns of it; a restart is for admins.
+            _detector.ComponentStatus.Flags = ComponentStatus.ComponentStatusFlags.WarningBatteryBS;
+            Assert.False(RightClick("restartToolStripMenuItem", _detector).Available);
+            Click("contextResetBatteryToolStripMenuItem", _detector);
+            _detector.ComponentStatus.Flags = ComponentStatus.ComponentStatusFlags.FaultBatteryLowEN;
+
+            AsAdmin(() => Click("restartToolStripMenuItem", _detector));
+
+            // The restarted component reports its startup.
+            Assert.True(_detector.ComponentStatus.Has(ComponentStatus.ComponentStatusFlags.Startup));
+            var calls = Sent<SensorCall>();
+            Assert.Equal(new[] { SensorCall.Action.ResetBatteryCounter, SensorCall.Action.PermanentReception }, calls.Select(c => (SensorCall.Action)c.Payload[5]).ToArray());
+            Assert.Equal(0x20, calls[1].Payload[4]);
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void ADisabledParticipantIsNoLongerWrittenToTheCentral()
+        {
+            Installed();
+            var enabled = RightClick("contextParticipantEnabledToolStripMenuItem", _detector);
+            Assert.Equal(CheckState.Checked, enabled.CheckState);
+
+            Click("contextParticipantEnabledToolStripMenuItem", _detector);
+            WithDialogs(Item(_form, "saveToolStripMenuItem").PerformClick, Answer("OK"));
+
+            Assert.False(_detector.Enabled);
+            Assert.Equal(CheckState.Unchecked, RightClick("contextParticipantEnabledToolStripMenuItem", _detector).CheckState);
+            var eeprom = State().Eeprom;
+            Assert.Equal(0xFF, eeprom[32 * 1 + 4]);
+            Assert.Equal(129, eeprom[32 * 129 + 4]);
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void RemoveUnassignsTheComponentInItsParentDeletesItAndUpdatesTheChecksum()
+        {
+            Installed();
+
+            var said = Click("contextRemoveToolStripMenuItem", _detector, TextAnswer("Yes"), Answer("Yes"), Answer("OK"));
+
+            Assert.Equal(TELVENIA.GUI.Strings.DeleteWarning, said.Last());
+            Assert.DoesNotContain(_detector, Program.DataManager.Device.Components);
+            // The parent was told first, then the central deleted the component.
+            Assert.Equal((byte)_repeater.Id, Sent<AnalyzerMove>().Single().Payload[1]);
+            Assert.Equal(new byte[] { 1 }, Sent<DeleteComponent>().Single().Payload);
+            var state = State();
+            Assert.Equal(0xFF, state.Eeprom[32 * 1 + 4]);
+            Assert.Equal(BitConverter.GetBytes(Program.DataManager.Device.GetCRC()), state.Parameters[0].Take(2).ToArray());
+            Disconnect(_form);
+        }
+    }
+}
