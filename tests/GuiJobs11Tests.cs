@@ -292,5 +292,92 @@ namespace Tests
             Assert.Equal(BitConverter.GetBytes(Program.DataManager.Device.GetCRC()), state.Parameters[0].Take(2).ToArray());
             Disconnect(_form);
         }
+
+        static T Find<T>(Control owner, string name) where T : Control
+        {
+            return (T)owner.Controls.Find(name, true).Single();
+        }
+
+        [Fact]
+        public void ConfigureIOModuleScansItsBusSwitchesAndConfiguresARelayAndWritesTheConfiguration()
+        {
+            Installed();
+            string scan = null;
+            int stage = 0;
+            Form iom = null;
+
+            // One step plays the user at the I/O module dialog: scan (the result is shown), switch
+            // relay 1 on, configure it as a pulse output of 5, close.
+            Click("contextConfigIOMMenuItem", _relays, f =>
+            {
+                var relays = iom == null ? null : Find<TELVENIA.GUI.Controls.IOMRelayControl>(iom, "module1rc");
+                if (stage == 0 && f is CallIOModuleForm)
+                {
+                    iom = f;
+                    stage = 1;
+                    Find<Button>(f, "scanButton").PerformClick();
+                }
+                else if (stage == 1 && f != iom)
+                {
+                    scan = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                    stage = 2;
+                    f.Controls.OfType<Button>().Single().PerformClick();
+                }
+                else if (stage == 2 && f == iom && Find<Button>(f, "scanButton").Enabled)
+                {
+                    stage = 3;
+                    Find<Button>(relays, "relay1SetButton").PerformClick();
+                }
+                else if (stage == 3 && f == iom && relays.LED1On)
+                {
+                    stage = 4;
+                    // The dialog it opens is answered by the next ticks, so it opens after this one.
+                    f.BeginInvoke((Action)Find<Button>(relays, "relay1ConfigureButton").PerformClick);
+                }
+                else if (stage == 4 && f is ConfigureIORelayForm)
+                {
+                    stage = 5;
+                    Find<ComboBox>(f, "typeCombo").SelectedIndex = (int)ConfigureIORelayForm.OutputType.Impulse;
+                    Find<NumericUpDown>(f, "pulseFreqUpDown").Value = 5;
+                    Find<Button>(f, "applyButton").PerformClick();
+                }
+                else if (stage == 5 && f == iom)
+                {
+                    f.Close();
+                    return true;
+                }
+                return false;
+            });
+
+            // The central's I/O module has modules at addresses 1 and 2; relay 1 is module 1's
+            // first output, now on; its configuration is in the central's EEPROM.
+            Assert.Equal(string.Join("\n", new[] { TELVENIA.GUI.Strings.IOMScanResultIntro }
+                .Concat(new[] { 1, 2 }.Select(m => string.Format(TELVENIA.GUI.Strings.IOMScanResultFormat, m, TELVENIA.GUI.Strings.Enabled,
+                    TELVENIA.GUI.Strings.OutputRelayTypeNotDefined, TELVENIA.GUI.Strings.OutputRelayTypeNotDefined)))), scan);
+            var iomodule = (IOModule)_relays;
+            Assert.Equal(2, iomodule.AllModuleInfos.Count);
+            var state = State();
+            Assert.Equal(new byte[] { 0x14, 0x20 }, state.Buses[2]);
+            var relay1 = iomodule.AllModuleConfigs.Single(c => c.RelayNumber == 1);
+            Assert.True(relay1.Ctrl.FieldImpulse);
+            Assert.Equal(5, relay1.PulseLength);
+            Assert.Equal(relay1.RawData.Skip(1).Take(2).Concat(new byte[] { 2 }).Concat(relay1.RawData.Skip(3)).ToArray(), state.Eeprom.Skip(7168 + 8 * relay1.StackIndex).Take(8).ToArray());
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void InputModuleScanShowsTheModulesOnItsBus()
+        {
+            Installed();
+
+            var said = Click("inputModuleScanToolStripMenuItem", _inputs, Answer("OK"));
+
+            Assert.Equal(string.Join("\n", TELVENIA.GUI.Strings.IOMScanResultIntro,
+                string.Format(TELVENIA.GUI.Strings.IOMScanResultFormat, 1, TELVENIA.GUI.Strings.Enabled,
+                    IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone1Alarm), IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone2Alarm)),
+                string.Format(TELVENIA.GUI.Strings.IOMScanResultFormat, 2, TELVENIA.GUI.Strings.Enabled,
+                    IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone3Alarm), IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone4Alarm))), said.Single());
+            Disconnect(_form);
+        }
     }
 }

@@ -396,6 +396,14 @@ namespace Stubs.Central
             const OperationalStatusValue running = OperationalStatusValue.Ready | OperationalStatusValue.Running;
             if (((OperationalStatusValue)_state.Status & running) != running)
                 return;
+            SendLater(link, 1000, StatusFrame);
+        }
+
+        /// <summary>
+        /// Sends the frame, made then, after the given time (not while in block mode).
+        /// </summary>
+        private void SendLater(Link link, int milliseconds, Func<Frame> frame)
+        {
             Timer timer = null;
             timer = new Timer(_ =>
             {
@@ -405,14 +413,14 @@ namespace Stubs.Central
                     try
                     {
                         if (!link.InBlockMode)
-                            Send(link, StatusFrame());
+                            Send(link, frame());
                     }
                     catch (Exception)
                     {
                         // the PC left
                     }
                 }
-            }, null, 1000, Timeout.Infinite);
+            }, null, milliseconds, Timeout.Infinite);
         }
 
         private DateTime Now
@@ -730,8 +738,8 @@ namespace Stubs.Central
         /// <summary>
         /// The bus of an I/O or input module: an info byte per module (address in bits 4-6,
         /// outputs 2 and 1 in bits 3 and 2, inputs in bits 1 and 0). A scan is answered by the
-        /// bus after the IOMCallAck; a relay switch sets the output (relays 2n-1 and 2n are
-        /// module n's outputs, 255 all of them).
+        /// bus half a second after the IOMCallAck (the module scans its bus by radio); a relay
+        /// switch sets the output (relays 2n-1 and 2n are module n's outputs, 255 all of them).
         /// </summary>
         private void CallModuleBus(Link link, SensorCall call, SensorCall.Action action)
         {
@@ -744,7 +752,7 @@ namespace Stubs.Central
                 return;
             if (action == SensorCall.Action.IOMScanRequest)
             {
-                Reply(link, call, new IOMScanResponse { Payload = new[] { id }.Concat(bus).ToArray() });
+                SendLater(link, 500, () => new IOMScanResponse { Payload = new[] { id }.Concat(bus).ToArray() });
                 return;
             }
             for (int i = 0; i < bus.Length; i++)

@@ -41,15 +41,15 @@ namespace TELVENIA.Device.Components
         }
 
         /// <summary>
-        /// The position of the first module in the stack of all IO modules; the following modules
-        /// take the next positions.
+        /// The position of the first relay config in the stack of all IO modules' configs (one
+        /// central EEPROM entry each); the following configs take the next positions.
         /// </summary>
         public byte StackIndex
         {
             set
             {
                 for (int i = 0; i < _moduleConfigs.Count; i++)
-                    _moduleConfigs[i].StackIndex = (byte)(value + i / 2);
+                    _moduleConfigs[i].StackIndex = (byte)(value + i);
             }
         }
 
@@ -62,9 +62,9 @@ namespace TELVENIA.Device.Components
         public void AddModuleData(IOMModuleInfo info)
         {
             _moduleInfos.Add(info);
-            byte stackIndex = (byte)(_moduleInfos.Count - 1);
+            byte stackIndex = (byte)_moduleConfigs.Count;
             _moduleConfigs.Add(new IOMData { StackIndex = stackIndex, RelayNumber = (byte)(info.FieldModuleAddress * 2 - 1) });
-            _moduleConfigs.Add(new IOMData { StackIndex = stackIndex, RelayNumber = (byte)(info.FieldModuleAddress * 2) });
+            _moduleConfigs.Add(new IOMData { StackIndex = (byte)(stackIndex + 1), RelayNumber = (byte)(info.FieldModuleAddress * 2) });
         }
 
         protected IOModule(SerializationInfo info, StreamingContext context)

@@ -176,7 +176,7 @@ namespace TELVENIA.GUI.Controls
 			IOMData relayData = mModule.AllModuleConfigs.FirstOrDefault(c => c.RelayNumber == relayAddr);
 			if (relayData != null)
 			{
-				Forms.ConfigureIORelayForm dlg = new ConfigureIORelayForm(mModule, relayData, mModuleAddress);
+				Forms.ConfigureIORelayForm dlg = new ConfigureIORelayForm(mModule, relayData, mModuleAddress) { AllowEditing = mAllowModifying };
 				// The dialog edits relayData directly. The command is sent only on OK while
 				// modifying is allowed.
 				if (dlg.ShowDialog(this) == DialogResult.OK && mAllowModifying)
