@@ -328,14 +328,16 @@ namespace Tests
             var repeater = AddRepeater(Program.DataManager.Device, "R1");
             repeater.ComponentStatus.Flags = ComponentStatus.ComponentStatusFlags.FaultRadioConnection;
 
+            Func<int> statusRequests = () => _log.ToString().Split('\n').Count(l => l.StartsWith("<- 13"));
+            int before = statusRequests();
             Tool(form, "resetCentralToolStripButton").PerformClick();
             Field<ToolStripMenuItem>(form, "contextCentralResetToolStripMenuItem").PerformClick();
 
-            // 30 s later the component status is read again: the central reports no flags.
-            var until = DateTime.Now.AddSeconds(40);
+            // 30 s after each reset the component status is read again: the central reports no flags.
+            var until = DateTime.Now.AddSeconds(45);
             WithDialogs(() =>
             {
-                while (repeater.ComponentStatus.Flags != 0 && DateTime.Now < until)
+                while ((statusRequests() < before + 2 || Application.OpenForms.OfType<ProgressForm>().Any()) && DateTime.Now < until)
                 {
                     Application.DoEvents();
                     Thread.Sleep(50);

@@ -101,7 +101,10 @@ namespace Tests
                 }
                 else if (++ticks >= 400)
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    {
+                        unexpected.Add(texts.ContainsKey(f) ? texts[f] : f.Text);
                         f.Close();
+                    }
             };
             timer.Start();
             try
@@ -118,8 +121,8 @@ namespace Tests
             {
                 timer.Dispose();
             }
-            Assert.Empty(queue);
             Assert.Empty(unexpected);
+            Assert.Empty(queue);
             return handled.Select(f => texts[f]).ToList();
         }
 
