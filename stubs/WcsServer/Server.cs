@@ -121,6 +121,8 @@ namespace WcsServer
 
             Url = "http://127.0.0.1:" + int.Parse(args[0]) + "/";
             mListener.Prefixes.Add(Url);
+            // The same loopback address under its name (the WCS TCP connection's default server).
+            mListener.Prefixes.Add("http://localhost:" + int.Parse(args[0]) + "/");
             mListener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }

@@ -187,7 +187,7 @@ namespace QuaraTro.Connection.Data
                 {
                     throw new GetStreamException(Strings.ErrorWCSAESRequiresMACAddress, subject);
                 }
-                var mac = Converter.HexStr2Bytes(device.Mac.Replace(":", ""));
+                var mac = Converter.HexStr2Bytes(device.Mac.Replace(":", "").Replace("-", ""));
                 return new Stream.AESTCPClient(new AESTCPClient(device.Ip, port, mac) { Name = Name });
             }
             return new Stream.TCPClient(new TCPClient { Name = Name, HostName = device.Ip, Port = port });

@@ -107,6 +107,9 @@ namespace TELVENIA.GUI.Forms
 			mCommThread.Name = "connect";
 
 			QuaraTro.Login.LoginStore.SetDefaultFormProperties(mConnectWaitForm, QuaraTro.Product.Global.Get().Icon);
+			// The handle is made here, on the GUI thread, so a login the connection asks for is
+			// invoked onto this thread even before the dialog is up.
+			IntPtr waitFormHandle = mConnectWaitForm.Handle;
 
 			mCommThread.Start();
 			// ShowDialog blocks until CloseConnectWaitForm ends it; the thread is started first so

@@ -378,7 +378,7 @@ namespace TELVENIA.GUI.Forms
 
             FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(Application.ExecutablePath);
             Version currentVersion = new Version(fvi.FileMajorPart, fvi.FileMinorPart, fvi.FileBuildPart, fvi.FilePrivatePart);
-            string downloadDir = System.IO.Path.GetTempPath() + "assw54update\\";
+            string downloadDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "assw54update") + System.IO.Path.DirectorySeparatorChar;
             UpdateManager um = new UpdateManager(product.UpdateInfoProductName);
 
             UpdateManager.UpdateCheckResult ur = UpdateManager.UpdateCheckResult.Undefined;
