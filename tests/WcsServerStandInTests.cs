@@ -25,7 +25,7 @@ namespace Tests
     /// </summary>
     public class WcsServerStandInTests
     {
-        private static Server Start(params string[] options)
+        internal static Server Start(params string[] options)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
