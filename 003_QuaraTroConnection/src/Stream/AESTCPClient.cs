@@ -245,8 +245,10 @@ namespace QuaraTro.Connection.Stream
             {
                 if (_stream != null)
                 {
-                    // block based encryption
+                    // block based encryption; the whole frame is written under the lock, so the
+                    // bytes of another thread's write (e.g. an ACK) cannot land inside it
                     int out_ptr = 0;
+                    lock (_outCryptoBuffer)
                     while (out_ptr < frame.Length)
                     {
                         bool lockTaken = false;
