@@ -33,19 +33,19 @@ using Program = TELVENIA.GUI.Program;
 namespace Tests
 {
     /// <summary>
-    /// The main window's jobs with the central, against the central stand-in (stubs/Central) on
-    /// 127.0.0.1 over AES TCP: the connection is stored as Connection > Setup stores it and chosen
-    /// in the chooser at start; menus and tool bar are clicked and dialogs answered as a user does.
+    /// The main window with the central stand-in (stubs/Central) on 127.0.0.1 over AES TCP: the
+    /// connection is stored as Connection > Setup stores it and chosen in the chooser at start;
+    /// menus and tool bar are clicked and dialogs answered as a user does.
     /// </summary>
-    public class GuiConnectTests : IDisposable
+    public abstract class GuiCentralTests : IDisposable
     {
         static readonly byte[] Mac = { 0x00, 0x20, 0x4A, 0x12, 0x34, 0x56 };
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "guiconnect-" + Guid.NewGuid().ToString("N"));
+        protected readonly string _dir = Path.Combine(Path.GetTempPath(), "guiconnect-" + Guid.NewGuid().ToString("N"));
         readonly List<MainForm> _forms = new List<MainForm>();
-        readonly StringWriter _log = new StringWriter();
-        Central _central;
+        protected readonly StringWriter _log = new StringWriter();
+        protected Central _central;
 
-        public GuiConnectTests()
+        protected GuiCentralTests()
         {
             Directory.CreateDirectory(_dir);
             Settings.Default.MRU = "";
@@ -71,7 +71,7 @@ namespace Tests
         string StateFile { get { return Path.Combine(_dir, "central.state"); } }
 
         /// <summary>The central's state as it last saved it (read again while it writes).</summary>
-        CentralState State()
+        protected CentralState State()
         {
             for (int i = 0; ; i++)
             {
@@ -91,7 +91,7 @@ namespace Tests
         /// Starts the stand-in with factory settings, changed first where asked, and stores the
         /// AES connection to it.
         /// </summary>
-        void StartCentral(Action<CentralState> change = null)
+        protected void StartCentral(Action<CentralState> change = null)
         {
             if (change != null)
             {
@@ -105,12 +105,12 @@ namespace Tests
             StoreConnection(_central.Start(0));
         }
 
-        static void Pin4711(CentralState state)
+        protected static void Pin4711(CentralState state)
         {
             state.Parameters[15] = BitConverter.GetBytes(4711u);
         }
 
-        static void StoreConnection(int port)
+        protected static void StoreConnection(int port)
         {
             var connections = new List<ConnectionData> { new AESTCPClient("127.0.0.1", port, Mac) { Name = "stand-in" } };
             ConnectionSettings.Default.ConnSetup = Serialization.SerializeToString(connections);
@@ -121,7 +121,7 @@ namespace Tests
         /// Shows the main window as Program.Main does after the licence check (a Full demo), and
         /// picks the stored connection in the connection chooser it opens.
         /// </summary>
-        MainForm Start()
+        protected MainForm Start()
         {
             var product = new AssTELVENIA();
             Global.Set(product);
@@ -141,7 +141,7 @@ namespace Tests
             return form;
         }
 
-        static Func<Form, bool> Pin(string pin)
+        protected static Func<Form, bool> Pin(string pin)
         {
             return f =>
             {
@@ -154,7 +154,7 @@ namespace Tests
         }
 
         /// <summary>The new PIN asked for when the central still has the factory PIN.</summary>
-        static Func<Form, bool> NewPin(string pin)
+        protected static Func<Form, bool> NewPin(string pin)
         {
             return f =>
             {
@@ -167,7 +167,7 @@ namespace Tests
         }
 
         /// <summary>The event-log question at connect: the central's events, or none.</summary>
-        static Func<Form, bool> Events(bool fromCentral)
+        protected static Func<Form, bool> Events(bool fromCentral)
         {
             return f =>
             {
@@ -179,23 +179,23 @@ namespace Tests
             };
         }
 
-        static ToolStripItem Tool(MainForm form, string name)
+        protected static ToolStripItem Tool(MainForm form, string name)
         {
             return ((ToolStrip)form.Controls.Find("mainToolStrip", true).Single()).Items[name];
         }
 
-        static T Field<T>(object owner, string name)
+        protected static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        static string StatusText(MainForm form)
+        protected static string StatusText(MainForm form)
         {
             return Field<ToolStripStatusLabel>(form, "toolStripStatus").Text;
         }
 
         /// <summary>Connects a new project to a central with PIN 4711 and no project file.</summary>
-        static void Connect(MainForm form, params Func<Form, bool>[] more)
+        protected static void Connect(MainForm form, params Func<Form, bool>[] more)
         {
             var steps = new List<Func<Form, bool>> { Pin("4711") };
             steps.AddRange(more.Length > 0 ? more : new[] { Answer("Cancel"), Events(false) });
@@ -204,22 +204,26 @@ namespace Tests
         }
 
         /// <summary>Disconnects through the menu; the export of the events to WCS is declined.</summary>
-        static void Disconnect(MainForm form)
+        protected static void Disconnect(MainForm form)
         {
             WithDialogs(Item(form, "disconnectToolStripMenuItem").PerformClick, Answer("No"));
         }
 
-        static byte[] CentralFile(CentralState state, string name)
+        protected static byte[] CentralFile(CentralState state, string name)
         {
             byte[] data;
             return state.Files.TryGetValue(name, out data) ? data : null;
         }
 
-        string CentralProjectName()
+        protected string CentralProjectName()
         {
             return TELVENIA.Device.Base.Deserialize(CentralFile(State(), "PROJECT.DAT")).CentralComponent.Name;
         }
+    }
 
+    /// <summary>The connection jobs of the main window.</summary>
+    public class GuiConnectTests : GuiCentralTests
+    {
         [Fact]
         public void ConnectAsksThePinSetsTheClockReadsTheVersionsAndTheEventLogAndShowsTheState()
         {

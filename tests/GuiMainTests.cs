@@ -194,20 +194,26 @@ namespace Tests
         /// <summary>A repeater as registering one makes it, from the data the central reports.</summary>
         internal static Component AddRepeater(TELVENIA.Device.Base device, string name)
         {
+            return AddComponent(device, name, TypeCodes.Components.Repeater, 129, device.CentralParent);
+        }
+
+        /// <summary>A component of the type, id and parent given, as registering one makes it.</summary>
+        internal static Component AddComponent(TELVENIA.Device.Base device, string name, TypeCodes.Components type, uint id, TELVENIA.Device.IParent parent)
+        {
             var data = new ComponentData
             {
                 Config = (ushort)0,
                 AlarmGroups = (ushort)0,
                 AlarmGroupsCentral = AGroups.All,
-                TypeCode = new TELVENIA.Device.Types.TypeCode(TypeCodes.Components.Repeater, 0),
-                PhysicalId = 5001u,
+                TypeCode = new TELVENIA.Device.Types.TypeCode(type, 0),
+                PhysicalId = 4872u + id,
                 Zone = (byte)device.PhysicalZones[0].Id,
                 Priority = (ushort)0,
             };
-            var repeater = Component.Create(device, data, 129, name, "", "", device.CentralParent);
-            device.Components.Add(repeater);
+            var component = Component.Create(device, data, id, name, "", "", parent);
+            device.Components.Add(component);
             Application.DoEvents();
-            return repeater;
+            return component;
         }
 
         static string RepeaterName(string path)

@@ -19,6 +19,7 @@ using TELVENIA.Device.Types;
 using Item = TELVENIA.Device.Connection.Commands.ExtendedComponentData.Item;
 using Sub = TELVENIA.Device.Connection.Commands.DirectCommand.CommandSubType;
 using Hf = TELVENIA.Device.Connection.Commands.HfDataPackage.CommandType;
+using ValueType = TELVENIA.Device.Connection.Commands.SetComponentValueV2.ComponentValueType;
 
 namespace Stubs.Central
 {
@@ -47,13 +48,13 @@ namespace Stubs.Central
     {
         private const ushort PinId = 15, SerialNumberId = 23, MaxBlockSize = 512;
         private const int RowSize = 32, Rows = 140, IomConfigStart = 7168, IomConfigEntries = 30;
-        private const byte EepromRead = 9, EepromWrite = 10;
+        private const byte EepromRead = 9, EepromWrite = 10, FormatSDCard = 19;
         /// <summary>
         /// Central software 1.7.0 (every parameter's minimum version), field protocol 1.0; the
-        /// version of its radio and sensor modules.
+        /// version of its radio and sensor modules and of the components.
         /// </summary>
         private static readonly byte[] Versions = { 1, 7, 0, 1, 0 };
-        private const byte ModuleVersion = 10;
+        private const byte ModuleVersion = 10, ComponentVersion = 150;
         private const sbyte DefaultSignal = -60, DefaultNoise = -105;
         private static readonly string EventLog = FileKey("events.log");
         private static readonly EndianBitConverter LE = EndianBitConverter.Little;
@@ -299,6 +300,9 @@ namespace Stubs.Central
                     break;
                 case ResetStartup _ when frame.DestinationId == EepromWrite && p.Length >= 5:
                     WriteEeprom((int)LE.ToUInt32(p, 0), p.Skip(5).Take(p[4]).ToArray());
+                    break;
+                case ResetStartup _ when frame.DestinationId == FormatSDCard:
+                    _state.Files.Clear();
                     break;
             }
         }
@@ -610,15 +614,29 @@ namespace Stubs.Central
         }
 
         /// <summary>
-        /// A call to a component is confirmed by a SensorCallAck (status 1 for a component the
-        /// central holds); a repeater setting by each of the repeater's two transceivers named in
-        /// the call (HfTransceiverAck, destination 0 and 1). Broadcasts, the central's own static
-        /// function and the value, query and I/O module calls get the acknowledge only.
+        /// A value query is answered by the components addressed, a broadcast battery reset by their
+        /// new battery values, a broadcast communication check by each component reached. A call
+        /// to a component is confirmed by a SensorCallAck (status 1 for a component the central
+        /// holds); a repeater setting by each of the repeater's two transceivers named in the call
+        /// (HfTransceiverAck, destination 0 and 1). Other broadcasts, the central's own static
+        /// function and the query and I/O module calls get the acknowledge only.
         /// </summary>
         private void CallComponent(Link link, SensorCall call)
         {
             byte[] p = call.Payload;
             var action = (SensorCall.Action)p[5];
+            switch (action)
+            {
+                case SensorCall.Action.GetParticipantValues when p.Length == 7:
+                    ReportValues(link, p[0], p[4]);
+                    return;
+                case SensorCall.Action.ResetBatteryCounter when p[0] == LogId.Broadcast:
+                    ReportValues(link, p[0], (byte)SensorCall.ParticipantValueQueryWhich.Energy);
+                    return;
+                case SensorCall.Action.CommunicationCheck when p[0] == LogId.Broadcast:
+                    CheckCommunication(link, p);
+                    return;
+            }
             if (p.Length != 7 || p[0] == 0 || p[0] == LogId.Broadcast || action == SensorCall.Action.GetParticipantValues
                 || action == SensorCall.Action.IOMScanRequest)
                 return;
@@ -639,6 +657,82 @@ namespace Stubs.Central
                 return;
             }
             Reply(link, call, new SensorCallAck { Payload = new[] { p[0], Status(p[0]) } });
+        }
+
+        /// <summary>
+        /// The ids a call reaches: every component the central holds for a broadcast, else the
+        /// one named if it holds it.
+        /// </summary>
+        private IEnumerable<byte> Addressed(byte target)
+        {
+            return Enumerable.Range(1, Rows - 1).Select(id => (byte)id)
+                .Where(id => IsRegistered(id) && (target == LogId.Broadcast || target == id));
+        }
+
+        /// <summary>
+        /// Each component addressed answers with SetComponentValueV2 frames, of the type the query
+        /// selects or of every type for All: signal and amplifier, battery values (full, no third
+        /// battery), sensor data (SRD detectors only: clean, 21 °C) and version and features.
+        /// </summary>
+        private void ReportValues(Link link, byte target, byte which)
+        {
+            var types = which == (byte)SensorCall.ParticipantValueQueryWhich.All
+                ? new[] { ValueType.SignalStrengthAndAmplifier, ValueType.BatteryValues, ValueType.SensorData, ValueType.VersionAndFeatures }
+                : new[] { which == (byte)SensorCall.ParticipantValueQueryWhich.SignalStrength ? ValueType.SignalStrengthAndAmplifier : (ValueType)which };
+            foreach (byte id in Addressed(target))
+            {
+                ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+                var kind = record.TypeCode.Code;
+                bool detector = kind == TypeCodes.Components.SRD_O || kind == TypeCodes.Components.SRD_T || kind == TypeCodes.Components.SRD_OT;
+                foreach (var type in types)
+                {
+                    byte[] values;
+                    switch (type)
+                    {
+                        case ValueType.SignalStrengthAndAmplifier:
+                            values = new[] { Extended(Item.SignalStrength, id)[0], (byte)0 };
+                            break;
+                        case ValueType.BatteryValues:
+                            values = new byte[] { 100, 30, 5, 100, 30, 5, 200 };
+                            break;
+                        case ValueType.SensorData when detector:
+                            values = new byte[] { 0, 0, 21 };
+                            break;
+                        case ValueType.VersionAndFeatures:
+                            values = new byte[] { ComponentVersion, 0 }.Concat(LE.GetBytes((ushort)record.AlarmGroups))
+                                .Concat(new byte[] { 0, (byte)kind, 0 }).Concat(LE.GetBytes((uint)record.PhysicalId)).ToArray();
+                            break;
+                        default:
+                            continue;
+                    }
+                    Send(link, new SetComponentValueV2 { Payload = new[] { id, (byte)type }.Concat(values).ToArray() });
+                }
+            }
+        }
+
+        /// <summary>
+        /// A broadcast communication check [255][zone][groups u16][type][action][delay] reaches
+        /// every component (zone 255), those of the zone and the repeaters, or for zone 0x55 those
+        /// of the alarm groups and the repeaters. Each answers at once with a
+        /// CommunicationCheckResponse; in a test alarm the ordinary components report the alarm
+        /// test in a SetComponentStatus instead.
+        /// </summary>
+        private void CheckCommunication(Link link, byte[] p)
+        {
+            byte zone = p[1];
+            ushort groups = LE.ToUInt16(p, 2);
+            bool testAlarm = (p[4] & (byte)SensorCall.CommunicationCheckType.TestAlarm) != 0;
+            foreach (byte id in Addressed(LogId.Broadcast))
+            {
+                ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+                bool repeater = ((LogId)id).IsRepeater;
+                if (!(zone == 0xFF || repeater || (zone == 0x55 ? ((ushort)record.AlarmGroups & groups) != 0 : (byte)record.Zone == zone)))
+                    continue;
+                if (!testAlarm)
+                    Send(link, new CommunicationCheckResponse { Payload = new[] { id } });
+                else if (!repeater)
+                    Send(link, new SetComponentStatus { Payload = new[] { id }.Concat(LE.GetBytes((uint)ComponentStatus.ComponentStatusFlags.AutomaticAlarmTest)).Concat(LE.GetBytes(0u)).ToArray() });
+            }
         }
 
         /// <summary>
