@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
-using QuaraTro.Controls;
 using QuaraTro.SystemDefs.TELVENIA;
 using TELVENIA.Device.Connection.Commands;
 using TELVENIA.Device.Parameter.Maintenance;
@@ -59,7 +59,7 @@ namespace Tests
         {
             return f =>
             {
-                if (!(f is TextDisplayForm))
+                if (!(f is QuaraTro.Controls.TextDisplayForm))
                     return false;
                 text(f.Controls.OfType<TextBox>().Single().Text);
                 f.Close();
@@ -266,6 +266,255 @@ namespace Tests
             Assert.Equal(Strings.SDCardFormatting_PleaseWait, said[1]);
             Assert.Empty(State().Files);
             Assert.Equal(OperationalStatusValue.Disconnected.GetStatusText(), StatusText(form));
+        }
+
+        [Fact]
+        public void SystemStabilityShowsTheCentralsStatisticsAndResetsThem()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            ConnectWithComponents(form);
+            Func<SystemStatsForm, int, string> value = (f, row) => Field<TableLayoutPanel>(f, "statsTable").GetControlFromPosition(1, row).Text;
+
+            Item(form, "systemStabilityToolStripMenuItem").PerformClick();
+
+            var stats = Application.OpenForms.OfType<SystemStatsForm>().Single();
+            Assert.Equal("2", value(stats, 3));
+            int packets = int.Parse(value(stats, 2));
+            Assert.True(packets > 20);
+            Assert.Equal("0", value(stats, 1));
+            Assert.Equal(string.Format("{0:0.00000}%", 100m), value(stats, 4));
+            Field<Button>(stats, "resetBtn").PerformClick();
+            Assert.True(int.Parse(value(stats, 2)) < 3);
+            stats.Close();
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void ChannelGroupScanMeasuresTheNoiseOfTheChosenGroupsChannels()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            Connect(form);
+            bool started = false;
+            string worst = null;
+
+            WithDialogs(Item(form, "channelGroupScanToolStripMenuItem").PerformClick, f =>
+            {
+                if (!(f is ChannelGroupScanForm))
+                    return false;
+                if (!started)
+                {
+                    // One measurement per channel instead of ten (half a second each) keeps the
+                    // test short.
+                    f.GetType().GetField("mMeasurementsPerChannel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(f, 1);
+                    Field<ComboBox>(f, "channelGroupSelector").SelectedIndex = 3;
+                    Field<Button>(f, "scanButton").PerformClick();
+                    started = true;
+                    return false;
+                }
+                if (!Field<Button>(f, "scanButton").Enabled || Field<Label>(f, "noiseLevelValue").Text == "")
+                    return false;
+                worst = Field<Label>(f, "noiseLevelValue").Text;
+                f.Close();
+                return true;
+            });
+
+            Assert.Equal("-105 dBm", worst);
+            var noise = _log.ToString().Split('\n').Where(l => l.StartsWith("<- 1C")).ToList();
+            Assert.Equal(4, noise.Count);
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void EventLogSignalTableAndOperationJournalOpenOnTheProject()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            // The central's events are imported at the connect and kept in the saved project.
+            Connect(form, Answer("Cancel"), Events(true), FileName(Path.Combine(_dir, "site.telvenia")));
+            var device = Program.DataManager.Device;
+
+            Item(form, "eventLogToolStripMenuItem").PerformClick();
+            var events = Application.OpenForms.OfType<EventLogForm>().Single();
+            Assert.Equal(device.EventLogStoreV3.List.Count, Field<DataGridView>(events, "mGrid").RowCount);
+            Assert.True(device.EventLogStoreV3.List.Count > 0);
+            events.Close();
+
+            Item(form, "signalStrengthTableToolStripMenuItem").PerformClick();
+            var signals = Application.OpenForms.OfType<SignalTable>().Single();
+            Assert.Same(device.SignalStore.Current, Field<ComboBox>(signals, "signalStoreSelector").Items[0]);
+            signals.Close();
+
+            var journal = Item(form, "operationJournalToolStripMenuItem");
+            journal.PerformClick();
+            journal.PerformClick();
+            Assert.Single(Application.OpenForms.OfType<OperationJournalForm>());
+            Application.OpenForms.OfType<OperationJournalForm>().Single().Close();
+            Application.DoEvents();
+            journal.PerformClick();
+            Assert.Single(Application.OpenForms.OfType<OperationJournalForm>());
+            Application.OpenForms.OfType<OperationJournalForm>().Single().Close();
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void BroadcastCheckInMaintenanceModeFindsEveryComponent()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            ConnectWithComponents(form);
+            WithDialogs(Item(form, "serviceMaintenanceModeEnabledToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "maintenance.log")));
+
+            var said = WithDialogs(Item(form, "serviceBroadcastCheckToolStripMenuItem").PerformClick, f =>
+            {
+                if (!(f is CommunicationCheckForm))
+                    return false;
+                Field<RadioButton>(f, "communicationCheckRadioButton").Checked = true;
+                Field<Button>(f, "startBtn").PerformClick();
+                // The check runs two radio cycles (326 s); a second later the answers are in, and
+                // the seconds are counted on at once: the frame is sent again after 12 of them and
+                // the result shown after the last.
+                var later = new Timer { Interval = 1000 };
+                later.Tick += delegate
+                {
+                    later.Dispose();
+                    var tick = f.GetType().GetMethod("secondTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+                    for (int second = 0; second < 326; second++)
+                        tick.Invoke(f, new object[] { null, EventArgs.Empty });
+                    f.Close();
+                };
+                later.Start();
+                return true;
+            }, Answer("OK"));
+
+            Assert.Equal(Strings.CommunicationCheckFormTestSuccess, said[1]);
+            Assert.Equal(2, _log.ToString().Split('\n').Count(l => l.StartsWith("<- 1F") && l.Contains("Action: 99")));
+            WithDialogs(Tool(form, "maintenanceModeEnabledToolStripButton").PerformClick);
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void DebugWindowSendsARawFrameAndLogsTheAnswer()
+        {
+            StartCentral(Pin4711);
+            var form = StartAdmin();
+            Connect(form);
+
+            // The hidden item of the Help menu (Ctrl+Shift+F11) opens it on its own thread.
+            Item(form, "helpToolStripMenuItem").DropDownItems.OfType<ToolStripMenuItem>()
+                .Single(i => i.ShortcutKeys == (Keys.Control | Keys.Shift | Keys.F11)).PerformClick();
+            var debug = Wait(() => Application.OpenForms.OfType<DebugForm>().SingleOrDefault());
+            // The send controls show once the passcode is typed into the log; then system
+            // statistics (0x25) are sent to the central, from the PC.
+            debug.Invoke(new MethodInvoker(() =>
+            {
+                var box = Field<QuaraTro.Controls.SuperRichTextBox>(debug, "logBox");
+                box.Focus();
+                foreach (char c in "~DEBUGCONTROLS")
+                    typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(debug, new object[] { new KeyPressEventArgs(c) });
+                Assert.True(Field<Button>(debug, "sendButton").Visible);
+                Field<QuaraTro.Controls.HintTextBox>(debug, "dataTextBox").Text = "0x25 0 0";
+                Field<Button>(debug, "sendButton").PerformClick();
+            }));
+            string log = Wait(() =>
+            {
+                string text = (string)debug.Invoke(new Func<string>(() => Field<QuaraTro.Controls.SuperRichTextBox>(debug, "logBox").Text));
+                return text.Contains("RX") ? text : null;
+            });
+
+            Assert.Contains("TX", log);
+            Assert.Contains(new SystemStats().Name, log);
+            debug.Invoke(new MethodInvoker(debug.Close));
+            Wait(() => Application.OpenForms.OfType<DebugForm>().Any() ? null : "closed");
+            // The admin's tool bar button opens it too.
+            ((ToolStrip)form.Controls.Find("mainToolStrip", true).Single()).Items.OfType<ToolStripButton>()
+                .Single(b => b.Text == Strings.debugConsoleToolstripButtonText).PerformClick();
+            debug = Wait(() => Application.OpenForms.OfType<DebugForm>().SingleOrDefault());
+            debug.Invoke(new MethodInvoker(debug.Close));
+            Disconnect(form);
+        }
+
+        /// <summary>Waits up to 10 s, keeping the window alive, for a value other than null.</summary>
+        static T Wait<T>(Func<T> value) where T : class
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                T result = value();
+                if (result != null)
+                    return result;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            throw new TimeoutException();
+        }
+
+        /// <summary>
+        /// A central that holds the components of a project, saved to it while connected, but no
+        /// project file, as after a new SD card.
+        /// </summary>
+        void CentralWithComponentsOnly()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            ConnectWithComponents(form);
+            Disconnect(form);
+            form.Close();
+            _central.Stop();
+            StartCentral(s => s.Files.Remove("PROJECT.DAT"));
+        }
+
+        [Fact]
+        public void ProjectComparisonAtConnectTakesTheProjectReadBackFromTheCentral()
+        {
+            CentralWithComponentsOnly();
+            var form = Start();
+            string path = Path.Combine(_dir, "central.telvenia");
+
+            // The new project's configuration differs from the central's: the two are compared,
+            // after the central's has been read back, and the central's is taken and saved.
+            var said = WithDialogs(Item(form, "connectToolStripMenuItem").PerformClick, Pin("4711"), Answer("Cancel"), Answer("Yes"), f =>
+            {
+                if (!(f is ProjectComparisonForm))
+                    return false;
+                Field<Button>(f, "useRightProjectButton").PerformClick();
+                return true;
+            }, FileName(path), Events(false));
+
+            Assert.Equal(Strings.WarningConfigMismatch, said[2]);
+            var device = Program.DataManager.Device;
+            Assert.Equal("R1", device.Components.OfType<TELVENIA.Device.Components.Repeater>().Single().Name);
+            Assert.Equal("Hall", device.Components[(LogId)1].Name);
+            Assert.Equal(path, Program.DataManager.FileName);
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void ProjectReconstructionRebuildsTheProjectOfACentralWithoutProjectFile()
+        {
+            CentralWithComponentsOnly();
+            var form = Start();
+            // The open project belongs to another central.
+            Program.DataManager.Device.Parameters.GetParameter<TELVENIA.Device.Parameter.System.SerialNumber>().CastedValue = 10000002;
+            string path = Path.Combine(_dir, "rebuilt.telvenia");
+
+            // The central's project is taken instead; it has no project file, so the project is
+            // rebuilt from the central's memory and parameters, shown, confirmed and saved.
+            var said = WithDialogs(Item(form, "connectToolStripMenuItem").PerformClick, Pin("4711"), Answer("No"), Answer("Cancel"), Answer("OK"), f =>
+            {
+                if (!(f is ProjectReconstructionForm) || !Field<Button>(f, "confirmButton").Enabled)
+                    return false;
+                Field<Button>(f, "confirmButton").PerformClick();
+                return true;
+            }, FileName(path), Events(false));
+
+            Assert.Equal(Strings.ErrorFailedToReadProjectFromDeviceRecover, said[3]);
+            var device = Program.DataManager.Device;
+            Assert.Equal("R1", device.Components.OfType<TELVENIA.Device.Components.Repeater>().Single().Name);
+            Assert.Equal("Hall", device.Components[(LogId)1].Name);
+            Assert.Equal(10000001u, device.Parameters.GetParameter<TELVENIA.Device.Parameter.System.SerialNumber>().CastedValue);
+            Assert.Equal(path, Program.DataManager.FileName);
+            Disconnect(form);
         }
     }
 }

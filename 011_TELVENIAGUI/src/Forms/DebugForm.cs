@@ -262,6 +262,8 @@ namespace TELVENIA.GUI.Forms
             }
 
             _dataManager.PropertyChanged -= _dataManager_PropertyChanged;
+            // A closed window no longer follows the main form (its handle is gone then).
+            _mainForm.FormClosed -= mainForm_FormClosed;
 
             SaveSettings();
         }

@@ -702,6 +702,9 @@ namespace TELVENIA.GUI.Forms
         {
             CommunicationCheckForm dlg = new CommunicationCheckForm(Program.DataManager, _commManager);
             dlg.ShowDialog(this);
+            // Disposed once closed: under Mono the finalizer of an undisposed form with an owner
+            // can crash in GDI+.
+            dlg.Dispose();
         }
 
         void ServiceMaintenanceModeEnabledToolStripMenuItem_Click(object sender, EventArgs e)
