@@ -266,6 +266,7 @@ namespace Tests
             Assert.Equal(Strings.SDCardFormatting_PleaseWait, said[1]);
             Assert.Empty(State().Files);
             Assert.Equal(OperationalStatusValue.Disconnected.GetStatusText(), StatusText(form));
+            Assert.Null(form.ConnStream);
         }
 
         [Fact]
