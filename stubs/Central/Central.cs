@@ -19,6 +19,7 @@ using TELVENIA.Device.Types;
 using Item = TELVENIA.Device.Connection.Commands.ExtendedComponentData.Item;
 using Sub = TELVENIA.Device.Connection.Commands.DirectCommand.CommandSubType;
 using Hf = TELVENIA.Device.Connection.Commands.HfDataPackage.CommandType;
+using ValueType = TELVENIA.Device.Connection.Commands.SetComponentValueV2.ComponentValueType;
 
 namespace Stubs.Central
 {
@@ -49,19 +50,14 @@ namespace Stubs.Central
     {
         private const ushort PinId = 15, SerialNumberId = 23, MaxBlockSize = 512;
         private const int RowSize = 32, Rows = 140, IomConfigStart = 7168, IomConfigEntries = 30;
-        private const byte EepromRead = 9, EepromWrite = 10;
+        private const byte EepromRead = 9, EepromWrite = 10, FormatSDCard = 19;
         /// <summary>
         /// Central software 1.7.0 (every parameter's minimum version), field protocol 1.0; the
-        /// version of its radio and sensor modules.
+        /// version of its radio and sensor modules and of the components.
         /// </summary>
         private static readonly byte[] Versions = { 1, 7, 0, 1, 0 };
-        private const byte ModuleVersion = 10;
+        private const byte ModuleVersion = 10, ComponentVersion = 150;
         private const sbyte DefaultSignal = -60, DefaultNoise = -105;
-        /// <summary>
-        /// The values a component reports: full batteries (%, 0.1 V, 0.1 Ohm each, no third
-        /// battery: 20 V), no smoke or pollution at 21 °C.
-        /// </summary>
-        private static readonly byte[] Batteries = { 100, 30, 10, 100, 30, 10, 200 }, SensorValues = { 0, 0, 21 };
         /// <summary>
         /// A module's bus at first: modules at addresses 1 and 2, inputs and outputs off.
         /// </summary>
@@ -323,6 +319,9 @@ namespace Stubs.Central
                     break;
                 case ResetStartup _ when frame.DestinationId == EepromWrite && p.Length >= 5:
                     WriteEeprom((int)LE.ToUInt32(p, 0), p.Skip(5).Take(p[4]).ToArray());
+                    break;
+                case ResetStartup _ when frame.DestinationId == FormatSDCard:
+                    _state.Files.Clear();
                     break;
             }
         }
@@ -642,22 +641,35 @@ namespace Stubs.Central
         }
 
         /// <summary>
-        /// A call to a component is confirmed by a SensorCallAck, to an I/O module by an
-        /// IOMCallAck (status 1 for a component the central holds); a value query is then
-        /// answered by the values asked for, a restart by the component's startup. A repeater
-        /// setting is confirmed by each of the repeater's two transceivers named in the call
-        /// (HfTransceiverAck, destination 0 and 1). Broadcasts, the central's own static function
-        /// and the repeater queries get the acknowledge only.
+        /// A value query is answered by the components addressed, a broadcast battery reset by their
+        /// new battery values, a broadcast communication check by each component reached. A call
+        /// to a component is confirmed by a SensorCallAck, to an I/O module by an IOMCallAck
+        /// (status 1 for a component the central holds); a value query is then answered by its
+        /// values, a restart by its startup. A repeater setting is confirmed by each of the
+        /// repeater's two transceivers named in the call (HfTransceiverAck, destination 0 and 1).
+        /// Other broadcasts, the central's own static function and the repeater queries get the
+        /// acknowledge only.
         /// </summary>
         private void CallComponent(Link link, SensorCall call)
         {
             byte[] p = call.Payload;
             var action = (SensorCall.Action)p[5];
-            if (action == SensorCall.Action.IOMScanRequest || action == SensorCall.Action.IOMEnableRelay
-                || action == SensorCall.Action.IOMDisableRelay)
+            switch (action)
             {
-                CallModuleBus(link, call, action);
-                return;
+                case SensorCall.Action.GetParticipantValues when p.Length == 7 && p[0] == LogId.Broadcast:
+                    ReportValues(link, p[0], p[4]);
+                    return;
+                case SensorCall.Action.ResetBatteryCounter when p[0] == LogId.Broadcast:
+                    ReportValues(link, p[0], (byte)SensorCall.ParticipantValueQueryWhich.Energy);
+                    return;
+                case SensorCall.Action.CommunicationCheck when p[0] == LogId.Broadcast:
+                    CheckCommunication(link, p);
+                    return;
+                case SensorCall.Action.IOMScanRequest:
+                case SensorCall.Action.IOMEnableRelay:
+                case SensorCall.Action.IOMDisableRelay:
+                    CallModuleBus(link, call, action);
+                    return;
             }
             if (p.Length != 7 || p[0] == 0 || p[0] == LogId.Broadcast)
                 return;
@@ -682,48 +694,15 @@ namespace Stubs.Central
             if (status[1] == 0)
                 return;
             if (action == SensorCall.Action.GetParticipantValues)
-                foreach (var value in Values(p[0], (SensorCall.ParticipantValueQueryWhich)p[4]))
-                    Send(link, value);
+                ReportValues(link, p[0], p[4]);
             else if (action == SensorCall.Action.PermanentReception && p[4] == RestartOption)
                 Startup(link, p[0]);
         }
 
         private bool IsIOModule(byte id)
         {
-            return IsRegistered(id) && Record(id).TypeCode.Code == TypeCodes.Components.IOModule;
-        }
-
-        private ComponentData Record(byte id)
-        {
-            return _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
-        }
-
-        /// <summary>
-        /// The values of a value query (0x0F all), as the component sends them: its batteries,
-        /// its sensor data, its signal at its parent, then its version with the features, alarm
-        /// groups, type code and serial number of its record.
-        /// </summary>
-        private IEnumerable<SetComponentValueV2> Values(byte id, SensorCall.ParticipantValueQueryWhich which)
-        {
-            bool all = which == SensorCall.ParticipantValueQueryWhich.All;
-            if (all || which == SensorCall.ParticipantValueQueryWhich.Energy)
-                yield return Value(id, SetComponentValueV2.ComponentValueType.BatteryValues, Batteries);
-            if (all || which == SensorCall.ParticipantValueQueryWhich.SRDSensorData)
-                yield return Value(id, SetComponentValueV2.ComponentValueType.SensorData, SensorValues);
-            if (all || which == SensorCall.ParticipantValueQueryWhich.SignalStrength)
-                yield return Value(id, SetComponentValueV2.ComponentValueType.SignalStrengthAndAmplifier, new[] { Extended(Item.SignalStrength, id)[0], (byte)0 });
-            if (all || which == SensorCall.ParticipantValueQueryWhich.FirmwareVersion)
-            {
-                ComponentData record = Record(id);
-                yield return Value(id, SetComponentValueV2.ComponentValueType.VersionAndFeatures, new[] { ModuleVersion, record.Features }
-                    .Concat(LE.GetBytes((ushort)record.AlarmGroups)).Concat(new[] { ModuleVersion, (byte)record.TypeCode.Code, ModuleVersion })
-                    .Concat(LE.GetBytes((uint)record.PhysicalId)).ToArray());
-            }
-        }
-
-        private static SetComponentValueV2 Value(byte id, SetComponentValueV2.ComponentValueType type, byte[] values)
-        {
-            return new SetComponentValueV2 { Payload = new[] { id, (byte)type }.Concat(values).ToArray() };
+            ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+            return IsRegistered(id) && record.TypeCode.Code == TypeCodes.Components.IOModule;
         }
 
         /// <summary>
@@ -760,6 +739,82 @@ namespace Stubs.Central
                 int address = (bus[i] >> 4) & 7;
                 int outputs = relay == 0xFF ? 0x0C : relay == address * 2 - 1 ? 0x04 : relay == address * 2 ? 0x08 : 0;
                 bus[i] = (byte)(action == SensorCall.Action.IOMEnableRelay ? bus[i] | outputs : bus[i] & ~outputs);
+            }
+        }
+
+        /// <summary>
+        /// The ids a call reaches: every component the central holds for a broadcast, else the
+        /// one named if it holds it.
+        /// </summary>
+        private IEnumerable<byte> Addressed(byte target)
+        {
+            return Enumerable.Range(1, Rows - 1).Select(id => (byte)id)
+                .Where(id => IsRegistered(id) && (target == LogId.Broadcast || target == id));
+        }
+
+        /// <summary>
+        /// Each component addressed answers with SetComponentValueV2 frames, of the type the query
+        /// selects or of every type for All: signal and amplifier, battery values (full, no third
+        /// battery), sensor data (SRD detectors only: clean, 21 °C) and version and features.
+        /// </summary>
+        private void ReportValues(Link link, byte target, byte which)
+        {
+            var types = which == (byte)SensorCall.ParticipantValueQueryWhich.All
+                ? new[] { ValueType.SignalStrengthAndAmplifier, ValueType.BatteryValues, ValueType.SensorData, ValueType.VersionAndFeatures }
+                : new[] { which == (byte)SensorCall.ParticipantValueQueryWhich.SignalStrength ? ValueType.SignalStrengthAndAmplifier : (ValueType)which };
+            foreach (byte id in Addressed(target))
+            {
+                ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+                var kind = record.TypeCode.Code;
+                bool detector = kind == TypeCodes.Components.SRD_O || kind == TypeCodes.Components.SRD_T || kind == TypeCodes.Components.SRD_OT;
+                foreach (var type in types)
+                {
+                    byte[] values;
+                    switch (type)
+                    {
+                        case ValueType.SignalStrengthAndAmplifier:
+                            values = new[] { Extended(Item.SignalStrength, id)[0], (byte)0 };
+                            break;
+                        case ValueType.BatteryValues:
+                            values = new byte[] { 100, 30, 5, 100, 30, 5, 200 };
+                            break;
+                        case ValueType.SensorData when detector:
+                            values = new byte[] { 0, 0, 21 };
+                            break;
+                        case ValueType.VersionAndFeatures:
+                            values = new byte[] { ComponentVersion, 0 }.Concat(LE.GetBytes((ushort)record.AlarmGroups))
+                                .Concat(new byte[] { 0, (byte)kind, 0 }).Concat(LE.GetBytes((uint)record.PhysicalId)).ToArray();
+                            break;
+                        default:
+                            continue;
+                    }
+                    Send(link, new SetComponentValueV2 { Payload = new[] { id, (byte)type }.Concat(values).ToArray() });
+                }
+            }
+        }
+
+        /// <summary>
+        /// A broadcast communication check [255][zone][groups u16][type][action][delay] reaches
+        /// every component (zone 255), those of the zone and the repeaters, or for zone 0x55 those
+        /// of the alarm groups and the repeaters. Each answers at once with a
+        /// CommunicationCheckResponse; in a test alarm the ordinary components report the alarm
+        /// test in a SetComponentStatus instead.
+        /// </summary>
+        private void CheckCommunication(Link link, byte[] p)
+        {
+            byte zone = p[1];
+            ushort groups = LE.ToUInt16(p, 2);
+            bool testAlarm = (p[4] & (byte)SensorCall.CommunicationCheckType.TestAlarm) != 0;
+            foreach (byte id in Addressed(LogId.Broadcast))
+            {
+                ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+                bool repeater = ((LogId)id).IsRepeater;
+                if (!(zone == 0xFF || repeater || (zone == 0x55 ? ((ushort)record.AlarmGroups & groups) != 0 : (byte)record.Zone == zone)))
+                    continue;
+                if (!testAlarm)
+                    Send(link, new CommunicationCheckResponse { Payload = new[] { id } });
+                else if (!repeater)
+                    Send(link, new SetComponentStatus { Payload = new[] { id }.Concat(LE.GetBytes((uint)ComponentStatus.ComponentStatusFlags.AutomaticAlarmTest)).Concat(LE.GetBytes(0u)).ToArray() });
             }
         }
 
