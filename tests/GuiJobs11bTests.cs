@@ -81,6 +81,8 @@ namespace Tests
             var combo = (ComboBox)Grid.EditingControl;
             combo.DroppedDown = false;
             combo.SelectedIndex = combo.Items.Cast<object>().Select(combo.GetItemText).ToList().IndexOf(text);
+            // As the list does when the entry is clicked.
+            typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(combo, new object[] { EventArgs.Empty });
             Application.DoEvents();
         }
 
@@ -116,6 +118,40 @@ namespace Tests
             Assert.Equal(new byte[] { 1, 129, (byte)ChangeStateAction.ComponentState.Running, (byte)channel },
                 new[] { call.Payload[0], call.Payload[1], call.Payload[4], call.Payload[6] });
             Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is ChangeStateForm);
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void AZoneChosenInTheGridIsWrittenToTheCentralButRefusedWhenDisconnected()
+        {
+            Installed();
+            var zones = Program.DataManager.Device.ActiveZones;
+
+            Choose(_detector, "ZoneCol", zones[3].FullName);
+            WithDialogs(Item(_form, "saveToolStripMenuItem").PerformClick, Answer("OK"));
+            Disconnect(_form);
+            var said = WithDialogs(() => Choose(_detector, "ZoneCol", zones[1].FullName), Answer("OK"));
+
+            Assert.Equal(TELVENIA.GUI.Strings.ErrorOnlyApplyWhenConnected, said.Single());
+            Assert.Same(zones[3], _detector.Zone);
+            Assert.Equal(zones[3].Id, State().Eeprom[32 * 1 + 14]);
+        }
+
+        [Fact]
+        public void AnAdminMovesAComponentToAnotherParentButNotBelowItself()
+        {
+            Installed(true);
+
+            Choose(_detector, "ParentCol", _r2.ToString());
+            // R2 hangs below R1: R1 under R2 would make a cycle, so the choice is refused.
+            Choose(_r1, "ParentCol", _r2.ToString());
+            WithDialogs(Item(_form, "saveToolStripMenuItem").PerformClick, Answer("OK"));
+
+            Assert.Same(_r2, _detector.Parent);
+            Assert.Same(Program.DataManager.Device.CentralParent, _r1.Parent);
+            var eeprom = State().Eeprom;
+            Assert.Equal(new byte[] { 129, 130, 0 }, eeprom.Skip(32 * 1 + 17).Take(3).ToArray());
+            Assert.Equal(new byte[] { 129, 0 }, eeprom.Skip(32 * 129 + 17).Take(2).ToArray());
             Disconnect(_form);
         }
 

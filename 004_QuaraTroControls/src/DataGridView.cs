@@ -33,6 +33,37 @@ namespace QuaraTro.Controls
          CellEnter += DataGridViewCellEnter;
          CurrentCellDirtyStateChanged += DataGridView_CurrentCellDirtyStateChanged;
          CellMouseUp += DataGridView_CellMouseUp;
+         EditingControlShowing += DataGridView_EditingControlShowing;
+      }
+
+      private void DataGridView_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+      {
+         var comboBox = e.Control as ComboBox;
+         if (comboBox == null)
+            return;
+         // The editing control is reused from cell to cell, so it is subscribed once.
+         comboBox.SelectionChangeCommitted -= ComboBox_SelectionChangeCommitted;
+         comboBox.SelectionChangeCommitted += ComboBox_SelectionChangeCommitted;
+      }
+
+      private void ComboBox_SelectionChangeCommitted(object sender, EventArgs e)
+      {
+         // Mono's combo box editing control never tells the grid that a pick made the cell dirty,
+         // and its combo box cell cannot parse the shown text back into the item: there the pick
+         // is validated as below and the picked item's value is written to the cell itself.
+         var cell = CurrentCell as DataGridViewComboBoxCell;
+         var item = ((ComboBox)sender).SelectedItem;
+         if (Type.GetType("Mono.Runtime") == null || cell == null || item == null)
+            return;
+
+         var args = new DropdownCellValidatingEventArgs(cell);
+         if (DropdownCellValidating != null)
+            DropdownCellValidating(this, args);
+
+         if (args.Cancel)
+            CancelEdit();
+         else
+            cell.Value = string.IsNullOrEmpty(cell.ValueMember) ? item : TypeDescriptor.GetProperties(item)[cell.ValueMember].GetValue(item);
       }
 
       private void DataGridView_CurrentCellDirtyStateChanged(object sender, EventArgs e)

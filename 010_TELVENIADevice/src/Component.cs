@@ -173,7 +173,25 @@ namespace TELVENIA.Device
 
         public virtual string FullName
         {
-            get { return string.Format("({0}) {1}", LId, Name); }
+            get { return FormatFullName(); }
+        }
+
+        /// <summary>
+        /// NullParent gives its text here rather than by overriding FullName: Mono takes the
+        /// properties of a bound list from its first item, the NullParent of the parent lists, and
+        /// could not read a FullName of NullParent's own from the other items.
+        /// </summary>
+        protected virtual string FormatFullName()
+        {
+            return string.Format("({0}) {1}", LId, Name);
+        }
+
+        /// <summary>
+        /// The component itself: the value member of the parent drop-down.
+        /// </summary>
+        public Component Self
+        {
+            get { return this; }
         }
 
         public string Comment

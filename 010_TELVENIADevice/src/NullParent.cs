@@ -19,9 +19,9 @@ namespace TELVENIA.Device
         {
         }
 
-        public override string FullName
+        protected override string FormatFullName()
         {
-            get { return Strings.NullParentFullName; }
+            return Strings.NullParentFullName;
         }
 
         public override bool Reachable

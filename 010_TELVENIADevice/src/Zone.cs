@@ -54,6 +54,14 @@ namespace TELVENIA.Device
             get { return Name; }
         }
 
+        /// <summary>
+        /// The zone itself: the value member of the zone drop-downs.
+        /// </summary>
+        public Zone Self
+        {
+            get { return this; }
+        }
+
         protected void RaisePropertyChanged(string info)
         {
             PropertyChangedEventHandler handler = PropertyChanged;
