@@ -50,7 +50,7 @@ namespace Tests
             _inputs = Add(device, TypeCodes.Components.IModule, 3, "Inputs", device.CentralParent);
             var channel = device.Parameters.GetParameter<TELVENIA.Device.Parameter.RadioNetwork.ChannelGroup>().AnalyzerChannel;
             foreach (var parent in new[] { device.CentralParent, (IParent)_repeater })
-                device.SignalStore.Current.SetNoise(parent, channel, new SignalStrength(-100));
+                device.SignalStore.Current.SetNoise(parent, channel, new SignalStrength(-105));
             WithDialogs(Item(_form, "saveToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
             device.CommunicationManager.LogFrameSent += f => { lock (_sent) _sent.Add(f); };
         }
@@ -68,7 +68,7 @@ namespace Tests
                 Priority = (ushort)0,
             };
             var component = Component.Create(device, data, id, name, "", "", parent);
-            component.CurrentSignalNoisePair = component.ReferenceSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-60), Noise = new SignalStrength(-100) };
+            component.CurrentSignalNoisePair = component.ReferenceSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-60), Noise = new SignalStrength(-105) };
             device.Components.Add(component);
             Application.DoEvents();
             return component;
@@ -377,6 +377,46 @@ namespace Tests
                     IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone1Alarm), IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone2Alarm)),
                 string.Format(TELVENIA.GUI.Strings.IOMScanResultFormat, 2, TELVENIA.GUI.Strings.Enabled,
                     IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone3Alarm), IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone4Alarm))), said.Single());
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void AnalyzerMovesTheComponentToTheChosenParentThenResetsTheCentralAndSendsTheProject()
+        {
+            Installed();
+            var central = Program.DataManager.Device.CentralParent;
+            int stage = 0;
+            Form analyzer = null;
+            Func<Control> centralControl = () => Find<FlowLayoutPanel>(analyzer, "flowLayoutPanel").Controls
+                .OfType<TELVENIA.GUI.Controls.AnalyzerParentControl>().Single(c => c.IParent == central);
+
+            // The user measures at the central as well, starts, and chooses the central once its
+            // signal is good enough; the move is confirmed.
+            var said = Click("contextAnalyzerToolStripMenuItem", _detector, f =>
+            {
+                if (stage == 0 && f is AnalyzerForm)
+                {
+                    analyzer = f;
+                    stage = 1;
+                    Find<CheckBox>(centralControl(), "enabledCheckBox").Checked = true;
+                    Find<Button>(f, "startStopButton").PerformClick();
+                }
+                else if (stage == 1 && f == analyzer && Find<Button>(centralControl(), "chooseButton").Enabled)
+                {
+                    stage = 2;
+                    Find<Button>(centralControl(), "chooseButton").PerformClick();
+                }
+                return stage == 2 && f != analyzer && Answer("OK")(f);
+            }, Answer("OK"));
+
+            Assert.Equal(new[] { TELVENIA.GUI.Strings.AnalyzerMoveSuccess, TELVENIA.Data.Strings.AskWriteProject }, said);
+            Assert.Same(central, _detector.Parent);
+            // The central and the repeater were told of the move; then the central was reset and
+            // has the project with the detector under the central.
+            Assert.Equal(new[] { 0, (int)_repeater.Id }, Sent<AnalyzerMove>().Select(m => (int)m.Payload[1]).ToArray());
+            Until(() => Sent<ResetStartup>().Any(r => r.DestinationId == 14));
+            ComponentData record = State().Eeprom.Skip(32 * 1).Take(32).ToArray();
+            Assert.Equal(central.ParentId, (uint)record.Config.ParentIdOrLevel);
             Disconnect(_form);
         }
     }

@@ -284,8 +284,9 @@ namespace Stubs.Central
                     break;
                 case AnalyzerCall a:
                     Reply(link, frame, new SensorCallAck { Payload = new[] { p[0], Status(p[0]) } });
+                    // Its wake-up window closed, the component starts again a moment later.
                     if (a.FieldCallType == AnalyzerCall.CallType.SetWakeup && p[4] == WakeupOff)
-                        Startup(link, p[0]);
+                        SendLater(link, 500, () => Startup(p[0]));
                     break;
                 case AnalyzerSignalStrength _:
                     byte signal = Extended(Item.SignalStrength, p[1])[0];
@@ -696,7 +697,7 @@ namespace Stubs.Central
             if (action == SensorCall.Action.GetParticipantValues)
                 ReportValues(link, p[0], p[4]);
             else if (action == SensorCall.Action.PermanentReception && p[4] == RestartOption)
-                Startup(link, p[0]);
+                Send(link, Startup(p[0]));
         }
 
         private bool IsIOModule(byte id)
@@ -708,10 +709,10 @@ namespace Stubs.Central
         /// <summary>
         /// The component starts again: its status gains Startup.
         /// </summary>
-        private void Startup(Link link, byte id)
+        private static Frame Startup(byte id)
         {
             byte[] added = new ComponentStatus(ComponentStatus.ComponentStatusFlags.Startup);
-            Send(link, new SetComponentStatus { Payload = new[] { id }.Concat(added).Concat(new byte[4]).ToArray() });
+            return new SetComponentStatus { Payload = new[] { id }.Concat(added).Concat(new byte[4]).ToArray() };
         }
 
         /// <summary>
