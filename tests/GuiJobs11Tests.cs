@@ -419,5 +419,48 @@ namespace Tests
             Assert.Equal(central.ParentId, (uint)record.Config.ParentIdOrLevel);
             Disconnect(_form);
         }
+
+        [Fact]
+        public void RepeaterSignalMeasurementMeasuresFromTheParentUntilStoppedIntoASignalTableOfItsOwn()
+        {
+            Installed();
+            var device = Program.DataManager.Device;
+            var central = device.CentralParent;
+            // The repeater's two transceivers (FSC1, FSC0) listen on the group's second and third channel.
+            var channels = device.Parameters.GetParameter<TELVENIA.Device.Parameter.RadioNetwork.ChannelGroup>().Channels;
+            string name = string.Format(TELVENIA.GUI.Strings.RepeaterMeasureSignalTableNameFormat, _repeater.FullName);
+            Func<Dictionary<Channel, SignalNoisePair>> measured = () =>
+                device.SignalStore.ItemList.SingleOrDefault(i => i.Name == name)?.GetComponentData(_repeater, central);
+            int stage = 0;
+
+            // The repeater's parent is measured from the start: the user starts, stops once both
+            // transceivers were measured, and closes.
+            Click("contextRepeaterSignalMeasurementToolStripMenuItem", _repeater, f =>
+            {
+                var button = (f as RepeaterMeasureForm)?.Controls.OfType<Button>().Single();
+                if (stage == 0 && button != null)
+                {
+                    stage = 1;
+                    button.PerformClick();
+                }
+                else if (stage == 1 && button != null && measured() != null && measured().Count == 2)
+                {
+                    stage = 2;
+                    button.PerformClick();
+                }
+                else if (stage == 2 && button != null && !((RepeaterMeasureForm)f).IsRunning)
+                {
+                    f.Close();
+                    return true;
+                }
+                return false;
+            });
+
+            Assert.Equal(new[] { -60, -60 }, new[] { channels[1], channels[2] }.Select(c => (int)(sbyte)measured()[c].Signal).ToArray());
+            var measurements = Sent<DirectCommand>();
+            Assert.Equal(new byte[] { 0, 1 }, measurements.Take(2).Select(m => m.DestinationId).ToArray());
+            Assert.All(measurements, m => Assert.Equal(new[] { (byte)central.Id, (byte)_repeater.Id }, m.Payload.Skip(2).Take(2).ToArray()));
+            Disconnect(_form);
+        }
     }
 }
