@@ -378,7 +378,7 @@ namespace TELVENIA.GUI.Forms
 
             FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(Application.ExecutablePath);
             Version currentVersion = new Version(fvi.FileMajorPart, fvi.FileMinorPart, fvi.FileBuildPart, fvi.FilePrivatePart);
-            string downloadDir = System.IO.Path.GetTempPath() + "assw54update\\";
+            string downloadDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "assw54update") + System.IO.Path.DirectorySeparatorChar;
             UpdateManager um = new UpdateManager(product.UpdateInfoProductName);
 
             UpdateManager.UpdateCheckResult ur = UpdateManager.UpdateCheckResult.Undefined;
@@ -702,6 +702,9 @@ namespace TELVENIA.GUI.Forms
         {
             CommunicationCheckForm dlg = new CommunicationCheckForm(Program.DataManager, _commManager);
             dlg.ShowDialog(this);
+            // Disposed once closed: under Mono the finalizer of an undisposed form with an owner
+            // can crash in GDI+.
+            dlg.Dispose();
         }
 
         void ServiceMaintenanceModeEnabledToolStripMenuItem_Click(object sender, EventArgs e)
