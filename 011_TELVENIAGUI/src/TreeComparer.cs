@@ -27,8 +27,9 @@ namespace TELVENIA.GUI
             }
 
             // NodeToObject lookups run before the type checks, so every node compared must already
-            // be mapped. The tree is the one the nodes belong to.
-            var btv = (QuaraTro.Controls.DataTreeView)tx.TreeView;
+            // be mapped. The tree is the one the nodes belong to (a node being added to a sorted
+            // collection has none yet: Mono compares it before it is attached).
+            var btv = (QuaraTro.Controls.DataTreeView)(tx.TreeView ?? ty.TreeView);
             var xx = btv.NodeToObject[tx];
             var yy = btv.NodeToObject[ty];
 

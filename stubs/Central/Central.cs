@@ -20,6 +20,7 @@ using Item = TELVENIA.Device.Connection.Commands.ExtendedComponentData.Item;
 using Sub = TELVENIA.Device.Connection.Commands.DirectCommand.CommandSubType;
 using Hf = TELVENIA.Device.Connection.Commands.HfDataPackage.CommandType;
 using ValueType = TELVENIA.Device.Connection.Commands.SetComponentValueV2.ComponentValueType;
+using TypeCode = TELVENIA.Device.Types.TypeCode;
 
 namespace Stubs.Central
 {
@@ -38,6 +39,11 @@ namespace Stubs.Central
         public Dictionary<byte, byte[]> ModuleInfos = new Dictionary<byte, byte[]>();
         public ushort Status = (ushort)(OperationalStatusValue.Connected | OperationalStatusValue.Ready);
         public long ClockOffsetTicks;
+        /// <summary>
+        /// The units in radio reach that ask to be registered while the central is in register
+        /// mode: physical id and type.
+        /// </summary>
+        public Dictionary<uint, TypeCodes.Components> Unregistered = new Dictionary<uint, TypeCodes.Components>();
     }
 
     /// <summary>
@@ -101,6 +107,19 @@ namespace Stubs.Central
             _listener.Start();
             new Thread(Accept) { IsBackground = true, Name = "Central accept" }.Start();
             return ((IPEndPoint)_listener.LocalEndpoint).Port;
+        }
+
+        /// <summary>
+        /// Puts a unit that is not registered in radio reach: it asks to be registered when the
+        /// central goes into register mode.
+        /// </summary>
+        public void PutInReach(uint physicalId, TypeCodes.Components type)
+        {
+            lock (_state)
+            {
+                _state.Unregistered[physicalId] = type;
+                Save();
+            }
         }
 
         public void Stop()
@@ -202,7 +221,13 @@ namespace Stubs.Central
                         ChangeStatus((ushort)s.FieldStatus);
                     Reply(link, frame, StatusFrame());
                     if (p.Length >= 2)
+                    {
                         ReportRunningLater(link);
+                        AskToRegister(link);
+                    }
+                    break;
+                case RegisterAccepted a when _state.Unregistered.ContainsKey(a.FieldPhysicalId):
+                    Register(link, a);
                     break;
                 case SystemTimeGet _:
                     Reply(link, frame, new SystemTimeGet { Payload = (TimeStamp)Now });
@@ -768,6 +793,40 @@ namespace Stubs.Central
                     Send(link, HfPackage(Hf.HfCompBooked, master, target, Status(target)));
                     break;
             }
+        }
+
+        /// <summary>
+        /// In register mode each unit in reach that is not registered asks to be (RegisterRequest:
+        /// id 0, its version, physical id and type, location and heartbeat level 0).
+        /// </summary>
+        private void AskToRegister(Link link)
+        {
+            if (((OperationalStatusValue)_state.Status & OperationalStatusValue.Registering) == 0)
+                return;
+            foreach (var unit in _state.Unregistered)
+            {
+                byte[] type = new TypeCode(unit.Value, 0);
+                Send(link, new RegisterRequest { Payload = new byte[] { 0, ModuleVersion, 0 }.Concat(LE.GetBytes(unit.Key)).Concat(type).Concat(new byte[] { 0, 0 }).ToArray() });
+            }
+        }
+
+        /// <summary>
+        /// The unit takes the id the PC gives it: the central keeps its record and reports it
+        /// (Register: [id][physical id][type code][location][heartbeat level]).
+        /// </summary>
+        private void Register(Link link, RegisterAccepted accepted)
+        {
+            byte id = (byte)accepted.FieldId;
+            _state.Unregistered.Remove(accepted.FieldPhysicalId);
+            ComponentData record = new byte[RowSize];
+            record.Config = ComponentConfig.Flags.Registered;
+            record.AlarmGroups = record.AlarmGroupsCentral = AGroups.All;
+            record.Id = accepted.FieldId;
+            record.TypeCode = accepted.FieldTypeCode;
+            record.PhysicalId = accepted.FieldPhysicalId;
+            ClearComponent(id);
+            WriteRow(id, record);
+            Reply(link, accepted, new Register { Payload = accepted.Payload.Skip(4).Take(1).Concat(accepted.Payload.Take(4)).Concat(accepted.Payload.Skip(5).Take(2)).Concat(new byte[] { 0, 0 }).ToArray() });
         }
 
         #endregion

@@ -46,9 +46,11 @@ namespace TELVENIA.GUI.Forms
             ClientSize = new Size(420, 330);
 
             mZone = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(120, 12), Size = new Size(288, 21) };
-            mZone.Items.Add(Strings.NoZone);
+            // A participant always goes into a zone: the tree builder and the norm checks count
+            // participants per zone.
             mZone.Items.AddRange(dataManager.Device.ActiveZones.Cast<object>().ToArray());
-            mZone.SelectedIndex = 0;
+            if (mZone.Items.Count > 0)
+                mZone.SelectedIndex = 0;
             mZone.SelectedIndexChanged += delegate
             {
                 if (mRegistering != null)

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using QuaraTro.SystemDefs.TELVENIA;
+using QuaraTro.Utilities;
+using TELVENIA.Device.Connection.Commands;
+using TELVENIA.Device.Parameter.System;
+using TELVENIA.Device.Types;
+using TELVENIA.GUI.Forms;
+using Xunit;
+using static Tests.GuiMainTests;
+using Component = TELVENIA.Device.Component;
+using Program = TELVENIA.GUI.Program;
+using Strings = TELVENIA.GUI.Strings;
+
+namespace Tests
+{
+    /// <summary>
+    /// The jobs of the Configuration and Radio network menus, against the central stand-in, from
+    /// the main window of a Full demo connected to it.
+    /// </summary>
+    public class GuiJobs9Tests : GuiCentralTests, IDisposable
+    {
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            Program.IsAdmin = false;
+        }
+
+        /// <summary>
+        /// Registers the units in reach through Register participant: the dialog is closed once
+        /// it lists them all, the new project is then saved under a name and sent to the central.
+        /// </summary>
+        void Register(MainForm form, int units)
+        {
+            WithDialogs(Item(form, "registerParticipantToolStripMenuItem").PerformClick, f =>
+            {
+                if (!(f is RegisterForm) || Field<ListBox>(f, "mRegistered").Items.Count < units)
+                    return false;
+                f.Close();
+                return true;
+            }, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
+        }
+
+        /// <summary>The central's EEPROM record of a component (32 bytes per id).</summary>
+        ComponentData Record(Component component)
+        {
+            return State().Eeprom.Skip((byte)component.Id * 32).Take(32).ToArray();
+        }
+
+        int Received(string command)
+        {
+            return _log.ToString().Split('\n').Count(l => l.StartsWith("<- " + command));
+        }
+
+        [Fact]
+        public void RegisterMeasuresTheNoiseFirstAndAddsTheUnitThatAsks()
+        {
+            StartCentral(Pin4711);
+            _central.PutInReach(12345678, TypeCodes.Components.SRD_O);
+            var form = Start();
+            Connect(form);
+            var device = Program.DataManager.Device;
+            Assert.Null(device.SignalStore.Current.GetNoise(device.CentralComponent));
+
+            Register(form, 1);
+
+            // The central's noise is measured first; the unit gets the first free id, in the
+            // first zone, is shown in the grid, and the central has it and the new checksum.
+            Assert.NotNull(device.SignalStore.Current.GetNoise(device.CentralComponent));
+            var unit = device.Components.Single(c => c.PhysicalId == 12345678);
+            Assert.Equal(1, (int)unit.Id);
+            Assert.Same(device.ActiveZones.First(), unit.Zone);
+            Assert.Equal(2, ((DataGridView)form.Controls.Find("componentDataGridView", true).Single()).RowCount);
+            Assert.Equal(12345678u, (uint)Record(unit).PhysicalId);
+            Assert.NotEqual((ushort)0, device.Parameters.GetParameter<ConfigCRC>().CastedValue);
+            Assert.Equal(device.Parameters.GetParameter<ConfigCRC>().DeviceValue, State().Parameters[0]);
+            Disconnect(form);
+        }
+    }
+}
