@@ -79,5 +79,21 @@ namespace Tests
             Assert.Equal(device.Parameters.GetParameter<ConfigCRC>().DeviceValue, State().Parameters[0]);
             Disconnect(form);
         }
+
+        [Fact]
+        public void GeneralResetResetsTheCentralToFactorySettingsAndDisconnects()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            Connect(form);
+
+            // As at any disconnect, the export of the events to WCS is offered, and declined.
+            var said = WithDialogs(Item(form, "generalResetToolStripMenuItem").PerformClick, Answer("OK"), Answer("No"));
+
+            Assert.Equal(Strings.ConfirmGeneralReset, said[0]);
+            Assert.Equal(0u, BitConverter.ToUInt32(State().Parameters[15], 0));
+            Assert.Null(form.ConnStream);
+            Assert.Equal(OperationalStatusValue.Disconnected.GetStatusText(), StatusText(form));
+        }
     }
 }
