@@ -95,5 +95,47 @@ namespace Tests
             Assert.Null(form.ConnStream);
             Assert.Equal(OperationalStatusValue.Disconnected.GetStatusText(), StatusText(form));
         }
+
+        [Fact]
+        public void FullStartingOperationBuildsTheRadioTreeAndSendsIt()
+        {
+            StartCentral(Pin4711);
+            _central.PutInReach(5001, TypeCodes.Components.Repeater);
+            _central.PutInReach(7001, TypeCodes.Components.SRD_O);
+            var form = Start();
+            Connect(form);
+            Register(form, 2);
+            var device = Program.DataManager.Device;
+            StartingOperationForm shown = null;
+
+            // The components have no energy values yet: that warning is accepted; the project is
+            // written to the central before it switches to running mode.
+            var said = WithDialogs(120, Item(form, "fullStartingOperationToolStripMenuItem").PerformClick, Answer("Yes"), f =>
+            {
+                if (!(f is StartingOperationForm))
+                    return false;
+                shown = (StartingOperationForm)f;
+                Field<Button>(f, "mStartButton").PerformClick();
+                return true;
+            }, Answer("OK"), f =>
+            {
+                Answer("OK")(f);
+                shown.BeginInvoke(new Action(shown.Close));
+                return true;
+            });
+
+            Assert.Equal(Strings.ConfirmStartingOpDeviceHasLowEnergy, said[0]);
+            Assert.StartsWith(Strings.StartingOperationSuccessful, said[3]);
+            // Each step of this kind of starting operation is shown done.
+            var steps = Field<IEnumerable<WorkItem>>(shown, "mWorkItems").Where(w => w.Enabled).ToList();
+            Assert.NotEmpty(steps);
+            Assert.All(steps, w => Assert.Equal(WorkItem.WorkItemState.Succeeded, w.State));
+            var detector = device.Components.Single(c => c.PhysicalId == 7001);
+            Assert.NotNull(detector.Parent);
+            Assert.Equal(detector.Parent.ParentId, Record(detector).Config.ParentIdOrLevel);
+            Assert.False(device.NeedsStartingOperation);
+            Assert.Equal((OperationalStatusValue.Connected | OperationalStatusValue.Running).GetStatusText(), StatusText(form));
+            Disconnect(form);
+        }
     }
 }

@@ -76,6 +76,12 @@ namespace Tests
         /// </summary>
         internal static List<string> WithDialogs(Action action, params Func<Form, bool>[] steps)
         {
+            return WithDialogs(20, action, steps);
+        }
+
+        /// <summary>As above, for a job that takes longer: the dialogs are closed after the given seconds.</summary>
+        internal static List<string> WithDialogs(int seconds, Action action, params Func<Form, bool>[] steps)
+        {
             var queue = new Queue<Func<Form, bool>>(steps);
             var handled = new List<Form>();
             var unexpected = new List<string>();
@@ -99,7 +105,7 @@ namespace Tests
                     handled.Add(dialog);
                     queue.Dequeue();
                 }
-                else if (++ticks >= 400)
+                else if (++ticks >= seconds * 20)
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                     {
                         unexpected.Add(texts.ContainsKey(f) ? texts[f] : f.Text);
@@ -111,7 +117,7 @@ namespace Tests
             {
                 action();
                 // Dialogs that a job opens later, from another thread, are waited for.
-                for (int i = 0; i < 4 || (queue.Count > 0 && ticks < 400); i++)
+                for (int i = 0; i < 4 || (queue.Count > 0 && ticks < seconds * 20); i++)
                 {
                     Application.DoEvents();
                     System.Threading.Thread.Sleep(60);

@@ -393,31 +393,34 @@ namespace Stubs.Central
         }
 
         /// <summary>
-        /// Running mode is reported once more a second later: the program waits for that report
-        /// after the change itself (WaitForRunningMode).
+        /// After a change into running mode the central reports its state each second for ten
+        /// seconds: the program waits for such a report after the change itself
+        /// (WaitForRunningMode), in a starting operation only after saving the project.
         /// </summary>
         private void ReportRunningLater(Link link)
         {
-            const OperationalStatusValue running = OperationalStatusValue.Ready | OperationalStatusValue.Running;
-            if (((OperationalStatusValue)_state.Status & running) != running)
+            if (((OperationalStatusValue)_state.Status & OperationalStatusValue.Running) == 0)
                 return;
+            int reports = 10;
             Timer timer = null;
             timer = new Timer(_ =>
             {
                 lock (_state)
                 {
-                    timer.Dispose();
                     try
                     {
-                        if (!link.InBlockMode)
+                        if (reports-- == 0 || ((OperationalStatusValue)_state.Status & OperationalStatusValue.Running) == 0)
+                            timer.Dispose();
+                        else if (!link.InBlockMode)
                             Send(link, StatusFrame());
                     }
                     catch (Exception)
                     {
                         // the PC left
+                        timer.Dispose();
                     }
                 }
-            }, null, 1000, Timeout.Infinite);
+            }, null, 1000, 1000);
         }
 
         private DateTime Now

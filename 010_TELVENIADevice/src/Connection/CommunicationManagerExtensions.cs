@@ -98,7 +98,7 @@ namespace TELVENIA.Device.Connection
 					foreach (var frame in frames)
 					{
 						var opStatusFrame = (OperationalStatus)frame;
-						if ((opStatusFrame.FieldStatus & OperationalStatusValue.Ready) == 0 || (opStatusFrame.FieldStatus & OperationalStatusValue.Running) == 0)
+						if ((opStatusFrame.FieldStatus & OperationalStatusValue.Connected) == 0 || (opStatusFrame.FieldStatus & OperationalStatusValue.Running) == 0)
 							throw new CommunicationException(Strings.ErrorFailedToSwitchToRunningMode);
 						if (opStatusFrame.FieldCounter == 0)
 							return;
@@ -108,7 +108,7 @@ namespace TELVENIA.Device.Connection
 				// frames can arrive.
 				if (rest < 0 || cm.Thread.Stream == null)
 				{
-					string timeoutMessage = string.Format(Strings.ErrorStateChangeTimeout, OperationalStatusValue.Ready.GetStatusText());
+					string timeoutMessage = string.Format(Strings.ErrorStateChangeTimeout, OperationalStatusValue.Connected.GetStatusText());
 					throw new TimeoutException(timeoutMessage);
 				}
 				// Polls every 30 seconds, so the timeout can be overshot by up to that much plus
