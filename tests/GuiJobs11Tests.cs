@@ -462,5 +462,46 @@ namespace Tests
             Assert.All(measurements, m => Assert.Equal(new[] { (byte)central.Id, (byte)_repeater.Id }, m.Payload.Skip(2).Take(2).ToArray()));
             Disconnect(_form);
         }
+
+        [Fact]
+        public void ReplaceRegistersTheNewUnitUnderTheOldIdentityAndSyncsItToTheCentralAndItsRepeater()
+        {
+            Installed();
+            // The new unit, of the detector's type, is in reach of the central.
+            _central.PutInReach(8001, TypeCodes.Components.SRD_O);
+            int stage = 0;
+
+            // The central is in ready mode already. The user starts, agrees to reset the old
+            // unit, places the new one, and confirms the replacement.
+            var menuItem = RightClick("contextReplaceToolStripMenuItem", _detector);
+            Assert.True(menuItem.Available && menuItem.Enabled);
+            var said = WithDialogs(60, menuItem.PerformClick, f =>
+            {
+                if (stage == 0 && f is ComponentReplacementForm)
+                {
+                    stage = 1;
+                    // The confirmation it asks is answered by the next ticks, so it opens after this one.
+                    f.BeginInvoke((Action)Find<Button>(f, "bStart").PerformClick);
+                    return true;
+                }
+                return false;
+            }, Answer("OK"), Answer("OK"), Answer("OK"));
+
+            Assert.Equal(new[]
+            {
+                string.Format(TELVENIA.GUI.Strings.ComponentReplacement_ConfirmResettingOldComponent, _detector.FullName),
+                TELVENIA.GUI.Strings.ComponentReplacement_PositionComponentBeforeAnalyzer,
+                string.Format(TELVENIA.GUI.Strings.ComponentReplacement_SuccessFormat, _detector.FullName, DisplayComponent.GetTypeName(_detector), 7001, 8001),
+            }, said.Skip(1));
+            Assert.Equal(8001u, _detector.PhysicalId);
+            Assert.Same(_repeater, _detector.Parent);
+            // The central keeps the new unit under the old id, with the repeater as its parent;
+            // the move went through the central to the repeater.
+            ComponentData record = State().Eeprom.Skip(32 * 1).Take(32).ToArray();
+            Assert.Equal(8001u, (uint)record.PhysicalId);
+            Assert.Equal((uint)((IParent)_repeater).ParentId, (uint)record.Config.ParentIdOrLevel);
+            Assert.Equal(new[] { 0, (int)_repeater.Id }, Sent<AnalyzerMove>().Select(m => (int)m.Payload[1]).ToArray());
+            Disconnect(_form);
+        }
     }
 }

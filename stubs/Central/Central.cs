@@ -319,6 +319,8 @@ namespace Stubs.Central
                     break;
                 case AnalyzerMove _:
                     Send(link, HfPackage(Hf.HfCompLoopEnd, p[1], p[0], Status(p[1])));
+                    if (IsParentOf(p[1], p[0]))
+                        Send(link, HfPackage(Hf.HfAnalyserEnd, p[1], p[0], Status(p[1])));
                     break;
                 case DirectCommand _ when p.Length >= 8 && p[0] == (byte)DirectCommand.CommandType.HfCommand:
                     HfCommand(link, p);
@@ -604,6 +606,18 @@ namespace Stubs.Central
         private bool IsRegistered(byte id)
         {
             return id < Rows && _state.Eeprom[id * RowSize + 4] == id;
+        }
+
+        /// <summary>
+        /// Whether the component's record names the parent as its own: the central's parent id
+        /// is 0, a repeater keeps its own in its record's slot offset.
+        /// </summary>
+        private bool IsParentOf(byte parent, byte id)
+        {
+            ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+            ComponentData parentRecord = _state.Eeprom.Skip(parent * RowSize).Take(RowSize).ToArray();
+            return IsRegistered(id) && (parent == 0 || IsRegistered(parent))
+                && record.Config.ParentIdOrLevel == (parent == 0 ? 0 : parentRecord.SlotOffset);
         }
 
         /// <summary>
