@@ -391,8 +391,10 @@ namespace Tests
                 .OfType<TELVENIA.GUI.Controls.AnalyzerParentControl>().Single(c => c.IParent == central);
 
             // The user measures at the central as well, starts, and chooses the central once its
-            // signal is good enough; the move is confirmed.
-            var said = Click("contextAnalyzerToolStripMenuItem", _detector, f =>
+            // signal is good enough; the move is confirmed (the analyzer waits some 15 s in all).
+            var menuItem = RightClick("contextAnalyzerToolStripMenuItem", _detector);
+            Assert.True(menuItem.Available && menuItem.Enabled);
+            var said = WithDialogs(60, menuItem.PerformClick, f =>
             {
                 if (stage == 0 && f is AnalyzerForm)
                 {

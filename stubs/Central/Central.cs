@@ -609,14 +609,15 @@ namespace Stubs.Central
         }
 
         /// <summary>
-        /// Whether the component's record names the parent as its own: the central's parent id
-        /// is 0, a repeater keeps its own in its record's slot offset.
+        /// Whether the record of the component (not a repeater: its record holds its level there)
+        /// names the parent as its own: the central's parent id is 0, a repeater keeps its own in
+        /// its record's slot offset.
         /// </summary>
         private bool IsParentOf(byte parent, byte id)
         {
             ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
             ComponentData parentRecord = _state.Eeprom.Skip(parent * RowSize).Take(RowSize).ToArray();
-            return IsRegistered(id) && (parent == 0 || IsRegistered(parent))
+            return IsRegistered(id) && !((LogId)id).IsRepeater && (parent == 0 || IsRegistered(parent))
                 && record.Config.ParentIdOrLevel == (parent == 0 ? 0 : parentRecord.SlotOffset);
         }
 
