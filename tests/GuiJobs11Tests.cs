@@ -50,7 +50,7 @@ namespace Tests
             _inputs = Add(device, TypeCodes.Components.IModule, 3, "Inputs", device.CentralParent);
             var channel = device.Parameters.GetParameter<TELVENIA.Device.Parameter.RadioNetwork.ChannelGroup>().AnalyzerChannel;
             foreach (var parent in new[] { device.CentralParent, (IParent)_repeater })
-                device.SignalStore.Current.SetNoise(parent, channel, new SignalStrength(-100));
+                device.SignalStore.Current.SetNoise(parent, channel, new SignalStrength(-105));
             WithDialogs(Item(_form, "saveToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
             device.CommunicationManager.LogFrameSent += f => { lock (_sent) _sent.Add(f); };
         }
@@ -68,7 +68,7 @@ namespace Tests
                 Priority = (ushort)0,
             };
             var component = Component.Create(device, data, id, name, "", "", parent);
-            component.CurrentSignalNoisePair = component.ReferenceSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-60), Noise = new SignalStrength(-100) };
+            component.CurrentSignalNoisePair = component.ReferenceSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-60), Noise = new SignalStrength(-105) };
             device.Components.Add(component);
             Application.DoEvents();
             return component;
@@ -377,6 +377,132 @@ namespace Tests
                     IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone1Alarm), IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone2Alarm)),
                 string.Format(TELVENIA.GUI.Strings.IOMScanResultFormat, 2, TELVENIA.GUI.Strings.Enabled,
                     IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone3Alarm), IOMData.GetConfigDataEventName(IOMData.ConfigDataEvent.Zone4Alarm))), said.Single());
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void AnalyzerMovesTheComponentToTheChosenParentThenResetsTheCentralAndSendsTheProject()
+        {
+            Installed();
+            var central = Program.DataManager.Device.CentralParent;
+            int stage = 0;
+            Form analyzer = null;
+            Func<Control> centralControl = () => Find<FlowLayoutPanel>(analyzer, "flowLayoutPanel").Controls
+                .OfType<TELVENIA.GUI.Controls.AnalyzerParentControl>().Single(c => c.IParent == central);
+
+            // The user measures at the central as well, starts, and chooses the central once its
+            // signal is good enough; the move is confirmed (the analyzer waits some 15 s in all).
+            var menuItem = RightClick("contextAnalyzerToolStripMenuItem", _detector);
+            Assert.True(menuItem.Available && menuItem.Enabled);
+            var said = WithDialogs(60, menuItem.PerformClick, f =>
+            {
+                if (stage == 0 && f is AnalyzerForm)
+                {
+                    analyzer = f;
+                    stage = 1;
+                    Find<CheckBox>(centralControl(), "enabledCheckBox").Checked = true;
+                    Find<Button>(f, "startStopButton").PerformClick();
+                }
+                else if (stage == 1 && f == analyzer && Find<Button>(centralControl(), "chooseButton").Enabled)
+                {
+                    stage = 2;
+                    Find<Button>(centralControl(), "chooseButton").PerformClick();
+                }
+                return stage == 2 && f != analyzer && Answer("OK")(f);
+            }, Answer("OK"));
+
+            Assert.Equal(new[] { TELVENIA.GUI.Strings.AnalyzerMoveSuccess, TELVENIA.Data.Strings.AskWriteProject }, said);
+            Assert.Same(central, _detector.Parent);
+            // The central and the repeater were told of the move; then the central was reset and
+            // has the project with the detector under the central.
+            Assert.Equal(new[] { 0, (int)_repeater.Id }, Sent<AnalyzerMove>().Select(m => (int)m.Payload[1]).ToArray());
+            Until(() => Sent<ResetStartup>().Any(r => r.DestinationId == 14));
+            ComponentData record = State().Eeprom.Skip(32 * 1).Take(32).ToArray();
+            Assert.Equal(central.ParentId, (uint)record.Config.ParentIdOrLevel);
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void RepeaterSignalMeasurementMeasuresFromTheParentUntilStoppedIntoASignalTableOfItsOwn()
+        {
+            Installed();
+            var device = Program.DataManager.Device;
+            var central = device.CentralParent;
+            // The repeater's two transceivers (FSC1, FSC0) listen on the group's second and third channel.
+            var channels = device.Parameters.GetParameter<TELVENIA.Device.Parameter.RadioNetwork.ChannelGroup>().Channels;
+            string name = string.Format(TELVENIA.GUI.Strings.RepeaterMeasureSignalTableNameFormat, _repeater.FullName);
+            Func<Dictionary<Channel, SignalNoisePair>> measured = () =>
+                device.SignalStore.ItemList.SingleOrDefault(i => i.Name == name)?.GetComponentData(_repeater, central);
+            int stage = 0;
+
+            // The repeater's parent is measured from the start: the user starts, stops once both
+            // transceivers were measured, and closes.
+            Click("contextRepeaterSignalMeasurementToolStripMenuItem", _repeater, f =>
+            {
+                var button = (f as RepeaterMeasureForm)?.Controls.OfType<Button>().Single();
+                if (stage == 0 && button != null)
+                {
+                    stage = 1;
+                    button.PerformClick();
+                }
+                else if (stage == 1 && button != null && measured() != null && measured().Count == 2)
+                {
+                    stage = 2;
+                    button.PerformClick();
+                }
+                else if (stage == 2 && button != null && !((RepeaterMeasureForm)f).IsRunning)
+                {
+                    f.Close();
+                    return true;
+                }
+                return false;
+            });
+
+            Assert.Equal(new[] { -60, -60 }, new[] { channels[1], channels[2] }.Select(c => (int)(sbyte)measured()[c].Signal).ToArray());
+            var measurements = Sent<DirectCommand>();
+            Assert.Equal(new byte[] { 0, 1 }, measurements.Take(2).Select(m => m.DestinationId).ToArray());
+            Assert.All(measurements, m => Assert.Equal(new[] { (byte)central.Id, (byte)_repeater.Id }, m.Payload.Skip(2).Take(2).ToArray()));
+            Disconnect(_form);
+        }
+
+        [Fact]
+        public void ReplaceRegistersTheNewUnitUnderTheOldIdentityAndSyncsItToTheCentralAndItsRepeater()
+        {
+            Installed();
+            // The new unit, of the detector's type, is in reach of the central.
+            _central.PutInReach(8001, TypeCodes.Components.SRD_O);
+            int stage = 0;
+
+            // The central is in ready mode already. The user starts, agrees to reset the old
+            // unit, places the new one, and confirms the replacement.
+            var menuItem = RightClick("contextReplaceToolStripMenuItem", _detector);
+            Assert.True(menuItem.Available && menuItem.Enabled);
+            var said = WithDialogs(60, menuItem.PerformClick, f =>
+            {
+                if (stage == 0 && f is ComponentReplacementForm)
+                {
+                    stage = 1;
+                    // The confirmation it asks is answered by the next ticks, so it opens after this one.
+                    f.BeginInvoke((Action)Find<Button>(f, "bStart").PerformClick);
+                    return true;
+                }
+                return false;
+            }, Answer("OK"), Answer("OK"), Answer("OK"));
+
+            Assert.Equal(new[]
+            {
+                string.Format(TELVENIA.GUI.Strings.ComponentReplacement_ConfirmResettingOldComponent, _detector.FullName),
+                TELVENIA.GUI.Strings.ComponentReplacement_PositionComponentBeforeAnalyzer,
+                string.Format(TELVENIA.GUI.Strings.ComponentReplacement_SuccessFormat, _detector.FullName, DisplayComponent.GetTypeName(_detector), 7001, 8001),
+            }, said.Skip(1));
+            Assert.Equal(8001u, _detector.PhysicalId);
+            Assert.Same(_repeater, _detector.Parent);
+            // The central keeps the new unit under the old id, with the repeater as its parent;
+            // the move went through the central to the repeater.
+            ComponentData record = State().Eeprom.Skip(32 * 1).Take(32).ToArray();
+            Assert.Equal(8001u, (uint)record.PhysicalId);
+            Assert.Equal((uint)((IParent)_repeater).ParentId, (uint)record.Config.ParentIdOrLevel);
+            Assert.Equal(new[] { 0, (int)_repeater.Id }, Sent<AnalyzerMove>().Select(m => (int)m.Payload[1]).ToArray());
             Disconnect(_form);
         }
     }

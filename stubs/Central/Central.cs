@@ -20,6 +20,7 @@ using Item = TELVENIA.Device.Connection.Commands.ExtendedComponentData.Item;
 using Sub = TELVENIA.Device.Connection.Commands.DirectCommand.CommandSubType;
 using Hf = TELVENIA.Device.Connection.Commands.HfDataPackage.CommandType;
 using ValueType = TELVENIA.Device.Connection.Commands.SetComponentValueV2.ComponentValueType;
+using TypeCode = TELVENIA.Device.Types.TypeCode;
 
 namespace Stubs.Central
 {
@@ -40,6 +41,11 @@ namespace Stubs.Central
         public Dictionary<byte, byte[]> Buses = new Dictionary<byte, byte[]>();
         public ushort Status = (ushort)(OperationalStatusValue.Connected | OperationalStatusValue.Ready);
         public long ClockOffsetTicks;
+        /// <summary>
+        /// The units in radio reach that ask to be registered while the central is in register
+        /// mode: physical id and type.
+        /// </summary>
+        public Dictionary<uint, TypeCodes.Components> Unregistered = new Dictionary<uint, TypeCodes.Components>();
     }
 
     /// <summary>
@@ -108,6 +114,19 @@ namespace Stubs.Central
             _listener.Start();
             new Thread(Accept) { IsBackground = true, Name = "Central accept" }.Start();
             return ((IPEndPoint)_listener.LocalEndpoint).Port;
+        }
+
+        /// <summary>
+        /// Puts a unit that is not registered in radio reach: it asks to be registered when the
+        /// central goes into register mode.
+        /// </summary>
+        public void PutInReach(uint physicalId, TypeCodes.Components type)
+        {
+            lock (_state)
+            {
+                _state.Unregistered[physicalId] = type;
+                Save();
+            }
         }
 
         public void Stop()
@@ -209,7 +228,13 @@ namespace Stubs.Central
                         ChangeStatus((ushort)s.FieldStatus);
                     Reply(link, frame, StatusFrame());
                     if (p.Length >= 2)
+                    {
                         ReportRunningLater(link);
+                        AskToRegister(link);
+                    }
+                    break;
+                case RegisterAccepted a when _state.Unregistered.ContainsKey(a.FieldPhysicalId):
+                    Register(link, a);
                     break;
                 case SystemTimeGet _:
                     Reply(link, frame, new SystemTimeGet { Payload = (TimeStamp)Now });
@@ -284,8 +309,9 @@ namespace Stubs.Central
                     break;
                 case AnalyzerCall a:
                     Reply(link, frame, new SensorCallAck { Payload = new[] { p[0], Status(p[0]) } });
+                    // Its wake-up window closed, the component starts again a moment later.
                     if (a.FieldCallType == AnalyzerCall.CallType.SetWakeup && p[4] == WakeupOff)
-                        Startup(link, p[0]);
+                        SendLater(link, 500, () => Startup(p[0]));
                     break;
                 case AnalyzerSignalStrength _:
                     byte signal = Extended(Item.SignalStrength, p[1])[0];
@@ -293,6 +319,8 @@ namespace Stubs.Central
                     break;
                 case AnalyzerMove _:
                     Send(link, HfPackage(Hf.HfCompLoopEnd, p[1], p[0], Status(p[1])));
+                    if (IsParentOf(p[1], p[0]))
+                        Send(link, HfPackage(Hf.HfAnalyserEnd, p[1], p[0], Status(p[1])));
                     break;
                 case DirectCommand _ when p.Length >= 8 && p[0] == (byte)DirectCommand.CommandType.HfCommand:
                     HfCommand(link, p);
@@ -387,15 +415,34 @@ namespace Stubs.Central
         }
 
         /// <summary>
-        /// Running mode is reported once more a second later: the program waits for that report
-        /// after the change itself (WaitForRunningMode).
+        /// After a change into running mode the central reports its state each second for ten
+        /// seconds: the program waits for such a report after the change itself
+        /// (WaitForRunningMode), in a starting operation only after saving the project.
         /// </summary>
         private void ReportRunningLater(Link link)
         {
-            const OperationalStatusValue running = OperationalStatusValue.Ready | OperationalStatusValue.Running;
-            if (((OperationalStatusValue)_state.Status & running) != running)
+            if (((OperationalStatusValue)_state.Status & OperationalStatusValue.Running) == 0)
                 return;
-            SendLater(link, 1000, StatusFrame);
+            int reports = 10;
+            Timer timer = null;
+            timer = new Timer(_ =>
+            {
+                lock (_state)
+                {
+                    try
+                    {
+                        if (reports-- == 0 || ((OperationalStatusValue)_state.Status & OperationalStatusValue.Running) == 0)
+                            timer.Dispose();
+                        else if (!link.InBlockMode)
+                            Send(link, StatusFrame());
+                    }
+                    catch (Exception)
+                    {
+                        // the PC left
+                        timer.Dispose();
+                    }
+                }
+            }, null, 1000, 1000);
         }
 
         /// <summary>
@@ -562,6 +609,19 @@ namespace Stubs.Central
         }
 
         /// <summary>
+        /// Whether the record of the component (not a repeater: its record holds its level there)
+        /// names the parent as its own: the central's parent id is 0, a repeater keeps its own in
+        /// its record's slot offset.
+        /// </summary>
+        private bool IsParentOf(byte parent, byte id)
+        {
+            ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+            ComponentData parentRecord = _state.Eeprom.Skip(parent * RowSize).Take(RowSize).ToArray();
+            return IsRegistered(id) && !((LogId)id).IsRepeater && (parent == 0 || IsRegistered(parent))
+                && record.Config.ParentIdOrLevel == (parent == 0 ? 0 : parentRecord.SlotOffset);
+        }
+
+        /// <summary>
         /// 1 where the central (0), every component (broadcast) or a component it holds is
         /// addressed.
         /// </summary>
@@ -696,7 +756,7 @@ namespace Stubs.Central
             if (action == SensorCall.Action.GetParticipantValues)
                 ReportValues(link, p[0], p[4]);
             else if (action == SensorCall.Action.PermanentReception && p[4] == RestartOption)
-                Startup(link, p[0]);
+                Send(link, Startup(p[0]));
         }
 
         private bool IsIOModule(byte id)
@@ -708,10 +768,10 @@ namespace Stubs.Central
         /// <summary>
         /// The component starts again: its status gains Startup.
         /// </summary>
-        private void Startup(Link link, byte id)
+        private static Frame Startup(byte id)
         {
             byte[] added = new ComponentStatus(ComponentStatus.ComponentStatusFlags.Startup);
-            Send(link, new SetComponentStatus { Payload = new[] { id }.Concat(added).Concat(new byte[4]).ToArray() });
+            return new SetComponentStatus { Payload = new[] { id }.Concat(added).Concat(new byte[4]).ToArray() };
         }
 
         /// <summary>
@@ -851,6 +911,40 @@ namespace Stubs.Central
                     Send(link, HfPackage(Hf.HfCompBooked, master, target, Status(target)));
                     break;
             }
+        }
+
+        /// <summary>
+        /// In register mode each unit in reach that is not registered asks to be (RegisterRequest:
+        /// id 0, its version, physical id and type, location and heartbeat level 0).
+        /// </summary>
+        private void AskToRegister(Link link)
+        {
+            if (((OperationalStatusValue)_state.Status & OperationalStatusValue.Registering) == 0)
+                return;
+            foreach (var unit in _state.Unregistered)
+            {
+                byte[] type = new TypeCode(unit.Value, 0);
+                Send(link, new RegisterRequest { Payload = new byte[] { 0, ModuleVersion, 0 }.Concat(LE.GetBytes(unit.Key)).Concat(type).Concat(new byte[] { 0, 0 }).ToArray() });
+            }
+        }
+
+        /// <summary>
+        /// The unit takes the id the PC gives it: the central keeps its record and reports it
+        /// (Register: [id][physical id][type code][location][heartbeat level]).
+        /// </summary>
+        private void Register(Link link, RegisterAccepted accepted)
+        {
+            byte id = (byte)accepted.FieldId;
+            _state.Unregistered.Remove(accepted.FieldPhysicalId);
+            ComponentData record = new byte[RowSize];
+            record.Config = ComponentConfig.Flags.Registered;
+            record.AlarmGroups = record.AlarmGroupsCentral = AGroups.All;
+            record.Id = accepted.FieldId;
+            record.TypeCode = accepted.FieldTypeCode;
+            record.PhysicalId = accepted.FieldPhysicalId;
+            ClearComponent(id);
+            WriteRow(id, record);
+            Reply(link, accepted, new Register { Payload = accepted.Payload.Skip(4).Take(1).Concat(accepted.Payload.Take(4)).Concat(accepted.Payload.Skip(5).Take(2)).Concat(new byte[] { 0, 0 }).ToArray() });
         }
 
         #endregion

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using QuaraTro.SystemDefs.TELVENIA;
+using QuaraTro.Utilities;
+using TELVENIA.Device.Connection.Commands;
+using TELVENIA.Device.Parameter.System;
+using TELVENIA.Device.Types;
+using TELVENIA.GUI.Forms;
+using Xunit;
+using static Tests.GuiMainTests;
+using Component = TELVENIA.Device.Component;
+using Program = TELVENIA.GUI.Program;
+using Strings = TELVENIA.GUI.Strings;
+
+namespace Tests
+{
+    /// <summary>
+    /// The jobs of the Configuration and Radio network menus, against the central stand-in, from
+    /// the main window of a Full demo connected to it.
+    /// </summary>
+    public class GuiJobs9Tests : GuiCentralTests, IDisposable
+    {
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            Program.IsAdmin = false;
+        }
+
+        /// <summary>
+        /// Registers the units in reach through Register participant: the dialog is closed once
+        /// it lists them all, the new project is then saved under a name and sent to the central.
+        /// </summary>
+        void Register(MainForm form, int units)
+        {
+            WithDialogs(Item(form, "registerParticipantToolStripMenuItem").PerformClick, f =>
+            {
+                if (!(f is RegisterForm) || Field<ListBox>(f, "mRegistered").Items.Count < units)
+                    return false;
+                f.Close();
+                return true;
+            }, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
+        }
+
+        /// <summary>The central's EEPROM record of a component (32 bytes per id).</summary>
+        ComponentData Record(Component component)
+        {
+            return State().Eeprom.Skip((byte)component.Id * 32).Take(32).ToArray();
+        }
+
+        int Received(string command)
+        {
+            return _log.ToString().Split('\n').Count(l => l.StartsWith("<- " + command));
+        }
+
+        [Fact]
+        public void RegisterMeasuresTheNoiseFirstAndAddsTheUnitThatAsks()
+        {
+            StartCentral(Pin4711);
+            _central.PutInReach(12345678, TypeCodes.Components.SRD_O);
+            var form = Start();
+            Connect(form);
+            var device = Program.DataManager.Device;
+            Assert.Null(device.SignalStore.Current.GetNoise(device.CentralComponent));
+
+            Register(form, 1);
+
+            // The central's noise is measured first; the unit gets the first free id, in the
+            // first zone, is shown in the grid, and the central has it and the new checksum.
+            Assert.NotNull(device.SignalStore.Current.GetNoise(device.CentralComponent));
+            var unit = device.Components.Single(c => c.PhysicalId == 12345678);
+            Assert.Equal(1, (int)unit.Id);
+            Assert.Same(device.ActiveZones.First(), unit.Zone);
+            Assert.Equal(2, ((DataGridView)form.Controls.Find("componentDataGridView", true).Single()).RowCount);
+            Assert.Equal(12345678u, (uint)Record(unit).PhysicalId);
+            Assert.NotEqual((ushort)0, device.Parameters.GetParameter<ConfigCRC>().CastedValue);
+            Assert.Equal(device.Parameters.GetParameter<ConfigCRC>().DeviceValue, State().Parameters[0]);
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void GeneralResetResetsTheCentralToFactorySettingsAndDisconnects()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            Connect(form);
+
+            // As at any disconnect, the export of the events to WCS is offered, and declined.
+            var said = WithDialogs(Item(form, "generalResetToolStripMenuItem").PerformClick, Answer("OK"), Answer("No"));
+
+            Assert.Equal(Strings.ConfirmGeneralReset, said[0]);
+            Assert.Equal(0u, BitConverter.ToUInt32(State().Parameters[15], 0));
+            Assert.Null(form.ConnStream);
+            Assert.Equal(OperationalStatusValue.Disconnected.GetStatusText(), StatusText(form));
+        }
+
+        [Fact]
+        public void FullStartingOperationBuildsTheRadioTreeAndSendsIt()
+        {
+            StartCentral(Pin4711);
+            _central.PutInReach(5001, TypeCodes.Components.Repeater);
+            _central.PutInReach(7001, TypeCodes.Components.SRD_O);
+            var form = Start();
+            Connect(form);
+            Register(form, 2);
+            var device = Program.DataManager.Device;
+            StartingOperationForm shown = null;
+
+            // The components have no energy values yet: that warning is accepted; the project is
+            // written to the central before it switches to running mode.
+            var said = WithDialogs(120, Item(form, "fullStartingOperationToolStripMenuItem").PerformClick, Answer("Yes"), f =>
+            {
+                if (!(f is StartingOperationForm))
+                    return false;
+                shown = (StartingOperationForm)f;
+                Field<Button>(f, "mStartButton").PerformClick();
+                return true;
+            }, Answer("OK"), f =>
+            {
+                Answer("OK")(f);
+                shown.BeginInvoke(new Action(shown.Close));
+                return true;
+            });
+
+            Assert.Equal(Strings.ConfirmStartingOpDeviceHasLowEnergy, said[0]);
+            Assert.StartsWith(Strings.StartingOperationSuccessful, said[3]);
+            // Each step of this kind of starting operation is shown done.
+            var steps = Field<IEnumerable<WorkItem>>(shown, "mWorkItems").Where(w => w.Enabled).ToList();
+            Assert.NotEmpty(steps);
+            Assert.All(steps, w => Assert.Equal(WorkItem.WorkItemState.Succeeded, w.State));
+            var detector = device.Components.Single(c => c.PhysicalId == 7001);
+            Assert.NotNull(detector.Parent);
+            Assert.Equal(detector.Parent.ParentId, Record(detector).Config.ParentIdOrLevel);
+            Assert.False(device.NeedsStartingOperation);
+            Assert.Equal((OperationalStatusValue.Connected | OperationalStatusValue.Running).GetStatusText(), StatusText(form));
+            Disconnect(form);
+        }
+    }
+}
