@@ -88,6 +88,21 @@ namespace Tests
         }
 
         /// <summary>
+        /// The central's state once it holds what <paramref name="done"/> looks for (at most 5 s):
+        /// the stand-in acknowledges a frame before it handles and saves it.
+        /// </summary>
+        protected CentralState State(Func<CentralState, bool> done)
+        {
+            var state = State();
+            for (int i = 0; i < 100 && !done(state); i++)
+            {
+                Thread.Sleep(50);
+                state = State();
+            }
+            return state;
+        }
+
+        /// <summary>
         /// Starts the stand-in with factory settings, changed first where asked, and stores the
         /// AES connection to it.
         /// </summary>

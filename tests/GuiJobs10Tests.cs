@@ -134,7 +134,7 @@ namespace Tests
 
             Assert.True(dialog.IsDisposed);
             var written = new Next();
-            written.DeviceValue = State().Parameters[next.Id];
+            State(s => { written.DeviceValue = s.Parameters[next.Id]; return written.CastedValue == next.CastedValue; });
             Assert.Equal(next.CastedValue, written.CastedValue);
             Assert.True(written.CastedValue > DateTime.Today);
             Disconnect(form);
