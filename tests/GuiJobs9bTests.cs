@@ -1,12 +1,20 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using QuaraTro.Properties;
 using QuaraTro.SystemDefs.TELVENIA;
 using TELVENIA.Device.Components;
+using TELVENIA.Device.Parameter.Signalling;
+using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.Types;
 using TELVENIA.GUI.Forms;
+using TELVENIA.GUI.States.Manager;
 using Xunit;
 using static Tests.GuiMainTests;
 using Component = TELVENIA.Device.Component;
@@ -20,8 +28,14 @@ namespace Tests
     /// parameters, against the central stand-in: each from the main window of a Full demo,
     /// connected, with a detector the central holds.
     /// </summary>
-    public class GuiJobs9bTests : GuiCentralTests
+    public class GuiJobs9bTests : GuiCentralTests, IDisposable
     {
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            Program.IsAdmin = false;
+        }
+
         /// <summary>
         /// Connects and adds an optical smoke detector below the central; the save while
         /// connected gives it to the central.
@@ -40,6 +54,62 @@ namespace Tests
         ComponentData CentralRecord(uint id)
         {
             return State().Eeprom.Skip((int)id * 32).Take(32).ToArray();
+        }
+
+        /// <summary>
+        /// What the property grid hands a parameter's editor: the item, and a drop-down that
+        /// toggles the entries named, presses OK, and closes.
+        /// </summary>
+        internal sealed class DropDown : ITypeDescriptorContext, IWindowsFormsEditorService
+        {
+            readonly string[] _toggle;
+
+            public DropDown(PropertyDescriptor descriptor, object instance, string[] toggle)
+            {
+                PropertyDescriptor = descriptor;
+                Instance = instance;
+                _toggle = toggle;
+            }
+
+            public PropertyDescriptor PropertyDescriptor { get; private set; }
+            public object Instance { get; private set; }
+            public IContainer Container { get { return null; } }
+            public object GetService(Type type) { return type == typeof(IWindowsFormsEditorService) ? this : null; }
+            public bool OnComponentChanging() { return true; }
+            public void OnComponentChanged() { }
+            public void CloseDropDown() { }
+            public DialogResult ShowDialog(Form dialog) { return DialogResult.Cancel; }
+
+            public void DropDownControl(Control control)
+            {
+                foreach (var list in All(control).OfType<CheckedListBox>())
+                    for (int i = 0; i < list.Items.Count; i++)
+                        if (_toggle.Contains(list.Items[i].ToString()))
+                            list.SetItemChecked(i, !list.GetItemChecked(i));
+                foreach (var box in All(control).OfType<CheckBox>().Where(b => _toggle.Contains(b.Text)))
+                    box.Checked = !box.Checked;
+                All(control).OfType<Button>().Single(b => b.Name == "btnOK" || b.Name == "okButton").PerformClick();
+            }
+
+            static IEnumerable<Control> All(Control control)
+            {
+                return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+            }
+        }
+
+        /// <summary>
+        /// Edits the shown parameter of the type given as the grid does: its editor, named by
+        /// the parameter, edits the value, which is then set through the grid's descriptor.
+        /// </summary>
+        internal static void Edit<T>(Form parameterForm, params string[] toggle)
+        {
+            var shown = ((PropertyGrid)parameterForm.Controls.Find("parameterGrid", true).Single()).SelectedObject;
+            var descriptor = TypeDescriptor.GetProperties(shown).Cast<PropertyDescriptor>()
+                .Single(d => ((PropertyCustomCollection.PropertySpecDescriptor)d).Item is T);
+            var editor = (UITypeEditor)descriptor.GetEditor(typeof(UITypeEditor));
+            var context = new DropDown(descriptor, shown, toggle);
+            Assert.Equal(UITypeEditorEditStyle.DropDown, editor.GetEditStyle(context));
+            descriptor.SetValue(shown, editor.EditValue(context, context, descriptor.GetValue(shown)));
         }
 
         [Fact]
@@ -136,6 +206,66 @@ namespace Tests
 
             Assert.Equal(new object[] { detector }, listed);
             Assert.False(detector.AlarmIndicationEnabled);
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void ParametersEditedInTheGridAreWrittenToTheCentral()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            Connect(form);
+            var shutdown = ComponentStatus.ComponentStatusFlags.Shutdown;
+            var filter = Program.DataManager.Device.Parameters.GetParameter<OpticalSignalFilter>();
+            Assert.Equal(ComponentStatus.ComponentStatusFlags.None, filter.CastedValue & shutdown);
+
+            // Shutdown is added to the optical signal filter in its drop-down; OK writes the
+            // changed parameters to the central, saves the project and sends it.
+            WithDialogs(Item(form, "parametersToolStripMenuItem").PerformClick, f =>
+            {
+                if (!(f is ParameterForm))
+                    return false;
+                Edit<OpticalSignalFilter>(f, ComponentStatus.GetStatusFlagsNames(shutdown, false, true, null));
+                var ok = (Button)f.Controls.Find("okBtn", true).Single();
+                f.BeginInvoke((Action)ok.PerformClick);
+                return true;
+            }, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
+
+            Assert.Empty(Application.OpenForms.OfType<ParameterForm>());
+            Assert.Equal(shutdown, filter.CastedValue & shutdown);
+            Assert.Equal(filter.DeviceValue, State().Parameters[filter.Id]);
+            Assert.False(Program.DataManager.IsDirty);
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void ParametersRefuseAnOverlongPinAndANewPinNotEnteredAgain()
+        {
+            StartCentral(Pin4711);
+            Program.IsAdmin = true;
+            var form = Start();
+            Connect(form);
+            using (var parameters = new ParameterForm(Program.DataManager, Field<StateManagerCentral>(form, "_stateManager")))
+            {
+                parameters.Show();
+                var shown = (PropertyCustomCollection)((PropertyGrid)parameters.Controls.Find("parameterGrid", true).Single()).SelectedObject;
+                var pin = TypeDescriptor.GetProperties(shown).Cast<PropertyDescriptor>().Single(d => ((PropertyCustomCollection.PropertySpecDescriptor)d).Item is PIN);
+
+                // Nine digits are one too many: the grid gets the refusal to show.
+                var refused = Assert.Throws<ArgumentOutOfRangeException>(() => pin.SetValue(shown, 123456789u));
+                Assert.StartsWith(string.Format(TELVENIA.Device.Strings.ErrorPINLengthFormat, PIN.MinimumLength, PIN.MaximumLength), refused.Message);
+                Assert.Equal(4711u, pin.GetValue(shown));
+
+                // A new PIN entered again wrongly, and not retried, is not applied.
+                pin.SetValue(shown, 1234u);
+                var said = WithDialogs(((Button)parameters.Controls.Find("okBtn", true).Single()).PerformClick, NewPin("1243"), Answer("No"));
+
+                Assert.Equal(Strings.ConfirmPINChangedErrorWrongPIN, said[1]);
+                Assert.True(parameters.Visible);
+                Assert.Equal(4711u, Program.DataManager.Device.Parameters.GetParameter<PIN>().CastedValue);
+                Assert.Equal(BitConverter.GetBytes(4711u), State().Parameters[15]);
+                ((Button)parameters.Controls.Find("abortBtn", true).Single()).PerformClick();
+            }
             Disconnect(form);
         }
     }
