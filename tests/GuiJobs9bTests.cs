@@ -210,6 +210,27 @@ namespace Tests
         }
 
         [Fact]
+        public void DetectorSoundersAreNotChangedWithoutTheCentral()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            var device = Program.DataManager.Device;
+            var detector = (SRD4000)AddComponent(device, "Hall", TypeCodes.Components.SRD_O, 1, device.CentralParent);
+            detector.AlarmIndicationEnabled = true;
+            using (var sounders = new SensorBuzzerConfigForm(Field<StateManagerCentral>(form, "_stateManager"), Program.DataManager))
+            {
+                sounders.Show();
+                ((Button)sounders.Controls.Find("noneBtn", true).Single()).PerformClick();
+
+                var said = WithDialogs(((Button)sounders.Controls.Find("okBtn", true).Single()).PerformClick, Answer("OK"));
+
+                Assert.Equal(Strings.ErrorOnlyApplyWhenConnected, said.Single());
+                Assert.True(sounders.Visible);
+                Assert.True(detector.AlarmIndicationEnabled);
+            }
+        }
+
+        [Fact]
         public void ParametersEditedInTheGridAreWrittenToTheCentral()
         {
             StartCentral(Pin4711);
