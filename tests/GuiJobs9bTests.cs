@@ -231,7 +231,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ParametersEditedInTheGridAreWrittenToTheCentral()
+        public void ParametersEditedInTheGridAreWrittenToTheCentralAndReadBack()
         {
             StartCentral(Pin4711);
             var form = Start();
@@ -256,6 +256,13 @@ namespace Tests
             Assert.Equal(shutdown, filter.CastedValue & shutdown);
             Assert.Equal(filter.DeviceValue, State().Parameters[filter.Id]);
             Assert.False(Program.DataManager.IsDirty);
+            Disconnect(form);
+            form.Close();
+
+            // The next start's new project reads it back from the central.
+            form = Start();
+            WithDialogs(Item(form, "connectToolStripMenuItem").PerformClick, Pin("4711"), Events(false));
+            Assert.Equal(shutdown, Program.DataManager.Device.Parameters.GetParameter<OpticalSignalFilter>().CastedValue & shutdown);
             Disconnect(form);
         }
 
