@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.IO;
@@ -24,9 +23,9 @@ using Strings = TELVENIA.GUI.Strings;
 namespace Tests
 {
     /// <summary>
-    /// The jobs of the Configuration menu that edit the project's alarm groups, detectors and
+    /// The jobs of the Configuration menu that edit the alarm groups, the detectors and the
     /// parameters, against the central stand-in: each from the main window of a Full demo,
-    /// connected, with a detector the central holds.
+    /// connected (admin rules with the admin check passed).
     /// </summary>
     public class GuiJobs9bTests : GuiCentralTests, IDisposable
     {
@@ -60,7 +59,7 @@ namespace Tests
         /// What the property grid hands a parameter's editor: the item, and a drop-down that
         /// toggles the entries named, presses OK, and closes.
         /// </summary>
-        internal sealed class DropDown : ITypeDescriptorContext, IWindowsFormsEditorService
+        sealed class DropDown : ITypeDescriptorContext, IWindowsFormsEditorService
         {
             readonly string[] _toggle;
 
@@ -82,18 +81,9 @@ namespace Tests
 
             public void DropDownControl(Control control)
             {
-                foreach (var list in All(control).OfType<CheckedListBox>())
-                    for (int i = 0; i < list.Items.Count; i++)
-                        if (_toggle.Contains(list.Items[i].ToString()))
-                            list.SetItemChecked(i, !list.GetItemChecked(i));
-                foreach (var box in All(control).OfType<CheckBox>().Where(b => _toggle.Contains(b.Text)))
+                foreach (var box in control.Controls.Find("flpCheckList", true).Single().Controls.OfType<CheckBox>().Where(b => _toggle.Contains(b.Text)))
                     box.Checked = !box.Checked;
-                All(control).OfType<Button>().Single(b => b.Name == "btnOK" || b.Name == "okButton").PerformClick();
-            }
-
-            static IEnumerable<Control> All(Control control)
-            {
-                return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+                ((Button)control.Controls.Find("btnOK", true).Single()).PerformClick();
             }
         }
 
@@ -101,7 +91,7 @@ namespace Tests
         /// Edits the shown parameter of the type given as the grid does: its editor, named by
         /// the parameter, edits the value, which is then set through the grid's descriptor.
         /// </summary>
-        internal static void Edit<T>(Form parameterForm, params string[] toggle)
+        static void Edit<T>(Form parameterForm, params string[] toggle)
         {
             var shown = ((PropertyGrid)parameterForm.Controls.Find("parameterGrid", true).Single()).SelectedObject;
             var descriptor = TypeDescriptor.GetProperties(shown).Cast<PropertyDescriptor>()
@@ -157,7 +147,7 @@ namespace Tests
                 if (!(f is SRDConfigForm))
                     return false;
                 var grid = (DataGridView)f.Controls.Find("srdConfigGv", true).Single();
-                grid.Sort(grid.Columns["nameCol"], System.ComponentModel.ListSortDirection.Ascending);
+                grid.Sort(grid.Columns["nameCol"], ListSortDirection.Ascending);
                 names = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["nameCol"].Value).ToArray();
                 grid.ClearSelection();
                 grid.Rows[0].Cells["nameCol"].Selected = true;
@@ -169,7 +159,7 @@ namespace Tests
             });
             Assert.Equal(new object[] { "Attic", "Hall" }, names);
             Assert.Equal(new object[] { true, false }, thermic);
-            Assert.Equal(string.Format(Strings.ErrorNoDetectorBuzzersNorm, device.Parameters.GetParameter<TELVENIA.Device.Parameter.System.Norm>().CodeName), said[0]);
+            Assert.Equal(string.Format(Strings.ErrorNoDetectorBuzzersNorm, device.Parameters.GetParameter<Norm>().CodeName), said[0]);
             Assert.Equal(TypeCodes.Components.SRD_OT, attic.TypeCode);
             Assert.Equal(TypeCodes.Components.SRD_O, hall.TypeCode);
 
