@@ -137,5 +137,30 @@ namespace Tests
             Assert.Equal((OperationalStatusValue.Connected | OperationalStatusValue.Running).GetStatusText(), StatusText(form));
             Disconnect(form);
         }
+
+        [Fact]
+        public void StopMonitoringSwitchesToReadyAndStartMonitoringIsRefusedWhileAStartingOperationIsNeeded()
+        {
+            StartCentral(s => { Pin4711(s); s.Status = (ushort)(OperationalStatusValue.Connected | OperationalStatusValue.Running); });
+            var form = Start();
+            WithDialogs(Item(form, "connectToolStripMenuItem").PerformClick, Pin("4711"), Answer("Cancel"), Events(false));
+            Assert.Equal((OperationalStatusValue.Connected | OperationalStatusValue.Running).GetStatusText(), StatusText(form));
+
+            Open(Item(form, "radioNetworkToolStripMenuItem"));
+            var said = WithDialogs(Item(form, "stopMonitoringToolStripMenuItem").PerformClick, Answer("Yes"));
+
+            Assert.Equal(Strings.ConfirmStopMonitoring, said.Single());
+            var ready = OperationalStatusValue.Connected | OperationalStatusValue.Ready;
+            Assert.Equal(ready, (OperationalStatusValue)State().Status);
+            Assert.Equal(ready.GetStatusText(), StatusText(form));
+
+            // The new project was never started in the central.
+            Open(Item(form, "radioNetworkToolStripMenuItem"));
+            said = WithDialogs(Item(form, "startMonitoringToolStripMenuItem").PerformClick, Answer("OK"));
+
+            Assert.Equal(Strings.ErrorUnableSwitchToRunningDeviceChanged, said.Single());
+            Assert.Equal(ready, (OperationalStatusValue)State().Status);
+            Disconnect(form);
+        }
     }
 }
