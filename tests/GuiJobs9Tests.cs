@@ -162,5 +162,34 @@ namespace Tests
             Assert.Equal(ready, (OperationalStatusValue)State().Status);
             Disconnect(form);
         }
+
+        [Fact]
+        public void StopRadioTrafficDecommissionsTheNetworkAndResumeCallsItBack()
+        {
+            StartCentral(Pin4711);
+            Program.IsAdmin = true;
+            var form = Start();
+            Connect(form);
+
+            int calls = Received("1F"), analyzerCalls = Received("40");
+
+            WithDialogs(60, Item(form, "stopRadioTrafficToolStripMenuItem").PerformClick);
+
+            // All participants are called to the decommissioned state (twice by broadcast, then
+            // from the central), the central's transceivers are decommissioned, and it is told to
+            // go back to ready mode.
+            Assert.Equal(calls + 3, Received("1F"));
+            Assert.Equal(analyzerCalls + 1, Received("40"));
+            Assert.Equal(OperationalStatusValue.Ready, (OperationalStatusValue)State().Status);
+
+            WithDialogs(60, Item(form, "resumeRadioTrafficToolStripMenuItem").PerformClick);
+
+            // The central's transceivers come back, the participants are called to ready from it
+            // twice, and it is left in running mode.
+            Assert.Equal(calls + 4, Received("1F"));
+            Assert.Equal(analyzerCalls + 3, Received("40"));
+            Assert.Equal(OperationalStatusValue.Running, (OperationalStatusValue)State().Status);
+            Disconnect(form);
+        }
     }
 }

@@ -55,6 +55,8 @@ namespace Stubs.Central
         private const ushort PinId = 15, SerialNumberId = 23, MaxBlockSize = 512;
         private const int RowSize = 32, Rows = 140, IomConfigStart = 7168, IomConfigEntries = 30;
         private const byte EepromRead = 9, EepromWrite = 10, FormatSDCard = 19;
+        /// <summary>The zone byte of a call in the repeater form (a repeater or the central itself).</summary>
+        private const byte RepeaterZone = 0x7F;
         /// <summary>
         /// Central software 1.7.0 (every parameter's minimum version), field protocol 1.0; the
         /// version of its radio and sensor modules and of the components.
@@ -299,6 +301,9 @@ namespace Stubs.Central
                     break;
                 case SensorCall s:
                     CallComponent(link, s);
+                    break;
+                case AnalyzerCall _:
+                    Reply(link, frame, new SensorCallAck { Payload = new[] { p[0], Status(p[0]) } });
                     break;
                 case DirectCommand _ when p.Length >= 8 && p[0] == (byte)DirectCommand.CommandType.HfCommand:
                     HfCommand(link, p);
@@ -646,8 +651,10 @@ namespace Stubs.Central
         /// new battery values, a broadcast communication check by each component reached. A call
         /// to a component is confirmed by a SensorCallAck (status 1 for a component the central
         /// holds); a repeater setting by each of the repeater's two transceivers named in the call
-        /// (HfTransceiverAck, destination 0 and 1). Other broadcasts, the central's own static
-        /// function and the query and I/O module calls get the acknowledge only.
+        /// (HfTransceiverAck, destination 0 and 1), as is the decommissioning of a repeater or of
+        /// the central (the repeater form, whose acknowledges name it as target and source). Other
+        /// broadcasts, the central's own static function and the query and I/O module calls get the
+        /// acknowledge only.
         /// </summary>
         private void CallComponent(Link link, SensorCall call)
         {
@@ -663,6 +670,14 @@ namespace Stubs.Central
                     return;
                 case SensorCall.Action.CommunicationCheck when p[0] == LogId.Broadcast:
                     CheckCommunication(link, p);
+                    return;
+                case SensorCall.Action.Decommissioning when p[1] == RepeaterZone:
+                    for (byte transceiver = 0; transceiver < 2; transceiver++)
+                    {
+                        var ack = HfPackage(Hf.HfTransceiverAck, p[0], p[0], Status(p[0]));
+                        ack.DestinationId = transceiver;
+                        Send(link, ack);
+                    }
                     return;
             }
             if (p.Length != 7 || p[0] == 0 || p[0] == LogId.Broadcast || action == SensorCall.Action.GetParticipantValues
