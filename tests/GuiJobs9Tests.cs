@@ -50,6 +50,46 @@ namespace Tests
             return State().Eeprom.Skip((byte)component.Id * 32).Take(32).ToArray();
         }
 
+        /// <summary>
+        /// Runs a starting operation from its menu item: the warning asked first (when asked
+        /// is true) is accepted, the operation started in its dialog, the project written to
+        /// the central when asked, and the dialog closed after the final message. Gives the
+        /// dialog and the texts answered.
+        /// </summary>
+        StartingOperationForm StartingOperation(MainForm form, string item, bool asked, out List<string> said)
+        {
+            StartingOperationForm shown = null;
+            var steps = new List<Func<Form, bool>>();
+            if (asked)
+                steps.Add(Answer("Yes"));
+            steps.Add(f =>
+            {
+                if (!(f is StartingOperationForm))
+                    return false;
+                shown = (StartingOperationForm)f;
+                Field<Button>(f, "mStartButton").PerformClick();
+                return true;
+            });
+            steps.Add(Answer("OK"));
+            steps.Add(f =>
+            {
+                Answer("OK")(f);
+                shown.BeginInvoke(new Action(shown.Close));
+                return true;
+            });
+            said = WithDialogs(120, Item(form, item).PerformClick, steps.ToArray());
+            return shown;
+        }
+
+        /// <summary>Each step of the starting operation is shown done, and the bar full.</summary>
+        static void AllStepsDone(StartingOperationForm shown)
+        {
+            var steps = Field<IEnumerable<WorkItem>>(shown, "mWorkItems").Where(w => w.Enabled).ToList();
+            Assert.NotEmpty(steps);
+            Assert.All(steps, w => Assert.Equal(WorkItem.WorkItemState.Succeeded, w.State));
+            Assert.Equal(100, Field<ProgressBar>(shown, "mProgressBar").Value);
+        }
+
         int Received(string command)
         {
             return _log.ToString().Split('\n').Count(l => l.StartsWith("<- " + command));
@@ -106,35 +146,65 @@ namespace Tests
             Connect(form);
             Register(form, 2);
             var device = Program.DataManager.Device;
-            StartingOperationForm shown = null;
 
             // The components have no energy values yet: that warning is accepted; the project is
             // written to the central before it switches to running mode.
-            var said = WithDialogs(120, Item(form, "fullStartingOperationToolStripMenuItem").PerformClick, Answer("Yes"), f =>
-            {
-                if (!(f is StartingOperationForm))
-                    return false;
-                shown = (StartingOperationForm)f;
-                Field<Button>(f, "mStartButton").PerformClick();
-                return true;
-            }, Answer("OK"), f =>
-            {
-                Answer("OK")(f);
-                shown.BeginInvoke(new Action(shown.Close));
-                return true;
-            });
+            List<string> said;
+            var shown = StartingOperation(form, "fullStartingOperationToolStripMenuItem", true, out said);
 
             Assert.Equal(Strings.ConfirmStartingOpDeviceHasLowEnergy, said[0]);
+            Assert.Equal(TELVENIA.Data.Strings.AskWriteProject, said[2]);
             Assert.StartsWith(Strings.StartingOperationSuccessful, said[3]);
-            // Each step of this kind of starting operation is shown done.
-            var steps = Field<IEnumerable<WorkItem>>(shown, "mWorkItems").Where(w => w.Enabled).ToList();
-            Assert.NotEmpty(steps);
-            Assert.All(steps, w => Assert.Equal(WorkItem.WorkItemState.Succeeded, w.State));
+            AllStepsDone(shown);
             var detector = device.Components.Single(c => c.PhysicalId == 7001);
             Assert.NotNull(detector.Parent);
             Assert.Equal(detector.Parent.ParentId, Record(detector).Config.ParentIdOrLevel);
             Assert.False(device.NeedsStartingOperation);
             Assert.Equal((OperationalStatusValue.Connected | OperationalStatusValue.Running).GetStatusText(), StatusText(form));
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void AdvancedStartingOperationsStartTheRepeatersThenBuildOrKeepTheComponents()
+        {
+            StartCentral(Pin4711);
+            _central.PutInReach(5001, TypeCodes.Components.Repeater);
+            _central.PutInReach(7001, TypeCodes.Components.SRD_O);
+            _central.PutInReach(7002, TypeCodes.Components.MCP);
+            var form = Start();
+            Connect(form);
+            Register(form, 3);
+            var device = Program.DataManager.Device;
+            device.Parameters.GetParameter<Norm>().CodeValue = Norm.NormCode.DIN14675;
+            List<string> said;
+            Action stopMonitoring = () =>
+            {
+                Open(Item(form, "radioNetworkToolStripMenuItem"));
+                WithDialogs(Item(form, "stopMonitoringToolStripMenuItem").PerformClick, Answer("Yes"));
+            };
+
+            // The repeaters alone: no energy or norm question.
+            AllStepsDone(StartingOperation(form, "repeaterStartingOperationToolStripMenuItem", false, out said));
+            var repeater = device.Components.Single(c => c.PhysicalId == 5001);
+            Assert.NotNull(repeater.Parent);
+            stopMonitoring();
+
+            // The components reported their batteries then. Under DIN 14675 a zone holding
+            // detectors and manual call points is warned of.
+            AllStepsDone(StartingOperation(form, "startRepeatersBuildComponentsToolStripMenuItem", true, out said));
+            Assert.Equal(string.Format(Strings.SOPNormWarningDINZoneMixedFormat, Norm.GetNormCodeName(Norm.NormCode.DIN14675), 1, 1, 1)
+                + Environment.NewLine + Strings.SOPNormWarningConfirmProceed, said[0]);
+            var detector = device.Components.Single(c => c.PhysicalId == 7001);
+            Assert.NotNull(detector.Parent);
+            stopMonitoring();
+
+            // The existing tree is sent again as it is.
+            var parent = detector.Parent;
+            AllStepsDone(StartingOperation(form, "startExistingToolStripMenuItem", true, out said));
+            Assert.Equal(Strings.ConfirmStartingOpDeviceHasLowEnergy, said[0]);
+            Assert.Same(parent, detector.Parent);
+            Assert.Equal(parent.ParentId, Record(detector).Config.ParentIdOrLevel);
+            Assert.Equal(OperationalStatusValue.Running, (OperationalStatusValue)State().Status & OperationalStatusValue.Running);
             Disconnect(form);
         }
 
