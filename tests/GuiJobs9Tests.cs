@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using QuaraTro.Product;
 using QuaraTro.SystemDefs.TELVENIA;
 using QuaraTro.Utilities;
 using TELVENIA.Device.Connection.Commands;
@@ -209,27 +210,56 @@ namespace Tests
         }
 
         [Fact]
-        public void StopMonitoringSwitchesToReadyAndStartMonitoringIsRefusedWhileAStartingOperationIsNeeded()
+        public void StopAndStartMonitoringSwitchTheCentralBetweenReadyAndRunning()
         {
-            StartCentral(s => { Pin4711(s); s.Status = (ushort)(OperationalStatusValue.Connected | OperationalStatusValue.Running); });
+            // The central runs a project whose starting operation is done (its checksum with it).
+            StartCentral(s =>
+            {
+                Pin4711(s);
+                s.Status = (ushort)(OperationalStatusValue.Connected | OperationalStatusValue.Running);
+                var product = new AssTELVENIA();
+                Global.Set(product);
+                var started = new TELVENIA.Data.Manager(TypeCodes.Central.QuaraTro, product.FullName, product.FileExtension);
+                started.New(true);
+                started.Device.ClearNeedsStartingOperation();
+                s.Files["PROJECT.DAT"] = started.Device.Serialize(false);
+                s.Parameters[0] = started.Device.Parameters.GetParameter<ConfigCRC>().DeviceValue;
+            });
             var form = Start();
-            WithDialogs(Item(form, "connectToolStripMenuItem").PerformClick, Pin("4711"), Answer("Cancel"), Events(false));
-            Assert.Equal((OperationalStatusValue.Connected | OperationalStatusValue.Running).GetStatusText(), StatusText(form));
+            WithDialogs(Item(form, "connectToolStripMenuItem").PerformClick, Pin("4711"), Events(false));
+            var running = OperationalStatusValue.Connected | OperationalStatusValue.Running;
+            var ready = OperationalStatusValue.Connected | OperationalStatusValue.Ready;
+            Assert.Equal(running.GetStatusText(), StatusText(form));
 
             Open(Item(form, "radioNetworkToolStripMenuItem"));
             var said = WithDialogs(Item(form, "stopMonitoringToolStripMenuItem").PerformClick, Answer("Yes"));
 
             Assert.Equal(Strings.ConfirmStopMonitoring, said.Single());
-            var ready = OperationalStatusValue.Connected | OperationalStatusValue.Ready;
             Assert.Equal(ready, (OperationalStatusValue)State().Status);
             Assert.Equal(ready.GetStatusText(), StatusText(form));
 
-            // The new project was never started in the central.
             Open(Item(form, "radioNetworkToolStripMenuItem"));
-            said = WithDialogs(Item(form, "startMonitoringToolStripMenuItem").PerformClick, Answer("OK"));
+            said = WithDialogs(Item(form, "startMonitoringToolStripMenuItem").PerformClick, Answer("Yes"));
+
+            // Running is set on the state the central had (ready mode stays set).
+            Assert.Equal(Strings.ConfirmStartMonitoring, said.Single());
+            Assert.Equal(ready | OperationalStatusValue.Running, (OperationalStatusValue)State().Status);
+            Assert.Equal((ready | OperationalStatusValue.Running).GetStatusText(), StatusText(form));
+            Disconnect(form);
+        }
+
+        [Fact]
+        public void StartMonitoringIsRefusedWhileTheProjectNeedsAStartingOperation()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            Connect(form);
+
+            Open(Item(form, "radioNetworkToolStripMenuItem"));
+            var said = WithDialogs(Item(form, "startMonitoringToolStripMenuItem").PerformClick, Answer("OK"));
 
             Assert.Equal(Strings.ErrorUnableSwitchToRunningDeviceChanged, said.Single());
-            Assert.Equal(ready, (OperationalStatusValue)State().Status);
+            Assert.Equal(OperationalStatusValue.Connected | OperationalStatusValue.Ready, (OperationalStatusValue)State().Status);
             Disconnect(form);
         }
 
