@@ -27,7 +27,8 @@ namespace Stubs.Central
     /// <summary>
     /// What the central keeps: parameters by id, files by name, the project EEPROM (a 32-byte
     /// record per component id, I/O module configurations from 7168), the component names and
-    /// radio values, the I/O module infos, the operational status and the clock.
+    /// radio values, the I/O module infos and the modules on each I/O module's bus, the
+    /// operational status and the clock.
     /// </summary>
     [Serializable]
     public sealed class CentralState
@@ -37,6 +38,7 @@ namespace Stubs.Central
         public byte[] Eeprom = Enumerable.Repeat((byte)0xFF, 8192).ToArray();
         public Dictionary<int, byte[]> Extended = new Dictionary<int, byte[]>();
         public Dictionary<byte, byte[]> ModuleInfos = new Dictionary<byte, byte[]>();
+        public Dictionary<byte, byte[]> Buses = new Dictionary<byte, byte[]>();
         public ushort Status = (ushort)(OperationalStatusValue.Connected | OperationalStatusValue.Ready);
         public long ClockOffsetTicks;
         /// <summary>
@@ -64,6 +66,11 @@ namespace Stubs.Central
         private static readonly byte[] Versions = { 1, 7, 0, 1, 0 };
         private const byte ModuleVersion = 10, ComponentVersion = 150;
         private const sbyte DefaultSignal = -60, DefaultNoise = -105;
+        /// <summary>
+        /// A module's bus at first: modules at addresses 1 and 2, inputs and outputs off.
+        /// </summary>
+        private static readonly byte[] Bus = { 0x10, 0x20 };
+        private const byte RestartOption = 0x20, WakeupOff = 32;
         private static readonly string EventLog = FileKey("events.log");
         private static readonly EndianBitConverter LE = EndianBitConverter.Little;
 
@@ -302,8 +309,20 @@ namespace Stubs.Central
                 case SensorCall s:
                     CallComponent(link, s);
                     break;
-                case AnalyzerCall _:
+                case AnalyzerCall a:
                     Reply(link, frame, new SensorCallAck { Payload = new[] { p[0], Status(p[0]) } });
+                    // Its wake-up window closed, the component starts again a moment later.
+                    if (a.FieldCallType == AnalyzerCall.CallType.SetWakeup && p[4] == WakeupOff)
+                        SendLater(link, 500, () => Startup(p[0]));
+                    break;
+                case AnalyzerSignalStrength _:
+                    byte signal = Extended(Item.SignalStrength, p[1])[0];
+                    Reply(link, frame, new AnalyzerSignalStrengthAck { Payload = p.Take(4).Concat(new[] { signal, signal }).ToArray() });
+                    break;
+                case AnalyzerMove _:
+                    Send(link, HfPackage(Hf.HfCompLoopEnd, p[1], p[0], Status(p[1])));
+                    if (IsParentOf(p[1], p[0]))
+                        Send(link, HfPackage(Hf.HfAnalyserEnd, p[1], p[0], Status(p[1])));
                     break;
                 case DirectCommand _ when p.Length >= 8 && p[0] == (byte)DirectCommand.CommandType.HfCommand:
                     HfCommand(link, p);
@@ -426,6 +445,30 @@ namespace Stubs.Central
                     }
                 }
             }, null, 1000, 1000);
+        }
+
+        /// <summary>
+        /// Sends the frame, made then, after the given time (not while in block mode).
+        /// </summary>
+        private void SendLater(Link link, int milliseconds, Func<Frame> frame)
+        {
+            Timer timer = null;
+            timer = new Timer(_ =>
+            {
+                lock (_state)
+                {
+                    timer.Dispose();
+                    try
+                    {
+                        if (!link.InBlockMode)
+                            Send(link, frame());
+                    }
+                    catch (Exception)
+                    {
+                        // the PC left
+                    }
+                }
+            }, null, milliseconds, Timeout.Infinite);
         }
 
         private DateTime Now
@@ -568,6 +611,19 @@ namespace Stubs.Central
         }
 
         /// <summary>
+        /// Whether the record of the component (not a repeater: its record holds its level there)
+        /// names the parent as its own: the central's parent id is 0, a repeater keeps its own in
+        /// its record's slot offset.
+        /// </summary>
+        private bool IsParentOf(byte parent, byte id)
+        {
+            ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+            ComponentData parentRecord = _state.Eeprom.Skip(parent * RowSize).Take(RowSize).ToArray();
+            return IsRegistered(id) && !((LogId)id).IsRepeater && (parent == 0 || IsRegistered(parent))
+                && record.Config.ParentIdOrLevel == (parent == 0 ? 0 : parentRecord.SlotOffset);
+        }
+
+        /// <summary>
         /// 1 where the central (0), every component (broadcast) or a component it holds is
         /// addressed.
         /// </summary>
@@ -649,11 +705,13 @@ namespace Stubs.Central
         /// <summary>
         /// A value query is answered by the components addressed, a broadcast battery reset by their
         /// new battery values, a broadcast communication check by each component reached. A call
-        /// to a component is confirmed by a SensorCallAck (status 1 for a component the central
-        /// holds); a repeater setting by each of the repeater's two transceivers named in the call
-        /// (HfTransceiverAck, destination 0 and 1), as is the decommissioning of a repeater or of
-        /// the central (the repeater form, whose acknowledges name it as target and source). Other
-        /// broadcasts, the central's own static function and the query and I/O module calls get the
+        /// to a component is confirmed by a SensorCallAck, to an I/O module by an IOMCallAck
+        /// (status 1 for a component the central holds); a value query is then answered by its
+        /// values, a restart by its startup. A repeater setting is confirmed by each of the
+        /// repeater's two transceivers named in the call (HfTransceiverAck, destination 0 and 1),
+        /// as is the decommissioning of a repeater or of the central (the repeater form, whose
+        /// acknowledges name it as target and source). Other broadcasts, the central's own static
+        /// function and the repeater queries get the
         /// acknowledge only.
         /// </summary>
         private void CallComponent(Link link, SensorCall call)
@@ -662,7 +720,7 @@ namespace Stubs.Central
             var action = (SensorCall.Action)p[5];
             switch (action)
             {
-                case SensorCall.Action.GetParticipantValues when p.Length == 7:
+                case SensorCall.Action.GetParticipantValues when p.Length == 7 && p[0] == LogId.Broadcast:
                     ReportValues(link, p[0], p[4]);
                     return;
                 case SensorCall.Action.ResetBatteryCounter when p[0] == LogId.Broadcast:
@@ -679,9 +737,13 @@ namespace Stubs.Central
                         Send(link, ack);
                     }
                     return;
+                case SensorCall.Action.IOMScanRequest:
+                case SensorCall.Action.IOMEnableRelay:
+                case SensorCall.Action.IOMDisableRelay:
+                    CallModuleBus(link, call, action);
+                    return;
             }
-            if (p.Length != 7 || p[0] == 0 || p[0] == LogId.Broadcast || action == SensorCall.Action.GetParticipantValues
-                || action == SensorCall.Action.IOMScanRequest)
+            if (p.Length != 7 || p[0] == 0 || p[0] == LogId.Broadcast)
                 return;
             if (action == SensorCall.Action.SetHeartbearSensitivity
                 || action == SensorCall.Action.PeriodicRSSI
@@ -699,7 +761,57 @@ namespace Stubs.Central
                 }
                 return;
             }
-            Reply(link, call, new SensorCallAck { Payload = new[] { p[0], Status(p[0]) } });
+            var status = new[] { p[0], Status(p[0]) };
+            Reply(link, call, IsIOModule(p[0]) ? (Frame)new IOMCallAck { Payload = status } : new SensorCallAck { Payload = status });
+            if (status[1] == 0)
+                return;
+            if (action == SensorCall.Action.GetParticipantValues)
+                ReportValues(link, p[0], p[4]);
+            else if (action == SensorCall.Action.PermanentReception && p[4] == RestartOption)
+                Send(link, Startup(p[0]));
+        }
+
+        private bool IsIOModule(byte id)
+        {
+            ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
+            return IsRegistered(id) && record.TypeCode.Code == TypeCodes.Components.IOModule;
+        }
+
+        /// <summary>
+        /// The component starts again: its status gains Startup.
+        /// </summary>
+        private static Frame Startup(byte id)
+        {
+            byte[] added = new ComponentStatus(ComponentStatus.ComponentStatusFlags.Startup);
+            return new SetComponentStatus { Payload = new[] { id }.Concat(added).Concat(new byte[4]).ToArray() };
+        }
+
+        /// <summary>
+        /// The bus of an I/O or input module: an info byte per module (address in bits 4-6,
+        /// outputs 2 and 1 in bits 3 and 2, inputs in bits 1 and 0). A scan is answered by the
+        /// bus half a second after the IOMCallAck (the module scans its bus by radio); a relay
+        /// switch sets the output (relays 2n-1 and 2n are module n's outputs, 255 all of them).
+        /// </summary>
+        private void CallModuleBus(Link link, SensorCall call, SensorCall.Action action)
+        {
+            byte id = call.Payload[0], relay = call.Payload[4];
+            byte[] bus;
+            if (!_state.Buses.TryGetValue(id, out bus))
+                _state.Buses[id] = bus = (byte[])Bus.Clone();
+            Reply(link, call, new IOMCallAck { Payload = new[] { id, Status(id) } });
+            if (Status(id) == 0)
+                return;
+            if (action == SensorCall.Action.IOMScanRequest)
+            {
+                SendLater(link, 500, () => new IOMScanResponse { Payload = new[] { id }.Concat(bus).ToArray() });
+                return;
+            }
+            for (int i = 0; i < bus.Length; i++)
+            {
+                int address = (bus[i] >> 4) & 7;
+                int outputs = relay == 0xFF ? 0x0C : relay == address * 2 - 1 ? 0x04 : relay == address * 2 ? 0x08 : 0;
+                bus[i] = (byte)(action == SensorCall.Action.IOMEnableRelay ? bus[i] | outputs : bus[i] & ~outputs);
+            }
         }
 
         /// <summary>
