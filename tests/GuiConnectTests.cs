@@ -66,6 +66,7 @@ namespace Tests
             }
             _central?.Stop();
             Directory.Delete(_dir, true);
+            Program.IsAdmin = false;
         }
 
         string StateFile { get { return Path.Combine(_dir, "central.state"); } }

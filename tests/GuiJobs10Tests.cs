@@ -21,14 +21,8 @@ namespace Tests
     /// main window of a Full demo (admin jobs with the admin check passed), connected where the
     /// job needs the central.
     /// </summary>
-    public class GuiJobs10Tests : GuiCentralTests, IDisposable
+    public class GuiJobs10Tests : GuiCentralTests
     {
-        void IDisposable.Dispose()
-        {
-            Dispose();
-            Program.IsAdmin = false;
-        }
-
         /// <summary>The main window of a user who passed the admin check (--admin).</summary>
         MainForm StartAdmin()
         {

@@ -22,14 +22,8 @@ namespace Tests
     /// The jobs of the Configuration and Radio network menus, against the central stand-in, from
     /// the main window of a Full demo connected to it.
     /// </summary>
-    public class GuiJobs9Tests : GuiCentralTests, IDisposable
+    public class GuiJobs9Tests : GuiCentralTests
     {
-        void IDisposable.Dispose()
-        {
-            Dispose();
-            Program.IsAdmin = false;
-        }
-
         /// <summary>
         /// Registers the units in reach through Register participant: the dialog is closed once
         /// it lists them all, the new project is then saved under a name and sent to the central.

@@ -27,14 +27,8 @@ namespace Tests
     /// parameters, against the central stand-in: each from the main window of a Full demo,
     /// connected (admin rules with the admin check passed).
     /// </summary>
-    public class GuiJobs9bTests : GuiCentralTests, IDisposable
+    public class GuiJobs9bTests : GuiCentralTests
     {
-        void IDisposable.Dispose()
-        {
-            Dispose();
-            Program.IsAdmin = false;
-        }
-
         /// <summary>
         /// Connects and adds an optical smoke detector below the central; the save while
         /// connected gives it to the central.
