@@ -44,34 +44,17 @@ namespace Tests
             _form = Start();
             WithDialogs(Item(_form, "connectToolStripMenuItem").PerformClick, Pin("4711"), Answer("Cancel"), Events(false));
             var device = Program.DataManager.Device;
-            _repeater = Add(device, TypeCodes.Components.Repeater, 129, "R1", device.CentralParent);
-            _detector = Add(device, TypeCodes.Components.SRD_O, 1, "Kitchen", (IParent)_repeater);
-            _relays = Add(device, TypeCodes.Components.IOModule, 2, "Relays", device.CentralParent);
-            _inputs = Add(device, TypeCodes.Components.IModule, 3, "Inputs", device.CentralParent);
+            _repeater = AddComponent(device, "R1", TypeCodes.Components.Repeater, 129, device.CentralParent);
+            _detector = AddComponent(device, "Kitchen", TypeCodes.Components.SRD_O, 1, (IParent)_repeater);
+            _relays = AddComponent(device, "Relays", TypeCodes.Components.IOModule, 2, device.CentralParent);
+            _inputs = AddComponent(device, "Inputs", TypeCodes.Components.IModule, 3, device.CentralParent);
+            foreach (var component in new[] { _repeater, _detector, _relays, _inputs })
+                component.CurrentSignalNoisePair = component.ReferenceSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-60), Noise = new SignalStrength(-105) };
             var channel = device.Parameters.GetParameter<TELVENIA.Device.Parameter.RadioNetwork.ChannelGroup>().AnalyzerChannel;
             foreach (var parent in new[] { device.CentralParent, (IParent)_repeater })
                 device.SignalStore.Current.SetNoise(parent, channel, new SignalStrength(-105));
             WithDialogs(Item(_form, "saveToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
             device.CommunicationManager.LogFrameSent += f => { lock (_sent) _sent.Add(f); };
-        }
-
-        static Component Add(Base device, TypeCodes.Components type, uint id, string name, IParent parent)
-        {
-            var data = new ComponentData
-            {
-                Config = (ushort)0,
-                AlarmGroups = (ushort)0,
-                AlarmGroupsCentral = AGroups.All,
-                TypeCode = new TELVENIA.Device.Types.TypeCode(type, 0),
-                PhysicalId = 7000u + id,
-                Zone = (byte)device.PhysicalZones[0].Id,
-                Priority = (ushort)0,
-            };
-            var component = Component.Create(device, data, id, name, "", "", parent);
-            component.CurrentSignalNoisePair = component.ReferenceSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-60), Noise = new SignalStrength(-105) };
-            device.Components.Add(component);
-            Application.DoEvents();
-            return component;
         }
 
         List<T> Sent<T>() where T : Frame
@@ -208,10 +191,10 @@ namespace Tests
             AsAdmin(() => Click("contextValuesFSC0ToolStripMenuItem", _repeater, Text(t => fsc0 = t)));
 
             // The central's answers: its record's serial number, full batteries, the sensor data.
-            Assert.Contains("7001", values);
+            Assert.Contains("4873", values);
             Assert.Contains("100%", values);
             Assert.Contains(_repeater.FullName, fsc0);
-            Assert.Contains("7129", fsc0);
+            Assert.Contains("5001", fsc0);
             var queries = Sent<SensorCall>();
             Assert.Equal(new byte[] { 1, 0x55, 0x55, 0x55, 0x0F, 0x56, 0 }, queries[0].Payload);
             Assert.Equal(new byte[] { 129, 0x80, 129, 0x55, 0x0F, 0x56, 0 }, queries[1].Payload);
@@ -493,7 +476,7 @@ namespace Tests
             {
                 string.Format(TELVENIA.GUI.Strings.ComponentReplacement_ConfirmResettingOldComponent, _detector.FullName),
                 TELVENIA.GUI.Strings.ComponentReplacement_PositionComponentBeforeAnalyzer,
-                string.Format(TELVENIA.GUI.Strings.ComponentReplacement_SuccessFormat, _detector.FullName, DisplayComponent.GetTypeName(_detector), 7001, 8001),
+                string.Format(TELVENIA.GUI.Strings.ComponentReplacement_SuccessFormat, _detector.FullName, DisplayComponent.GetTypeName(_detector), 4873, 8001),
             }, said.Skip(1));
             Assert.Equal(8001u, _detector.PhysicalId);
             Assert.Same(_repeater, _detector.Parent);
