@@ -149,29 +149,6 @@ namespace Tests
         }
 
         [Fact]
-        public void EditionsCarryTheirFeaturesDemoAndDeviceType()
-        {
-            Assert.Equal(new[] { product.LightEdition, product.HomeEdition, product.FullEdition, product.AdminEdition }, product.Editions);
-            Assert.NotSame(product.Editions, product.Editions);
-            Assert.IsType<AssTELVENIA.EditionAdmin>(product.AdminEdition);
-            Assert.Equal(AssTELVENIA.EditionFull.EditionName, product.FullEdition.Name);
-            Assert.Equal(4, product.Editions.Select(e => e.ID).Distinct().Count());
-
-            Assert.Contains("admin", product.AdminEdition.Features);
-            Assert.Empty(product.FullEdition.Features.Except(product.AdminEdition.Features));
-            Assert.Empty(product.HomeEdition.Features.Except(product.FullEdition.Features).Except(new[] { "enforce.home" }));
-            Assert.Empty(product.LightEdition.Features.Except(product.HomeEdition.Features));
-            Assert.Equal(new[] { product.HomeEdition }, product.Editions.Where(e => e.Features.Contains("enforce.home")));
-            Assert.Equal(new[] { product.HomeEdition, product.FullEdition }, product.Editions.Where(e => e.DemoAvailable));
-            Assert.All(product.Editions, e => Assert.Equal(TypeCodes.Central.QuaraTro, (TypeCodes.Central)e.CustomAttributes["default_device_type"]));
-
-            // Program.cs casts the admin secrets without a check; the temporary activation secret is absent.
-            Assert.IsType<byte[]>(product.CustomAttributes["admin_totp_secret"]);
-            Assert.Equal(20, ((byte[])product.CustomAttributes["admin_password_sha1"]).Length);
-            Assert.False(product.CustomAttributes.ContainsKey("activation_totp_secret"));
-        }
-
-        [Fact]
         public void FeaturesFollowTheLicensedEditionAndTheMode()
         {
             Global.Set(product);

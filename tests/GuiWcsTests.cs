@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -83,7 +85,11 @@ namespace Tests
 
         private Server Wcs(params string[] options)
         {
-            Server server = WcsServerStandInTests.Start(new[] { "--user", "installer:secret" }.Concat(options).ToArray());
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var server = new Server(new[] { port.ToString(), "--user", "installer:secret" }.Concat(options).ToArray());
             mCleanUp.Add(server.Dispose);
             return server;
         }
@@ -426,6 +432,29 @@ namespace Tests
             Answering(update.PerformClick, Says(TELVENIA.GUI.Strings.ProductUpdateNoNewVersion, "OK"));
             publish(next);
             Answering(update.PerformClick, Says(string.Format(TELVENIA.GUI.Strings.ProductUpdateNewVersionConfirmDownloadFormat, next, current, product.FullName), "No"));
+        }
+
+        [Fact]
+        public void AnUpdateFoundIsDownloadedFromTheUpdateServer()
+        {
+            IProduct product = new AssTELVENIA();
+            Version current = typeof(UpdateManager).Assembly.GetName().Version;
+            string folder = Path.Combine(mDir, "update");
+            Directory.CreateDirectory(folder);
+            string setup = Path.Combine(folder, "setup.exe");
+            File.WriteAllBytes(setup, new byte[] { 1, 2, 3 });
+            var next = new Version(current.Major, current.Minor, current.Build + 1, 0);
+            File.WriteAllText(Path.Combine(folder, product.UpdateInfoFilename),
+                new UpdateInformation(product.UpdateInfoProductName, next, setup, new DateTime(2026, 1, 2)).ToUpdateInfoString());
+            string url = Wcs("--update", folder).Url + "update/";
+            var manager = new UpdateManager(product.UpdateInfoProductName);
+            var progress = new ControlProgressReceiver(new Label(), new ProgressBar(), false);
+            Version found;
+            Assert.Equal(UpdateManager.UpdateCheckResult.NewVersionAvailable, manager.CheckForUpdate(url, product.UpdateInfoFilename, current, out found, progress));
+
+            string downloaded;
+            Assert.Equal(UpdateManager.UpdateDownloadResult.UpdateSuccessfullyDownloaded, manager.DownloadUpdate(url, Path.Combine(mDir, "download") + Path.DirectorySeparatorChar, out downloaded, progress));
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(downloaded));
         }
     }
 }

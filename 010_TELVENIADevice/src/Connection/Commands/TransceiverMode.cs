@@ -38,27 +38,6 @@ namespace TELVENIA.Device.Connection.Commands
         {
         }
 
-        private static TransceiverMode Create(byte slot, Mode mode)
-        {
-            return new TransceiverMode { DestinationId = slot, Payload = new byte[] { 0, (byte)mode, slot } };
-        }
-
-        /// <summary>
-        /// Returns the transceiver in the given logging slot to its base mode.
-        /// </summary>
-        public static TransceiverMode ExitLoggingMode(byte slot)
-        {
-            return Create(slot, Mode.Base);
-        }
-
-        /// <summary>
-        /// Lets the transceiver in the given logging slot listen on the register channel.
-        /// </summary>
-        public static TransceiverMode EnterLoggingModeRegisterChannel(byte slot)
-        {
-            return Create(slot, Mode.Register);
-        }
-
         public byte FieldId
         {
             get { return Payload.Length < 1 ? (byte)0 : Payload[0]; }
