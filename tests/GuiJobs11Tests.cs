@@ -488,5 +488,40 @@ namespace Tests
             Assert.Equal(new[] { 0, (int)_repeater.Id }, Sent<AnalyzerMove>().Select(m => (int)m.Payload[1]).ToArray());
             Disconnect(_form);
         }
+    
+
+        [Fact]
+        public void ReplaceRefusesAUnitOfAnotherType()
+        {
+            StartCentral(Pin4711);
+            _central.PutInReach(11111111, TypeCodes.Components.SRD_O);
+            _form = Start();
+            Connect(_form);
+            Register(_form, 1);
+            var detector = Program.DataManager.Device.Components.Single(c => c.PhysicalId == 11111111);
+            // An input module is in reach instead of a detector.
+            _central.PutInReach(55555555, TypeCodes.Components.IModule);
+            ComponentReplacementForm shown = null;
+
+            var said = WithDialogs(60, RightClick("contextReplaceToolStripMenuItem", detector).PerformClick, f =>
+            {
+                if (shown != null || !(f is ComponentReplacementForm))
+                    return false;
+                shown = (ComponentReplacementForm)f;
+                f.BeginInvoke((Action)Find<Button>(f, "bStart").PerformClick);
+                return true;
+            }, Answer("OK"), f =>
+            {
+                Answer("OK")(f);
+                shown.BeginInvoke(new Action(shown.Close));
+                return true;
+            });
+
+            Assert.Equal(string.Format(TELVENIA.GUI.Strings.ComponentReplacement_CannotReplaceFormat, 55555555, TypeCodes.GetLocalizedShortName(TypeCodes.Components.IModule),
+                detector.DisplayId, 11111111, DisplayComponent.GetTypeName(detector)), said.Last());
+            Assert.Equal(11111111u, detector.PhysicalId);
+            Assert.Same(detector, Program.DataManager.Device.Components.Single(c => c.Id == 1));
+            Disconnect(_form);
+        }
     }
 }

@@ -24,21 +24,6 @@ namespace Tests
     /// </summary>
     public class GuiJobs9Tests : GuiCentralTests
     {
-        /// <summary>
-        /// Registers the units in reach through Register participant: the dialog is closed once
-        /// it lists them all, the new project is then saved under a name and sent to the central.
-        /// </summary>
-        void Register(MainForm form, int units)
-        {
-            WithDialogs(Item(form, "registerParticipantToolStripMenuItem").PerformClick, f =>
-            {
-                if (!(f is RegisterForm) || Field<ListBox>(f, "mRegistered").Items.Count < units)
-                    return false;
-                f.Close();
-                return true;
-            }, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
-        }
-
         /// <summary>The central's EEPROM record of a component (32 bytes per id).</summary>
         ComponentData Record(Component component)
         {
@@ -91,27 +76,33 @@ namespace Tests
         }
 
         [Fact]
-        public void RegisterMeasuresTheNoiseFirstAndAddsTheUnitThatAsks()
+        public void RegisterMeasuresTheNoiseFirstAndAddsTheUnitsThatAskWhichTheNextSaveKeeps()
         {
             StartCentral(Pin4711);
             _central.PutInReach(12345678, TypeCodes.Components.SRD_O);
+            _central.PutInReach(22222222, TypeCodes.Components.Sounder);
             var form = Start();
             Connect(form);
             var device = Program.DataManager.Device;
             Assert.Null(device.SignalStore.Current.GetNoise(device.CentralComponent));
 
-            Register(form, 1);
+            Register(form, 2);
 
-            // The central's noise is measured first; the unit gets the first free id, in the
-            // first zone, is shown in the grid, and the central has it and the new checksum.
+            // The central's noise is measured first; the units get the first free ids, in the
+            // first zone, are shown in the grid, and the central has them and the new checksum.
             Assert.NotNull(device.SignalStore.Current.GetNoise(device.CentralComponent));
-            var unit = device.Components.Single(c => c.PhysicalId == 12345678);
-            Assert.Equal(1, (int)unit.Id);
-            Assert.Same(device.ActiveZones.First(), unit.Zone);
-            Assert.Equal(2, ((DataGridView)form.Controls.Find("componentDataGridView", true).Single()).RowCount);
-            Assert.Equal(12345678u, (uint)Record(unit).PhysicalId);
+            var units = new[] { 12345678u, 22222222u }.Select(serial => device.Components.Single(c => c.PhysicalId == serial)).ToList();
+            Assert.Equal(new[] { 1, 2 }, units.Select(u => (int)u.Id).OrderBy(i => i));
+            Assert.All(units, u => Assert.Same(device.ActiveZones.First(), u.Zone));
+            Assert.Equal(3, ((DataGridView)form.Controls.Find("componentDataGridView", true).Single()).RowCount);
+            Assert.Equal(new[] { 12345678u, 22222222u }, units.Select(u => (uint)Record(u).PhysicalId));
             Assert.NotEqual((ushort)0, device.Parameters.GetParameter<ConfigCRC>().CastedValue);
             Assert.Equal(device.Parameters.GetParameter<ConfigCRC>().DeviceValue, State().Parameters[0]);
+
+            // A save while connected writes every participant to the central again; no starting
+            // operation has measured their signals yet.
+            WithDialogs(Item(form, "saveToolStripMenuItem").PerformClick, Answer("OK"));
+            Assert.Equal(new[] { 12345678u, 22222222u }, units.Select(u => (uint)Record(u).PhysicalId));
             Disconnect(form);
         }
 

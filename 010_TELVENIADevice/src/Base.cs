@@ -1051,7 +1051,7 @@ public abstract partial class Base
                 if(noise != null)
                   CommunicationManager.Send(Commands.ExtendedComponentData.WriteNoiseLevel((LogId)comp.Id,noise));
                 }
-              if(!(comp is CentralComponent) && comp.Parent != null)
+              if(!(comp is CentralComponent) && comp.Parent != null && comp.ReferenceSignalNoisePair != null)
                 {
                 CommunicationManager.Send(Commands.ExtendedComponentData.WriteSignalStrength((LogId)comp.Id,comp.ReferenceSignalNoisePair.Signal));
                 }

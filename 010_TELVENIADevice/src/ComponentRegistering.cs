@@ -56,7 +56,8 @@ namespace TELVENIA.Device
         public ComponentRegisterState State { get; private set; }
 
         /// <summary>
-        /// When set, a registered component takes this type instead of the one it reports.
+        /// When set, the central registers the unit under this type instead of the one it reports;
+        /// the component handed on keeps the reported type, for the caller to compare.
         /// </summary>
         public TypeCodes.Components? ForcedType { get; set; }
 
@@ -175,8 +176,7 @@ namespace TELVENIA.Device
 
             uint physicalId = request.FieldPhysicalId;
             TypeCode typeCode = request.FieldTypeCode;
-            if (ForcedType.HasValue)
-                typeCode = new TypeCode(ForcedType.Value, typeCode.Flags);
+            TypeCode acceptedType = ForcedType.HasValue ? new TypeCode(ForcedType.Value, typeCode.Flags) : typeCode;
 
             Component existing = mDevice.Components.FirstOrDefault(c => c.PhysicalId == physicalId && !(c is CentralComponent));
             bool overwrite = existing != null;
@@ -215,7 +215,7 @@ namespace TELVENIA.Device
             Register answer;
             try
             {
-                answer = mCommManager.SendAndReceive<Register>(new RegisterAccepted(physicalId, id, typeCode), RegisterAnswerTimeout, new RetryHandlerNever());
+                answer = mCommManager.SendAndReceive<Register>(new RegisterAccepted(physicalId, id, acceptedType), RegisterAnswerTimeout, new RetryHandlerNever());
             }
             catch (Exception ex)
             {
