@@ -422,5 +422,25 @@ namespace Tests
             Assert.Null(form.ConnStream);
             Assert.Equal(OperationalStatusValue.Disconnected.GetStatusText(), StatusText(form));
         }
+
+        [Fact]
+        public void ACentralThatStopsWhileConnectedIsReportedByTheAliveCheckAndDisconnected()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            Connect(form);
+            _central.Stop();
+
+            // The alive check comes at once instead of after its minute. Its send finds the link
+            // closed: the central is reported unplugged, the events are not exported, and the
+            // check's question to try again is declined.
+            Field<System.Timers.Timer>(Field<StateManagerCentral>(form, "_stateManager"), "mAliveTimer").Interval = 100;
+            var said = WithDialogs(() => { }, Answer("OK"), Answer("No"), Answer("No"));
+
+            Assert.Equal(TELVENIA.GUI.Strings.ErrorDeviceUnplugged, said[0]);
+            Assert.Equal(TELVENIA.GUI.Strings.ErrorPingPongTimeout, said[2]);
+            Assert.Null(form.ConnStream);
+            Assert.Equal(OperationalStatusValue.Disconnected.GetStatusText(), StatusText(form));
+        }
     }
 }

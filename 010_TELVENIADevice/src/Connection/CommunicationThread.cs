@@ -725,9 +725,7 @@ namespace TELVENIA.Device.Connection
         {
             get
             {
-                // Blocks until the exit event is set, so this is only true and never returns
-                // false.
-                return _exitThreadEvent.WaitOne();
+                return _exitThreadEvent.WaitOne(0);
             }
         }
 
