@@ -194,10 +194,11 @@ namespace QuaraTro.Controls
             : BackColor;
 
         // For a selected item the item colour becomes the text colour and the system selection
-        // colour fills the background, so the item colour stays visible.
+        // colour fills the background, so the item colour stays visible (named here: Mono's
+        // e.BackColor is the control's colour, not the selection colour).
         if ((e.State & DrawItemState.Selected) > 0) {
           text_color = back_color;
-          back_color = e.BackColor;
+          back_color = SystemColors.Highlight;
         }
 
         e.Graphics.FillRectangle(
