@@ -19,7 +19,7 @@ namespace Tests
     {
         private static readonly byte[] Mac = { 0x00, 0x20, 0x4A, 0x12, 0x34, 0x56 };
 
-        private static void Store(params ConnectionData[] connections)
+        internal static void Store(params ConnectionData[] connections)
         {
             Settings.Default.ConnSetup = Serialization.SerializeToString(connections.ToList());
             Settings.Default.Save();
@@ -28,7 +28,7 @@ namespace Tests
         /// <summary>
         /// What a program started anew reads: a fresh settings object loads from the file.
         /// </summary>
-        private static List<ConnectionData> ReadBackAfterRestart()
+        internal static List<ConnectionData> ReadBackAfterRestart()
         {
             return Serialization.Deserialize<List<ConnectionData>>(new Settings().ConnSetup);
         }

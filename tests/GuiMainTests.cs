@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using QuaraTro.Activation;
 using QuaraTro.Connection;
+using QuaraTro.Connection.Data;
 using QuaraTro.Product;
 using QuaraTro.SystemDefs.TELVENIA;
 using TELVENIA.Data;
@@ -368,6 +369,43 @@ namespace Tests
             Assert.True(Item(next, "automaticallyOpenLastUsedFileToolStripMenuItem").Checked);
             Assert.Equal(path, Program.DataManager.FileName);
             Assert.Equal("Hall", Program.DataManager.Device.Components.OfType<Repeater>().Single().Name);
+        }
+
+        [Fact]
+        public void SetupMovesAConnectionDownAndUpOnScreenAndInTheSavedList()
+        {
+            ConnectionTests.Store(new AESTCPClient("127.0.0.1", 10001, new byte[6]) { Name = "first" },
+                new AESTCPClient("127.0.0.1", 10002, new byte[6]) { Name = "second" }, new AESTCPClient("127.0.0.1", 10003, new byte[6]) { Name = "third" });
+            var form = Start();
+            var shown = new List<string>();
+
+            // "first" is moved down twice, then up once; after each move the list's order, its
+            // selection and the property grid's object are noted.
+            WithDialogs(Item(form, "setupToolStripMenuItem").PerformClick, f =>
+            {
+                if (!(f is SetupForm))
+                    return false;
+                var list = (ListBox)f.Controls.Find("connectionList", true).Single();
+                var grid = (PropertyGrid)f.Controls.Find("connectionProperties", true).Single();
+                list.SelectedIndex = 0;
+                foreach (var move in new[] { "connectionMoveDownButton", "connectionMoveDownButton", "connectionMoveUpButton" })
+                {
+                    ((Button)f.Controls.Find(move, true).Single()).PerformClick();
+                    Application.DoEvents();
+                    shown.Add(string.Join(" ", list.Items.Cast<ConnectionData>().Take(3).Select(c => c.Name)) + ", selected " + list.SelectedIndex
+                        + " " + ((ConnectionData)list.SelectedItem).Name + ", grid " + ((ConnectionData)grid.SelectedObject).Name);
+                }
+                ((Button)f.Controls.Find("okButton", true).Single()).PerformClick();
+                return true;
+            });
+
+            Assert.Equal(new[]
+            {
+                "second first third, selected 1 first, grid first",
+                "second third first, selected 2 first, grid first",
+                "second first third, selected 1 first, grid first",
+            }, shown);
+            Assert.Equal(new[] { "second", "first", "third" }, ConnectionTests.ReadBackAfterRestart().Take(3).Select(c => c.Name));
         }
 
         [Fact]

@@ -579,8 +579,9 @@ namespace QuaraTro.Connection
 
         /// <summary>
         /// Swaps in the displayed list and in the saved one. Each indexer write raises ItemChanged,
-        /// which in fancy mode sets the icon again for the item now in that slot. BeginUpdate and
-        /// EndUpdate hold back repainting until both writes are done.
+        /// which in fancy mode sets the icon again for the item now in that slot; the reset then
+        /// makes the list box read the new order (Mono's list box keeps its items on ItemChanged).
+        /// BeginUpdate and EndUpdate hold back repainting until both writes are done.
         /// </summary>
         private void connectionMoveUpButton_Click(object sender, EventArgs e)
         {
@@ -595,6 +596,7 @@ namespace QuaraTro.Connection
                     _filteredConnections[i] = _filteredConnections[to];
                     _filteredConnections[to] = tmp;
                     SwapConnections(tmp, _filteredConnections[i]);
+                    _filteredConnections.ResetBindings();
                     connectionList.SelectedIndex = to;
                     connectionList.EndUpdate();
                 }
@@ -615,6 +617,7 @@ namespace QuaraTro.Connection
                     _filteredConnections[i] = _filteredConnections[to];
                     _filteredConnections[to] = tmp;
                     SwapConnections(tmp, _filteredConnections[i]);
+                    _filteredConnections.ResetBindings();
                     connectionList.SelectedIndex = to;
                     connectionList.EndUpdate();
                 }
