@@ -134,6 +134,13 @@ namespace Tests
             };
         }
 
+        /// <summary>Types the text into the focused box key by key, as the keyboard sends it (WM_CHAR).</summary>
+        static void Type(TextBox box, string text)
+        {
+            foreach (char c in text)
+                typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Message.Create(box.Handle, 0x102, (IntPtr)c, IntPtr.Zero) });
+        }
+
         /// <summary>Runs the action as an admin (behind the admin check).</summary>
         static void AsAdmin(Action action)
         {
@@ -290,7 +297,7 @@ namespace Tests
             Form iom = null;
 
             // One step plays the user at the I/O module dialog: scan (the result is shown), switch
-            // relay 1 on, configure it as a pulse output of 5, close.
+            // relay 1 on, configure it as a pulse output of 5 (typed), close.
             Click("contextConfigIOMMenuItem", _relays, f =>
             {
                 var relays = iom == null ? null : Find<TELVENIA.GUI.Controls.IOMRelayControl>(iom, "module1rc");
@@ -321,7 +328,12 @@ namespace Tests
                 {
                     stage = 5;
                     Find<ComboBox>(f, "typeCombo").SelectedIndex = (int)ConfigureIORelayForm.OutputType.Impulse;
-                    Find<NumericUpDown>(f, "pulseFreqUpDown").Value = 5;
+                    // The pulse length is typed over the box's 0, then Tab and OK.
+                    var box = Find<NumericUpDown>(f, "pulseFreqUpDown").Controls.OfType<TextBox>().Single();
+                    box.Focus();
+                    box.SelectAll();
+                    Type(box, "5");
+                    f.SelectNextControl(box, true, true, true, true);
                     Find<Button>(f, "applyButton").PerformClick();
                 }
                 else if (stage == 5 && f == iom)

@@ -116,6 +116,18 @@ namespace TELVENIA.GUI.Forms
 
 			mUpdateSuspended				= false;
 		}
+
+		/// <summary>
+		/// The value the box shows. Mono does not count the first change of a box's text as typed,
+		/// so its Value stays the old one; the shown text is taken as .NET takes typed text (kept
+		/// within the box's range, ignored when it is no number).
+		/// </summary>
+		private static decimal TypedValue( NumericUpDown box ) {
+			decimal	typed;
+			if ( decimal.TryParse( box.Text, out typed ) )
+				box.Value					= Math.Max( box.Minimum, Math.Min( box.Maximum, typed ) );
+			return box.Value;
+		}
 		#endregion Methods
 
 
@@ -142,8 +154,8 @@ namespace TELVENIA.GUI.Forms
 				mIOMData.Ctrl.FieldSet						= ! mIOMData.Ctrl.FieldFreq;
 
 				// The up-down maxima of 20 and 300 keep these casts within byte and ushort.
-				mIOMData.PulseLength						= (byte) pulseFreqUpDown.Value;
-				mIOMData.PulseDelay							= (ushort) delayUpDown.Value;
+				mIOMData.PulseLength						= (byte) TypedValue( pulseFreqUpDown );
+				mIOMData.PulseDelay							= (ushort) TypedValue( delayUpDown );
 			}
 
 			DialogResult								= DialogResult.OK;
