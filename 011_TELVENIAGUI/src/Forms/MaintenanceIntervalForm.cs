@@ -39,14 +39,14 @@ namespace TELVENIA.GUI.Forms
             MaximizeBox = false;
             MinimizeBox = false;
             ShowInTaskbar = false;
-            ClientSize = new Size(420, 150);
+            ClientSize = new Size(482, 150);
 
-            mPrevious = new DateTimePicker { Name = "previousPicker", Location = new Point(220, 12), Size = new Size(188, 20), Value = Clamp(previous.CastedValue) };
-            mNext = new DateTimePicker { Name = "nextPicker", Location = new Point(220, 40), Size = new Size(188, 20), Value = Clamp(next.CastedValue) };
+            mPrevious = new DateTimePicker { Name = "previousPicker", Location = new Point(220, 12), Size = new Size(250, 20), Value = Clamp(previous.CastedValue) };
+            mNext = new DateTimePicker { Name = "nextPicker", Location = new Point(220, 40), Size = new Size(250, 20), Value = Clamp(next.CastedValue) };
             mReminder = new CheckBox { Name = "reminderCheckBox", Text = reminder.Name, Location = new Point(12, 70), Size = new Size(396, 20), Checked = (bool)reminder.Value };
             var resetButton = new Button { Text = Strings.MaintenanceIntervalReset, Location = new Point(12, 115), Size = new Size(180, 23) };
-            var okButton = new Button { Text = Strings.OK, Location = new Point(252, 115), Size = new Size(75, 23) };
-            var cancelButton = new Button { Text = Strings.Cancel, DialogResult = DialogResult.Cancel, Location = new Point(333, 115), Size = new Size(75, 23) };
+            var okButton = new Button { Text = Strings.OK, Location = new Point(314, 115), Size = new Size(75, 23) };
+            var cancelButton = new Button { Text = Strings.Cancel, DialogResult = DialogResult.Cancel, Location = new Point(395, 115), Size = new Size(75, 23) };
             resetButton.Click += delegate { ResetInterval(); };
             okButton.Click += delegate
             {
