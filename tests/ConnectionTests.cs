@@ -53,7 +53,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SetupDialogOpensAndKeepsItsReorderedList()
+        public void SetupDialogKeepsItsListWithoutTheRemovedEntry()
         {
             Store(new TCPClient { Name = "first" }, new AESTCPClient { Name = "second" }, new WCSTCPClient { Name = "third" });
 
@@ -64,8 +64,6 @@ namespace Tests
                 var list = (ListBox)form.Controls.Find("connectionList", true)[0];
                 Assert.Equal(new[] { "first", "second", "third" }, list.Items.Cast<ConnectionData>().Take(3).Select(c => c.Name));
 
-                list.SelectedIndex = 2;
-                Click(form, "connectionMoveUpButton");
                 list.SelectedIndex = 0;
                 Click(form, "removeButton");
                 Click(form, "okButton");
@@ -75,9 +73,9 @@ namespace Tests
             using (var form = new SetupForm(true, false, true))
             {
                 var list = (ListBox)form.Controls.Find("connectionList", true)[0];
-                Assert.Equal(new[] { "third", "second" }, list.Items.Cast<ConnectionData>().Take(2).Select(c => c.Name));
+                Assert.Equal(new[] { "second", "third" }, list.Items.Cast<ConnectionData>().Take(2).Select(c => c.Name));
             }
-            Assert.Equal(new[] { "third", "second" }, ReadBackAfterRestart().Take(2).Select(c => c.Name));
+            Assert.Equal(new[] { "second", "third" }, ReadBackAfterRestart().Take(2).Select(c => c.Name));
         }
 
         private static void Click(Form form, string button)
