@@ -103,24 +103,30 @@ namespace Tests
         }
 
         [Fact]
-        public void OperationJournalEntryTypedIntoTheNewRowIsNumberedAndKept()
+        public void OperationJournalEntriesTypedIntoTheNewRowAreNumberedInTurnAndKept()
         {
             using (var form = new OperationJournalForm())
             {
                 form.Show();
                 var grid = Find<DataGridView>(form, "dgvJournal");
-                int comment = grid.Columns["colComment"].Index;
-                grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[comment];
-                grid.BeginEdit(true);
-                grid.EditingControl.Text = "Detector 3 cleaned";
-                grid.NotifyCurrentCellDirty(true);
-                grid.EndEdit();
+                // A user clicks a cell of the new row, types and presses Enter; the second entry
+                // starts in another column of the new row.
+                foreach (var typed in new[] { new[] { "colComment", "Detector 3 cleaned" }, new[] { "colComponent", "R1" } })
+                {
+                    grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[typed[0]];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = typed[1];
+                    grid.NotifyCurrentCellDirty(true);
+                    var enter = Message.Create(grid.EditingControl.Handle, 0x100 /* WM_KEYDOWN */, (IntPtr)Keys.Enter, IntPtr.Zero);
+                    grid.EditingControl.PreProcessMessage(ref enter);
+                }
                 Find<Button>(form, "bOK").PerformClick();
             }
-            OperationJournalEntry entry = Assert.Single(mManager.Device.OperationJournal);
-            Assert.Equal(1u, entry.Number);
-            Assert.Equal("Detector 3 cleaned", entry.Comment);
-            Assert.True((DateTime.Now - entry.Timestamp).TotalMinutes < 1);
+            var journal = mManager.Device.OperationJournal;
+            Assert.Equal(new uint[] { 1, 2 }, journal.Select(e => e.Number).ToArray());
+            Assert.Equal(new[] { "Detector 3 cleaned", "" }, journal.Select(e => e.Comment).ToArray());
+            Assert.Equal(new[] { "", "R1" }, journal.Select(e => e.Component).ToArray());
+            Assert.All(journal, e => Assert.True((DateTime.Now - e.Timestamp).TotalMinutes < 1));
         }
 
         [Fact]

@@ -155,9 +155,11 @@ namespace TELVENIA.GUI.Forms
 		}
 
 		/// <summary>
-		/// When the user starts typing in the blank new-record row, the grid appends a fresh blank
-		/// row and passes that one in e.Row. The row being filled in is therefore the one just
-		/// above it, and it receives the next number and the current time.
+		/// When the user starts typing in the blank new-record row, .NET appends a fresh blank row
+		/// and passes that one in e.Row, before the typed text is in the row above; that row is
+		/// numbered when its cell edit ends. Mono raises this also when the new-record row is
+		/// entered, and after committing the row above, even one left untouched: the row above is
+		/// numbered only if something was typed into it, and only once.
 		/// </summary>
 		private void dgvJournal_UserAddedRow(object sender, DataGridViewRowEventArgs e)
 		{
@@ -165,17 +167,26 @@ namespace TELVENIA.GUI.Forms
 
 			if (prevIndex >= 0 && prevIndex < dgvJournal.Rows.Count)
 			{
-				DataGridViewRow prevRow = dgvJournal.Rows[prevIndex];
-
-				// Numbers continue past the highest one loaded and are never handed out twice
-				// while the dialog is open, even after deletions. For example, with 3, 7 and 5
-				// loaded, the next new row gets 8.
-				mLastEntryNumber++;
-				prevRow.Cells[colNr.Index].Value = mLastEntryNumber;
-				prevRow.Cells[colDate.Index].Value = DateTime.Now;
+				NumberTypedRow(dgvJournal.Rows[prevIndex]);
 			}
 
 			mHasChanges = true;
+		}
+
+		/// <summary>
+		/// A row typed into that has no number yet receives the next number and the current time.
+		/// </summary>
+		private void NumberTypedRow(DataGridViewRow row)
+		{
+			if (row.Cells[colNr.Index].Value != null) { return; }
+			if (row.Cells.Cast<DataGridViewCell>().All(c => string.IsNullOrEmpty(Convert.ToString(c.Value)))) { return; }
+
+			// Numbers continue past the highest one loaded and are never handed out twice
+			// while the dialog is open, even after deletions. For example, with 3, 7 and 5
+			// loaded, the next new row gets 8.
+			mLastEntryNumber++;
+			row.Cells[colNr.Index].Value = mLastEntryNumber;
+			row.Cells[colDate.Index].Value = DateTime.Now;
 		}
 
 		private void OperationJournalForm_Load(object sender, EventArgs e)
@@ -307,6 +318,7 @@ namespace TELVENIA.GUI.Forms
 
 		private void dgvJournal_CellEndEdit(object sender, DataGridViewCellEventArgs e)
 		{
+			NumberTypedRow(dgvJournal.Rows[e.RowIndex]);
 			mHasChanges = true;
 		}
 
