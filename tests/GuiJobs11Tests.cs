@@ -259,19 +259,25 @@ namespace Tests
         }
 
         [Fact]
-        public void RemoveUnassignsTheComponentInItsParentDeletesItAndUpdatesTheChecksum()
+        public void RemoveUnassignsTheDetectorInItsParentDeletesBothComponentsAndUpdatesTheChecksum()
         {
             Installed();
 
-            var said = Click("contextRemoveToolStripMenuItem", _detector, TextAnswer("Yes"), Answer("Yes"), Answer("OK"));
+            // Two components: the detector under the repeater and the input module under the central.
+            var remove = RightClick("contextRemoveToolStripMenuItem", _detector, _inputs);
+            var said = WithDialogs(remove.PerformClick, TextAnswer("Yes"), Answer("Yes"), Answer("OK"));
 
+            // Both were deleted, so the last box is the note shown after every removal, which claims no failure.
             Assert.Equal(TELVENIA.GUI.Strings.DeleteWarning, said.Last());
+            Assert.DoesNotContain("not", said.Last());
             Assert.DoesNotContain(_detector, Program.DataManager.Device.Components);
-            // The parent was told first, then the central deleted the component.
+            Assert.DoesNotContain(_inputs, Program.DataManager.Device.Components);
+            // The parent was told first, then the central deleted the components.
             Assert.Equal((byte)_repeater.Id, Sent<AnalyzerMove>().Single().Payload[1]);
-            Assert.Equal(new byte[] { 1 }, Sent<DeleteComponent>().Single().Payload);
+            Assert.Equal(new[] { 1, 3 }, Sent<DeleteComponent>().Select(d => (int)d.Payload.Single()).OrderBy(id => id).ToArray());
             var state = State();
             Assert.Equal(0xFF, state.Eeprom[32 * 1 + 4]);
+            Assert.Equal(0xFF, state.Eeprom[32 * 3 + 4]);
             Assert.Equal(BitConverter.GetBytes(Program.DataManager.Device.GetCRC()), state.Parameters[0].Take(2).ToArray());
             Disconnect(_form);
         }
