@@ -396,6 +396,34 @@ namespace Tests
         }
 
         [Fact]
+        public void AReconnectLeavesTheParticipantsTheirOwnSoftwareVersions()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            Connect(form);
+            var device = Program.DataManager.Device;
+            var participants = new[]
+            {
+                AddComponent(device, "Hall", TypeCodes.Components.SRD_O, 1, device.CentralParent),
+                AddComponent(device, "Kitchen", TypeCodes.Components.SRD_O, 2, device.CentralParent),
+            };
+            foreach (var c in participants)
+                c.CurrentSignalNoisePair = c.ReferenceSignalNoisePair = new SignalNoisePair(-60, -105);
+            WithDialogs(Item(form, "saveToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
+            WithDialogs(Item(form, "getFirmwareVersionsToolStripMenuItem").PerformClick, Close);
+            Assert.Equal(new[] { "150", "150" }, participants.Select(c => c.SoftwareVersion));
+            Disconnect(form);
+
+            // The project knows the central, so no PIN is asked.
+            WithDialogs(Item(form, "connectToolStripMenuItem").PerformClick, Events(false));
+
+            // The versions of the central's modules (10) are the central's alone.
+            Assert.Equal("1.7.0 (10 / 10)", device.CentralParent.SoftwareVersion);
+            Assert.Equal(new[] { "150", "150" }, participants.Select(c => c.SoftwareVersion));
+            Disconnect(form);
+        }
+
+        [Fact]
         public void ACentralThatDoesNotAnswerEndsInTheFailedConnectMessage()
         {
             // Takes the connection and the PC's bytes, and answers nothing.

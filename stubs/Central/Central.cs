@@ -245,7 +245,9 @@ namespace Stubs.Central
                     _state.ClockOffsetTicks = ((DateTime)t.FieldTime - DateTime.Now).Ticks;
                     break;
                 case SoftwareVersionRequest _:
-                    Reply(link, frame, new SetComponentValueV2 { Payload = new byte[] { frame.DestinationId, (byte)SetComponentValueV2.ComponentValueType.VersionAndFeatures, ModuleVersion, 0, 0xFF, 0xFF } });
+                    // The asked module answers from the frame's source; the value's source id is the
+                    // central's own (0), which the program does not give to any participant.
+                    Reply(link, frame, new SetComponentValueV2 { Payload = new byte[] { LogId.Center, (byte)SetComponentValueV2.ComponentValueType.VersionAndFeatures, ModuleVersion, 0, 0xFF, 0xFF } });
                     break;
                 case ParameterRead r:
                     byte[] value;
