@@ -398,6 +398,10 @@ namespace TELVENIA.GUI.Forms
 			af.ActivationDone += new ActivationForm.ActivationDoneHandler(af_ActivationDone);
 			af.ShowDialog(this);
 			af.Dispose();
+			// The main window closes for the restart only now: Mono ignores a Close while the
+			// activation dialog's modal loop runs (the main window is disabled then).
+			if (_restartAfterActivation)
+				this.Close();
 		}
 
 		void af_ActivationDone(ActivationForm sender, Information info, ActivationForm.ActivationDoneEventArgs args)
@@ -419,7 +423,7 @@ namespace TELVENIA.GUI.Forms
 					this._showDemoNagDialogOnClose = false;
 					MessageBox.Show(sender, string.Format(Strings.ActivationChangedProgramWillRestart, QuaraTro.Product.Global.Get().FullName), QuaraTro.Product.Global.Get().FullName, MessageBoxButtons.OK, MessageBoxIcon.Information);
 					Process.Start(Application.ExecutablePath);
-					this.Close();
+					_restartAfterActivation = true;
 				}
 			}
 			finally

@@ -85,6 +85,7 @@ namespace TELVENIA.GUI.Forms {
     bool processing_commManager_LogAckCodeReceived = false;
 
     bool _tryExitDone = false;
+    bool _restartAfterActivation = false;
 
     OperationalStatusValue _lastState = OperationalStatusValue.Disconnected;
 
