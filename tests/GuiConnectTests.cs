@@ -225,6 +225,21 @@ namespace Tests
             WithDialogs(Item(form, "disconnectToolStripMenuItem").PerformClick, Answer("No"));
         }
 
+        /// <summary>
+        /// Registers the units in reach through Register participant: the dialog is closed once
+        /// it lists them all, the new project is then saved under a name and sent to the central.
+        /// </summary>
+        protected void Register(MainForm form, int units)
+        {
+            WithDialogs(Item(form, "registerParticipantToolStripMenuItem").PerformClick, f =>
+            {
+                if (!(f is RegisterForm) || Field<ListBox>(f, "mRegistered").Items.Count < units)
+                    return false;
+                f.Close();
+                return true;
+            }, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
+        }
+
         protected static byte[] CentralFile(CentralState state, string name)
         {
             byte[] data;

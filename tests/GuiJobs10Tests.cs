@@ -168,17 +168,25 @@ namespace Tests
         public void SrdValuesAndFirmwareVersionsAreListed()
         {
             StartCentral(Pin4711);
+            // Two detectors in reach of the central, registered as a user registers them.
+            _central.PutInReach(7001, TypeCodes.Components.SRD_O);
+            _central.PutInReach(7002, TypeCodes.Components.SRD_T);
             var form = Start();
-            var detector = ConnectWithComponents(form)[1];
+            Connect(form);
+            Register(form, 2);
+            var detectors = Program.DataManager.Device.Components.Ordinary.OrderBy(c => c.Id).ToList();
             string srd = null, versions = null;
 
             WithDialogs(Item(form, "getSRDValuesToolStripMenuItem").PerformClick, Text(t => srd = t));
             WithDialogs(Item(form, "getFirmwareVersionsToolStripMenuItem").PerformClick, Text(t => versions = t));
 
-            Assert.Contains(string.Format(Strings.ComponentStatusTitleFormat, detector.FullName), srd);
-            Assert.Contains(string.Format(Strings.StatusPollution, 0), srd);
+            // Each listed with its own values, in the order of their ids.
+            var blocks = srd.Split(new[] { "\n\n" }, StringSplitOptions.None);
+            Assert.Equal(detectors.Select(d => string.Format(Strings.ComponentStatusTitleFormat, d.FullName)), blocks.Select(b => b.Split('\n')[0]));
+            Assert.Equal(detectors.Select(d => d.TypeCode == TypeCodes.Components.SRD_O), blocks.Select(b => b.Contains(string.Format(Strings.StatusPollution, 0))));
+            Assert.Equal(detectors.Select(d => d.TypeCode == TypeCodes.Components.SRD_T), blocks.Select(b => b.Contains(string.Format(Strings.StatusTemperature, 21))));
             Assert.Contains(string.Format(Strings.StatusSoftwareVersion, 150), versions);
-            Assert.Equal("150", detector.SoftwareVersion);
+            Assert.All(detectors, d => Assert.Equal("150", d.SoftwareVersion));
             Disconnect(form);
         }
 

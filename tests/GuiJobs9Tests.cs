@@ -24,21 +24,6 @@ namespace Tests
     /// </summary>
     public class GuiJobs9Tests : GuiCentralTests
     {
-        /// <summary>
-        /// Registers the units in reach through Register participant: the dialog is closed once
-        /// it lists them all, the new project is then saved under a name and sent to the central.
-        /// </summary>
-        void Register(MainForm form, int units)
-        {
-            WithDialogs(Item(form, "registerParticipantToolStripMenuItem").PerformClick, f =>
-            {
-                if (!(f is RegisterForm) || Field<ListBox>(f, "mRegistered").Items.Count < units)
-                    return false;
-                f.Close();
-                return true;
-            }, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
-        }
-
         /// <summary>The central's EEPROM record of a component (32 bytes per id).</summary>
         ComponentData Record(Component component)
         {

@@ -668,12 +668,7 @@ namespace TELVENIA.GUI.Forms
 			}
 			List<LogId> ids = new List<LogId>(results.Keys);
 
-			// Sorts numerically by parsing each id's text as a byte, so 9 comes before 10. An id
-			// whose text is not a byte value throws here.
-			ids.Sort(delegate(LogId a, LogId b)
-			{
-				return byte.Parse(a.ToString()).CompareTo(byte.Parse(b.ToString()));
-			});
+			ids.Sort();
 			foreach (LogId k in ids)
 			{
 				var cvs = results[k];
