@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -361,19 +362,24 @@ namespace Tests
             Disconnect(form);
         }
 
-        [Fact]
-        public void BroadcastCheckInMaintenanceModeFindsEveryComponent()
+        /// <summary>
+        /// Runs a communication check from its menu item: the target shown as the text given is
+        /// picked and the check started. Gives the targets offered, the components the check
+        /// expects and the result it shows.
+        /// </summary>
+        string CommunicationCheck(MainForm form, string target, out List<string> offered, out List<Component> expected)
         {
-            StartCentral(Pin4711);
-            var form = Start();
-            ConnectWithComponents(form);
-            WithDialogs(Item(form, "serviceMaintenanceModeEnabledToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "maintenance.log")));
-
+            List<string> targets = null;
+            List<Component> members = null;
             var said = WithDialogs(Item(form, "serviceBroadcastCheckToolStripMenuItem").PerformClick, f =>
             {
                 if (!(f is CommunicationCheckForm))
                     return false;
                 Field<RadioButton>(f, "communicationCheckRadioButton").Checked = true;
+                var selector = Field<ComboBox>(f, "targetSelector");
+                targets = selector.Items.Cast<object>().Select(selector.GetItemText).ToList();
+                selector.SelectedIndex = targets.IndexOf(target);
+                members = Field<ListBox>(f, "participantsLb").Items.Cast<Component>().ToList();
                 Field<Button>(f, "startBtn").PerformClick();
                 // The check runs two radio cycles (326 s); a second later the answers are in, and
                 // the seconds are counted on at once: the frame is sent again after 12 of them and
@@ -390,9 +396,34 @@ namespace Tests
                 later.Start();
                 return true;
             }, Answer("OK"));
+            offered = targets;
+            expected = members;
+            return said[1];
+        }
 
-            Assert.Equal(Strings.CommunicationCheckFormTestSuccess, said[1]);
-            Assert.Equal(2, _log.ToString().Split('\n').Count(l => l.StartsWith("<- 1F") && l.Contains("Action: 99")));
+        [Fact]
+        public void BroadcastCheckInMaintenanceModeFindsTheComponentsOfEachTarget()
+        {
+            StartCentral(Pin4711);
+            var form = Start();
+            var components = ConnectWithComponents(form);
+            WithDialogs(Item(form, "serviceMaintenanceModeEnabledToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "maintenance.log")));
+            var device = Program.DataManager.Device;
+            string zone = device.PhysicalZones[1].BroadcastName, group = device.AlarmGroups[0].BroadcastName;
+            List<string> offered;
+            List<Component> expected;
+
+            // All components; the second zone, which holds no component (the repeater joins every
+            // target); the first alarm group. Only the members answer.
+            Assert.Equal(Strings.CommunicationCheckFormTestSuccess, CommunicationCheck(form, new TELVENIA.Device.AllComponents().BroadcastName, out offered, out expected));
+            Assert.Equal(components, expected);
+            Assert.Contains(zone, offered);
+            Assert.Contains(group, offered);
+            Assert.Equal(Strings.CommunicationCheckFormTestSuccess, CommunicationCheck(form, zone, out offered, out expected));
+            Assert.Equal(new[] { components[0] }, expected);
+            Assert.Equal(Strings.CommunicationCheckFormTestSuccess, CommunicationCheck(form, group, out offered, out expected));
+            Assert.Equal(components, expected);
+            Assert.Equal(6, _log.ToString().Split('\n').Count(l => l.StartsWith("<- 1F") && l.Contains("Action: 99")));
             WithDialogs(Tool(form, "maintenanceModeEnabledToolStripButton").PerformClick);
             Disconnect(form);
         }

@@ -115,9 +115,10 @@ namespace TELVENIA.GUI.Forms
 
         private void broadcastCheckForm_Load(object sender, EventArgs e)
         {
-            // DisplayMember is set before binding. Items then arrive through the BindingList that
-            // UpdateBroadcastTargets fills.
-            targetSelector.DisplayMember = "BroadcastName";
+            // Each target shows its BroadcastName. The list mixes types, so the name is read from
+            // each item rather than through a DisplayMember (Mono reads that from the first item's
+            // type). Items then arrive through the BindingList that UpdateBroadcastTargets fills.
+            targetSelector.Format += (s, a) => a.Value = ((IBroadcastTestable)a.ListItem).BroadcastName;
             targetSelector.DataSource = _broadcastTargets;
             UpdateBroadcastTargets();
             PopulateResultBox();
