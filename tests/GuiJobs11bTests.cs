@@ -127,7 +127,12 @@ namespace Tests
             Installed();
             var zones = Program.DataManager.Device.ActiveZones;
 
+            // The pick is taken: the grid moves on to the next cell selected.
             Choose(_detector, "ZoneCol", zones[3].FullName);
+            var next = Row(_r1).Cells["NameCol"];
+            Grid.CurrentCell = next;
+            Application.DoEvents();
+            Assert.Same(next, Grid.CurrentCell);
             WithDialogs(Item(_form, "saveToolStripMenuItem").PerformClick, Answer("OK"));
             Disconnect(_form);
             var said = WithDialogs(() => Choose(_detector, "ZoneCol", zones[1].FullName), Answer("OK"));

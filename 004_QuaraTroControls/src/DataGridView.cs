@@ -50,7 +50,9 @@ namespace QuaraTro.Controls
       {
          // Mono's combo box editing control never tells the grid that a pick made the cell dirty,
          // and its combo box cell cannot parse the shown text back into the item: there the pick
-         // is validated as below and the picked item's value is written to the cell itself.
+         // is validated as below and the picked item's value is written to the cell itself. The
+         // edit is then left without Mono's commit, which would parse the text when the cell is
+         // left, fail and keep the cell in edit mode.
          var cell = CurrentCell as DataGridViewComboBoxCell;
          var item = ((ComboBox)sender).SelectedItem;
          if (Type.GetType("Mono.Runtime") == null || cell == null || item == null)
@@ -60,10 +62,9 @@ namespace QuaraTro.Controls
          if (DropdownCellValidating != null)
             DropdownCellValidating(this, args);
 
-         if (args.Cancel)
-            CancelEdit();
-         else
+         if (!args.Cancel)
             cell.Value = string.IsNullOrEmpty(cell.ValueMember) ? item : TypeDescriptor.GetProperties(item)[cell.ValueMember].GetValue(item);
+         CancelEdit();
       }
 
       private void DataGridView_CurrentCellDirtyStateChanged(object sender, EventArgs e)
