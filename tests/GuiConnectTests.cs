@@ -422,8 +422,6 @@ namespace Tests
                 AddComponent(device, "Hall", TypeCodes.Components.SRD_O, 1, device.CentralParent),
                 AddComponent(device, "Kitchen", TypeCodes.Components.SRD_O, 2, device.CentralParent),
             };
-            foreach (var c in participants)
-                c.CurrentSignalNoisePair = c.ReferenceSignalNoisePair = new SignalNoisePair(-60, -105);
             WithDialogs(Item(form, "saveToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
             WithDialogs(Item(form, "getFirmwareVersionsToolStripMenuItem").PerformClick, Close);
             Assert.Equal(new[] { "150", "150" }, participants.Select(c => c.SoftwareVersion));

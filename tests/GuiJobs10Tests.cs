@@ -34,8 +34,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// Connects and adds a repeater and an optical smoke detector below it, with the signals
-        /// a starting operation measured; the save while connected gives both to the central.
+        /// Connects and adds a repeater and an optical smoke detector below it; the save while
+        /// connected gives both to the central.
         /// </summary>
         Component[] ConnectWithComponents(MainForm form)
         {
@@ -43,8 +43,6 @@ namespace Tests
             var device = Program.DataManager.Device;
             var repeater = AddRepeater(device, "R1");
             var detector = AddComponent(device, "Hall", TypeCodes.Components.SRD_O, 1, (TELVENIA.Device.IParent)repeater);
-            foreach (var c in new[] { repeater, detector })
-                c.CurrentSignalNoisePair = c.ReferenceSignalNoisePair = new SignalNoisePair(-60, -105);
             WithDialogs(Item(form, "saveToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
             return new[] { repeater, detector };
         }

@@ -23,9 +23,9 @@ namespace Tests
 {
     /// <summary>
     /// The jobs of the component context menu and the grid against the central stand-in: the
-    /// central holds a project as a starting operation leaves it (a repeater R1 under the
-    /// central, the detector Kitchen under R1, the I/O module Relays and the input module Inputs
-    /// under the central); a row is right-clicked and an item clicked as a user does.
+    /// central holds a project with its radio tree (a repeater R1 under the central, the
+    /// detector Kitchen under R1, the I/O module Relays and the input module Inputs under the
+    /// central); a row is right-clicked and an item clicked as a user does.
     /// </summary>
     public class GuiJobs11Tests : GuiCentralTests
     {
@@ -35,8 +35,8 @@ namespace Tests
 
         /// <summary>
         /// Connects to a central with PIN 4711 (its state changed first where asked), adds the
-        /// components with the signals a starting operation measured and saves the project, which
-        /// writes them to the central. The frames the program sends from then on are kept.
+        /// components and saves the project, which writes them to the central. The frames the
+        /// program sends from then on are kept.
         /// </summary>
         void Installed(Action<CentralState> change = null)
         {
@@ -48,8 +48,6 @@ namespace Tests
             _detector = AddComponent(device, "Kitchen", TypeCodes.Components.SRD_O, 1, (IParent)_repeater);
             _relays = AddComponent(device, "Relays", TypeCodes.Components.IOModule, 2, device.CentralParent);
             _inputs = AddComponent(device, "Inputs", TypeCodes.Components.IModule, 3, device.CentralParent);
-            foreach (var component in new[] { _repeater, _detector, _relays, _inputs })
-                component.CurrentSignalNoisePair = component.ReferenceSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-60), Noise = new SignalStrength(-105) };
             var channel = device.Parameters.GetParameter<TELVENIA.Device.Parameter.RadioNetwork.ChannelGroup>().AnalyzerChannel;
             foreach (var parent in new[] { device.CentralParent, (IParent)_repeater })
                 device.SignalStore.Current.SetNoise(parent, channel, new SignalStrength(-105));
@@ -180,7 +178,7 @@ namespace Tests
             Click("contextCapacityEnergySourceToolStripMenuItem", _detector);
             Click("contextSignalStrengthToolStripMenuItem", _detector);
 
-            // The central's values: full batteries, and the signal it keeps from the last save.
+            // The central's values: full batteries, and the signal it measures.
             Until(() => _detector.MainEnergyPercent == 100 && _detector.BackupEnergyPercent == 100);
             Until(() => _detector.CurrentSignalNoisePair != null && (sbyte)_detector.CurrentSignalNoisePair.Signal == -60);
             Assert.Equal(new[] { SensorCall.ParticipantValueQueryWhich.Energy, SensorCall.ParticipantValueQueryWhich.SignalStrength },

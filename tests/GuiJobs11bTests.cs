@@ -51,8 +51,6 @@ namespace Tests
             _r1 = AddComponent(device, "R1", TypeCodes.Components.Repeater, 129, device.CentralParent);
             _r2 = AddComponent(device, "R2", TypeCodes.Components.Repeater, 130, (IParent)_r1);
             _detector = AddComponent(device, "Kitchen", TypeCodes.Components.SRD_O, 1, (IParent)_r1);
-            foreach (var component in new[] { _r1, _r2, _detector })
-                component.CurrentSignalNoisePair = component.ReferenceSignalNoisePair = new SignalNoisePair { Signal = new SignalStrength(-60), Noise = new SignalStrength(-100) };
             var channel = device.Parameters.GetParameter<TELVENIA.Device.Parameter.RadioNetwork.ChannelGroup>().AnalyzerChannel;
             foreach (var parent in new[] { device.CentralParent, (IParent)_r1, (IParent)_r2 })
                 device.SignalStore.Current.SetNoise(parent, channel, new SignalStrength(-100));

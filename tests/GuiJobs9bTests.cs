@@ -38,7 +38,6 @@ namespace Tests
             Connect(form);
             var device = Program.DataManager.Device;
             var detector = AddComponent(device, "Hall", TypeCodes.Components.SRD_O, 1, device.CentralParent);
-            detector.CurrentSignalNoisePair = detector.ReferenceSignalNoisePair = new SignalNoisePair(-60, -105);
             WithDialogs(Item(form, "saveToolStripMenuItem").PerformClick, FileName(Path.Combine(_dir, "site.telvenia")), Answer("OK"));
             return detector;
         }
@@ -130,7 +129,6 @@ namespace Tests
             var hall = ConnectWithDetector(form);
             var device = Program.DataManager.Device;
             var attic = AddComponent(device, "Attic", TypeCodes.Components.SRD_O, 2, device.CentralParent);
-            attic.CurrentSignalNoisePair = attic.ReferenceSignalNoisePair = hall.ReferenceSignalNoisePair;
 
             object[] names = null, thermic = null;
             // Under the EN54 norm the buzzers are locked, which the dialog says as it opens. The
