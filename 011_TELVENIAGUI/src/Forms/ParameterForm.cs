@@ -47,6 +47,10 @@ namespace TELVENIA.GUI.Forms
         public ParameterForm(TELVENIA.Data.Manager dataManager, StateManagerCentral stateManager)
         {
             InitializeComponent();
+            // Mono's single-line text box corrupts libgdiplus's heap when its text holds a line
+            // break, as the signal filters' names do, one per line.
+            if (Type.GetType("Mono.Runtime") != null)
+                MakeTextBoxesMultiline(parameterGrid);
 
             Icon = Global.Get().Icon;
 
@@ -668,6 +672,16 @@ namespace TELVENIA.GUI.Forms
                     if (fiServiceProvider != null)
                         fiServiceProvider.SetValue(gridView, new PropertyGridErrorDialogServiceProvider(parameterGrid));
                 }
+            }
+        }
+
+        private static void MakeTextBoxesMultiline(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child is TextBox)
+                    ((TextBox)child).Multiline = true;
+                MakeTextBoxesMultiline(child);
             }
         }
 
