@@ -127,6 +127,8 @@ namespace Tests
             Assert.Equal(new[] { "Detector 3 cleaned", "" }, journal.Select(e => e.Comment).ToArray());
             Assert.Equal(new[] { "", "R1" }, journal.Select(e => e.Component).ToArray());
             Assert.All(journal, e => Assert.True((DateTime.Now - e.Timestamp).TotalMinutes < 1));
+            // The project is marked changed, so that Save and Exit keep the entries.
+            Assert.True(mManager.IsDirty);
         }
 
         [Fact]

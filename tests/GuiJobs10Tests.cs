@@ -167,25 +167,26 @@ namespace Tests
         public void SrdValuesAndFirmwareVersionsAreListed()
         {
             StartCentral(Pin4711);
-            // Two detectors in reach of the central, registered as a user registers them.
+            // Two detectors and a sounder in reach of the central, registered as a user registers them.
             _central.PutInReach(7001, TypeCodes.Components.SRD_O);
             _central.PutInReach(7002, TypeCodes.Components.SRD_T);
+            _central.PutInReach(7003, TypeCodes.Components.Sounder);
             var form = Start();
             Connect(form);
-            Register(form, 2);
-            var detectors = Program.DataManager.Device.Components.Ordinary.OrderBy(c => c.Id).ToList();
+            Register(form, 3);
+            var units = Program.DataManager.Device.Components.Ordinary.OrderBy(c => c.Id).ToList();
             string srd = null, versions = null;
 
             WithDialogs(Item(form, "getSRDValuesToolStripMenuItem").PerformClick, Text(t => srd = t));
             WithDialogs(Item(form, "getFirmwareVersionsToolStripMenuItem").PerformClick, Text(t => versions = t));
 
-            // Each listed with its own values, in the order of their ids.
+            // Each listed with its own values, in the order of their ids; every one answered.
             var blocks = srd.Split(new[] { "\n\n" }, StringSplitOptions.None);
-            Assert.Equal(detectors.Select(d => string.Format(Strings.ComponentStatusTitleFormat, d.FullName)), blocks.Select(b => b.Split('\n')[0]));
-            Assert.Equal(detectors.Select(d => d.TypeCode == TypeCodes.Components.SRD_O), blocks.Select(b => b.Contains(string.Format(Strings.StatusPollution, 0))));
-            Assert.Equal(detectors.Select(d => d.TypeCode == TypeCodes.Components.SRD_T), blocks.Select(b => b.Contains(string.Format(Strings.StatusTemperature, 21))));
+            Assert.Equal(units.Select(u => string.Format(Strings.ComponentStatusTitleFormat, u.FullName)), blocks.Select(b => b.Split('\n')[0]));
+            Assert.Equal(units.Select(u => u.TypeCode == TypeCodes.Components.SRD_O), blocks.Select(b => b.Contains(string.Format(Strings.StatusPollution, 0))));
+            Assert.Equal(units.Select(u => u.TypeCode == TypeCodes.Components.SRD_T), blocks.Select(b => b.Contains(string.Format(Strings.StatusTemperature, 21))));
             Assert.Contains(string.Format(Strings.StatusSoftwareVersion, 150), versions);
-            Assert.All(detectors, d => Assert.Equal("150", d.SoftwareVersion));
+            Assert.All(units, u => Assert.Equal("150", u.SoftwareVersion));
             Disconnect(form);
         }
 

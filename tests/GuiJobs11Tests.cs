@@ -486,12 +486,13 @@ namespace Tests
                     return true;
                 }
                 return false;
-            }, Answer("OK"), Answer("OK"), Answer("OK"));
+            }, Answer("OK"), Answer("OK"), Answer("OK"), Answer("OK"));
 
             Assert.Equal(new[]
             {
                 string.Format(TELVENIA.GUI.Strings.ComponentReplacement_ConfirmResettingOldComponent, _detector.FullName),
                 TELVENIA.GUI.Strings.ComponentReplacement_PositionComponentBeforeAnalyzer,
+                TELVENIA.Data.Strings.AskWriteProject,
                 string.Format(TELVENIA.GUI.Strings.ComponentReplacement_SuccessFormat, _detector.FullName, DisplayComponent.GetTypeName(_detector), 4873, 8001),
             }, said.Skip(1));
             Assert.Equal(8001u, _detector.PhysicalId);
@@ -502,6 +503,8 @@ namespace Tests
             Assert.Equal(8001u, (uint)record.PhysicalId);
             Assert.Equal((uint)((IParent)_repeater).ParentId, (uint)record.Config.ParentIdOrLevel);
             Assert.Equal(new[] { 0, (int)_repeater.Id }, Sent<AnalyzerMove>().Select(m => (int)m.Payload[1]).ToArray());
+            // The central's project file holds the new unit too.
+            Assert.Equal(8001u, TELVENIA.Device.Base.Deserialize(CentralFile(State(), "PROJECT.DAT")).Components.Single(c => c.Id == _detector.Id).PhysicalId);
             Disconnect(_form);
         }
     

@@ -77,7 +77,6 @@ namespace Tests
             Grid.CurrentCell = Row(component).Cells[column];
             Application.DoEvents();
             var combo = (ComboBox)Grid.EditingControl;
-            combo.DroppedDown = false;
             combo.SelectedIndex = combo.Items.Cast<object>().Select(combo.GetItemText).ToList().IndexOf(text);
             // As the list does when the entry is clicked.
             typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(combo, new object[] { EventArgs.Empty });
@@ -124,10 +123,20 @@ namespace Tests
         {
             Installed();
             var zones = Program.DataManager.Device.ActiveZones;
+            var zone = _detector.Zone;
+            var next = Row(_r1).Cells["NameCol"];
+
+            // A list opened and closed without a pick keeps the zone, and the grid moves on.
+            Grid.CurrentCell = Row(_detector).Cells["ZoneCol"];
+            Application.DoEvents();
+            ((ComboBox)Grid.EditingControl).DroppedDown = false;
+            Grid.CurrentCell = next;
+            Application.DoEvents();
+            Assert.Same(next, Grid.CurrentCell);
+            Assert.Same(zone, _detector.Zone);
 
             // The pick is taken: the grid moves on to the next cell selected.
             Choose(_detector, "ZoneCol", zones[3].FullName);
-            var next = Row(_r1).Cells["NameCol"];
             Grid.CurrentCell = next;
             Application.DoEvents();
             Assert.Same(next, Grid.CurrentCell);

@@ -44,6 +44,16 @@ namespace QuaraTro.Controls
          // The editing control is reused from cell to cell, so it is subscribed once.
          comboBox.SelectionChangeCommitted -= ComboBox_SelectionChangeCommitted;
          comboBox.SelectionChangeCommitted += ComboBox_SelectionChangeCommitted;
+         comboBox.DropDownClosed -= ComboBox_DropDownClosed;
+         comboBox.DropDownClosed += ComboBox_DropDownClosed;
+      }
+
+      private void ComboBox_DropDownClosed(object sender, EventArgs e)
+      {
+         // Under Mono a list closed without a pick leaves the edit the same way, so Mono's commit
+         // does not parse the text when another cell is selected. A pick has left it already.
+         if (Type.GetType("Mono.Runtime") != null && IsCurrentCellInEditMode)
+            CancelEdit();
       }
 
       private void ComboBox_SelectionChangeCommitted(object sender, EventArgs e)

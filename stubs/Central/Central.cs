@@ -829,7 +829,7 @@ namespace Stubs.Central
         /// <summary>
         /// Each component addressed answers with SetComponentValueV2 frames, of the type the query
         /// selects or of every type for All: signal and amplifier, battery values (full, no third
-        /// battery), sensor data (SRD detectors only: clean, 21 °C) and version and features.
+        /// battery), sensor data (clean, 21 °C) and version and features.
         /// </summary>
         private void ReportValues(Link link, byte target, byte which)
         {
@@ -840,7 +840,6 @@ namespace Stubs.Central
             {
                 ComponentData record = _state.Eeprom.Skip(id * RowSize).Take(RowSize).ToArray();
                 var kind = record.TypeCode.Code;
-                bool detector = kind == TypeCodes.Components.SRD_O || kind == TypeCodes.Components.SRD_T || kind == TypeCodes.Components.SRD_OT;
                 foreach (var type in types)
                 {
                     byte[] values;
@@ -852,7 +851,7 @@ namespace Stubs.Central
                         case ValueType.BatteryValues:
                             values = new byte[] { 100, 30, 5, 100, 30, 5, 200 };
                             break;
-                        case ValueType.SensorData when detector:
+                        case ValueType.SensorData:
                             values = new byte[] { 0, 0, 21 };
                             break;
                         case ValueType.VersionAndFeatures:

@@ -177,6 +177,7 @@ namespace TELVENIA.GUI.Forms
 			DialogResult lAnswer;
 
 			// Save project data.
+			bool lChanged = Program.DataManager.IsDirty;
 			lAnswer = DialogResult.Yes;
 			// Retries while the user answers Yes. No gives up and continues with the next step.
 			while (lAnswer == DialogResult.Yes)
@@ -195,8 +196,8 @@ namespace TELVENIA.GUI.Forms
 			lAnswer = DialogResult.Yes;
 			while (lAnswer == DialogResult.Yes)
 			{
-				// Sending to the control panel is skipped when the project data is not dirty.
-				if (!Program.DataManager.IsDirty || Program.DataManager.SendFileToDevice(this, Text))
+				// Sending to the control panel is skipped when the project data had not changed before the save.
+				if (!lChanged || Program.DataManager.SendFileToDevice(this, Text))
 				{
 					lAnswer = DialogResult.Cancel;
 				}

@@ -115,6 +115,7 @@ namespace TELVENIA.GUI.Forms
 				}
 			}
 
+			Program.DataManager.SetDirty();
 			mHasChanges = false;
 		}
 
