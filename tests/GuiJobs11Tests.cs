@@ -503,8 +503,11 @@ namespace Tests
             Assert.Equal(8001u, (uint)record.PhysicalId);
             Assert.Equal((uint)((IParent)_repeater).ParentId, (uint)record.Config.ParentIdOrLevel);
             Assert.Equal(new[] { 0, (int)_repeater.Id }, Sent<AnalyzerMove>().Select(m => (int)m.Payload[1]).ToArray());
-            // The central's project file holds the new unit too.
-            Assert.Equal(8001u, TELVENIA.Device.Base.Deserialize(CentralFile(State(), "PROJECT.DAT")).Components.Single(c => c.Id == _detector.Id).PhysicalId);
+            // The central's project file holds the new unit too, and the central's CRC is the
+            // file's, so that the next connect finds no difference.
+            var project = TELVENIA.Device.Base.Deserialize(CentralFile(State(), "PROJECT.DAT"));
+            Assert.Equal(8001u, project.Components.Single(c => c.Id == _detector.Id).PhysicalId);
+            Assert.Equal(project.Parameters.GetParameter<TELVENIA.Device.Parameter.System.ConfigCRC>().DeviceValue, State().Parameters[0]);
             Disconnect(_form);
         }
     

@@ -490,6 +490,8 @@ namespace TELVENIA.GUI.Forms
 				{
 					var form = new ComponentReplacementForm(device);
 					form.ShowDialog(this);
+					// As after registering: the central's CRC is recomputed, as the unit's serial changed.
+					_device.UpdateCRC();
 				}
 			}
 			finally
