@@ -142,7 +142,7 @@ namespace QuaraTro.Connection.Discovery
                     {
                     }
 
-                    if (response != null)
+                    if (response != null && response.Length >= 30)
                     {
                         // Data: http://www.lantronix.com/device-networking/direct-tcp/saas-studio/help/chapters/using-saas-studio/creating-an-application-using-saas-studio/message-internal-layout.html
 
