@@ -69,7 +69,8 @@ namespace QuaraTro.Connection.Stream
                                         while (newLen < count)
                                         {
                                             oldLen = newLen;
-                                            newLen += mPort.Read(buffer, offset + newLen, count - newLen);
+                                            if (mPort.BytesToRead > 0)
+                                                newLen += mPort.Read(buffer, offset + newLen, count - newLen);
                                             if (newLen == oldLen)
                                             {
                                                 retry++;
