@@ -131,6 +131,7 @@ namespace QuaraTro.Controls
                 
                 // Add the item to widgets.
                 flpCheckList.Controls.Add(eventWidget);
+                eventWidget.MouseMove += itemWidget_MouseMove;
 
                 // Listen to events.
                 newItem.PropertyChanged += propChangedEvent;
@@ -234,6 +235,14 @@ namespace QuaraTro.Controls
         /// what to hide.
         /// </summary>
         private Control mCurrentTooltipWidget;
+
+        // Enabled widgets take the mouse moves themselves; pass them on in panel coordinates.
+        private void itemWidget_MouseMove(object sender, MouseEventArgs e)
+        {
+            Control widget = (Control)sender;
+            flpCheckList_MouseMove(flpCheckList, new MouseEventArgs(e.Button, e.Clicks, e.X + widget.Left, e.Y + widget.Top, e.Delta));
+        }
+
         private void flpCheckList_MouseMove(object sender, MouseEventArgs e)
         {
             // Null over empty panel space, which falls through to hiding the current tooltip.
