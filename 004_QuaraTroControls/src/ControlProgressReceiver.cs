@@ -18,6 +18,7 @@ namespace QuaraTro.Controls
     private int mMin;
     private int mMax;
     private int mValue;
+    private readonly object mLock = new object();
 
     /// <summary>
     /// Initializes a new instance of <see cref="ControlProgressReceiver"/> class.
@@ -48,9 +49,11 @@ namespace QuaraTro.Controls
     public void Clear()
     {
       mMessage = string.Empty;
-      mMin = 0;
-      mMax = 100;
-      mValue = 0;
+      lock (mLock) {
+        mMin = 0;
+        mMax = 100;
+        mValue = 0;
+      }
       UpdateStatusLabel();
       UpdateProgressBar();
     }
@@ -68,7 +71,9 @@ namespace QuaraTro.Controls
       if (mShowPercentage) {
         // The percentage is rounded up: min 0, max 3, value 1 gives 33.3, shown as 34%. A min
         // equal to max divides by zero.
-        int progress = (int)Math.Ceiling(100.0 * (mValue - mMin) / (mMax - mMin));
+        int min, max, value;
+        lock (mLock) { min = mMin; max = mMax; value = mValue; }
+        int progress = (int)Math.Ceiling(100.0 * (value - min) / (max - min));
         if (string.IsNullOrEmpty(mMessage))
           mLabel.Text = string.Format("{0}%", progress);
         else
@@ -86,9 +91,11 @@ namespace QuaraTro.Controls
 
       // Minimum and Maximum are set before Value so Value is checked against the new range; a
       // value outside it makes the bar throw.
-      mProgressBar.Minimum = mMin;
-      mProgressBar.Maximum = mMax;
-      mProgressBar.Value = mValue;
+      int min, max, value;
+      lock (mLock) { min = mMin; max = mMax; value = mValue; }
+      mProgressBar.Minimum = min;
+      mProgressBar.Maximum = max;
+      mProgressBar.Value = value;
     }
     #endregion
 
@@ -99,10 +106,12 @@ namespace QuaraTro.Controls
     /// <seealso cref="IProgressReceiver.ProgressInit(int, int)"/>.
     /// </summary>
     public void ProgressInit(int min, int max) {
-      mMin = min;
-      mMax = max;
-      // Starting at the minimum shows 0% for the new range.
-      mValue = min;
+      lock (mLock) {
+        mMin = min;
+        mMax = max;
+        // Starting at the minimum shows 0% for the new range.
+        mValue = min;
+      }
 
       UpdateStatusLabel();
       UpdateProgressBar();
@@ -114,7 +123,7 @@ namespace QuaraTro.Controls
     /// </summary>
     public void ProgressFinished(bool success) {
       // The bar is filled whatever the success flag says.
-      mValue = mMax;
+      lock (mLock) { mValue = mMax; }
 
       UpdateStatusLabel();
       UpdateProgressBar();
@@ -135,7 +144,7 @@ namespace QuaraTro.Controls
     /// </summary>
     public void ProgressChanged(int value) {
       // The value is stored unchecked, so the bar throws if it lies outside the current range.
-      mValue = value;
+      lock (mLock) { mValue = value; }
 
       UpdateStatusLabel();
       UpdateProgressBar();
