@@ -109,9 +109,9 @@ namespace QuaraTro.Controls
             else
             {
                PropertyDescriptorCollection propDescCol = TypeDescriptor.GetProperties(dataItem);
-               // Null property values are dropped instead of leaving a blank cell, so later values
-               // shift left and can end up under the wrong column headers.
-               Items.Add(new ListViewItem(propDescCol.Cast<PropertyDescriptor>().Select(propDesc => propDesc.GetValue(dataItem)).Where(o => o != null).Select(o => o.ToString()).ToArray()));
+               // Null property values leave a blank cell, so later values stay under their
+               // column headers. List-typed properties are skipped, as for the headers.
+               Items.Add(new ListViewItem(propDescCol.Cast<PropertyDescriptor>().Where(prop => prop.PropertyType.GetInterface("IList") == null).Select(propDesc => propDesc.GetValue(dataItem)).Select(o => o == null ? string.Empty : o.ToString()).ToArray()));
             }
          }
       }
