@@ -366,6 +366,9 @@ namespace QuaraTro.Controls
             return;
          }
 
+         if (BindingContext == null)
+            return;
+
          try
          {
             // The binding context throws ArgumentException when DataMember does not resolve
@@ -399,7 +402,7 @@ namespace QuaraTro.Controls
       /// </summary>
       private void BuildTree()
       {
-         if (DataSource == null)
+         if (DataSource == null || CurrManager == null)
             return;
 
          ResetTree();
@@ -511,8 +514,8 @@ namespace QuaraTro.Controls
 
          // Identical icon instances share one image entry. The icon is stored at 16x16 to match
          // the image list size.
-         string iconKey = icon.GetHashCode().ToString();
-         if (!_iconImageList.Images.ContainsKey(iconKey))
+         string iconKey = icon != null ? icon.GetHashCode().ToString() : string.Empty;
+         if (icon != null && !_iconImageList.Images.ContainsKey(iconKey))
             _iconImageList.Images.Add(iconKey, new Icon(icon, 16, 16));
 
          // Create node
@@ -556,8 +559,8 @@ namespace QuaraTro.Controls
          TreeNode node = _objectToNode[obj];
 
          Icon icon = GetIcon(obj);
-         string iconKey = icon.GetHashCode().ToString();
-         if (!_iconImageList.Images.ContainsKey(iconKey))
+         string iconKey = icon != null ? icon.GetHashCode().ToString() : string.Empty;
+         if (icon != null && !_iconImageList.Images.ContainsKey(iconKey))
             _iconImageList.Images.Add(iconKey, new Icon(icon, 16, 16));
          
          // Update node
