@@ -398,13 +398,16 @@ namespace Tests
             Assert.Contains("Via WCS: Frame (1 -> 0)", (string)debug.Invoke((Func<string>)(() => log.Text)));
         }
 
-        [Fact]
-        public void WcsTcpConnectionReachesTheCentralAtTheAddressWcsGives()
+        [Theory]
+        [InlineData("installer")]
+        [InlineData(null)]
+        public void WcsTcpConnectionReachesTheCentralAtTheAddressWcsGives(string username)
         {
             int port = StartCentral();
             Server wcs = Wcs("--device", Serial + "=127.0.0.1:" + port + "," + Mac);
-            // As the connection setup's Add menu makes it for a user who must use AES.
-            var connection = new WCSTCPClient { Port = new Uri(wcs.Url).Port, DeviceSerial = Serial, Username = "installer", UseEncryption = true };
+            // As the connection setup's Add menu makes it for a user who must use AES; with no
+            // username yet, the login dialog asks for one.
+            var connection = new WCSTCPClient { Port = new Uri(wcs.Url).Port, DeviceSerial = Serial, Username = username, UseEncryption = true };
 
             Connected(port, wcs, connection, Login("secret"), NoImport);
 

@@ -88,7 +88,7 @@ namespace QuaraTro.Login
         {
             // A stored password for this realm and username skips the dialog entirely and leaves
             // username as passed in.
-            if (checkStore)
+            if (checkStore && username != null)
             {
                 string storepassword = GetPasswordForUser(realm, username);
                 if (storepassword != null)
