@@ -40,7 +40,7 @@ namespace QuaraTro.ProductUpdate
 
         public string UpdateVersionString
         {
-            get { return this.UpdateVersion.ToString(4); }
+            get { return new Version(this.UpdateVersion.Major, this.UpdateVersion.Minor, Math.Max(this.UpdateVersion.Build, 0), Math.Max(this.UpdateVersion.Revision, 0)).ToString(4); }
             private set { this.UpdateVersion = new Version(value); }
         }
 
