@@ -145,7 +145,7 @@ namespace QuaraTro.ProductUpdate
                 using (WebResponse response = request.GetResponse())
                 {
                     long cl = response.ContentLength;
-                    if (cl > 100 * 1024 * 1024)
+                    if (cl < 0 || cl > 100 * 1024 * 1024)
                     {
                         return UpdateDownloadResult.UpdateDownloadFailed;
                     }
@@ -196,7 +196,7 @@ namespace QuaraTro.ProductUpdate
                 return UpdateDownloadResult.CorruptUpdateFile;
             }
             pr.ProgressMessageLogged(Strings.ManagerCheckProgressSavingToDisk);
-            updateDataFilename = updateDataStorageDirectory + this.mUpdateInfo.UpdateFilename;
+            updateDataFilename = updateDataStorageDirectory + Path.GetFileName(this.mUpdateInfo.UpdateFilename);
             try
             {
                 if (!Directory.Exists(updateDataStorageDirectory))
