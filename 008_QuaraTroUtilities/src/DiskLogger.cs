@@ -123,9 +123,11 @@ namespace QuaraTro.Utilities
         private void LogThread()
         {
             Queue<string> queue;
-            // Wakes about every 100 ms and stops once the exit event is set.
-            while (!mLogThreadExitEvent.WaitOne(100))
+            // Wakes about every 100 ms and stops after one last pass once the exit event is set.
+            bool exiting = false;
+            while (!exiting)
             {
+                exiting = mLogThreadExitEvent.WaitOne(100);
                 // With no filename set, messages keep accumulating and are written once a name is
                 // given.
                 if (!string.IsNullOrEmpty(mLogFilename) && (mLogQueue.Count > 0))
