@@ -132,9 +132,9 @@ namespace QuaraTro.Utilities
 				delegate()
 				{
 					// Skips events whose index now lies past the end of the list, such as after
-					// items were removed before the handler ran. An index equal to Count still
-					// passes.
-					if(e.NewIndex > mBaseList.Count)
+					// items were removed before the handler ran. An index equal to Count only
+					// passes for deletions.
+					if(e.NewIndex > mBaseList.Count || (e.NewIndex == mBaseList.Count && e.ListChangedType != ListChangedType.ItemDeleted))
 						return;
 					
 					// Raised with this wrapper as sender, so subscribers see the wrapper and not
