@@ -380,7 +380,8 @@ namespace TELVENIA.Data
 			try
 			{
 				string fileName = string.Format(Strings.FileNameUnsavedFormat, Global.Get().FileExtension);
-				this.Open(serialData.ToArray(), fileName);
+				if (!this.Open(serialData.ToArray(), fileName))
+					return false;
 				// Open marks the name as set, so this resets it and the first Save asks for a real
 				// path for the project read from the panel.
 				FileNameSet = false;
