@@ -934,7 +934,7 @@ namespace TELVENIA.Device
             // assigned, the null parent is counted against the child limit.
             if(this.CanMoveTo(to) == false) {
                 throw new CommunicationException(string.Format(
-                    Strings.AnalyzerErrorCannotMoveTo, to.FullName));
+                    Strings.AnalyzerErrorCannotMoveTo, to == null ? Strings.Unassigned : to.FullName));
             }
             this.Assign(to);
 
