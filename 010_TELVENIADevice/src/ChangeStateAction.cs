@@ -359,13 +359,12 @@ namespace TELVENIA.Device
                 device.Parameters.GetParameter<Parameter.StartingOperation.MaxCascades>().
                     CastedValue;
 
-            // Collects repeaters at level-1, so level 0 adds nothing and repeaters at level
-            // maxCascades-1 are never included.
+            // Collects repeaters shallowest first, from level 0 up to level maxCascades-1.
             for (int level = 0; level < maxCascades; level++)
             {
                 foreach (var rep in device.Components.Repeaters)
                 {
-                    if (rep.Reachable && rep.Level == level-1) repeaters.Add(rep);
+                    if (rep.Reachable && rep.Level == level) repeaters.Add(rep);
                 }
             }
 
