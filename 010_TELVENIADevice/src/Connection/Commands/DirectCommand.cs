@@ -214,7 +214,7 @@ namespace TELVENIA.Device.Connection.Commands
             List<byte> buffer = new List<byte>();
             // Mode is passed in the action position and read back through the Mode property at
             // payload index 4.
-            buffer.AddRange(HfCommand(CommandSubType.SwitchMode, ubMaster, ubId, Mode));
+            buffer.AddRange(HfCommand(CommandSubType.SwitchMode, ubMaster, ubId, Mode, HfCommandWakeupOptions.None, 0));
             Payload = buffer.ToArray();
         }
 
