@@ -21,6 +21,7 @@ namespace TELVENIA.Device.Connection
 		/// </summary>
 		private static bool sDidSetRepeaterCyclicSignalMeasurement;
 		private static bool sRepeaterCyclicSignalMeasurementEnabled;
+		private static Base sRepeaterCyclicSignalMeasurementDevice;
 
 		public static void WaitForStateChange(this CommunicationManager cm, OperationalStatusValue state)
 		{
@@ -90,9 +91,9 @@ namespace TELVENIA.Device.Connection
 			{
 				var rest = timeout - (int)time.ElapsedMilliseconds;
 
-				// WaitOne has no timeout here, so this blocks until some status frame arrives; the
-				// deadline is checked only afterwards.
-				if (handler.ReceivedEvent.WaitOne())
+				// WaitOne is bounded by the poll interval and the remaining time, so the deadline
+				// and stream checks below are reached even when no status frame arrives.
+				if (handler.ReceivedEvent.WaitOne(Math.Max(0, Math.Min(rest, 30 * 1000))))
 				{
 					var frames = handler.DequeueAll();
 					foreach (var frame in frames)
@@ -121,8 +122,9 @@ namespace TELVENIA.Device.Connection
 		{
 
 			// Skips the radio traffic when the last fully successful call already set the same
-			// state.
-			if (sDidSetRepeaterCyclicSignalMeasurement && enabled == sRepeaterCyclicSignalMeasurementEnabled)
+			// state for the same device.
+			if (sDidSetRepeaterCyclicSignalMeasurement && enabled == sRepeaterCyclicSignalMeasurementEnabled
+				&& ReferenceEquals(device, sRepeaterCyclicSignalMeasurementDevice))
 			{
 				return;
 			}
@@ -192,6 +194,7 @@ namespace TELVENIA.Device.Connection
 			{
 				sDidSetRepeaterCyclicSignalMeasurement = true;
 				sRepeaterCyclicSignalMeasurementEnabled = enabled;
+				sRepeaterCyclicSignalMeasurementDevice = device;
 			}
 			else
 			{
