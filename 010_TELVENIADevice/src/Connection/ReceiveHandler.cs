@@ -37,7 +37,7 @@ namespace TELVENIA.Device.Connection {
             aliveRetrigger = fp;
         }
         /// <summary>
-        /// This constructor leaves aliveRetrigger null, so a matching frame throws on the call.
+        /// This constructor leaves aliveRetrigger null, so a matching frame triggers no callback.
         /// </summary>
         public FrameEventHandlerAliveRetrigger(byte commandCode) {
             CommandCode = commandCode;
@@ -46,7 +46,9 @@ namespace TELVENIA.Device.Connection {
         public override void FrameReceived(Frame frame) {
             // Command code 0 acts as a wildcard reacting to every frame.
             if (CommandCode == 0 || frame.CommandCode == CommandCode) {
-                aliveRetrigger();
+                if (aliveRetrigger != null) {
+                    aliveRetrigger();
+                }
             }
         }
     }
