@@ -15,10 +15,12 @@ namespace TELVENIA.Device.Connection {
         public EventWaitHandle ReceivedEvent { get; private set; }
 
         /// <summary>
-        /// Replaced wholesale by DequeueAll, Clear and ChangeTypes, so a frame enqueued into the
-        /// old instance during the swap is dropped.
+        /// Replaced wholesale by DequeueAll, Clear and ChangeTypes. DequeueAll and ChangeTypes hold
+        /// mQueueLock, as FrameReceived does while enqueuing, so only Clear can drop a frame
+        /// enqueued into the old instance during the swap.
         /// </summary>
         ConcurrentQueue<Frame> mQueue = new ConcurrentQueue<Frame>();
+        readonly object mQueueLock = new object();
 
         /// <summary>
         /// initializes the object and registers it with the communication manager's FrameReceived event.
@@ -50,15 +52,16 @@ namespace TELVENIA.Device.Connection {
 
         public List<Frame> DequeueAll() {
             var list = new List<Frame>();
-            while (!mQueue.IsEmpty) {
-                Frame frame;
-                if (mQueue.TryDequeue(out frame)) {
-                    list.Add(frame);
+            lock (mQueueLock) {
+                while (!mQueue.IsEmpty) {
+                    Frame frame;
+                    if (mQueue.TryDequeue(out frame)) {
+                        list.Add(frame);
+                    }
                 }
+                // The lock keeps frames from being enqueued between the drain and the swap.
+                mQueue = new ConcurrentQueue<Frame>();
             }
-            // Swapping in a fresh queue discards anything that arrived after the loop saw it
-            // empty.
-            mQueue = new ConcurrentQueue<Frame>();
             return list;
         }
 
@@ -75,15 +78,17 @@ namespace TELVENIA.Device.Connection {
 
             // remove frames that arnt on the new types list
             var new_list = new List<Frame>();
-            while (!mQueue.IsEmpty) {
-                Frame frame;
-                if (mQueue.TryDequeue(out frame)) {
-                    if (this.Types == null || this.Types.Contains(frame.GetType())) {
-                        new_list.Add(frame);
+            lock (mQueueLock) {
+                while (!mQueue.IsEmpty) {
+                    Frame frame;
+                    if (mQueue.TryDequeue(out frame)) {
+                        if (this.Types == null || this.Types.Contains(frame.GetType())) {
+                            new_list.Add(frame);
+                        }
                     }
                 }
+                mQueue = new ConcurrentQueue<Frame>(new_list);
             }
-            mQueue = new ConcurrentQueue<Frame>(new_list);
         }
 
         protected virtual void FrameReceived(Frame frame) {
@@ -93,7 +98,9 @@ namespace TELVENIA.Device.Connection {
                     return;
                 }
 
-                mQueue.Enqueue(frame);
+                lock (mQueueLock) {
+                    mQueue.Enqueue(frame);
+                }
                 ReceivedEvent.Set();
 
             } catch (Exception) {
