@@ -44,7 +44,7 @@ namespace TELVENIA.Device
                     // payload, ending in 0x0a 0x0d; the length must be 13 to 64.
                     if (length < 4 + 9 || length > 64
                         || (data[(i + length - 2)] != 0x0a
-                        && data[(i + length - 1)] != 0x0d))
+                        || data[(i + length - 1)] != 0x0d))
                     {
                         errorBytes.Add(i);
                         continue;
