@@ -154,7 +154,7 @@ namespace TELVENIA.Device.EventLogV3
             {
                 // The result follows list order, not time order. It matches the newest status only
                 // when the list is sorted.
-                entry = _list.LastOrDefault(e => (e is EventLogEntryFrame) && (((EventLogEntryFrame)e).Frame is OperationalStatus) && (((EventLogEntryFrame)e).Frame.Payload.Length > 0));
+                entry = _list.LastOrDefault(e => (e is EventLogEntryFrame) && (((EventLogEntryFrame)e).Frame is OperationalStatus) && (((EventLogEntryFrame)e).Frame.Payload.Length >= 2));
             }
             if (entry == null)
             {
@@ -726,7 +726,10 @@ namespace TELVENIA.Device.EventLogV3
             {
                 // This returns a snapshot of the references. Changes to the store do not affect
                 // it, but the entries themselves are shared.
-                return new List<EventLogEntryBase>(_list);
+                lock (_list)
+                {
+                    return new List<EventLogEntryBase>(_list);
+                }
             }
         }
         #endregion
@@ -734,7 +737,11 @@ namespace TELVENIA.Device.EventLogV3
         public void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             // First make a copy of the list of references because the foreach statement is not thread-safe.
-            var entries = _list.ToList();
+            List<EventLogEntryBase> entries;
+            lock (_list)
+            {
+                entries = _list.ToList();
+            }
             MemoryStream mStream = new MemoryStream();
             // The entries are stored as a protobuf byte array under "data", together with the
             // version. The deserializing constructor reads both.
