@@ -103,7 +103,7 @@ namespace TELVENIA.Device.Parameter.Signalling
                     break;
 
                 case Norm.NormCode.BS5839:
-                    normOnOffAcoustic = ComponentStatus.ComponentStatusFlags.BS5839On;
+                    normOnOffAcoustic = ComponentStatus.ComponentStatusFlags.OPT_BS5839On;
                     normOffAcoustic = ComponentStatus.ComponentStatusFlags.FaultBatteryLowEN;
                     normOnOffAcousticNotAllowedErrorMessage = Strings.SignalFilterInvalidBS5839;
                     break;
