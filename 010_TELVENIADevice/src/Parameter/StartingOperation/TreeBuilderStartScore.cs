@@ -294,7 +294,7 @@ namespace TELVENIA.Device.Parameter.StartingOperation
                     throw new ArgumentException("Needs to be 16 bit", Name);
 
                 // Fixed point with three decimals, the same as the other tree builder weights.
-                Value = (decimal)EndianBitConverter.Little.ToUInt16(value, 0) / 1000.0m;
+                Value = (decimal)EndianBitConverter.Little.ToInt16(value, 0) / 1000.0m;
             }
         }
 
