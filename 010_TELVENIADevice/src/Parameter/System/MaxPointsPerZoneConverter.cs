@@ -21,12 +21,15 @@ namespace TELVENIA.Device.Parameter.System {
 
         /// <summary>
         /// This is the inverse of ConvertTo, so the unlimited text typed back in turns into -1
-        /// again; other text is parsed by the base converter.
+        /// again; other text is parsed as an int.
         /// </summary>
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value) {
             string str = value as string;
             if (str == global::TELVENIA.Device.Strings.Unlimited) {
                 return -1;
+            }
+            if (str != null) {
+                return int.Parse(str, culture);
             }
             return base.ConvertFrom(context, culture, value);
         }
