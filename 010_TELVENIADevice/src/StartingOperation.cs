@@ -2044,6 +2044,7 @@ namespace TELVENIA.Device
                 {
                     var ssi = this.Signals.GetComponentData(r, from);
                     int vals = 0;
+                    if (ssi != null)
                     foreach (var kvp in ssi)
                     {
                         if ((int)kvp.Value.Signal != 0)
@@ -2055,8 +2056,8 @@ namespace TELVENIA.Device
                     // half-filled data, and the error is logged.
                     if (vals < 2)
                     {
-                        var fsc1NoData = !ssi.ContainsKey(this.mRepeaterSignalMeassureChannelFSC1) || ((int)ssi[this.mRepeaterSignalMeassureChannelFSC1].Signal == 0);
-                        var fsc0NoData = !ssi.ContainsKey(this.mRepeaterSignalMeassureChannelFSC0) || ((int)ssi[this.mRepeaterSignalMeassureChannelFSC0].Signal == 0);
+                        var fsc1NoData = ssi == null || !ssi.ContainsKey(this.mRepeaterSignalMeassureChannelFSC1) || ((int)ssi[this.mRepeaterSignalMeassureChannelFSC1].Signal == 0);
+                        var fsc0NoData = ssi == null || !ssi.ContainsKey(this.mRepeaterSignalMeassureChannelFSC0) || ((int)ssi[this.mRepeaterSignalMeassureChannelFSC0].Signal == 0);
                         if (fsc1NoData)
                         {
                             Thread.Sleep(500);
@@ -2228,8 +2229,8 @@ namespace TELVENIA.Device
                     bool received = false;
                     int recvCount = 0;
                     // Up to five batches are read, because multi-hop acks can bring frames for
-                    // other pairs first. Every frame's value is stored, but only one for this
-                    // parent or target decides the result, and it must reach at least Mid.
+                    // other pairs first. Only a frame for this parent or target is stored, and
+                    // it decides the result, and it must reach at least Mid.
                     while ((recvCount++ < 5) && !received)
                     {
                         CheckAbortConditions();
@@ -2259,6 +2260,7 @@ namespace TELVENIA.Device
                                 }
                             }
 
+                            if (isThisParentOrTarget)
                             this.mPr.Invoke((MethodInvoker)(() =>
                             {
                                 this.Signals.SetSignal(from, target, channel, (SignalStrength)ss);
