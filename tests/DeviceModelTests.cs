@@ -49,7 +49,9 @@ namespace Tests
             var repeater = Add<Repeater>(device, 129, zone);
             var near = Add<SRD4000>(device, 1, zone);
             var far = Add<SRD4000>(device, 2, zone);
-            var ssi = Signals(device, Link(central, repeater, -50), Link(central, near, -50), Link(repeater, far, -50), Link(central, far, -85));
+            var noZone = Add<SRD4000>(device, 3, null);
+            var ssi = Signals(device, Link(central, repeater, -50), Link(central, near, -50), Link(repeater, far, -50), Link(central, far, -85),
+                              Link(central, noZone, -50));
 
             var builder = new TreeBuilder(device, ssi);
             builder.Apply(builder.BuildTree(true, true));
@@ -57,6 +59,7 @@ namespace Tests
             Assert.Same(central, repeater.Parent);
             Assert.Same(central, near.Parent);
             Assert.Same(repeater, far.Parent);
+            Assert.Same(central, noZone.Parent);
             Assert.Same(repeater, ssi.GetParent(far));
             Assert.Equal(-50, (int)far.ReferenceSignalNoisePair.Signal);
             Assert.True(far.Reachable);

@@ -236,6 +236,25 @@ namespace TELVENIA.Device
                         BuildComponentTreeByNumParents(parents, ordinary, assignToBestSignal, preferCentral);
                     }
                 }
+                else
+                {
+                    // Keep the existing parent links of ordinary components
+                    List<TreeNode> parents = new List<TreeNode>();
+
+                    parents.Add(rootNode);
+                    parents.AddRange(reachable);
+                    parents.AddRange(unreachable);
+
+                    foreach (TreeNode o in ordinary.ToList())
+                    {
+                        TreeNode par = parents.FirstOrDefault(p => p.Component == (Component)o.Component.Parent);
+                        if (par != null)
+                        {
+                            o.Parent = par;
+                            ordinary.Remove(o);
+                        }
+                    }
+                }
 
                 
                 {
@@ -649,6 +668,8 @@ namespace TELVENIA.Device
 
         private int GetPointsPerZone(Zone zone, bool manual)
         {
+            if (zone == null) { return 0; }
+
             Dictionary<Zone, int> points = manual ? mManualPerZone : mAutomaticPerZone;
 
             if (points.ContainsKey(zone))
@@ -663,6 +684,8 @@ namespace TELVENIA.Device
 
         private void IncPointsPerZone(Zone zone, bool manual)
         {
+            if (zone == null) { return; }
+
             Dictionary<Zone, int> points = manual ? mManualPerZone : mAutomaticPerZone;
 
             if (points.ContainsKey(zone))
