@@ -99,6 +99,9 @@ namespace TELVENIA.Device
 
                     // A link must have recorded signal data, and its worst channel must be at
                     // least Low when classed with the low and mid thresholds.
+                    if (par == null)
+                        continue;
+
                     Dictionary<Channel, SignalNoisePair> signalData = SignalStoreItem.GetComponentData(comp, par);
 
                     if (signalData == null)
@@ -130,12 +133,13 @@ namespace TELVENIA.Device
         private bool isLooping(Dictionary<Component, IParent> structure, IParent parent)
         {
             IParent c = structure[(Component)parent];
+            HashSet<IParent> visited = new HashSet<IParent>();
 
             while (c != null)
             {
                 // Following the parents from this node leads back to itself only when there is a
                 // cycle.
-                if (c == parent)
+                if (c == parent || !visited.Add(c))
                     return true;
 
                 c = structure[(Component)c];
