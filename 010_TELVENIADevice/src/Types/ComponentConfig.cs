@@ -257,7 +257,7 @@ namespace TELVENIA.Device.Types
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ((ushort)_data).GetHashCode();
         }
         /// <summary>
         /// Subscribers are not carried through binary serialization, so a deserialized instance
