@@ -338,7 +338,8 @@ namespace TELVENIA.Device.Types
 					return;
                 
 				_flags = value;
-				propertyChangedOverride(this, new PropertyChangedEventArgs("Flags"));
+				if (propertyChangedOverride != null)
+					propertyChangedOverride(this, new PropertyChangedEventArgs("Flags"));
  			}
 		}
 
@@ -613,7 +614,7 @@ namespace TELVENIA.Device.Types
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Flags.GetHashCode();
         }
         #endregion
 
