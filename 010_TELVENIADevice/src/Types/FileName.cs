@@ -20,15 +20,19 @@ namespace TELVENIA.Device.Types
                 _data[i] = 0x20;
             _data[_data.Length - 1] = 0x00;
 
-            // A '.' jumps the write position to 8. More than 8 name characters would spill into
-            // the extension, and more than 11 characters in total would throw IndexOutOfRange.
+            // A '.' jumps the write position to 8 and clears what a longer name spilled there.
+            // Characters past 11 are dropped; a raw name without a '.' keeps all 11.
             int fnchars = 0;
             for (int i = 0; i < data.Length; ++i)
             {
                 if (data[i] == 0x00)
                     break;
                 if (data[i] == '.')
+                {
+                    for (int k = 8; k < 11; ++k)
+                        _data[k] = 0x20;
                     fnchars = 8;
+                }
                 else
                 {
                     // This changes the caller's array in place. Lowercase is folded to uppercase
@@ -38,7 +42,8 @@ namespace TELVENIA.Device.Types
                     if ((data[i] < 0x20) || (data[i] > 0x7e))
                         data[i] = (byte)'_';
 
-                    _data[fnchars++] = data[i];
+                    if (fnchars < 11)
+                        _data[fnchars++] = data[i];
                 }
             }
         }
