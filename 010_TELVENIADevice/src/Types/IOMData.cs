@@ -98,9 +98,9 @@ namespace TELVENIA.Device.Types
             set
             {
                 StackIndex = value[0];
-                // The bytes are read as a signed value and then reinterpreted; bit 15 still maps
+                // The bytes are read as an unsigned value; bit 15 maps
                 // to Zone4Abschaltung.
-                Event = (ConfigDataEvent)EndianBitConverter.Little.ToInt16(value, 1);
+                Event = (ConfigDataEvent)EndianBitConverter.Little.ToUInt16(value, 1);
                 RelayNumber = value[3];
                 Ctrl = new IODataCtrl(value[4]);
                 PulseLength = value[5];
