@@ -111,7 +111,8 @@ namespace TELVENIA.Device.Types
                 if (_line == value)
                     return;
                 _line = value;
-                PropertyChanged(this, new PropertyChangedEventArgs("Line"));
+                PropertyChangedEventHandler handler = PropertyChanged;
+                if (handler != null) handler(this, new PropertyChangedEventArgs("Line"));
             }
         }
         public LineStatusFlags Status {
@@ -121,7 +122,8 @@ namespace TELVENIA.Device.Types
                 if (_status == value)
                     return;
                 _status = value;
-                PropertyChanged(this, new PropertyChangedEventArgs("Status"));
+                PropertyChangedEventHandler handler = PropertyChanged;
+                if (handler != null) handler(this, new PropertyChangedEventArgs("Status"));
             }
         }
         #endregion public properties
