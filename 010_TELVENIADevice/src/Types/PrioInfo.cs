@@ -59,9 +59,9 @@ namespace TELVENIA.Device.Types
 
         public override int GetHashCode()
         {
-            // The hash is reference-based, so two equal instances can hash differently. This
+            // The hash is value-based, so equal instances hash alike. This
             // matters in hash-based collections.
-            return base.GetHashCode();
+            return ((UInt16)this).GetHashCode();
         }
     }
 }
