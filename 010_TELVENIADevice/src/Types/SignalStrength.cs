@@ -80,8 +80,9 @@ namespace TELVENIA.Device.Types {
     }
 
     public override int GetHashCode() {
-      // The hash is reference-based, so equal pairs can hash differently.
-      return base.GetHashCode();
+      // The hash follows the component references, matching Equals.
+      int h = (Signal == null) ? 0 : Signal.GetHashCode();
+      return unchecked(h * 31 + ((Noise == null) ? 0 : Noise.GetHashCode()));
     }
 
     public static SignalNoisePair NoSignal {
