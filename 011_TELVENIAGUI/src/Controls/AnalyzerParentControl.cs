@@ -617,10 +617,17 @@ namespace TELVENIA.GUI.Controls
                     {
                         return;
                     }
-                    this.BeginInvoke((MethodInvoker)(() =>
+                    try
                     {
-                        checkShowDisabledChooseTooltip();
-                    }));
+                        this.BeginInvoke((MethodInvoker)(() =>
+                        {
+                            checkShowDisabledChooseTooltip();
+                        }));
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The control was closed or disposed while waiting; nothing to show.
+                    }
                 });
                 t.Name = "AnalyzerParentControl tooltip hover";
                 t.IsBackground = true;
