@@ -281,6 +281,7 @@ namespace TELVENIA.GUI.Controls
 				// This only changes the in-memory relay data. Nothing is sent to the unit from
 				// this method.
 				relayData.Event = newEvents;
+				Program.DataManager.SetDirty();
 
 				UpdateDisplay();
 			}
