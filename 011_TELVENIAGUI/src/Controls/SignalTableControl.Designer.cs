@@ -104,6 +104,8 @@ namespace TELVENIA.GUI.Controls
 					return;
 
 				_device = value;
+				if (_device == null)
+					return;
 				_dbcLow = _device.Parameters.GetParameter<RequiredSignalNoiseDifferenceLow>().CastedValue;
 				_dbcMid = _device.Parameters.GetParameter<RequiredSignalNoiseDifferenceMid>().CastedValue;
 			}
@@ -568,6 +570,7 @@ namespace TELVENIA.GUI.Controls
 				var allHeights = images.Select(t => t.Height).Aggregate((accu, h) => accu += h);
 				
 				// ensuring target bitmap is large enough
+				if (_cachedImage != null) _cachedImage.Dispose();
 				_cachedImage = new Bitmap(Width, allHeights);
 
 				// copying the images to the cache bitmap
