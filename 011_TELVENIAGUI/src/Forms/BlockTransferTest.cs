@@ -491,6 +491,11 @@ namespace TELVENIA.GUI.Forms
 
         protected override void Dispose( bool disposing )
         {
+            if ( disposing )
+            {
+                _commManager.BlockReceived -= BlockReceived;
+                _commManager.BlockException -= _commManager_BlockException;
+            }
             if ( disposing && components != null )
             {
                 components.Dispose();
