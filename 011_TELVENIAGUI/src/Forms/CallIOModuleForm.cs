@@ -29,6 +29,7 @@ namespace TELVENIA.GUI.Forms
 	  private readonly IOModule mCurrentModule;
 	  private readonly bool mAllowComms;
 	  private bool mPreventClose;
+	  private int mPendingCalls;
 
 	  private int workingCursorCount;
 	  private int busyCursorCount;
@@ -158,9 +159,11 @@ namespace TELVENIA.GUI.Forms
 
 		 try
 		 {
-			// Success means only that no timeout or ack-code exception was raised. The returned
-			// frame is not inspected.
-			communication.SendAndReceiveEval(call, IOMCallAckEvaluator, 0, 15000, mRetryHandlerLimited);
+			// Success means that no timeout or ack-code exception was raised and a frame was
+			// returned.
+			Frame f = communication.SendAndReceiveEval(call, IOMCallAckEvaluator, 0, 15000, mRetryHandlerLimited);
+			if (f == null)
+			   return false;
 		 }
 		 catch (Exception ex)
 		 {
@@ -222,6 +225,7 @@ namespace TELVENIA.GUI.Forms
 		 this.SetWorkingCursor(true, true);
 
 		 // don't allow closing while in this call
+		 this.mPendingCalls++;
 		 this.mPreventClose = true;
 
 		 // disable relay controls while we scan
@@ -233,7 +237,16 @@ namespace TELVENIA.GUI.Forms
 		   () =>
 		   {
 			  string resultMessage;
-			  bool success = IOMScan(out resultMessage);
+			  bool success;
+			  try
+			  {
+				 success = IOMScan(out resultMessage);
+			  }
+			  catch (Exception)
+			  {
+				 resultMessage = Strings.Error;
+				 success = false;
+			  }
 			  this.BeginInvoke(
 				(MethodInvoker)
 				 delegate
@@ -252,7 +265,8 @@ namespace TELVENIA.GUI.Forms
 					this.resetButton.Enabled = this.scanButton.Enabled = true;
 
 					this.SetWorkingCursor(false, true);
-					this.mPreventClose = false;
+					this.mPendingCalls--;
+					this.mPreventClose = this.mPendingCalls > 0;
 				 });
 		   })
 		 {
@@ -356,6 +370,7 @@ namespace TELVENIA.GUI.Forms
 		 this.SetWorkingCursor(true, true);
 
 		 // don't allow closing while in this call
+		 this.mPendingCalls++;
 		 this.mPreventClose = true;
 
 		 // disable all relay controls while we reset
@@ -365,7 +380,15 @@ namespace TELVENIA.GUI.Forms
 		 Thread resetThread = new Thread(
 		   () =>
 		   {
-			  bool success = EnableRelay(false, mCurrentModule, mDataManager, 0xFF);
+			  bool success;
+			  try
+			  {
+				 success = EnableRelay(false, mCurrentModule, mDataManager, 0xFF);
+			  }
+			  catch (Exception)
+			  {
+				 success = false;
+			  }
 			  this.BeginInvoke(
 				(MethodInvoker)
 				 delegate
@@ -385,7 +408,8 @@ namespace TELVENIA.GUI.Forms
 					this.resetButton.Enabled = this.scanButton.Enabled = true;
 
 					this.SetWorkingCursor(false, true);
-					this.mPreventClose = false;
+					this.mPendingCalls--;
+					this.mPreventClose = this.mPendingCalls > 0;
 				 });
 		   })
 		 {
@@ -405,6 +429,7 @@ namespace TELVENIA.GUI.Forms
 		 // A single relay switch uses the light cursor and disables only the clicked relay's
 		 // controls. Other relays can be switched while this call is pending.
 		 this.SetWorkingCursor(true, false);
+		 this.mPendingCalls++;
 		 this.mPreventClose = true;
 
 		 if (relayNumber == 1)
@@ -415,7 +440,15 @@ namespace TELVENIA.GUI.Forms
 		 Thread callThread = new Thread(
 		   () =>
 		   {
-			  bool success = EnableRelay(on, mCurrentModule, mDataManager, relayAddress);
+			  bool success;
+			  try
+			  {
+				 success = EnableRelay(on, mCurrentModule, mDataManager, relayAddress);
+			  }
+			  catch (Exception)
+			  {
+				 success = false;
+			  }
 			  this.BeginInvoke(
 				(MethodInvoker)
 				 delegate
@@ -441,7 +474,8 @@ namespace TELVENIA.GUI.Forms
 					   senderModule.Controls2Enabled = true;
 
 					this.SetWorkingCursor(false, false);
-					this.mPreventClose = false;
+					this.mPendingCalls--;
+					this.mPreventClose = this.mPendingCalls > 0;
 				 });
 		   })
 		 {
