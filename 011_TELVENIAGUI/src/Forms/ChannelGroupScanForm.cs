@@ -45,6 +45,14 @@ namespace TELVENIA.GUI.Forms
     }
 
     /// <summary>
+    /// True when the scan was aborted or a newer scan has replaced the calling worker.
+    /// </summary>
+    private bool ScanStopped()
+    {
+      return mAbortScan || mScanThread != Thread.CurrentThread;
+    }
+
+    /// <summary>
     /// Runs on a worker thread. Every control access goes through Invoke.
     /// </summary>
     private void ChannelScan()
@@ -61,7 +69,7 @@ namespace TELVENIA.GUI.Forms
           bool red = false;
           bool yellow = false;
 
-          if (mAbortScan)
+          if (ScanStopped())
           {
             return;
           }
@@ -82,7 +90,7 @@ namespace TELVENIA.GUI.Forms
 
           ChannelGroup chgrp = new ChannelGroup();
 
-          if (mAbortScan)
+          if (ScanStopped())
           {
               return;
           }
@@ -96,7 +104,7 @@ namespace TELVENIA.GUI.Forms
 
           for (int i = 0; (i < 4); i++)
           {
-            if (mAbortScan)
+            if (ScanStopped())
             {
               return;
             }
@@ -126,7 +134,7 @@ namespace TELVENIA.GUI.Forms
               {
                 // Once the user has aborted, failures end the scan silently instead of showing a
                 // message box.
-                if (mAbortScan)
+                if (ScanStopped())
                 {
                   return;
                 }
@@ -139,7 +147,7 @@ namespace TELVENIA.GUI.Forms
               {
                 if (error)
                 {
-                  if (mAbortScan)
+                  if (ScanStopped())
                   {
                     return;
                   }
@@ -154,7 +162,7 @@ namespace TELVENIA.GUI.Forms
               }
               catch (Exception e)
               {
-                if (mAbortScan)
+                if (ScanStopped())
                 {
                   return;
                 }
@@ -173,7 +181,7 @@ namespace TELVENIA.GUI.Forms
 
               k++;
 
-              if (mAbortScan)
+              if (ScanStopped())
               {
                 return;
               }
@@ -185,7 +193,7 @@ namespace TELVENIA.GUI.Forms
               Thread.Sleep(500);
             }
 
-            if (mAbortScan)
+            if (ScanStopped())
             {
               return;
             }
@@ -195,7 +203,7 @@ namespace TELVENIA.GUI.Forms
             Invoke(noiseV);
           }
 
-          if (mAbortScan)
+          if (ScanStopped())
           {
             return;
           }
@@ -222,7 +230,7 @@ namespace TELVENIA.GUI.Forms
 
           for (int k = 0; k < 4; k++)
           {
-            if (mAbortScan)
+            if (ScanStopped())
             {
               return;
             }
@@ -254,7 +262,7 @@ namespace TELVENIA.GUI.Forms
             Invoke(label);
           }
 
-          if (mAbortScan)
+          if (ScanStopped())
           {
             return;
           }
@@ -286,7 +294,7 @@ namespace TELVENIA.GUI.Forms
       {
         // After an abort the UI was already reset by the abort button, and on close the form may
         // be gone, so it is not touched here.
-        if (!mAbortScan)
+        if (!ScanStopped())
         {
           Invoke(new MethodInvoker(() => { SetScanEnabled(true); }));
         }
@@ -328,6 +336,7 @@ namespace TELVENIA.GUI.Forms
 
       // A background thread does not keep the process alive after the form closes.
       thread.IsBackground = true;
+      mScanThread = thread;
       thread.Start();
     }
 
@@ -595,6 +604,7 @@ namespace TELVENIA.GUI.Forms
     private StateManagerCentral mStateManager;
     private Button abortButton;
     private bool mAbortScan;
+    private volatile Thread mScanThread;
     private int mMeasurementsPerChannel;
     private byte mScanDurationInSeconds;
     private Label noiseLevelLabel;
