@@ -130,6 +130,8 @@ namespace TELVENIA.GUI.Forms
 		/// waits. Controls are updated through Invoke.
 		/// </summary>
 		private void BtGiveEmHell_Click(object sender, EventArgs e) {
+			string vonText = tbVon.Text;
+			string bisText = tbBis.Text;
 			Thread t = new Thread(delegate() {
 				BtGiveEmHell.Invoke((MethodInvoker)delegate { BtGiveEmHell.Enabled = false; });
 				var repeaters = _device.Components.Repeaters.Where(r=> r.Reachable).ToList();
@@ -137,8 +139,8 @@ namespace TELVENIA.GUI.Forms
 				// Slot 0 holds the PC value. Slots from 1 upward hold repeater answers in the
 				// order they arrive.
 				ushort[] crcs = new ushort[repCount + 1];
-				byte von = ParseByte(tbVon.Text, 1);
-				byte bis = ParseByte(tbBis.Text, 100);
+				byte von = ParseByte(vonText, 1);
+				byte bis = ParseByte(bisText, 100);
 				if (bis < von)
 					bis = von;
 				lbProgress.Invoke((MethodInvoker)delegate { lbProgress.Text = String.Format("1 / {0}", repCount + 1); });
@@ -152,6 +154,7 @@ namespace TELVENIA.GUI.Forms
 					// Up to three attempts per repeater, each preceded by a 2 s pause.
 					while (retryCounter < 3) {
 						Thread.Sleep(2000);
+						if (mAbort) return;
 						lbProgress.Invoke((MethodInvoker)delegate { lbProgress.Text = String.Format("{0} / {1}", i + 1, repCount + 1); });
 						SensorCall cmd = SensorCall.GetBsdCrc((LogId)rep.Id, (LogId)von, (LogId)bis);
 						// Created before Send so that an answer arriving quickly is already
@@ -217,6 +220,7 @@ namespace TELVENIA.GUI.Forms
 		/// </summary>
 		/// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
 		protected override void Dispose(bool disposing) {
+			mAbort = true;
 			if (disposing && (components != null)) {
 				components.Dispose();
 			}
