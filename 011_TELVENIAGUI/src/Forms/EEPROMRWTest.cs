@@ -478,6 +478,8 @@ namespace TELVENIA.GUI.Forms
                     }
 
                     byte[] rdData = ReadEEPROM(entry.Address, dataLen);
+                    if (rdData == null)
+                        continue;
                     if (!wrData.SequenceEqual(rdData))
                     {
                         PrintError("Written and read data don't match for parameter #{0:00} ({1})!\nWrote: {2}\nRead:  {3}", i, param.Name, Converter.Bytes2HexStr(wrData, true), Converter.Bytes2HexStr(rdData, true));
