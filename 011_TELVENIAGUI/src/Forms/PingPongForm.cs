@@ -267,7 +267,7 @@ namespace TELVENIA.GUI.Forms
             {
                 State = StateEnum.Stopped;
             }
-            else
+            else if (State == StateEnum.StartingOperationStart)
             {
                 State = StateEnum.TargetWakeUp;
             }
