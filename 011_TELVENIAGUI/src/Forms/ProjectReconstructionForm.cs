@@ -296,6 +296,7 @@ namespace TELVENIA.GUI.Forms {
 				if (Small.RetryThrower(3, 2000, () => {
 					if (mAbort) throw new OperationCanceledException();
 					data = ReconstructComponentDataFromEEPROM(i);
+					if (data == null) throw new CommunicationException("EEPROM read address mismatch");
 				}) == false) {
 					success = false;
 					return;
