@@ -236,6 +236,8 @@ namespace TELVENIA.GUI.Forms
             case 8:
               bytes.AddRange(EndianBitConverter.Little.GetBytes(UInt32.Parse(prefixRemoved, NumberStyles.HexNumber)));
               break;
+            default:
+              throw new FormatException("Token is longer than 8 hex digits: " + tok);
           }
         }
 
