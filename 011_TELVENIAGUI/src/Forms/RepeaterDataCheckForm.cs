@@ -39,6 +39,7 @@ namespace TELVENIA.GUI.Forms
         /// second is the reply source. Each entry holds the ids heard in that combination.
         /// </summary>
         private readonly Dictionary<IParent, List<uint>[][]> mReceivedChildren;
+        private readonly Dictionary<List<uint>[], int[]> mReceivedSources;
         private Component mSingleQueryParticipant;
 
         private readonly Dictionary<IParent, DataGridViewRow> mRowMap;
@@ -93,6 +94,7 @@ namespace TELVENIA.GUI.Forms
             mExpectedChildIds = new List<uint>();
             mExpectedChildren = new Dictionary<IParent, List<uint>>();
             mReceivedChildren = new Dictionary<IParent, List<uint>[][]>();
+            mReceivedSources = new Dictionary<List<uint>[], int[]>();
 
             mRowMap = new Dictionary<IParent, DataGridViewRow>();
             mChildColumnIdMap = new Dictionary<uint, int>();
@@ -167,6 +169,7 @@ namespace TELVENIA.GUI.Forms
 
             mExpectedChildren.Clear();
             mReceivedChildren.Clear();
+            mReceivedSources.Clear();
             for (var pi = 0; pi < mParents.Count(); pi++)
             {
                 var row = resultsDgv.Rows[pi];
@@ -409,13 +412,17 @@ namespace TELVENIA.GUI.Forms
         {
             var tries = 0;
             var maxtries = 2;
-            // Source ids seen so far, with -1 meaning not yet seen. The array is shared by the
-            // bulk query and all single queries, so the order of the sources is fixed once per
-            // call.
-            var source = new[] { -1, -1 };
+            // Source ids seen so far, with -1 meaning not yet seen. The array is kept per
+            // repeater and query kind, so the order of the sources stays fixed across calls.
+            int[] source;
 
             var expected = all ? mExpectedChildIds : mExpectedChildren[parent];
             var received = mReceivedChildren[parent][all ? 0 : 1];
+            if (!mReceivedSources.TryGetValue(received, out source))
+            {
+                source = new[] { -1, -1 };
+                mReceivedSources.Add(received, source);
+            }
 
             Small.Retry(maxtries, () =>
             {
@@ -463,6 +470,16 @@ namespace TELVENIA.GUI.Forms
                 foreach (var child in missing[i])
                 {
                     tries = 0;
+                    // An id missing from both sources is queried once with the value 2 and
+                    // removed from the second list, so the second pass does not query it
+                    // again.
+                    var fsc = i;
+                    if (fsc == 0 && missing[1].Contains(child))
+                    {
+                        fsc = 2;
+
+                        missing[1].Remove(child);
+                    }
                     Small.Retry(maxtries, () =>
                     {
                         CheckAbort();
@@ -474,17 +491,6 @@ namespace TELVENIA.GUI.Forms
                             repeaters ? "Repeater" : "Normal",
                             (LogId)child);
                         SetProgressMessage(progress);
-
-                        // An id missing from both sources is queried once with the value 2 and
-                        // removed from the second list, so the second pass does not query it
-                        // again.
-                        var fsc = i;
-                        if (fsc == 0 && missing[1].Contains(child))
-                        {
-                            fsc = 2;
-
-                            missing[1].Remove(child);
-                        }
 
                         var cmd = SensorCall.QueryRepeaterSpecificComponent((LogId)parent.Id, (LogId)child, fsc, !all);
                         return CheckRepeaterDataWithCommand(cmd, parent, source, received, progress);
