@@ -72,16 +72,27 @@ namespace TELVENIA.GUI.Forms
             ThreadStart ts = () =>
             {
                 bool setResult = DoSetNetworkAlarm(panelNumber, zoneID, participantID, displayText, a_set);
-                Invoke(new MethodInvoker(() =>
+                try
                 {
-                    Cursor = backupCursor;
-                    pOptions.Enabled = true;
-                    if (!setResult)
+                    Invoke(new MethodInvoker(() =>
                     {
-                        MessageBox.Show(this, "Das Setzen des Netzwerk-Alarms ist fehlgeschlagen.", Text,
-                            MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    }
-                }));
+                        Cursor = backupCursor;
+                        pOptions.Enabled = true;
+                        if (!setResult)
+                        {
+                            MessageBox.Show(this, "Das Setzen des Netzwerk-Alarms ist fehlgeschlagen.", Text,
+                                MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
+                    }));
+                }
+                catch (ObjectDisposedException)
+                {
+                    // The dialog was closed while the send was running.
+                }
+                catch (InvalidOperationException)
+                {
+                    // The dialog's window handle no longer exists.
+                }
             };
             // This is a background thread, so a pending send does not keep the process alive after
             // the foreground threads end.
