@@ -103,7 +103,12 @@ namespace TELVENIA.GUI.Forms
             // If the central is already in the target state, returns true at once without sending
             // the frame or showing the form. The counter is not checked on this path.
             _currentState = _stateManager.State.GetCleanStatus();
-            if (checkState()) return true;
+            if (checkState())
+            {
+                _stateManager.StateChanged -= new StateManagerBase<OperationalStatusValue>.StateChangeHandler(_stateManager_StateChanged);
+                _stateManager.CounterReachedZero -= new StateManagerCentral.CounterZeroHandler(_stateManager_CounterReachedZero);
+                return true;
+            }
             ShowDialog(owner);
             return _success;
         }
@@ -176,11 +181,12 @@ namespace TELVENIA.GUI.Forms
             // A null stopwatch means the wait is finished or has not started yet.
             if (_stopWatch == null) return;
             // Polls the manager directly as well, so a missed event still ends the wait. This path
-            // calls Finished without setting _success, so Start still returns false.
+            // sets _success before calling Finished, so Start returns true.
             if (_stateManager.State.GetCleanStatus() == _state)
             {
                 if (!_requireCounterZero || _stateManager.Counter == 0)
                 {
+                    _success = true;
                     Finished();
                     return;
                 }
