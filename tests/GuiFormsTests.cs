@@ -138,18 +138,21 @@ namespace Tests
             VirtualZone zone = device.VirtualZones[0];
             zone.Active = true;
             Component detector = AddComponent(1, TypeCodes.Components.SRD_O, device.CentralParent, zone);
+            PhysicalZone other = device.PhysicalZones.First(z => z != zone.Parent);
             using (var form = new VirtualZoneForm(device))
             {
                 form.Show();
                 var grid = Find<DataGridView>(form, "dataGridView");
                 grid.Rows[0].Cells["NameCol"].Value = "Kitchen";
                 grid.Rows[0].Cells["ActiveCol"].Value = false;
+                grid.Rows[0].Cells["PhysicalZoneCol"].Value = other;
                 Assert.Equal(zone.Name, device.VirtualZones[0].Name);
                 Find<Button>(form, "okBtn").PerformClick();
             }
             Assert.Equal("Kitchen", zone.Name);
             Assert.False(zone.Active);
-            Assert.Same(zone.Parent, detector.Zone);
+            Assert.Same(other, zone.Parent);
+            Assert.Same(other, detector.Zone);
         }
 
         [Fact]

@@ -37,9 +37,10 @@ namespace TELVENIA.GUI.Forms
 				if (vzdev.Active && !vz.Active)
 					foreach (var c in _device.Components.Where(
 						c => c.Zone == vzdev))
-						c.Zone = vzdev.Parent;
+						c.Zone = vz.Parent;
 
 				vzdev.Name = vz.Name;
+				vzdev.Parent = vz.Parent;
 				vzdev.Active = vz.Active;
 			}
 		}
