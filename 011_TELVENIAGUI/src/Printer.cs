@@ -131,6 +131,7 @@ namespace TELVENIA.GUI
 			this.Update(pages);
 			this.mPrintPreview = new PrintPreviewForm(this.mDocument, this.mPages.Count);
 			this.mPrintPreview.ShowDialog();
+			this.mPages.ForEach(p => p.Dispose());
 			this.mPages.Clear();
 		}
 
@@ -616,7 +617,7 @@ namespace TELVENIA.GUI
 				}
 			}
 
-			var keyWidth = widths.Max();
+			var keyWidth = widths.DefaultIfEmpty(0).Max();
 			// The value column takes the rest of the page minus a 21 px margin. For example, with
 			// keyWidth 600, valueWidth is 2100 - 600 - 21 = 1479 and x11 is 2089.
 			var valueWidth = PageSize.Width - keyWidth - (int)(0.01 * PageSize.Width);
