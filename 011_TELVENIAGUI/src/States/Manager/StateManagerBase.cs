@@ -364,8 +364,9 @@ namespace TELVENIA.GUI.States.Manager
 
         public void Dispose()
         {
-            // Dispose stops the worker but leaves the FrameReceived subscription to the finalizer.
+            // Dispose stops the worker and removes the FrameReceived subscription.
             TransitionThreadStop();
+            _commManager.FrameReceived -= CommManagerFrameReceived;
         }
 
 
