@@ -227,7 +227,7 @@ namespace WcsClientApi
 			if(lastRequest == null)
 			{
 				// This is the first splitting call.
-				if(originalRequest.Count >= 0 && originalRequest.Count <= SplitRequestCount)
+				if(originalRequest.Count > 0 && originalRequest.Count <= SplitRequestCount)
 				{
 					// Nothing to do here
 					return originalRequest;
