@@ -85,7 +85,7 @@ namespace WcsClientApi
 
 			do
 			{
-				List<TDto> responseData = Get<TDto, TRequest>(newRequest).ToList();
+				List<TDto> responseData = (Get<TDto, TRequest>(newRequest) ?? Enumerable.Empty<TDto>()).ToList();
 
 				events.AddRange(responseData);
 
