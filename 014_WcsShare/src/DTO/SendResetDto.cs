@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using WcsShare.DTO.Model;
 
 namespace WcsShare.DTO
@@ -12,11 +13,17 @@ namespace WcsShare.DTO
     public sealed class SendResetDto : ILoadStoreDictionary
     {
         /// <summary>
-        /// Not serialized. Only the constructor assigns it.
+        /// Not serialized. The constructor assigns it, and it is assigned again after deserialization.
         /// </summary>
-        [NonSerialized] private readonly LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
+        [NonSerialized] private LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
 
         public SendResetDto()
+        {
+            mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
         {
             mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
         }
