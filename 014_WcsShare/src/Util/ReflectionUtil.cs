@@ -40,6 +40,16 @@ namespace WcsShare.Util
 					Array v1 = (Array) pi.GetValue(val1, null);
 					Array v2 = (Array) pi.GetValue(val2, null);
 
+					if (v1 == null || v2 == null)
+					{
+						if (v1 != v2)
+						{
+							differences.Add(string.Format("{0}: {1} != {2}", pi.Name, v1, v2));
+						}
+
+						continue;
+					}
+
 					if(!ComparePointwise(v1, v2))
 					{
 						differences.Add(string.Format("{0}: [{1}] != [{2}]", pi.Name, string.Join(",", v1.Cast<object>()), string.Join(",", v2.Cast<object>())));
