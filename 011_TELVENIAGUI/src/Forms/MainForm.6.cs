@@ -189,6 +189,8 @@ namespace TELVENIA.GUI.Forms
                     foreach (var c in allComponents)
                     {
                         var zone = c.Zone;
+                        if (zone == null)
+                            continue;
                         if (!zones.Contains(zone))
                             zones.Add(zone);
 
