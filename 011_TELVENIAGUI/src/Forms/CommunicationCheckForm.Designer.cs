@@ -6,6 +6,10 @@ namespace TELVENIA.GUI.Forms
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                _commManager.FrameReceived -= _commManager_FrameReceived;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
