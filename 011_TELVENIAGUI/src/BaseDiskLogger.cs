@@ -91,12 +91,12 @@ namespace TELVENIA.GUI
         private void logThread()
         {
             LogEntry[] buffer;
-            while (true)
+            bool exiting = false;
+            while (!exiting)
             {
-                // The queue is polled every 100 ms. Entries still queued when exit is signalled
-                // are not written.
-                if (_exitThreadEvent.WaitOne(100))
-                    return;
+                // The queue is polled every 100 ms, and once more when exit is signalled, so
+                // entries still queued then are written.
+                exiting = _exitThreadEvent.WaitOne(100);
                 if (LogFileName == null || !LogEnabled)
                     continue;
                 if (_logQueue.Count == 0)
@@ -135,8 +135,8 @@ namespace TELVENIA.GUI
                 {
                     // I/O and access errors pause writing for 60 seconds. Other exceptions,
                     // including those from getText, retry at the next poll. Entries already taken
-                    // from the queue in that batch are not retried.
-                    if (ex is IOException || ex is UnauthorizedAccessException)
+                    // from the queue in that batch are not retried. The last pass does not pause.
+                    if (!exiting && (ex is IOException || ex is UnauthorizedAccessException))
                         Thread.Sleep(60*1000);
                 }
             }
