@@ -552,6 +552,8 @@ namespace TELVENIA.GUI.Forms
                             case 8:
                                 data.AddRange(EndianBitConverter.Little.GetBytes(UInt32.Parse(hexValue, NumberStyles.HexNumber)));
                                 break;
+                            default:
+                                throw new FormatException("Token is longer than 8 hex digits: " + part);
                         }
                     }
                     else
