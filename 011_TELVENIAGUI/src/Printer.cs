@@ -333,6 +333,7 @@ namespace TELVENIA.GUI
 			// With no diagrams, the topology section adds no pages at all.
 			if (images == null)
 			{
+				legend.Dispose();
 				return;
 			}
 
@@ -366,6 +367,8 @@ namespace TELVENIA.GUI
 
 				this.mPages.Add(bmp);
 			}
+			images.ForEach(i => i.Dispose());
+			legend.Dispose();
 		}
 
 		private void GenerateProjectDataSection()
