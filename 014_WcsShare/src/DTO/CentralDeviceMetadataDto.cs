@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using WcsShare.DTO.Attributes;
 using WcsShare.DTO.Model;
 
@@ -11,12 +12,18 @@ namespace WcsShare.DTO
     [Serializable]
     public sealed class CentralDeviceMetadataDto : IUpdatableDatabaseDto, IGenericDatabaseDto, ILoadStoreDictionary, ISystemTableName, INameConvention
     {
-        [NonSerialized] readonly LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
+        [NonSerialized] LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
 
         public CentralDeviceMetadataDto()
         {
             mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
             Version = DateTime.UtcNow;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
         }
 
         public DateTime Version { get; set; }

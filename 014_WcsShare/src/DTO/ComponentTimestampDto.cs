@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using WcsShare.DTO.Model;
 using WcsShare.Util;
 
@@ -11,12 +12,18 @@ namespace WcsShare.DTO
     [Serializable]
     public sealed class ComponentTimestampDto : IUpdatableDatabaseDto, IGenericDatabaseDto, ILoadStoreDictionary, IDeviceTableName, INameConvention
     {
-        [NonSerialized] readonly LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
+        [NonSerialized] LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
 
         public ComponentTimestampDto()
         {
             mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
             Version = DateTime.UtcNow;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
         }
 
         public DateTime Version { get; set; }

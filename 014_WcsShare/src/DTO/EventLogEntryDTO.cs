@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Globalization;
 using WcsShare.DTO.Attributes;
 using WcsShare.DTO.Model;
@@ -16,13 +17,19 @@ namespace WcsShare.DTO
     [Index("TypeSeverity", new[] {"Type", "Severity"})]
     public sealed class EventLogEntryDto : IUpdatableDatabaseDto, IEventLogEntryDto
     {
-        [NonSerialized] private readonly LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
+        [NonSerialized] private LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
 
         public EventLogEntryDto()
         {
             mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
             // Set to the current UTC time at construction, independent of the Time property.
             Version = DateTime.UtcNow;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
         }
 
         public uint CentralDeviceSerialNumber { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using WcsShare.DTO.Attributes;
 using WcsShare.DTO.Model;
 
@@ -8,7 +9,7 @@ namespace WcsShare.DTO
     [Serializable]
     public sealed class LineStatusDto : IGenericDatabaseDto, ILoadStoreDictionary, IContentComparable
     {
-        [NonSerialized] private readonly LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
+        [NonSerialized] private LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
 
         public LineStatusDto()
         {
@@ -16,6 +17,12 @@ namespace WcsShare.DTO
             // Stamped at construction and left out of CompareContent, so two reads of unchanged
             // line states still compare equal.
             Version = DateTime.UtcNow;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
         }
 
         public uint CentralDeviceSerialNumber { get; set; }

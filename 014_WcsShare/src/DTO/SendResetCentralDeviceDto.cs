@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using WcsShare.DTO.Model;
 
 namespace WcsShare.DTO
@@ -11,9 +12,15 @@ namespace WcsShare.DTO
         /// Excluded from serialization and assigned only in the constructor. The helper reads and
         /// writes this object's public properties, so each property becomes a dictionary key.
         /// </summary>
-        [NonSerialized] private readonly LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
+        [NonSerialized] private LoadStoreDictionaryHelper mLoadStoreDictionaryHelper;
 
         public SendResetCentralDeviceDto()
+        {
+            mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
         {
             mLoadStoreDictionaryHelper = new LoadStoreDictionaryHelper(this);
         }
