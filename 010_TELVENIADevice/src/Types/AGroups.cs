@@ -93,7 +93,7 @@ namespace TELVENIA.Device.Types
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ((ushort)this).GetHashCode();
         }
 
         public object Clone()
