@@ -19,11 +19,11 @@ using Program = TELVENIA.GUI.Program;
 namespace Tests
 {
     /// <summary>
-    /// The component jobs of issue 11 that the context menu hides or the grid offers, against the
+    /// The component jobs that the context menu hides or the grid offers, against the
     /// central stand-in: the central holds a project with the repeater R1 under the central, the
     /// repeater R2 under R1 and the detector Kitchen under R1.
     /// </summary>
-    public class GuiJobs11bTests : GuiCentralTests
+    public class GuiComponentGridTests : GuiCentralTests
     {
         readonly List<Frame> _sent = new List<Frame>();
         MainForm _form;

@@ -27,7 +27,7 @@ namespace Tests
     /// parameters, against the central stand-in: each from the main window of a Full demo,
     /// connected (admin rules with the admin check passed).
     /// </summary>
-    public class GuiJobs9bTests : GuiCentralTests
+    public class GuiConfigurationMenuTests : GuiCentralTests
     {
         /// <summary>
         /// Connects and adds an optical smoke detector below the central; the save while

@@ -27,7 +27,7 @@ namespace Tests
     /// detector Kitchen under R1, the I/O module Relays and the input module Inputs under the
     /// central); a row is right-clicked and an item clicked as a user does.
     /// </summary>
-    public class GuiJobs11Tests : GuiCentralTests
+    public class GuiComponentMenuTests : GuiCentralTests
     {
         readonly List<Frame> _sent = new List<Frame>();
         MainForm _form;

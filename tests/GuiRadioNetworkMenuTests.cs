@@ -22,7 +22,7 @@ namespace Tests
     /// The jobs of the Configuration and Radio network menus, against the central stand-in, from
     /// the main window of a Full demo connected to it.
     /// </summary>
-    public class GuiJobs9Tests : GuiCentralTests
+    public class GuiRadioNetworkMenuTests : GuiCentralTests
     {
         /// <summary>The central's EEPROM record of a component (32 bytes per id).</summary>
         ComponentData Record(Component component)

@@ -22,7 +22,7 @@ namespace Tests
     /// main window of a Full demo (admin jobs with the admin check passed), connected where the
     /// job needs the central.
     /// </summary>
-    public class GuiJobs10Tests : GuiCentralTests
+    public class GuiServiceMenuTests : GuiCentralTests
     {
         /// <summary>The main window of a user who passed the admin check (--admin).</summary>
         MainForm StartAdmin()
