@@ -11,7 +11,7 @@ namespace TELVENIA.GUI.Forms
 {
 	public partial class MainForm
 	{
-		// From MainForm.2.cs: the listening (logging) mode button and its slot menu.
+		// From MainForm.LoadAndMenus.cs: the listening (logging) mode button and its slot menu.
 		private void listeningModeButton_Click(object sender, EventArgs e)
 		{
 			if ((_stateManager.State & OperationalStatusValue.Connected) == 0)
@@ -166,7 +166,7 @@ namespace TELVENIA.GUI.Forms
 				MessageBox.Show(this, string.Format("Unable to switch transceiver in slot {0} to listen on the register channel.", slot), "Logging Mode Register Channel", MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
 
-		// From MainForm.10.cs: the SRD/version DoWork code and its sort and filter helpers.
+		// From MainForm.CommunicationFunc.cs: the SRD/version DoWork code and its sort and filter helpers.
         /// <summary>
         /// Sends a transceiver-mode frame to destinations 1 to 4, then waits and switches the
         /// operational status to radio mode 0.
@@ -472,7 +472,7 @@ namespace TELVENIA.GUI.Forms
             e.Results = results;
         }
 
-		// From MainForm.6.cs: test handlers wired to no control.
+		// From MainForm.StartingOperation.cs: test handlers wired to no control.
         private void pingPongToolStripMenuItem_Click(object sender, EventArgs e)
         {
             try
@@ -556,7 +556,7 @@ namespace TELVENIA.GUI.Forms
         //                sof = new StartingOperationForm(_commManager, Program.DataManager, type, _stateManager);
         //            }
 
-		// From MainForm.7.cs: a second _stateManager field, built by a constructor this version lacks.
+		// From MainForm.FileMenuAndUpdate.cs: a second _stateManager field, built by a constructor this version lacks.
         StateManagerCentral _stateManager = new StateManagerCentral();
 	}
 }
