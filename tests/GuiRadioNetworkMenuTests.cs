@@ -276,5 +276,29 @@ namespace Tests
             Assert.Equal(OperationalStatusValue.Running, (OperationalStatusValue)State().Status);
             Disconnect(form);
         }
+
+        [Fact]
+        public void ResumeRadioTrafficCallsBackARepeaterAtTheDeepestCascade()
+        {
+            StartCentral(Pin4711);
+            _central.PutInReach(5001, TypeCodes.Components.Repeater);
+            Program.IsAdmin = true;
+            var form = Start();
+            Connect(form);
+            Register(form, 1);
+            List<string> said;
+            AllStepsDone(StartingOperation(form, "repeaterStartingOperationToolStripMenuItem", false, out said));
+            // The repeater under the central is at the deepest level that two cascades allow.
+            Program.DataManager.Device.Parameters.GetParameter<TELVENIA.Device.Parameter.StartingOperation.MaxCascades>().Value = 2u;
+
+            WithDialogs(60, Item(form, "stopRadioTrafficToolStripMenuItem").PerformClick);
+            int calls = Received("1F");
+            WithDialogs(60, Item(form, "resumeRadioTrafficToolStripMenuItem").PerformClick);
+
+            // The central's transceivers come back, then the repeater's: its first acknowledge
+            // asks for a second call.
+            Assert.Equal(calls + 3, Received("1F"));
+            Disconnect(form);
+        }
     }
 }
