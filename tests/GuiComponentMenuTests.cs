@@ -422,6 +422,34 @@ namespace Tests
         }
 
         [Fact]
+        public void AnalyzerUnassignBeyondTheChildLimitIsRefusedWithAMessage()
+        {
+            Installed();
+            var device = Program.DataManager.Device;
+            // A detector registered but not yet assigned fills an unassigned group of one.
+            AddComponent(device, "Hall", TypeCodes.Components.SRD_O, 4, null);
+            device.Parameters.GetParameter<TELVENIA.Device.Parameter.System.MaxChildren>().Value = 1u;
+            AnalyzerForm analyzer = null;
+
+            // The user unassigns, confirms the messages and closes the analyzer once it stopped.
+            var said = WithDialogs(60, RightClick("contextAnalyzerToolStripMenuItem", _detector).PerformClick, f =>
+            {
+                if (analyzer == null && f is AnalyzerForm)
+                {
+                    analyzer = (AnalyzerForm)f;
+                    Find<CheckBox>(f, "setUnassignedCheck").Checked = true;
+                    Find<Button>(f, "startStopButton").PerformClick();
+                }
+                return f != analyzer && Answer("OK")(f);
+            }, Answer("OK"), f => f == analyzer && !analyzer.Running && analyzer.BeginInvoke(new Action(analyzer.Close)) != null, Answer("OK"));
+
+            Assert.Equal(new[] { string.Format(TELVENIA.Device.Strings.AnalyzerErrorCannotMoveTo, TELVENIA.Device.Strings.Unassigned),
+                TELVENIA.GUI.Strings.AnalyzerUnassignFailure, analyzer.Text, TELVENIA.Data.Strings.AskWriteProject }, said);
+            Assert.Same(_repeater, _detector.Parent);
+            Disconnect(_form);
+        }
+
+        [Fact]
         public void RepeaterSignalMeasurementMeasuresFromTheParentUntilStoppedIntoASignalTableOfItsOwn()
         {
             Installed();
