@@ -28,7 +28,6 @@ namespace TELVENIA.GUI.Forms
 	  private readonly StateManagerCentral mStateManager;
 	  private readonly IOModule mCurrentModule;
 	  private readonly bool mAllowComms;
-	  private bool mPreventClose;
 	  private int mPendingCalls;
 
 	  private int workingCursorCount;
@@ -65,8 +64,6 @@ namespace TELVENIA.GUI.Forms
 		 module1rc.RelayOnOff += this.modulerc_RelayOnOff;
 		 module2rc.RelayOnOff += this.modulerc_RelayOnOff;
 		 module3rc.RelayOnOff += this.modulerc_RelayOnOff;
-
-		 mPreventClose = false;
 
 		 // dont allow comms if disconnected because operations need connection
 		 // or if stop on failure
@@ -165,14 +162,9 @@ namespace TELVENIA.GUI.Forms
 			if (f == null)
 			   return false;
 		 }
-		 catch (Exception ex)
+		 catch (Exception)
 		 {
-			// Only timeouts and ack-code errors become a false result. Any other exception
-			// propagates to the caller.
-			if (!(ex is TimeoutException) && !(ex is AckCodeException))
-			   throw;
-
-			// indicate connection timeout
+			// A timeout, an ack-code error or any other error of the call is a false result.
 			return false;
 		 }
 
@@ -226,7 +218,6 @@ namespace TELVENIA.GUI.Forms
 
 		 // don't allow closing while in this call
 		 this.mPendingCalls++;
-		 this.mPreventClose = true;
 
 		 // disable relay controls while we scan
 		 this.module1rc.Enabled = module2rc.Enabled = module3rc.Enabled = false;
@@ -266,7 +257,6 @@ namespace TELVENIA.GUI.Forms
 
 					this.SetWorkingCursor(false, true);
 					this.mPendingCalls--;
-					this.mPreventClose = this.mPendingCalls > 0;
 				 });
 		   })
 		 {
@@ -371,7 +361,6 @@ namespace TELVENIA.GUI.Forms
 
 		 // don't allow closing while in this call
 		 this.mPendingCalls++;
-		 this.mPreventClose = true;
 
 		 // disable all relay controls while we reset
 		 this.module1rc.Enabled = module2rc.Enabled = module3rc.Enabled = false;
@@ -380,15 +369,7 @@ namespace TELVENIA.GUI.Forms
 		 Thread resetThread = new Thread(
 		   () =>
 		   {
-			  bool success;
-			  try
-			  {
-				 success = EnableRelay(false, mCurrentModule, mDataManager, 0xFF);
-			  }
-			  catch (Exception)
-			  {
-				 success = false;
-			  }
+			  bool success = EnableRelay(false, mCurrentModule, mDataManager, 0xFF);
 			  this.BeginInvoke(
 				(MethodInvoker)
 				 delegate
@@ -409,7 +390,6 @@ namespace TELVENIA.GUI.Forms
 
 					this.SetWorkingCursor(false, true);
 					this.mPendingCalls--;
-					this.mPreventClose = this.mPendingCalls > 0;
 				 });
 		   })
 		 {
@@ -430,7 +410,6 @@ namespace TELVENIA.GUI.Forms
 		 // controls. Other relays can be switched while this call is pending.
 		 this.SetWorkingCursor(true, false);
 		 this.mPendingCalls++;
-		 this.mPreventClose = true;
 
 		 if (relayNumber == 1)
 			senderModule.Controls1Enabled = false;
@@ -440,15 +419,7 @@ namespace TELVENIA.GUI.Forms
 		 Thread callThread = new Thread(
 		   () =>
 		   {
-			  bool success;
-			  try
-			  {
-				 success = EnableRelay(on, mCurrentModule, mDataManager, relayAddress);
-			  }
-			  catch (Exception)
-			  {
-				 success = false;
-			  }
+			  bool success = EnableRelay(on, mCurrentModule, mDataManager, relayAddress);
 			  this.BeginInvoke(
 				(MethodInvoker)
 				 delegate
@@ -475,7 +446,6 @@ namespace TELVENIA.GUI.Forms
 
 					this.SetWorkingCursor(false, false);
 					this.mPendingCalls--;
-					this.mPreventClose = this.mPendingCalls > 0;
 				 });
 		   })
 		 {
@@ -556,8 +526,8 @@ namespace TELVENIA.GUI.Forms
 
 	  private void CallIOModuleForm_FormClosing(object sender, FormClosingEventArgs e)
 	  {
-		 // Closing is refused while a scan, reset or relay call has mPreventClose set.
-		 if (this.mPreventClose)
+		 // Closing is refused while a scan, reset or relay call is pending.
+		 if (this.mPendingCalls > 0)
 		 {
 			e.Cancel = true;
 		 }
