@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using QuaraTro.SystemDefs.TELVENIA;
 using TELVENIA.Data;
 using TELVENIA.Device;
@@ -120,8 +122,27 @@ namespace Tests
             var ex = Assert.Throws<ArgumentException>(() => manager.Open(future));
             Assert.Equal("Unknown file format version found", ex.Message);
 
+            // A file holding an object of another program is refused before that object is made.
+            string foreign = Path.Combine(_dir, "foreign.tel");
+            using (var file = File.Create(foreign))
+                new BinaryFormatter().Serialize(file, new ForeignObject());
+            Assert.Throws<SerializationException>(() => manager.Open(foreign));
+            Assert.False(ForeignObject.Made);
+
             Assert.Same(device, manager.Device);
             Assert.False(manager.Open(Path.Combine(_dir, "missing.tel")));
+        }
+
+        [Serializable]
+        class ForeignObject
+        {
+            public static bool Made;
+
+            [OnDeserialized]
+            void OnDeserialized(StreamingContext context)
+            {
+                Made = true;
+            }
         }
     }
 }

@@ -1449,17 +1449,41 @@ public abstract partial class Base
                 }
               var name = new System.Reflection.AssemblyName(assemblyName);
               System.Reflection.Assembly assembly = System.Reflection.Assembly.Load(name);
-              return assembly.GetType(typeName);
+              return Allowed(assembly.GetType(typeName),typeName);
               }
-            catch
+            catch(SerializationException)
               {
-              return null;
+              throw;
+              }
+            catch(Exception ex)
+              {
+              throw new SerializationException(ex.Message,ex);
               }
             }
           finally
             {
             AppDomain.CurrentDomain.AssemblyResolve -= resolveHandler;
             }
+        }
+
+        // A project file may come from anywhere: only the project's own types, generic collections of
+        // them, primitives, enums and Version are created from it. A type that is refused or not found
+        // fails the load; null would leave it to the formatter's own unchecked binding.
+        static Type Allowed(Type type,string typeName)
+        {
+          if(type == null || !IsAllowed(type))
+            throw new SerializationException("Type not allowed in a project file: " + typeName);
+          return type;
+        }
+
+        static bool IsAllowed(Type type)
+        {
+          if(type.IsArray)
+            return IsAllowed(type.GetElementType());
+          if(type.IsGenericType && !type.GetGenericArguments().All(IsAllowed))
+            return false;
+          return type.Assembly == typeof(Base).Assembly || type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(Version)
+                 || type.Namespace == "System.Collections.Generic" || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(BindingList<>));
         }
 
         static System.Reflection.Assembly CurrentDomainAssemblyResolve(object sender,ResolveEventArgs args)
