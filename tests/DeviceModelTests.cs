@@ -41,6 +41,13 @@ namespace Tests
         }
 
         [Fact]
+        public void ChannelListGivesBackItsChannelNumbers()
+        {
+            byte[] numbers = new ChannelList(new List<Channel> { 3, 12 });
+            Assert.Equal(new byte[] { 3, 12 }, numbers);
+        }
+
+        [Fact]
         public void TreeBuilderBuildsTheRadioTreeAndTreeCheckerAcceptsIt()
         {
             var device = new BCS();

@@ -25,8 +25,8 @@ namespace TELVENIA.Device.Types
 
         public static implicit operator byte[] (ChannelList cl)
         {
-            // Cast<byte> unboxes, so it throws unless each element is actually a byte at runtime.
-            return cl._chanList.Cast<byte>().ToArray();
+            // Each Channel gives its channel number, in order.
+            return cl._chanList.Select(c => (byte)c).ToArray();
         }
 
         public static implicit operator ChannelList(List<Channel> chanList)
