@@ -13,6 +13,7 @@ using TELVENIA.Device.Components;
 using TELVENIA.Device.Connection;
 using TELVENIA.Device.Parameter.RadioNetwork;
 using TELVENIA.Device.Parameter.Maintenance;
+using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.Types;
 using TELVENIA.GUI;
 using TELVENIA.GUI.Forms;
@@ -49,6 +50,7 @@ namespace Tests
         public void Dispose()
         {
             Program.IsAdmin = false;
+            Program.DeviceIsHome = false;
             mStateManager.Dispose();
             Directory.Delete(mDir, true);
         }
@@ -192,12 +194,15 @@ namespace Tests
                 form.Show();
                 var shown = (PropertyCustomCollection)Find<PropertyGrid>(form, "parameterGrid").SelectedObject;
                 shown.GetParameter<RequiredSignalNoiseDifferenceLow>().CastedValue = value;
+                // The home alarm feature makes the opened device a home one once applied.
+                shown.GetParameter<AssistantFeatures>().Value = new HashSet<AssistantFeatureFlag> { AssistantFeatureFlag.Hausalarm };
                 Assert.True(Find<Button>(form, "applyBtn").Enabled);
                 Assert.NotEqual(value, low.CastedValue);
                 // Without a central the admin is asked whether to go on.
                 Answering("Yes", () => Find<Button>(form, "okBtn").PerformClick());
             }
             Assert.Equal(value, low.CastedValue);
+            Assert.True(Program.DeviceIsHome);
             Assert.False(mManager.IsDirty);
             var reopened = new Manager(TypeCodes.Central.QuaraTro, mProduct.FullName, mProduct.FileExtension);
             Assert.True(reopened.Open(path));

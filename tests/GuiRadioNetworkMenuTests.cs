@@ -1,15 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using QuaraTro.Product;
+using QuaraTro.Properties;
 using QuaraTro.SystemDefs.TELVENIA;
 using QuaraTro.Utilities;
 using TELVENIA.Device.Connection.Commands;
+using TELVENIA.Device.Parameter.StartingOperation;
 using TELVENIA.Device.Parameter.System;
 using TELVENIA.Device.Types;
 using TELVENIA.GUI.Forms;
+using TELVENIA.GUI.States.Manager;
 using Xunit;
 using static Tests.GuiMainTests;
 using Component = TELVENIA.Device.Component;
@@ -215,6 +219,21 @@ namespace Tests
             var running = OperationalStatusValue.Connected | OperationalStatusValue.Running;
             var ready = OperationalStatusValue.Connected | OperationalStatusValue.Ready;
             Assert.Equal(running.GetStatusText(), StatusText(form));
+
+            // A parameter that needs a starting operation is not applied while the user keeps
+            // monitoring; the edit stays pending, so OK asks again.
+            using (var parameters = new ParameterForm(Program.DataManager, Field<StateManagerCentral>(form, "_stateManager")))
+            {
+                parameters.Show();
+                var shown = (PropertyCustomCollection)((PropertyGrid)parameters.Controls.Find("parameterGrid", true).Single()).SelectedObject;
+                var unassigned = TypeDescriptor.GetProperties(shown).Cast<PropertyDescriptor>().Single(d => ((PropertyCustomCollection.PropertySpecDescriptor)d).Item is AllowUnassignedComponents);
+                unassigned.SetValue(shown, !(bool)unassigned.GetValue(shown));
+                var ok = (Button)parameters.Controls.Find("okBtn", true).Single();
+                WithDialogs(ok.PerformClick, Answer("No"));
+                Assert.Equal(Strings.ConfirmNeedsToStopMonitoring, WithDialogs(ok.PerformClick, Answer("No")).Single());
+                Assert.True(parameters.Visible);
+                ((Button)parameters.Controls.Find("abortBtn", true).Single()).PerformClick();
+            }
 
             Open(Item(form, "radioNetworkToolStripMenuItem"));
             var said = WithDialogs(Item(form, "stopMonitoringToolStripMenuItem").PerformClick, Answer("Yes"));

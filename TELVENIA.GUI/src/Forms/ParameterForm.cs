@@ -378,17 +378,18 @@ namespace TELVENIA.GUI.Forms
             // use values
             try
             {
-                _paramsVisible.Apply();
-
                 IEnumerable<DeviceParameter> paramsNeedingStartingOperation = _paramsVisible.Parameters
                     .OfType<DeviceParameter>()
                     .Where(dp => dp.NeedsStartingOperation);
                 // If a changed parameter needs a starting operation while monitoring runs,
-                // monitoring must be stopped first. Declining the stop aborts the apply.
+                // monitoring must be stopped first. Declining the stop aborts the apply and keeps
+                // the edits pending.
                 if (IsDirty(paramsNeedingStartingOperation) && _stateManager.IsRunning &&
                     !Utilities.StopMonitoring(this, Strings.ConfirmNeedsToStopMonitoring, Text, _stateManager,
                         _dataManager.Device))
                     return false;
+
+                _paramsVisible.Apply();
             }
             catch (Exception ex)
             {
@@ -438,10 +439,11 @@ namespace TELVENIA.GUI.Forms
             }
 
             AssistantFeatures features;
-            // The assistant features change is only tracked for admins.
+            // The assistant features change is only tracked for admins. The visible set is applied
+            // already, so the change is read against the live parameters.
             if (Program.IsAdmin && _paramsVisible.TryGetParameter(out features))
             {
-                isAssistant = features.IsDirty();
+                isAssistant = IsDirty(new DeviceParameter[] { features });
             }
 
             try
