@@ -108,7 +108,10 @@ namespace QuaraTro.Connection.Stream
             }
             catch (System.IO.IOException ex)
             {
+                // The broken client is dropped like one that closed, and the next one is awaited.
                 RaiseConnectionError(ex);
+                CloseClientStream();
+                return;
             }
             catch (Exception ex)
             {
