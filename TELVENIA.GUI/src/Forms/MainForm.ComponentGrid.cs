@@ -43,7 +43,8 @@ namespace TELVENIA.GUI.Forms
                     {
                         // The local status is cleared before the reset is sent, so the row no
                         // longer shows the old flags even if the reset or the status query fails.
-                        c.ComponentStatus.Clear();
+                        // It is bound to the grid, so it is cleared on the UI thread.
+                        Invoke(new MethodInvoker(c.ComponentStatus.Clear));
                         var resetTlnFrame = new ResetStartup(c.Id, c.Id);
                         // Sending is tried up to three times, one second apart; if every attempt
                         // throws, the status query is skipped and the status stays cleared.
