@@ -45,8 +45,8 @@ namespace QuaraTro.Connection.Data {
         public abstract Connection.Stream.Connection GetStream();
 
         /// <summary>
-        /// Establishes a connection synchronously, without throwing any
-        /// exceptions in the case of error.
+        /// Establishes a connection synchronously. A failure to connect that the connection
+        /// kind knows becomes GetStreamException, which its callers catch.
         /// </summary>
         /// <returns></returns>
         public abstract Connection.Stream.Connection TryGetStream();
