@@ -358,9 +358,9 @@ namespace TELVENIA.GUI.Forms
                 }
             }
 
-            // The dirty state of the optical filter and the buzzer is captured before
-            // _paramsVisible.Apply below. The components are updated only after that step
-            // succeeds.
+            // The dirty state of the optical filter, the buzzer and the assistant features is
+            // captured before _paramsVisible.Apply below. The components are updated only after
+            // that step succeeds.
             OpticalSignalFilter osf;
             bool opticalSignalFilterChanged = false;
             if (_paramsVisible.TryGetParameter(out osf))
@@ -373,6 +373,13 @@ namespace TELVENIA.GUI.Forms
             if (_paramsVisible.TryGetParameter(out lab))
             {
                 localAlarmBuzzerChanged = lab.IsDirty();
+            }
+
+            AssistantFeatures features;
+            // The assistant features change is only tracked for admins.
+            if (Program.IsAdmin && _paramsVisible.TryGetParameter(out features))
+            {
+                isAssistant = features.IsDirty();
             }
 
             // use values
@@ -436,14 +443,6 @@ namespace TELVENIA.GUI.Forms
                         }
                     }
                 }
-            }
-
-            AssistantFeatures features;
-            // The assistant features change is only tracked for admins. The visible set is applied
-            // already, so the change is read against the live parameters.
-            if (Program.IsAdmin && _paramsVisible.TryGetParameter(out features))
-            {
-                isAssistant = IsDirty(new DeviceParameter[] { features });
             }
 
             try
